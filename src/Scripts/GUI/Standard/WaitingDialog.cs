@@ -1,0 +1,109 @@
+using UnityEngine;
+
+public class WaitingDialog : BaseAnimationDialog
+{
+	private KSlicedSprite _back;
+	private KText _text;
+	private UIWaitingIndicator _indicator;
+	private KSlicedButton _button;
+
+	public static WaitingDialog Create (DialogHandler onClose = null)
+	{
+		WaitingDialog obj = new GameObject ("WaitingDialog").AddComponent<WaitingDialog> ();
+		obj.Load ();
+		if (onClose != null) {
+			obj.OnCloseHandler += onClose;
+		}
+		return obj;
+	}
+
+	#region implemented abstract members of KGUI
+	public override void Load ()
+	{
+		base.Load ();
+
+		Size = new Vector2 (Help.ScreenSize.x * 0.95f, 500f);
+
+		_back = new GameObject ("Back").AddComponent<KSlicedSprite> ();
+		_back.Layer = 8;
+		_back.transform.parent = this.transform;
+		_back.transform.localPosition = Vector3.zero;
+		_back.Load ("Atlases/Gameplay/Gameplay", "DialogBack");
+		_back.SetBorder (0.5f, 0.5f, 0.5f, 0.5f);
+		_back.Color = Palette.Red;
+		_back.Size = Size;
+
+		_text = new GameObject ("Test").AddComponent<KText> ();
+		_text.gameObject.layer = 8;
+		_text.FontPath = "Fonts/MyriadPro";
+		_text.FontSize = 30;
+		_text.MaxWidth = Size.x * 0.9f;
+		_text.Color = Color.white;
+		_text.Text = LangLibrary.GetText ("IAP.PleaseWait");
+		_text.Load ();
+		_text.transform.parent = this.transform;
+		_text.transform.localPosition = new Vector3 (0, 50, -0.1f);
+
+		_indicator = new GameObject ("Waiting").AddComponent<UIWaitingIndicator> ();
+		_indicator.transform.parent = this.transform;
+		_indicator.transform.localPosition = new Vector3 (0, -60, -0.1f);
+		_indicator.transform.localScale = new Vector3 (1, 1, 1);
+		_indicator.LayerId = 8;
+		_indicator.Color = Color.white;
+
+		_button = new GameObject ("ResetHintsButton").AddComponent<KSlicedButton> ();
+		_button.transform.parent = transform;
+		_button.transform.localPosition = new Vector3 (0, -Size.y * 0.5f + 100f, -0.1f);
+		_button.CollectionPath = "Atlases/Gameplay/Gameplay";
+		_button.NormalSpritePath = "Rect";
+		_button.FontPath = "Fonts/MyriadPro";
+		_button.FontSize = 30;
+		_button.Text = "Ok";
+		_button.NormalColor = Palette.LightGreen;
+		_button.TextColor = Palette.AlmostBlack;
+		_button.Load ();
+		_button.Layer = 8;
+		_button.Size = new Vector2 (250, 80);
+
+		_button.gameObject.SetActive (false);
+
+		_button.OnPressed += ((object sender, System.EventArgs args) => 
+		{
+			InvokeClosing(DefaultCloseAnswer);
+		});
+	}
+
+	public override System.Action OnBackButtonPressed {
+		get {
+			return (_indicator != null) ? null : base.OnBackButtonPressed;
+		}
+	}
+
+	public void SetDialogResult(DialogResult result)
+	{
+		if (_indicator == null)
+		{
+			return;
+		}
+
+		DefaultCloseAnswer = result;
+
+		if (result == DialogResult.Positive)
+		{
+			_text.Text = LangLibrary.GetText ("Market.RestoreSuccess");
+		}
+		else
+		{
+			_text.Text = LangLibrary.GetText("IAP.TransactionCanceled");
+		}
+
+		Destroy (_indicator.gameObject);
+		_indicator = null;
+
+		_button.gameObject.SetActive (true);
+	}
+
+
+	#endregion
+
+}
