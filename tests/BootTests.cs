@@ -1,0 +1,13 @@
+using Xunit;
+
+namespace Tests
+{
+    public class BootTests
+    {
+        [Fact]
+        public void HostStarts()
+        {
+            Assert.Equal(0, Host.Program.Main(new string[0]));
+        }
+    }
+}
