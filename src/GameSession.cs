@@ -131,6 +131,10 @@ public class GameSession : ISerializable
     {
         get
         {
+            if (_money == -1)
+            {
+                _money = GameConst.STARTING_MONEY;
+            }
             return _money;
         }
         set
@@ -300,6 +304,7 @@ public class GameSession : ISerializable
         {
             Debug.LogError("Backup corrupted to so we just loading the main menu. Sorry for that :(");
             Help.ResetGame(false);
+            Current = null;
             SceneTranslatorManager.Instance.SwitchScene("MainMenu", new VerticalSceneTranslator(0));
         }
     }
@@ -398,10 +403,11 @@ public class GameSession : ISerializable
     public void Deserialize(BinaryReader reader)
     {
         Version = reader.ReadString();
+        RemovedQuestions.Clear(); StateValues.Clear();
 
         // POINT OF IMPLEMENTING V1.3 GAME STATE
 
-        if (Version.ToVersion() < new System.Version(1, 3))
+        if (Help.ToVersion(Version) < new System.Version(1, 3))
         {
             reader.ReadBoolean();
         } 

@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using Host;
 using Xunit;
 
 namespace Tests
@@ -5,9 +8,10 @@ namespace Tests
     public class BootTests
     {
         [Fact]
-        public void HostStarts()
+        public void BootBuildsTheBootScene()
         {
-            Assert.Equal(0, Host.Program.Main(new string[0]));
+            GameHost host = GameHost.Boot(Path.Combine(Path.GetTempPath(), "dictator-tests", Guid.NewGuid().ToString("N")), 1, 1280, 720);
+            Assert.Contains("Main Camera", host.Execute("screen"));
         }
     }
 }

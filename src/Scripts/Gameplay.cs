@@ -84,6 +84,11 @@ public class Gameplay : UnityObject, IBackCatcher
 		Gameplay.Instance = this;
 	}
 
+	private void OnDestroy()
+	{
+		BackButtonHelper.Instance.Free(this);
+	}
+
     public System.Action OnBackButtonPressed
     {
         get
@@ -102,7 +107,7 @@ public class Gameplay : UnityObject, IBackCatcher
 
 	public void Start()
 	{
-		Alpha.Player.RealPlayer.CurrentState = GameSession.Current.Scenario != null ? Alpha.Player.SessionState.Scenario : Alpha.Player.SessionState.Story;
+		Alpha.Player.RealPlayer.CurrentState = GameSession.Current.Scenario != null ? Alpha.Player.SessionState.Scenario : Alpha.Player.SessionState.Campaign;
 		base.gameObject.transform.position = Help.ScreenCenter;
 		this._back = new GameObject("Back").AddComponent<KMesh>();
 		this._back.transform.parent = base.transform;
@@ -467,7 +472,7 @@ public class Gameplay : UnityObject, IBackCatcher
 					}
 				}
 			}
-			else
+			else if (region.MayorLeft > 0)
 			{
 				region.MayorLeft--;
 			}
@@ -637,7 +642,7 @@ public class Gameplay : UnityObject, IBackCatcher
 			else if (region3.Missile == null && GameSession.Current.Turns >= 15 && Help.Random.NextDouble() <= 0.05000000074505806)
 			{
 				int targetId = 0;
-				if (array.Length > 1)
+				if (array.Length > 0)
 				{
 					targetId = array[Help.Random.Next(array.Length)].Id;
 				}
@@ -742,7 +747,6 @@ public class Gameplay : UnityObject, IBackCatcher
 								GameSession.Current.SecurityBought = false;
 								Alpha.Player.RealPlayer.SecurityKilled++;
 								region.RemoveEvent(RegionEvent.Types.AssassinationWarning, faction.Id);
-								region.AddEvent(RegionEvent.Types.Assassination, faction.Id);
 								AchievementProgress.IncreaseBy("StoneWall", 1);
 							}
 							else

@@ -143,7 +143,7 @@ namespace Alpha
             {
                 if(_starCoins == -1)
                 {
-                    _starCoins = DataRoot.GetInt32("Player.Coins", 0);
+                    _starCoins = DataRoot.GetInt32("Player.Coins", GameConst.STARTING_COINS);
                 }
 
                 return _starCoins;
@@ -867,6 +867,7 @@ namespace Alpha
         public void SaveScenarioBought(Scenario s, bool isBought = true)
         {
             DataRoot.SetBoolean(string.Format("Scenario.{0}.Bought", s.Id), isBought, true);
+            dirty = true;
         }
 
         public bool IsScenarioBought(Scenario s)
@@ -877,6 +878,7 @@ namespace Alpha
         public void SaveScenarioCompleded(Scenario s, bool isCompleted = true)
         {
             DataRoot.SetBoolean(string.Format("Scenario.{0}.Completed", s.Id), isCompleted, true);
+            dirty = true;
         }
 
         public bool IsScenarioCompleted(Scenario s)
@@ -891,6 +893,7 @@ namespace Alpha
         public void SaveCardLevel(CardData card, int val)
         {
             DataRoot.SetInt32(string.Format("Cards.{0}.Lvl", (int)card.Type), val, true);
+            dirty = true;
         }
 
         public int LoadCardLevel(CardData card)
@@ -901,6 +904,7 @@ namespace Alpha
         public void SaveCardCollected(CardData card, int val)
         {
             DataRoot.SetInt32(string.Format("Cards.{0}.Count", (int)card.Type), val, true);
+            dirty = true;
         }
 
         public int LoadCardCollected(CardData card)

@@ -10,7 +10,7 @@ public class Achievement : GcAchievement
 	bool _oneSession;
 	int[] _answerIds;
 	
-	public Achievement(string name, int count, bool oneSession, params int[] answers) : base(Achievements.GetAchievementId(name), 0, count)
+	public Achievement(string name, int count, bool oneSession = false, params int[] answers) : base(Achievements.GetAchievementId(name), 0, count)
     {
 		_caption = "Ach." + name + ".Title";
 		_description = "Ach." + name + ".Description";

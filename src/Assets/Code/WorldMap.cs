@@ -108,7 +108,7 @@ public class WorldMap : KGUI, IGameState
             {
                 if (region.Tap.State == TouchScript.Gestures.Gesture.GestureState.Ended)
                 {
-                    if (dataRegion.State != Region.States.Empty)
+                    if (dataRegion.State != Region.States.Unavailable)
                     {
                         OnRegionSelected(region, dataRegion);
                     }
@@ -295,7 +295,10 @@ public class WorldMap : KGUI, IGameState
             }
 
             if (skip)
+            {
+                IsLocked = false;
                 return;
+            }
 
             DestroyScenarioButton();
 
@@ -335,6 +338,8 @@ public class WorldMap : KGUI, IGameState
                     // Загрузка сцены боя колодами
                     StartCardBattle(dataRegion);
                 }
+                else
+                    IsLocked = false;
             }));
         }
     }

@@ -11,7 +11,7 @@ public class CardZoneChangedEvent : GameEvent {
 	public bool IsPlayer;
 	public bool PlayTrigger;
 
-	public CardZoneChangedEvent(Card card,Zone zone,bool isPlayer,bool playTrigger) {
+	public CardZoneChangedEvent(Card card,Zone zone,bool isPlayer,bool playTrigger = false) {
 		Card = card;
 		TargetZone = zone;
 		IsPlayer = isPlayer;

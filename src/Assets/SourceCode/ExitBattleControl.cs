@@ -119,6 +119,6 @@ public class ExitBattleControl : KGUI
 
 	public void AnimateOut(float delay = 0f)
 	{
-		this._back.RunAction(new ActionEaseExponentialOut(new ActionPositionTo(new Vector3(0,-235,0f),0.5f)));
+		this._back.RunAction(new ActionSequence(new ActionDelay(delay), new ActionEaseExponentialOut(new ActionPositionTo(new Vector3(0,-235,0f),0.5f))));
 	}
 }

@@ -314,7 +314,7 @@ public static class Abilities
 					Card card_ = enemy.Hand.Cards[pair[j]];
 					enemy.Hand.Remove(card_);
 					dest.Add(card_);
-					if (card.View != null) {
+					if (card_.View != null) {
 						((card_.View as CardView)).FixZoneView(card.Army.IsPlayer);
 					}
 					if (card_.View != null) {

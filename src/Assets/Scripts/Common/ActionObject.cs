@@ -89,13 +89,13 @@ public class ActionObject : UnityObject, IActionTarget
 
     #region IActionTarget Members
 
-    public virtual void RunAction(Action action)
+    public virtual void RunAction(ActionBase action)
     {
         if(!SceneController.IsShuttingDown)
             SceneController.Instance.ActionManager.AddAction(this, action);
     }
 
-    public virtual void StopAction(Action action)
+    public virtual void StopAction(ActionBase action)
     {
         if(!SceneController.IsShuttingDown)
             SceneController.Instance.ActionManager.RemoveAction(this, action);

@@ -124,7 +124,7 @@ public static class Dialogs
         return dialog;
        
     }
-    public static PopupDialog ScenaliosLocked(DialogHandler callBack)
+    public static PopupDialog ScenaliosLocked(DialogHandler callBack = null)
     {
         
         var dialog = PopupDialog.Show(LangLibrary.GetText("MainMenu.Scenarios"), LangLibrary.GetText("Scenarios.Locked"), string.Empty, callBack);

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Alpha.Player;
+using static Alpha.Player;
 
 class BlackMarketGoodsPage : BlackMarketBundlesPage
 {

@@ -238,6 +238,7 @@ public class Region : ISerializable
         Jail = new Jail();
         Bank = new Bank();
         AgitpropTower = new AgitpropTower();
+        _buildings = null;
         GameSession.Current.World.RecalculateRegionsStates();
     }
 
@@ -322,6 +323,7 @@ public class Region : ISerializable
     public void Deserialize(BinaryReader reader)
     {
         Id = reader.ReadInt32();
+        Events.Clear(); Missile = null; _activeTrouble = null; _buildings = null;
         Factions = new Faction[6];
         for (int i = 0; i < 6; i++)
         {

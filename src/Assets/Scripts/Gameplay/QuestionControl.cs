@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Achievements;
 using Alpha;
-using Alpha.Player;
+using static Alpha.Player;
 using Hive.GameCenter;
-using ServerLogic;
 using UnityEngine;
 
 public class QuestionControl : KText, IGameState
@@ -91,7 +89,7 @@ public class QuestionControl : KText, IGameState
         _noButton = new GameObject("NoButton").AddComponent<KSimpleButton>();
         _noButton.transform.parent = transform;
         _noButton.transform.localPosition = _yesButton.transform.localPosition;
-        _noButton.transform.Translate(0, -_yesButton.Size.y);
+        _noButton.transform.Translate(0, -_yesButton.Size.y, 0);
         _noButton.Size = new Vector3(Help.TargetScreenSize.x * 0.9f, BUTTONS_HEIGHT, 2);
         _noButton.FontPath = "Fonts/MyriadPro";
         _noButton.FontSize = 35;
@@ -136,7 +134,7 @@ public class QuestionControl : KText, IGameState
 
     void LoadQuestion(int questionId = -1)
     {
-        if (_faction.ActiveTrouble != null && _faction.ActiveTrouble.Type == Trouble.Types.Protection)
+        if (_faction.ActiveTrouble != null && _faction.ActiveTrouble.Type == FactionTrouble.Types.Plot)
         {
             _question = questionId < 0 ? QuestionsPool.PullNewQuestion(_faction.Id, Question.Types.Plot) : QuestionsPool.GetQuestionById(questionId);
             YesAction += () =>
@@ -205,14 +203,14 @@ public class QuestionControl : KText, IGameState
         _question = new Question
         {
             Type = Question.Types.Audience,
-            Text = LangLibrary.GetText("Tutorial.Question"),
+            Text = "Tutorial.Question",
             Positive = new Answer()
             {
-                Text = LangLibrary.GetText("Tutorial.QuestionP"),
+                Text = "Tutorial.QuestionP",
             },
             Negative = new Answer()
             {
-                Text = LangLibrary.GetText("Tutorial.QuestionN"),
+                Text = "Tutorial.QuestionN",
             }
         };
 
@@ -220,7 +218,7 @@ public class QuestionControl : KText, IGameState
         NoAction += CloseTutorial;
 
         InternalLoad();
-        transform.Translate(0, 100);
+        transform.Translate(0, 100, 0);
     }
 
     bool CloseTutorial()

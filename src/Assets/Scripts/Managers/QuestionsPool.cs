@@ -18,6 +18,7 @@ public static class QuestionsPool
                 for (int i = 0; i < _questions.Length; i++)
                 {
                     GetNewFactionQuestions(ref _questions[i], i, Question.Types.Audience);
+                    _questions[i].RemoveAll(q => GameSession.Current.RemovedQuestions.Contains(q.Id));
                 }
             }
             return _questions;
@@ -34,13 +35,14 @@ public static class QuestionsPool
                 for (int i = 0; i < _plotQuestions.Length; i++)
                 {
                     GetNewFactionQuestions(ref _plotQuestions[i], i, Question.Types.Plot);
+                    _plotQuestions[i].RemoveAll(q => GameSession.Current.RemovedQuestions.Contains(q.Id));
                 }
             }
             return _plotQuestions;
         }
     }
 
-    public static Question PullNewQuestion(int factionId, Question.Types type)
+    public static Question PullNewQuestion(int factionId, Question.Types type = Question.Types.Audience)
     {
         if (type == Question.Types.Audience)
         {

@@ -112,7 +112,7 @@ public class BrokersBoardDialog : BaseAnimationDialog
 		this._upgradeButton.transform.localPosition = new Vector3(0f, -142f, -0.00999999978f);
 		this._upgradeButton.OnPressed += delegate(object sender, EventArgs e)
 		{
-			this.OnCloseHandler(BaseAnimationDialog.DialogResult.Positive);
+			this.OnCloseHandler(DialogResult.Positive);
 		};
 		this._upgradeButton.Load(string.Empty, DialogButton.Resource.Money, current.Upgrade, null);
 		this._closeButton = new GameObject("CloseButton").AddComponent<KSpriteButton>();

@@ -7,7 +7,7 @@ public class BuildingUpgradeDialog : BaseAnimationDialog
 	{
 		return;
 	}
-	public static BuildingUpgradeDialog Show(Building building, bool upgrade, BaseAnimationDialog.DialogHandler onClose)
+	public static BuildingUpgradeDialog Show(Building building, bool upgrade, DialogHandler onClose)
 	{
 		BuildingUpgradeDialog buildingUpgradeDialog = new GameObject(building.KeyName).AddComponent<BuildingUpgradeDialog>();
 		buildingUpgradeDialog.OnCloseHandler += onClose;
@@ -106,7 +106,7 @@ public class BuildingUpgradeDialog : BaseAnimationDialog
 			this._upgradeForStars.DisabledColor = Palette.MoneyGreen;
 			this._upgradeForStars.OnPressed += delegate(object sender, EventArgs e)
 			{
-				this.InvokeClosing(BaseAnimationDialog.DialogResult.Negative);
+				this.InvokeClosing(DialogResult.Negative);
 			};
 		}
 		this._panel.AddChild(this._upgradeForStars, -1);
@@ -142,7 +142,7 @@ public class BuildingUpgradeDialog : BaseAnimationDialog
 		AnalyticsHelper.Instance.LogBuildingUpgradeEvent(this._building);
 		if (this._building.Level >= 10)
 		{
-			this.InvokeClosing(BaseAnimationDialog.DialogResult.Positive);
+			this.InvokeClosing(DialogResult.Positive);
 		}
 		else
 		{

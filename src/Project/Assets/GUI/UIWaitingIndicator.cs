@@ -15,7 +15,7 @@ public class UIWaitingIndicator : UnityObject
     private int _sortingOrder;
     private Color _color = Color.white;
 
-    public static UIWaitingIndicator Create(GameObject owner)
+    public static UIWaitingIndicator Create(GameObject owner = null)
     {
         if (owner == null)
             owner = new GameObject("WaitingIndicator");

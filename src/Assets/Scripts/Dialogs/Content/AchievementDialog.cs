@@ -28,7 +28,7 @@ public class AchievementDialog : BaseAnimationDialog
         }
     }
 
-    public static AchievementDialog Show(Achievement achievement, BaseDialog.DialogHandler onClose = null)
+    public static AchievementDialog Show(Achievement achievement, DialogHandler onClose = null)
     {
         AchievementDialog dialog = new GameObject("Achievement").AddComponent<AchievementDialog>();
         dialog.Load(achievement);

@@ -572,5 +572,7 @@ public class FactionReport : KSlicedSprite
 
         if (_panelTarget != null)
             _panelTarget.StopAllActions();
+
+        base.OnDestroy();
     }
 }

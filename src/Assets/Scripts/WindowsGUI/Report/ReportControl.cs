@@ -33,7 +33,7 @@ public class ReportControl : KGUI, IGameState, IBackCatcher
         Load(false);
 
         for (int i = 0; i < 6; i++)
-            _table[i].Changes = (isActiveConsul && answer.Reputation[i] <= 0) || _region.Factions[GameConst.FACTIONS_ORDER[i]].Jailed > 0 ? 0 : answer.Reputation[i];
+            _table[i].Changes = (isActiveConsul && answer.Reputation[GameConst.FACTIONS_ORDER[i]] <= 0) || _region.Factions[GameConst.FACTIONS_ORDER[i]].Jailed > 0 ? 0 : answer.Reputation[GameConst.FACTIONS_ORDER[i]];
 
         _region.ResetReputationChanges();
 

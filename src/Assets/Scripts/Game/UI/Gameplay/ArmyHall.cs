@@ -831,12 +831,11 @@ public class ArmyHall : KGUI, IGameState, IBackCatcher
 			if(battleEnded || battleState == BattleState.PlayerTurn && !_autoBattle)
 				break;
 			
-			ExecuteDelegate d = Simulation.Execute;
-			IAsyncResult res = d.BeginInvoke(enemy, activePlayer, null, null);
+			System.Threading.Tasks.Task<Node.Action> res = System.Threading.Tasks.Task.Run(() => Simulation.Execute(enemy, activePlayer));
 			while(!res.IsCompleted)
 				yield return null;
 			
-			Node.Action action = d.EndInvoke(res);
+			Node.Action action = res.Result;
 			if(action.Move != Node.Action.Type.EndTurn)
 			{
 				_busy = true;
@@ -907,11 +906,11 @@ public class ArmyHall : KGUI, IGameState, IBackCatcher
 
 		if (!toPlay.Army.IsPlayer)
 		{
-			Animations.VerticalFlip(cv, pauseBetweenFlip: 0, midFlipAction: delegate () 
+			Animations.VerticalFlip(cv, 0f, delegate () 
 				{
 					cv.Reveal();			
 				},
-				additionalScale: CARD_DRAG_SCALE
+				null, CARD_DRAG_SCALE
 			);
 		}
 		else
@@ -1374,7 +1373,7 @@ public class ArmyHall : KGUI, IGameState, IBackCatcher
 				if(taunters[i].View != null)
 				{
 					taunters[i].View.StopAllActions();
-					taunters[i].View.transform.rotation = new Quaternion(0.0f, 0.0f, 0.0f, 0.0f);
+					taunters[i].View.transform.rotation = Quaternion.identity;
 					Animations.Shake(taunters[i].View);
 				}
 			}
@@ -1470,6 +1469,8 @@ public class ArmyHall : KGUI, IGameState, IBackCatcher
 	{
 		get
 		{
+			if(_battleEnded)
+				return true;
 			if(_forceEnded)
 			{
 				Loose();
@@ -1837,7 +1838,7 @@ public class ArmyHall : KGUI, IGameState, IBackCatcher
 				Gameplay.Instance.ShowBack(
 				delegate()
 				{
-					Destroy(_battleBack.gameObject);
+					if(_battleBack != null) Destroy(_battleBack.gameObject);
 				});
 			Destroy(this.gameObject);
 		});
@@ -1847,6 +1848,7 @@ public class ArmyHall : KGUI, IGameState, IBackCatcher
 	{
 		Events.Instance.RemoveListener<CardZoneChangedEvent>(OnCardZoneChanged);
 		BackButtonHelper.Instance.Free(this);
+		Time.timeScale = 1f;
 		if(_battleBack != null)
 			Destroy(_battleBack.gameObject);
 		base.OnDestroy();
@@ -1859,6 +1861,7 @@ public class ArmyHall : KGUI, IGameState, IBackCatcher
 		{
 			session.AddValue("Region", _region.ViewId);
 			session.AddValue("BattleResult", _battleResult);
+			session.AddValue("ForcedInvasion", _forcedInvasion);
 			return;
 		}
 		
@@ -1901,6 +1904,7 @@ public class ArmyHall : KGUI, IGameState, IBackCatcher
 		if(_battleEnded)
 		{
 			_region = GameSession.Current.World.Regions[(int)session.StateValues["Region"].Value];
+			_forcedInvasion = (bool)session.StateValues["ForcedInvasion"].Value;
 			LoadBattleGUI(true);
 			if((bool)session.StateValues["BattleResult"].Value)
 				Win();
@@ -1925,7 +1929,7 @@ public class ArmyHall : KGUI, IGameState, IBackCatcher
 			_forcedInvasion = (bool)session.StateValues["ForcedInvasion"].Value;
 			if(!_isBattle)
 			{
-				LoadBattle(_region, _forcedInvasion);
+				LoadBattle(_region, _forcedInvasion, _enemyRegion);
 				_cards.Factions.SetSelection((int)session.StateValues["Faction"].Value);
 				_cards.CardsMenu.SetSelection((int)session.StateValues["Card"].Value);
 				if(!(bool)session.StateValues["IsRest"].Value)

@@ -163,16 +163,16 @@ public class UnitUpgradeDialog : CardFlippableDialog
 					switch (ability)
 					{
 						case Ability.BombSummon:
-							meta = CardsLibrary.Cards[(int) CardType.Bomb];
+							meta = CardsLibrary.Cards[(int) Card.Type.BombToken];
 							break;
 						case Ability.SoldierSummon:
-							meta = CardsLibrary.Cards[(int) CardType.Soldier];
+							meta = CardsLibrary.Cards[(int) Card.Type.SoldierToken];
 							break;
 						case Ability.ReleaseBikers:
-							meta = CardsLibrary.Cards[(int) CardType.ByuciklininkasBiker];
+							meta = CardsLibrary.Cards[(int) Card.Type.BikerToken];
 							break;
 						case Ability.ReleaseLikes:
-							meta = CardsLibrary.Cards[(int) CardType.PalikimuKaupiklisLikesFarm];
+							meta = CardsLibrary.Cards[(int) Card.Type.LikeToken];
 							break;
 					}
 					
@@ -317,7 +317,6 @@ public class UnitUpgradeDialog : CardFlippableDialog
 			else
 			{
 				LoadOkButton();
-				_content.AddChild(_progress);
 			}
 
 			_content.AddChild(_upgradeForMoney);
@@ -348,7 +347,6 @@ public class UnitUpgradeDialog : CardFlippableDialog
 			LoadMaxLvlLabel();
 
 			_content.AddChild(_maxLevel);
-			_content.AddChild(_maxLevel);
 			LoadOkButton();
 			_content.AddChild(_upgradeForMoney);
 
@@ -376,7 +374,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
 				_rays[i].gameObject.layer = 8;
 				_rays[i].transform.parent = _raysRoot.transform;
 				_rays[i].transform.Rotate(0, 0, PARAMS_TEXT * i);
-				switch (_card.Faction)
+				switch ((CardFaction)_card.Faction)
 				{
 					case CardFaction.Pig:
 						_rays[i].Color = new Color(192f / 255f, 206f / 255f, 253f / 255f);
@@ -585,6 +583,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
 					}
 				})));
 		}
+		if (_upgradeForStars != null) { _upgradeForStars.UpdateCost(CalculateStarsCost); _upgradeForMoney.UpdateCost(CalculateMoneyCost); }
 	}
 
 	void OnUpgrade()
@@ -612,16 +611,16 @@ public class UnitUpgradeDialog : CardFlippableDialog
 							switch (ability)
 							{
 								case Ability.BombSummon:
-									meta = CardsLibrary.Cards[(int)CardType.Bomb];
+									meta = CardsLibrary.Cards[(int)Card.Type.BombToken];
 									break;
 								case Ability.SoldierSummon:
-									meta = CardsLibrary.Cards[(int)CardType.Soldier];
+									meta = CardsLibrary.Cards[(int)Card.Type.SoldierToken];
 									break;
 								case Ability.ReleaseBikers:
-									meta = CardsLibrary.Cards[(int)CardType.ByuciklininkasBiker];
+									meta = CardsLibrary.Cards[(int)Card.Type.BikerToken];
 									break;
 								case Ability.ReleaseLikes:
-									meta = CardsLibrary.Cards[(int)CardType.PalikimuKaupiklisLikesFarm];
+									meta = CardsLibrary.Cards[(int)Card.Type.LikeToken];
 									break;
 							}
 
@@ -673,7 +672,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
 												new ActionCallFunc(delegate(IActionTarget f)
 												{
 													_tokens.Remove(token);
-													Destroy(token);
+													Destroy(token.gameObject);
 												})
 												));
 						}
@@ -726,6 +725,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
 			_cardView.HP = _card.HP[_card.Level - 1];
 			_cardView.ATK = _card.ATK[_card.Level - 1];
 			_cardView.Level = _card.Level;
+			if (_cardView.Card != null) _cardView.Card.Level = _card.Level;
 		}
 
 		_upgradeStarted = false;

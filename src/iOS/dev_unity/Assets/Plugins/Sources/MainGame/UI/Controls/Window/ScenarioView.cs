@@ -219,7 +219,7 @@ public class ScenarioView : ActionObject
         if (_iapButton != null)
         {
             _iapButton.transform.parent = _playButton.transform.parent;
-            _iapButton.transform.localPosition = _playButton.transform.position;
+            _iapButton.transform.localPosition = _playButton.transform.localPosition;
             _iapButton.transform.Translate(SMALL_BUTTON_SIZE.x * -0.5f - 10f, 0, 0);
 
             _playButton.transform.Translate(SMALL_BUTTON_SIZE.x * 0.5f + 10f, 0, 0);
@@ -269,7 +269,7 @@ public class ScenarioView : ActionObject
         #endregion
     }
 
-    public void AnimateIn(Boolean left, Action callback = null)
+    public void AnimateIn(Boolean left = true, Action callback = null)
     {
         SoundManager.Instance.PlaySfx("Audio/SFX/window_open", true);
 
@@ -289,7 +289,7 @@ public class ScenarioView : ActionObject
             ));
     }
 
-    public void AnimateOut(Boolean left, Action callback = null)
+    public void AnimateOut(Boolean left = true, Action callback = null)
     {
         SoundManager.Instance.PlaySfx("Audio/SFX/window_close", true);
 

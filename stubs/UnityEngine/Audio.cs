@@ -1,0 +1,90 @@
+// Stand-in for UnityEngine.AudioSource and AudioListener: sources "play" (reported on standard error) for the clip's length.
+using System;
+
+namespace UnityEngine
+{
+    public partial class AudioListener : Behaviour
+    {
+        public static float volume { get; set; }
+        public static bool pause { get; set; }
+    }
+
+    public partial class AudioSource : Behaviour
+    {
+        /// <summary>Reports each started sound on standard error when true (host default).</summary>
+        public static bool ReportPlays = true;
+
+        public AudioClip clip { get; set; }
+        public float volume { get; set; } = 1f;
+        public float pitch { get; set; } = 1f;
+        public bool mute { get; set; }
+        public bool loop { get; set; }
+        public bool playOnAwake { get; set; } = true;
+        public float spatialBlend { get; set; }
+        public int priority { get; set; } = 128;
+        public float panStereo { get; set; }
+        public bool ignoreListenerPause { get; set; }
+        public bool ignoreListenerVolume { get; set; }
+        public bool bypassEffects { get; set; }
+        public float minDistance { get; set; } = 1f;
+        public float maxDistance { get; set; } = 500f;
+        [NonSerialized] bool _playing;
+        [NonSerialized] bool _paused;
+        [NonSerialized] float _time;
+
+        public bool isPlaying { get { return _playing && !_paused; } }
+        public float time { get { return _time; } set { _time = value; } }
+        public int timeSamples { get { return clip == null ? 0 : (int)(_time * clip.frequency); } set { _time = clip == null ? 0f : (float)value / clip.frequency; } }
+
+        internal override bool NeedsTick { get { return _playing && !_paused; } }
+
+        internal override void EngineActivate() { if (playOnAwake && clip != null && enabled) Play(); }
+
+        internal override void EngineTick(float dt)
+        {
+            _time += dt * Math.Abs(pitch);
+            float len = clip == null ? 0f : clip.length;
+            if (_time >= len)
+            {
+                if (loop && len > 0f) _time %= len;
+                else { _playing = false; _time = 0f; }
+            }
+        }
+
+        static void Report(string what, AudioClip c, AudioSource s)
+        {
+            if (ReportPlays) Console.Error.WriteLine("[Audio] " + what + " " + (c == null ? "(no clip)" : c.name) + " on " + s.name + (s.mute ? " (muted)" : "") + (s.loop ? " (loop)" : ""));
+        }
+
+        public void Play()
+        {
+            if (!isActiveAndEnabled) { Debug.LogWarning("Can not play a disabled audio source"); return; }
+            _playing = true;
+            _paused = false;
+            _time = 0f;
+            Report("play", clip, this);
+        }
+
+        public void Play(ulong delay) { Play(); }
+        public void PlayDelayed(float delay) { Play(); }
+        public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1f); }
+        public void PlayOneShot(AudioClip c, float volumeScale) { if (isActiveAndEnabled) Report("play one shot", c, this); }
+        public static void PlayClipAtPoint(AudioClip c, Vector3 position) { if (AudioSource.ReportPlays) Console.Error.WriteLine("[Audio] play at point " + (c == null ? "(no clip)" : c.name)); }
+        public static void PlayClipAtPoint(AudioClip c, Vector3 position, float volume) { PlayClipAtPoint(c, position); }
+        public void Stop() { _playing = false; _paused = false; _time = 0f; }
+        public void Pause() { if (_playing) _paused = true; }
+        public void UnPause() { _paused = false; }
+    }
+
+    public partial class AudioLowPassFilter : Behaviour
+    {
+        public float cutoffFrequency { get; set; } = 5000f;
+        public float lowpassResonanceQ { get; set; } = 1f;
+    }
+
+    public partial class AudioHighPassFilter : Behaviour
+    {
+        public float cutoffFrequency { get; set; } = 5000f;
+        public float highpassResonanceQ { get; set; } = 1f;
+    }
+}

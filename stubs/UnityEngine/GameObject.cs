@@ -1,0 +1,276 @@
+// Stand-in for UnityEngine.GameObject: name, layer, tag, active state, components, Find.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum SendMessageOptions
+    {
+        RequireReceiver = 0,
+        DontRequireReceiver = 1
+    }
+
+    public enum PrimitiveType
+    {
+        Sphere = 0,
+        Capsule = 1,
+        Cylinder = 2,
+        Cube = 3,
+        Plane = 4,
+        Quad = 5
+    }
+
+    public sealed partial class GameObject : Object
+    {
+        internal readonly List<Component> _components = new List<Component>();
+        internal Transform _transform;
+        internal bool _activeSelf = true;
+        internal SceneData _scene;
+        int _layer;
+
+        public GameObject() : this("New Game Object") { }
+
+        public GameObject(string name) : this(name, Engine.CurrentScene) { }
+
+        public GameObject(string name, params Type[] components) : this(name, Engine.CurrentScene)
+        {
+            foreach (Type t in components) AddComponent(t);
+        }
+
+        internal GameObject(string name, SceneData scene)
+        {
+            this.name = name;
+            tag = "Untagged";
+            _transform = new Transform();
+            _transform._gameObject = this;
+            _components.Add(_transform);
+            if (scene != null) Engine.MoveToScene(this, scene);
+        }
+
+        public Transform transform { get { return _transform; } }
+        public GameObject gameObject { get { return this; } }
+        public string tag { get; set; }
+        public bool CompareTag(string t) { return tag == t; }
+
+        public int layer
+        {
+            get { return _layer; }
+            set
+            {
+                if (value < 0 || value > 31) { Debug.LogError("A game object can only be in one layer. The layer needs to be in the range [0...31]"); return; }
+                _layer = value;
+            }
+        }
+
+        public bool activeSelf { get { return _activeSelf; } }
+
+        public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
+
+        /// <summary>True while this object and all its parents are active and it lives in a loaded scene (prefab assets are never).</summary>
+        public bool activeInHierarchy { get { return IsLive; } }
+
+        internal bool ActiveInChain
+        {
+            get
+            {
+                for (Transform t = _transform; t != null; t = t._parent)
+                    if (!t._gameObject._activeSelf) return false;
+                return true;
+            }
+        }
+
+        internal bool IsLive { get { return !_destroyed && _scene != null && _scene.activated && ActiveInChain; } }
+
+        public SceneManagement.Scene scene { get { return new SceneManagement.Scene(_scene); } }
+
+        public bool isStatic { get; set; }
+
+        public void SetActive(bool value)
+        {
+            if (_destroyed || _activeSelf == value) return;
+            bool was = IsLive;
+            _activeSelf = value;
+            bool now = IsLive;
+            if (!was && now) Engine.Activate(this);
+            else if (was && !now) Engine.Deactivate(this);
+        }
+
+        public void SetActiveRecursively(bool state)
+        {
+            foreach (Transform t in _transform.GetComponentsInChildren<Transform>(true)) t.gameObject.SetActive(state);
+        }
+
+        public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+
+        public Component AddComponent(Type componentType) { return Engine.AddComponent(this, componentType); }
+
+        public Component AddComponent(string className)
+        {
+            Type t = Engine.FindType(className);
+            if (t == null) { Debug.LogError("AddComponent: class '" + className + "' not found"); return null; }
+            return AddComponent(t);
+        }
+
+        public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+
+        public Component GetComponent(Type type)
+        {
+            foreach (Component c in _components)
+                if (!c._destroyed && type.IsInstanceOfType(c)) return c;
+            return null;
+        }
+
+        public Component GetComponent(string type)
+        {
+            foreach (Component c in _components)
+                if (!c._destroyed && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
+            return null;
+        }
+
+        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null && !(component is Object && (Object)(object)component == null); }
+
+        public T[] GetComponents<T>() { return GetComponents(typeof(T)).Cast<T>().ToArray(); }
+
+        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
+
+        public Component[] GetComponents(Type type)
+        {
+            List<Component> list = new List<Component>();
+            foreach (Component c in _components)
+                if (!c._destroyed && type.IsInstanceOfType(c)) list.Add(c);
+            return list.ToArray();
+        }
+
+        public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T), false); }
+        public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
+        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
+
+        public Component GetComponentInChildren(Type type, bool includeInactive)
+        {
+            if (!includeInactive && !ActiveInChain) return null;
+            Component c = GetComponent(type);
+            if (c != null) return c;
+            foreach (Transform child in _transform._children.ToArray())
+            {
+                if (!includeInactive && !child._gameObject._activeSelf) continue;
+                c = child._gameObject.GetComponentInChildren(type, includeInactive);
+                if (c != null) return c;
+            }
+            return null;
+        }
+
+        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren(typeof(T), false).Cast<T>().ToArray(); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
+        public void GetComponentsInChildren<T>(List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(false)); }
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { result.Clear(); result.AddRange(GetComponentsInChildren<T>(includeInactive)); }
+        public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
+
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive)
+        {
+            List<Component> list = new List<Component>();
+            if (includeInactive || ActiveInChain) CollectInChildren(type, includeInactive, list);
+            return list.ToArray();
+        }
+
+        void CollectInChildren(Type type, bool includeInactive, List<Component> list)
+        {
+            foreach (Component c in _components)
+                if (!c._destroyed && type.IsInstanceOfType(c)) list.Add(c);
+            foreach (Transform child in _transform._children)
+                if (includeInactive || child._gameObject._activeSelf) child._gameObject.CollectInChildren(type, includeInactive, list);
+        }
+
+        public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
+        public T GetComponentInParent<T>(bool includeInactive) { return (T)(object)GetComponentInParent(typeof(T), includeInactive); }
+        public Component GetComponentInParent(Type type) { return GetComponentInParent(type, false); }
+
+        public Component GetComponentInParent(Type type, bool includeInactive)
+        {
+            for (Transform t = _transform; t != null; t = t._parent)
+            {
+                if (!includeInactive && !t._gameObject.ActiveInChain) continue;
+                Component c = t._gameObject.GetComponent(type);
+                if (c != null) return c;
+            }
+            return null;
+        }
+
+        public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
+
+        public T[] GetComponentsInParent<T>(bool includeInactive)
+        {
+            List<T> list = new List<T>();
+            for (Transform t = _transform; t != null; t = t._parent)
+                if (includeInactive || t._gameObject.ActiveInChain) list.AddRange(t._gameObject.GetComponents<T>());
+            return list.ToArray();
+        }
+
+        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        {
+            bool found = false;
+            foreach (Component c in _components.ToArray())
+                if (c is MonoBehaviour && !c._destroyed) found |= Engine.SendMessageTo((MonoBehaviour)c, methodName, value);
+            if (!found && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
+        }
+
+        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            for (Transform t = _transform; t != null; t = t._parent) t._gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
+        }
+
+        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            if (!IsLive) return;
+            SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
+            foreach (Transform child in _transform._children.ToArray())
+                if (child._gameObject.IsLive) child._gameObject.BroadcastMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
+        }
+
+        public static GameObject Find(string name)
+        {
+            if (name == null) return null;
+            if (name.Contains("/"))
+            {
+                string[] parts = name.Trim('/').Split('/');
+                string rest = string.Join("/", parts, 1, parts.Length - 1);
+                foreach (GameObject go in Engine.AllLiveObjects())
+                {
+                    if (go.name != parts[0] || !go.IsLive || (name.StartsWith("/") && go._transform._parent != null)) continue;
+                    Transform t = rest.Length == 0 ? go._transform : go._transform.Find(rest);
+                    if (t != null && t._gameObject.IsLive) return t._gameObject;
+                }
+                return null;
+            }
+            foreach (GameObject go in Engine.AllLiveObjects())
+                if (go.name == name && go.IsLive) return go;
+            return null;
+        }
+
+        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
+
+        public static GameObject FindGameObjectWithTag(string tag)
+        {
+            foreach (GameObject go in Engine.AllLiveObjects())
+                if (go.IsLive && go.tag == tag) return go;
+            return null;
+        }
+
+        public static GameObject[] FindGameObjectsWithTag(string tag)
+        {
+            return Engine.AllLiveObjects().Where(go => go.IsLive && go.tag == tag).ToArray();
+        }
+
+        public static GameObject CreatePrimitive(PrimitiveType type)
+        {
+            GameObject go = new GameObject(type.ToString());
+            go.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = type.ToString() };
+            go.AddComponent<MeshRenderer>();
+            return go;
+        }
+    }
+}

@@ -1,0 +1,211 @@
+// Stand-in for UnityEngine.SceneManagement (Scene, SceneManager, LoadSceneMode): scenes come from a registry the host fills.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+namespace UnityEngine
+{
+    /// <summary>A loaded scene's data: its name and root objects.</summary>
+    public sealed partial class SceneData
+    {
+        static int _nextHandle;
+        internal readonly int handle = ++_nextHandle;
+        internal readonly string name;
+        internal readonly int buildIndex;
+        internal readonly List<Transform> roots = new List<Transform>();
+        internal bool activated;
+        internal bool isLoaded;
+
+        internal SceneData(string name, int buildIndex) { this.name = name; this.buildIndex = buildIndex; }
+    }
+}
+
+namespace UnityEngine.SceneManagement
+{
+    public enum LoadSceneMode
+    {
+        Single = 0,
+        Additive = 1
+    }
+
+    public partial struct Scene
+    {
+        internal readonly SceneData _data;
+
+        internal Scene(SceneData data) { _data = data; }
+
+        public string name { get { return _data == null ? null : _data.name; } }
+        public string path { get { return _data == null ? null : "Assets/Scenes/" + _data.name + ".unity"; } }
+        public int buildIndex { get { return _data == null ? -1 : _data.buildIndex; } }
+        public bool isLoaded { get { return _data != null && _data.isLoaded; } }
+        public int handle { get { return _data == null ? 0 : _data.handle; } }
+        public int rootCount { get { return _data == null ? 0 : _data.roots.Count; } }
+        public bool IsValid() { return _data != null; }
+
+        public GameObject[] GetRootGameObjects()
+        {
+            return _data == null ? new GameObject[0] : _data.roots.Select(t => t._gameObject).ToArray();
+        }
+
+        public void GetRootGameObjects(List<GameObject> rootGameObjects)
+        {
+            rootGameObjects.Clear();
+            rootGameObjects.AddRange(GetRootGameObjects());
+        }
+
+        public static bool operator ==(Scene lhs, Scene rhs) { return ReferenceEquals(lhs._data, rhs._data); }
+        public static bool operator !=(Scene lhs, Scene rhs) { return !ReferenceEquals(lhs._data, rhs._data); }
+        public override bool Equals(object other) { return other is Scene && this == (Scene)other; }
+        public override int GetHashCode() { return handle; }
+        public override string ToString() { return name; }
+    }
+
+    public static partial class SceneManager
+    {
+        static readonly Dictionary<string, Action> _registry = new Dictionary<string, Action>();
+        static readonly List<string> _buildOrder = new List<string>();
+
+        public static event Action<Scene, LoadSceneMode> sceneLoaded;
+        public static event Action<Scene> sceneUnloaded;
+        public static event Action<Scene, Scene> activeSceneChanged;
+
+        internal static void ResetState()
+        {
+            _registry.Clear();
+            _buildOrder.Clear();
+            sceneLoaded = null;
+            sceneUnloaded = null;
+            activeSceneChanged = null;
+        }
+
+        /// <summary>Host hook: what a scene holds. The builder creates the scene's objects (new GameObject/AddComponent);
+        /// they get all their components before any of them wakes up.</summary>
+        public static void RegisterScene(string name, Action builder)
+        {
+            if (!_registry.ContainsKey(name)) _buildOrder.Add(name);
+            _registry[name] = builder;
+        }
+
+        public static bool IsRegistered(string name) { return _registry.ContainsKey(name); }
+
+        public static int sceneCount { get { return Engine._scenes.Count; } }
+        public static int sceneCountInBuildSettings { get { return _buildOrder.Count; } }
+
+        public static Scene GetActiveScene() { return new Scene(Engine._activeScene); }
+
+        public static bool SetActiveScene(Scene scene)
+        {
+            if (scene._data == null || !Engine._scenes.Contains(scene._data)) return false;
+            Scene old = GetActiveScene();
+            Engine._activeScene = scene._data;
+            if (activeSceneChanged != null) activeSceneChanged(old, scene);
+            return true;
+        }
+
+        public static Scene GetSceneAt(int index)
+        {
+            if (index < 0 || index >= Engine._scenes.Count) throw new ArgumentException("Invalid scene index " + index);
+            return new Scene(Engine._scenes[index]);
+        }
+
+        public static Scene GetSceneByName(string name) { return new Scene(Engine._scenes.FirstOrDefault(s => s.name == name)); }
+
+        public static Scene GetSceneByBuildIndex(int buildIndex) { return new Scene(Engine._scenes.FirstOrDefault(s => s.buildIndex == buildIndex)); }
+
+        public static Scene CreateScene(string sceneName)
+        {
+            SceneData s = new SceneData(sceneName, -1) { activated = true, isLoaded = true };
+            Engine._scenes.Add(s);
+            return new Scene(s);
+        }
+
+        public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
+
+        /// <summary>Like Unity, the scene is loaded at the start of the next frame.</summary>
+        public static void LoadScene(string sceneName, LoadSceneMode mode) { LoadSceneAsync(sceneName, mode); }
+
+        public static void LoadScene(int sceneBuildIndex) { LoadScene(_buildOrder[sceneBuildIndex]); }
+
+        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
+
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
+        {
+            if (!_registry.ContainsKey(sceneName))
+            {
+                Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings");
+                return null;
+            }
+            AsyncOperation op = new AsyncOperation();
+            Engine._pendingLoads.Add(new KeyValuePair<AsyncOperation, Action>(op, () => BuildScene(sceneName, mode)));
+            return op;
+        }
+
+        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { return LoadSceneAsync(_buildOrder[sceneBuildIndex], mode); }
+
+        internal static SceneData BuildScene(string name, LoadSceneMode mode)
+        {
+            Action builder;
+            if (!_registry.TryGetValue(name, out builder)) throw new ArgumentException("Scene '" + name + "' is not registered");
+            if (mode == LoadSceneMode.Single)
+                foreach (SceneData old in Engine._scenes.ToArray()) Unload(old);
+            SceneData s = new SceneData(name, _buildOrder.IndexOf(name));
+            Engine._scenes.Add(s);
+            SceneData previous = Engine._buildingScene;
+            Engine._buildingScene = s;
+            try { builder(); }
+            finally { Engine._buildingScene = previous; }
+            s.isLoaded = true;
+            s.activated = true;
+            if (mode == LoadSceneMode.Single || Engine._activeScene == null) Engine._activeScene = s;
+            foreach (Transform root in s.roots.ToArray())
+                if (root._gameObject.IsLive) Engine.Activate(root._gameObject);
+            if (sceneLoaded != null) sceneLoaded(new Scene(s), mode);
+            return s;
+        }
+
+        static void Unload(SceneData s)
+        {
+            foreach (Transform root in s.roots.ToArray()) Engine.DestroyNow(root._gameObject);
+            s.isLoaded = false;
+            Engine._scenes.Remove(s);
+            if (Engine._activeScene == s) Engine._activeScene = Engine._scenes.FirstOrDefault();
+            if (sceneUnloaded != null) sceneUnloaded(new Scene(s));
+        }
+
+        public static AsyncOperation UnloadSceneAsync(Scene scene)
+        {
+            AsyncOperation op = new AsyncOperation();
+            if (scene._data != null && Engine._scenes.Contains(scene._data)) Unload(scene._data);
+            op.Complete();
+            return op;
+        }
+
+        public static AsyncOperation UnloadSceneAsync(string sceneName) { return UnloadSceneAsync(GetSceneByName(sceneName)); }
+
+        public static bool UnloadScene(Scene scene) { UnloadSceneAsync(scene); return true; }
+        public static bool UnloadScene(string sceneName) { UnloadSceneAsync(sceneName); return true; }
+
+        /// <summary>Moves the source scene's root objects into the destination scene and removes the source scene.</summary>
+        public static void MergeScenes(Scene sourceScene, Scene destinationScene)
+        {
+            SceneData src = sourceScene._data, dst = destinationScene._data;
+            if (src == null || dst == null || src == dst) { Debug.LogError("MergeScenes: invalid scenes"); return; }
+            foreach (Transform root in src.roots.ToArray())
+            {
+                src.roots.Remove(root);
+                Engine.SetScene(root._gameObject, dst);
+                dst.roots.Add(root);
+            }
+            src.isLoaded = false;
+            Engine._scenes.Remove(src);
+            if (Engine._activeScene == src) Engine._activeScene = dst;
+        }
+
+        public static void MoveGameObjectToScene(GameObject go, Scene scene)
+        {
+            if (go.transform.parent != null) { Debug.LogError("Gameobject is not a root in a scene"); return; }
+            Engine.MoveToScene(go, scene._data);
+        }
+    }
+}
