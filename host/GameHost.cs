@@ -53,10 +53,10 @@ namespace Host
                 cam.transform.position = new Vector3(0f, 0f, -10f);
                 AddByName(cam, "tk2dCamera", "TouchScript.TouchManager", "Alpha.SceneController");
                 AddByName(new GameObject("AppDelegate"), "AppDelegate");
-                AddByName(new GameObject("SceneRoot"), "SceneRoot");
+                new GameObject("SceneRoot");
             });
-            SceneManager.RegisterScene("MainMenu", () => AddByName(new GameObject("SceneRoot"), "SceneRoot", "MainMenuController"));
-            SceneManager.RegisterScene("Gameplay", () => AddByName(new GameObject("SceneRoot"), "SceneRoot", "Gameplay"));
+            SceneManager.RegisterScene("MainMenu", () => AddByName(new GameObject("SceneRoot"), "MainMenuController"));
+            SceneManager.RegisterScene("Gameplay", () => AddByName(new GameObject("SceneRoot"), "Gameplay"));
         }
 
         /// <summary>Adds the components named (resolved from the game's and the stand-ins' assemblies, like Unity's serialized

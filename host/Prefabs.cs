@@ -8,6 +8,20 @@ namespace Host
     {
         public static void Register()
         {
+            // Example: Resources.RegisterPrefab("Prefabs/Maps/Default", PrefabsC2.BuildMap);
+            Resources.RegisterPrefab("Prefabs/Maps/Default", PrefabsC2.BuildMap);
+            Resources.RegisterPrefab("Prefabs/Splash", PrefabsC2.BuildSplash);
+            Resources.RegisterPrefab("Prefabs/MainMenuLogo", PrefabsDM.BuildMainMenuLogo);
+            Resources.RegisterPrefab("Prefabs/Mask", PrefabsDM.BuildMask);
+            Resources.RegisterPrefab("Prefabs/BattleSplash", PrefabsC1.BuildBattleSplash);
+            Resources.RegisterPrefab("Prefabs/CardPointer", PrefabsC1.BuildCardPointer);
+            Resources.RegisterPrefab("Particles/Rain", PrefabsC1.BuildRain);
+            Resources.RegisterPrefab("Particles/Clouds", PrefabsC1.BuildClouds);
+            Resources.RegisterPrefab("Particles/CardFlames", PrefabsC1.BuildCardFlames);
+            Resources.RegisterPrefab("Particles/Confetti", () => PrefabsC1.BuildParticles("Confetti"));
+            Resources.RegisterPrefab("Particles/Charge", () => PrefabsC1.BuildParticles("Charge"));
+            Resources.RegisterPrefab("Particles/Release", () => PrefabsC1.BuildParticles("Release"));
+            Resources.RegisterPrefab("Particles/Heal", () => PrefabsC1.BuildParticles("Heal"));
         }
     }
 }

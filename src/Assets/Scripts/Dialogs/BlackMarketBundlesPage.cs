@@ -106,7 +106,7 @@ class BlackMarketBundlesPage : StackPanel, IBlackMarketPage
          for(int i = 0; i < count; i++)
          {
             _items[i].StopAllActions();
-            Animations.HorizontalFlipIn (_items[i], delay: 0.05f * i, callback: i == count - 1 ? lastCallback : null, scale: 1);
+            Animations.HorizontalFlipIn (_items[i], delay: 0.05f * i, callBack: i == count - 1 ? lastCallback : null, scale: 1);
          }
       }
    }
@@ -131,7 +131,7 @@ class BlackMarketBundlesPage : StackPanel, IBlackMarketPage
          for(int i = 0; i < count; i++)
          {
             _items[i].StopAllActions();
-            Animations.HorizontalFlipOut (_items[i], delay: 0.05f * i, callback: i == count - 1 ? callback : null);
+            Animations.HorizontalFlipOut (_items[i], delay: 0.05f * i, callBack: i == count - 1 ? callback : null);
          }
       }
    }

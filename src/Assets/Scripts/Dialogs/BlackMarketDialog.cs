@@ -265,7 +265,7 @@ public class BlackMarketDialog : BaseAnimationDialog
 				{
 					if (res == GameOfferResultCode.Accepted)
 					{
-						Callback += Gameplay.Instance.LoadCardsSplash;
+						if (Gameplay.Instance != null) Callback += Gameplay.Instance.LoadCardsSplash;
 						OnCloseHandler (DialogResult.Positive);
 					}
 				};

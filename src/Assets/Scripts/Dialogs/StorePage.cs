@@ -66,7 +66,6 @@ class BlackMarketGoodsPage : BlackMarketBundlesPage
 		if (bundleNumber == 3)
 		{
 			float time = GameSession.Current == null ? 0 : GameSession.Current.GetCoinsBundleSaleTime();
-			time = 1000;
 			if (time > 0)
 			{
 				offer = CoinsBundleOffersFab(bundleNumber, new Color32(24, 157, 224, 255), flags | InAppOfferFlags.Save50);
@@ -88,7 +87,7 @@ class BlackMarketGoodsPage : BlackMarketBundlesPage
 					}
 					else if (result == GameOfferResultCode.Timeout)
 					{
-						Animations.HorizontalFlipOut(offer, callback: delegate {
+						Animations.HorizontalFlipOut(offer, callBack: delegate {
 							RemoveOffer(offer);
 							offer = (InAppTokensOffer)CreateCoinsBundleOffer(bundleNumber, InAppOfferFlags.Autoload | InAppOfferFlags.Popular);
 							AddOffer(offer, 2);

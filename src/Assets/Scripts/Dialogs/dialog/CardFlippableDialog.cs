@@ -36,7 +36,7 @@ public abstract class CardFlippableDialog : Dialog
         {
             if (value == null && _cardView != null)
             {
-               Destroy(_cardView);
+               Destroy(_cardView.gameObject);
             }
             _cardView = value;
         }

@@ -159,7 +159,7 @@ public class ReportControl : KGUI, IGameState, IBackCatcher
             return () =>
             {
                 IsLocked = true;
-                Help.ExitToMap(false, -1);
+                Help.ExitToMap(true, _region.Id);
             };
         }
     }

@@ -145,7 +145,7 @@ public class MMGeneralPage : MMPage
 		_btnScenarios.OnPressed += (sender, e)=>{
 				if(Player.RealPlayer.AudienceTutorialStep < 2)
 				{
-					SceneController.Instance.DialogsPool.ShowDialog(Dialogs.ScenaliosLocked());
+					SceneController.Instance.DialogsPool.ShowDialog(Dialogs.ScenaliosLocked(null));
 				}
 				else if(StorageOld.FileExists("scenario"))
 				{
@@ -269,7 +269,7 @@ public class MMGeneralPage : MMPage
 			btn.State = KButton.States.Disabled;
 			btn.RunAction(new ActionSequence(
 				new ActionEaseExponentialOut(new ActionScaleTo(0, 0.5f)),
-				new ActionDestroy(btn)
+				new ActionDestroy(btn.gameObject)
 				));
 		};
 		
@@ -289,7 +289,7 @@ public class MMGeneralPage : MMPage
 		btn.transform.localPosition = p;
 		btn.RunAction(new ActionSequence(
 					new ActionEaseElasticOut(new ActionScaleTo(1f, 0.5f), Mathf.PI * 0.25f),
-					new ActionCallFunc((ActionTarget obj)=>{
+					new ActionCallFunc((IActionTarget obj)=>{
 						btn.RunAction(RuntimeTools.CreatePulseAction(0, 0, 0));
 					})
 					));
