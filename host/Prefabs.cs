@@ -10,6 +10,8 @@ namespace Host
         {
             // Example: Resources.RegisterPrefab("Prefabs/Maps/Default", PrefabsC2.BuildMap);
             Resources.RegisterPrefab("Prefabs/Maps/Default", PrefabsC2.BuildMap);
+            Resources.RegisterPrefab("Prefabs/modalCamera", PrefabsF2.BuildModalCamera);
+            Resources.RegisterPrefab("SceneShadow", PrefabsF2.BuildSceneShadow);
             Resources.RegisterPrefab("Prefabs/Splash", PrefabsC2.BuildSplash);
             Resources.RegisterPrefab("Prefabs/MainMenuLogo", PrefabsDM.BuildMainMenuLogo);
             Resources.RegisterPrefab("Prefabs/Mask", PrefabsDM.BuildMask);

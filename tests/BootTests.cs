@@ -1,17 +1,18 @@
-using System;
-using System.IO;
-using Host;
 using Xunit;
 
 namespace Tests
 {
     public class BootTests
     {
+        // Job 1: boot loads the player, registers the services and opens the main menu.
         [Fact]
-        public void BootBuildsTheBootScene()
+        public void BootOpensTheMainMenu()
         {
-            GameHost host = GameHost.Boot(Path.Combine(Path.GetTempPath(), "dictator-tests", Guid.NewGuid().ToString("N")), 1, 1280, 720);
-            Assert.Contains("Main Camera", host.Execute("screen"));
+            Play play = new Play();
+            play.Run("screen");
+            Assert.Contains("MainMenuController", play.Out(1));
+            Assert.Contains("Campaign", play.Out(1));
+            Assert.DoesNotContain("[Exception]", play.Log);
         }
     }
 }

@@ -56,7 +56,7 @@ public class SoundManager : MonoBehaviour
 
     private void Awake()
     {
-        GameObject music = new GameObject("Music");
+        GameObject music = new GameObject("MusicSource");
         music.transform.parent = transform;
         _music = music.AddComponent<AudioSource>();
         _music.loop = true;
@@ -64,7 +64,7 @@ public class SoundManager : MonoBehaviour
         _lowpass.cutoffFrequency = LOWPASS_CUTOFF;
         _lowpass.enabled = false;
 
-        GameObject sfx = new GameObject("Sfx");
+        GameObject sfx = new GameObject("SfxSource");
         sfx.transform.parent = transform;
         _sfx = sfx.AddComponent<AudioSource>();
         _exclusiveSfx = sfx.AddComponent<AudioSource>();
