@@ -10,7 +10,7 @@ namespace Host
         public static int Main(string[] args)
         {
             string data = "data", script = null;
-            int seed = 0, width = 1280, height = 720;
+            int seed = 0, width = 640, height = 1136;
             for (int i = 0; i < args.Length; i++)
             {
                 string next = i + 1 < args.Length ? args[i + 1] : null;

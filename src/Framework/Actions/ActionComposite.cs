@@ -63,7 +63,7 @@ namespace Alpha
                     _currentStarted = true;
                 }
                 bool last = _current == _actions.Length - 1;
-                float local = action.Duration > 0f ? (time - _starts[_current]) / action.Duration : 1f;
+                float local = action.Duration > 0f ? (t >= 1f ? 1f : (time - _starts[_current]) / action.Duration) : 1f;
                 if (local >= 1f && !(last && t < 1f))
                 {
                     action.Update(last ? local : 1f);

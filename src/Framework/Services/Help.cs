@@ -16,7 +16,8 @@ public static partial class Help
 
     public static readonly NumberFormatInfo MoneyFormat = new NumberFormatInfo { NumberGroupSeparator = " ", NumberDecimalDigits = 0 };
 
-    // Shared random numbers; seeded from UnityEngine.Random on first use, so the host's seed makes it repeatable.
+    // Shared random numbers; seeded from UnityEngine.Random on first use, so the host's seed makes it repeatable
+    // (the host sets it to null when it seeds a new run).
     public static System.Random Random
     {
         get
@@ -27,6 +28,7 @@ public static partial class Help
             }
             return _random;
         }
+        set { _random = value; }
     }
 
     #region Screen

@@ -77,11 +77,14 @@ public class BattleHint : KGUI
     }
 }
 
-// The army's rest after a battle: turns left before it can fight again.
+// The army's rest after a battle: turns left before it can fight again; stars restore it at once.
 public class ArmyRest : KGUI
 {
+    private const int RESTORE_PRICE_PER_TURN = 10;
+
     private KText _title;
     private KText _turns;
+    private DialogButton _restore;
 
     public Action OnClose;
 
@@ -104,18 +107,47 @@ public class ArmyRest : KGUI
         _turns.Color = Palette.Red;
         _turns.Text = Mathf.Max(0, GameSession.Current.ArmyRest).ToString();
         _turns.Load();
+        if (GameSession.Current.ArmyRest > 0)
+        {
+            _restore = new GameObject("Restore").AddComponent<DialogButton>();
+            _restore.transform.parent = transform;
+            _restore.transform.localPosition = new Vector3(0f, -100f, -0.1f);
+            _restore.Load(LangLibrary.GetText("Army.Restore"), DialogButton.Resource.Stars, RESTORE_PRICE_PER_TURN * GameSession.Current.ArmyRest, Palette.MoneyGreen);
+            _restore.OnPressed += OnRestore;
+        }
         base.Load();
+    }
+
+    // Paid by the button: the army is ready now and the hall goes on (OnClose).
+    private void OnRestore(object sender, EventArgs e)
+    {
+        GameSession.Current.ArmyRest = 0;
+        SoundManager.Instance.PlaySfx(Audio.ArmyRestoreSfx);
+        AnimateOut(0f);
+        UnityEngine.Object.Destroy(gameObject, 0.5f);
+        if (OnClose != null)
+        {
+            OnClose();
+        }
     }
 
     public void AnimateIn(float delay)
     {
         Animations.HorizontalFlipIn(_title, delay);
         Animations.HorizontalFlipIn(_turns, delay + 0.1f);
+        if (_restore != null)
+        {
+            Animations.HorizontalFlipIn(_restore, delay + 0.2f);
+        }
     }
 
     public void AnimateOut(float delay)
     {
         Animations.HorizontalFlipOut(_title, delay);
         Animations.HorizontalFlipOut(_turns, delay + 0.1f);
+        if (_restore != null)
+        {
+            Animations.HorizontalFlipOut(_restore, delay + 0.2f);
+        }
     }
 }

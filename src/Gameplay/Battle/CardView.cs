@@ -45,11 +45,6 @@ public class CardView : KGUI
         get { return Card != null && !_closed && _available && _ableToPlay && _enoughPower; }
     }
 
-    public bool Closed
-    {
-        get { return _closed; }
-    }
-
     public int Level
     {
         get { return _levelValue; }

@@ -27,11 +27,6 @@ public class CentralButton : KSpriteButton
     private Types _type;
     private bool _hidden;
 
-    public Types Type
-    {
-        get { return _type; }
-    }
-
     public void Load(Types type)
     {
         CollectionPath = "Atlases/Gameplay/Gameplay";

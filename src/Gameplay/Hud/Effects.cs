@@ -4,11 +4,8 @@ using UnityEngine;
 // Plague clouds over the map (prefab "Particles/Clouds").
 public class Clouds : MonoBehaviour
 {
-    public bool Running;
-
     public void StartEffect()
     {
-        Running = true;
         foreach (ParticleSystem system in GetComponentsInChildren<ParticleSystem>())
         {
             system.Play();
@@ -17,7 +14,6 @@ public class Clouds : MonoBehaviour
 
     public void Destroy()
     {
-        Running = false;
         foreach (ParticleSystem system in GetComponentsInChildren<ParticleSystem>())
         {
             system.Stop();
