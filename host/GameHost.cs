@@ -51,7 +51,7 @@ namespace Host
                 camera.orthographic = true;
                 camera.orthographicSize = UnityEngine.Screen.height / 2f;
                 cam.transform.position = new Vector3(0f, 0f, -10f);
-                AddByName(cam, "tk2dCamera", "TouchScript.TouchManager", "Alpha.SceneController");
+                AddByName(cam, "tk2dCamera", "ScreenWater", "TouchScript.TouchManager", "Alpha.SceneController");
                 AddByName(new GameObject("AppDelegate"), "AppDelegate");
                 new GameObject("SceneRoot");
             });
@@ -265,10 +265,10 @@ namespace Host
 
         static readonly string[] TextNames = { "text", "Text", "Caption", "caption" };
         static readonly string[] SpriteNames = { "spriteName", "SpriteName" };
-        static readonly string[] StateNames = { "State", "Visible", "IsLocked" };
+        static readonly string[] StateNames = { "State", "Visible", "IsLocked", "RegionColor1", "RegionColor2" };
 
         /// <summary>The active objects as an indented tree: name, then for each component what a player would see
-        /// (texts, sprite names, button state, visibility, lock).</summary>
+        /// (texts, sprite names, button state, visibility, lock, map region colours).</summary>
         public string ScreenText()
         {
             StringBuilder sb = new StringBuilder();

@@ -60,11 +60,19 @@ namespace Host
             return root;
         }
 
-        /// <summary>"Particles/Confetti", "Particles/Charge", "Particles/Release", "Particles/Heal": a plain particle system</summary>
+        /// <summary>"Particles/Confetti", "Particles/Charge", "Particles/Release", "Particles/Heal": a one-shot particle system;
+        /// Confetti and Heal end themselves (ParticleAutodestroy), Charge and Release get it from the code</summary>
         public static GameObject BuildParticles(string name)
         {
             GameObject root = Particles(null);
             root.name = name;
+            ParticleSystem.MainModule main = root.GetComponent<ParticleSystem>().main;
+            main.loop = false;
+            main.duration = 3f;
+            if (name == "Confetti" || name == "Heal")
+            {
+                root.AddComponent<ParticleAutodestroy>();
+            }
             return root;
         }
 

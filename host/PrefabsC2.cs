@@ -26,6 +26,7 @@ namespace Host
             content.transform.parent = root.transform;
             MapContent mapContent = content.AddComponent<MapContent>();
             mapContent.Size = new Vector2(COLUMNS * CELL_X, 3 * CELL_Y);
+            content.AddComponent<MapGesture>();
 
             string[] names = System.Enum.GetNames(typeof(Region.Names));
             for (int i = 0; i < names.Length; i++)

@@ -133,12 +133,34 @@ public static partial class Help
         }
     }
 
+    // Leaving the result screen in the free edition offers, in turn, the no-ads purchase and the full version
+    // (each while not taken); the action runs once the offer is closed.
     public static void ShowEndSessionOffer(System.Action then)
     {
-        if (then != null)
+        Player player = Player.RealPlayer;
+        Dialog offer = null;
+        if (AppProfile.Instance.IsFree)
         {
-            then();
+            int index = player.EndSessionDialogIndex++;
+            if (index % 2 == 0 && !player.IsNoAdsPurchased)
+            {
+                offer = RemoveAdsDialog.Create();
+            }
+            else if (index % 2 == 1 && !player.IsMovedToFullVersion)
+            {
+                offer = FullVersionDialog.Create();
+            }
         }
+        if (offer == null)
+        {
+            if (then != null)
+            {
+                then();
+            }
+            return;
+        }
+        offer.Callback += then;
+        SceneController.Instance.DialogsPool.ShowDialog(offer);
     }
 
     public static void ShowMoneyBonus(int amount, Transform counter, Vector3 from, TextLabel.VerticalAlignment vertical, TextLabel.HorizontalAlignment horizontal)

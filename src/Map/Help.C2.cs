@@ -18,8 +18,11 @@ public static partial class Help
         dialog.Back.Color = Palette.Rate;
         dialog.Title.Color = Color.white;
         dialog.Text.Color = Color.white;
-        dialog.CloseButton.NormalColor = Color.white;
-        dialog.CloseButton.Color = Color.white;
+        if (dialog.CloseButton != null)
+        {
+            dialog.CloseButton.NormalColor = Color.white;
+            dialog.CloseButton.Color = Color.white;
+        }
     }
 
     /// <summary>

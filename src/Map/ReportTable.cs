@@ -59,6 +59,9 @@ public class ReportTable : KGUI
         for (int i = 0; i < _rows.Length; i++)
         {
             int value = _rows[i].UpdateValue(_rows[i].Changes, 0, delay, OnRowUpdated);
+            // A row already at its bound (no cross to add or take) animates nothing and never calls back
+            if (value == _factions[i].Reputation && _rows[i].Changes != 0 && _factions[i].Jailed <= 0)
+                OnRowUpdated();
             _factions[i].Reputation = value;
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.ParticleSystem: no particles are made; it plays, stops and keeps its module settings.
+// Stand-in for UnityEngine.ParticleSystem: no particles are made (while it plays it counts one); it plays, stops and keeps its module settings.
 using System;
 
 namespace UnityEngine
@@ -183,7 +183,7 @@ namespace UnityEngine
         public bool isPaused { get { return _paused; } }
         public bool isStopped { get { return !_playing && !_paused; } }
         public bool isEmitting { get { return isPlaying; } }
-        public int particleCount { get { return 0; } }
+        public int particleCount { get { return isPlaying ? 1 : 0; } }
         public float time { get { return _time; } set { _time = value; } }
         public float duration { get { return settings.duration; } }
         public bool loop { get { return settings.loop; } set { settings.loop = value; } }

@@ -72,6 +72,17 @@ public class TutorialControl : MonoBehaviour, IBackCatcher
         get { return _current != null ? (System.Action)Close : null; }
     }
 
+    // The bubble goes with the scene (or dialog) it was placed in: the steps left belong to that screen, so they are dropped.
+    private void Update()
+    {
+        if (_current != null && _bubble == null)
+        {
+            _steps.Clear();
+            _current = null;
+            BackButtonHelper.Instance.Free(this);
+        }
+    }
+
     // Puts a tutorial control over the open dialogs, or else into the current scene, at a world position.
     internal static void Place(KGUI control, Vector3 position)
     {

@@ -17,6 +17,7 @@ public class CentralButton : KSpriteButton
         {
             Gameplay.Instance.ShowTopPanel();
             Gameplay.Instance.ShowBottomPanel();
+            Events.Instance.Raise(new ConsulStateEvent(true, BrokersBoard.IsAbleToOpen ? States.Normal : States.Disabled));
         }
     };
 

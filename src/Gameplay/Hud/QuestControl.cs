@@ -49,7 +49,7 @@ public class QuestControl : MonoBehaviour
         quests.RefreshQuests();
         string progress = quests.Done ? LangLibrary.GetText("Quest.Done") : string.Format("{0} / {1}", quests.Progress, quests.Target);
         PopupDialog dialog = PopupDialog.Show(LangLibrary.GetText("Quest.Title"), quests.Description + "\n" + progress, "QuestIcon", null, false);
-        dialog.YesButton.Load(Dialogs.OK, DialogButton.Resource.None, -1, Palette.MoneyGreen);
+        dialog.YesButton.Load(LangLibrary.GetText(Dialogs.OK), DialogButton.Resource.None, -1, Palette.MoneyGreen);
         dialog.Sort();
         SceneController.Instance.DialogsPool.ShowDialog(dialog);
     }

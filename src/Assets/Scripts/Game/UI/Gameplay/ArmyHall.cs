@@ -831,11 +831,7 @@ public class ArmyHall : KGUI, IGameState, IBackCatcher
 			if(battleEnded || battleState == BattleState.PlayerTurn && !_autoBattle)
 				break;
 			
-			System.Threading.Tasks.Task<Node.Action> res = System.Threading.Tasks.Task.Run(() => Simulation.Execute(enemy, activePlayer));
-			while(!res.IsCompleted)
-				yield return null;
-			
-			Node.Action action = res.Result;
+			Node.Action action = Simulation.Execute(enemy, activePlayer);
 			if(action.Move != Node.Action.Type.EndTurn)
 			{
 				_busy = true;
