@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Alpha;
 using Xunit;
 
@@ -7,38 +10,254 @@ namespace Tests
 {
     public class MenuTests
     {
-        // A saved player whose tutorials are done (the game's own SkipTutorial), in the main menu.
-        static Play TutorialsDone()
+        // The first campaign played as the tutorial asks: the home-invasion battle won, then the two audiences of the
+        // audience tutorial (the second with the consul); ends on the report screen.
+        static readonly string[] Tutorials =
+        {
+            "tap Campaign", "wait 2", "tap Tutorial", "tap Tutorial", "tap Tutorial", "tap Tutorial",
+            "drag PlayerHand/Dog PlayerParty/Slot1", "wait 1", "tap TurnButton", "wait 5",
+            "tap Tutorial", "drag PlayerParty/Dog EnemyParty/Fox", "wait 2", "tap TurnButton", "wait 6",
+            "drag PlayerHand/Airplane PlayerParty/Slot0", "wait 2", "tap Tutorial", "drag PlayerParty/Dog EnemyParty/Nurse", "wait 3",
+            "drag PlayerHand/Machinegunman PlayerParty/Slot2", "wait 2", "drag PlayerParty/Airplane EnemyParty/Fox", "wait 10",
+            "tap Tutorial", "tap YesButton", "wait 4", "tap Tutorial", "wait 3",
+            "tap Tutorial", "tap Tutorial", "tap Tutorial", "tap Tutorial", "tap Tutorial", "wait 1",
+            "tap Tyrania", "wait 3", "tap People", "wait 4", "tap Tutorial", "tap Tutorial", "tap YesButton", "wait 4",
+            "tap Tutorial", "wait 1", "tap CentralButton", "wait 5",
+            "tap Tyrania", "wait 3", "tap People", "wait 4", "tap Tutorial", "tap ConsulButton", "wait 2",
+            "tap Consul/Back/Panel/Yes", "wait 2", "tap Tutorial", "tap YesButton", "wait 4", "tap Tutorial"
+        };
+
+        // A saved player whose tutorials are done (the game's own SkipTutorial), in the main menu; change adds to it.
+        static Play TutorialsDone(Action<Player> change = null)
         {
             Play play = new Play();
             Hive.HiveFoundation.Instance.InternalStoragePath = play.DataDir;
             Player.RealPlayer = new Player();
             Player.RealPlayer.LoadFromFile();
             Player.RealPlayer.SkipTutorial();
-            Player.RealPlayer.StarCoins = 350;
+            if (change != null)
+                change(Player.RealPlayer);
             Player.RealPlayer.SaveToFile(null, true);
             return play;
         }
 
-        [Fact]
-        public void ScratchSeed()
+        // What the n-th "screen" of the commands printed.
+        static string Screen(Play play, string[] commands, int n)
         {
-            Play play = TutorialsDone();
-            File.WriteAllText("/tmp/menu/seeddir", play.DataDir);
+            int i = Enumerable.Range(0, commands.Length).Where(k => commands[k] == "screen").ElementAt(n);
+            return play.Out(i + 1);
         }
-    
-        [Fact]
-        public void ScratchDebug()
+
+        static string[] Concat(params object[] parts)
         {
-            var host = Host.GameHost.Boot("/tmp/menu-dbg", 1, 640, 1136);
-            var sb = new System.Text.StringBuilder();
-            foreach (string line in File.ReadAllLines("/tmp/menu/b8.txt"))
+            return parts.SelectMany(p => p as string[] ?? new[] { (string)p }).ToArray();
+        }
+
+        // Job 4: Campaign opens scene "Gameplay" with the home-invasion tutorial battle over the 13-region map; with a save,
+        // Campaign asks new/continue and "New game" starts over.
+        [Fact]
+        public void NewCampaignOpensTheTutorialBattleAndAsksWhenASaveExists()
+        {
+            Play play = new Play();
+            string[] cmds =
             {
-                string o = host.Execute(line);
-                var s = GameSession.Current;
-                sb.AppendLine(line + " => " + o.Replace("\n", " | ").Substring(0, Math.Min(o.Length, 100)) + " home=" + (s == null ? "-" : s.World.Regions[0].State + "/" + s.World.Home.Name + " turns=" + s.Turns + " state=" + s.State));
-            }
-            File.WriteAllText("/tmp/menu/dbg.txt", sb.ToString());
+                "tap Campaign", "wait 3", "screen",
+                "tap MenuButton", "wait 1", "tap Yes", "wait 2", "tap Campaign", "wait 1", "screen",
+                "tap No", "wait 3", "screen"
+            };
+            play.Run(cmds);
+            string first = Screen(play, cmds, 0);
+            Assert.Contains("Army  ArmyHall", first);
+            Assert.Contains("Tyrania is under attack! Defend your country.", first);
+            Assert.Equal(13, Regex.Matches(first, @"  MapRegion\{").Count);
+            Assert.Contains("You have a saved game. Continue it or start a new one?", Screen(play, cmds, 1));
+            string again = Screen(play, cmds, 2);
+            Assert.Contains("Tyrania is under attack! Defend your country.", again);
+            Assert.Contains("Turns  TurnsCounter{Text=\"1\"", again);
+            Assert.True(File.Exists(play.FilePath("session.dat")));
+            Assert.DoesNotContain("[Exception]", play.Log);
+        }
+
+        // Job 6: Scenarios stay locked until the audience tutorial is done; then Start → comic → the scenario world
+        // (not the home-invasion battle), its task shown by the scenario button.
+        [Fact]
+        public void ScenarioUnlocksAfterTheTutorialsAndStartsItsWorld()
+        {
+            Play play = new Play();
+            string[] cmds = Concat("tap Scenarios", "wait 1", "screen", "tap Yes", "wait 1", Tutorials,
+                "tap MenuButton", "wait 1", "tap Yes", "wait 2", "tap Scenarios", "wait 1", "screen",
+                "tap Play", "wait 1", "tap ComixPage1", "wait 1", "tap ComixPage2", "wait 1", "tap ComixPage3", "wait 3", "screen",
+                "tap ScenarioButton", "wait 1", "screen");
+            play.Run(cmds);
+            Assert.Contains("Finish the audience tutorial of the campaign to unlock scenarios.", Screen(play, cmds, 0));
+            string page = Screen(play, cmds, 1);
+            Assert.Contains("MMScenariosPage", page);
+            Assert.Contains("Title  KText{Text=\"iron grip\"", page);
+            Assert.Contains("Play  DialogButton{Text=\"Start\"", page);
+            string world = Screen(play, cmds, 2);
+            Assert.Contains("TheMap  WorldMap", world);
+            Assert.Contains("ScenarioButton", world);
+            Assert.DoesNotContain("ArmyHall", world);
+            Assert.Contains("Hold every region for 21 turns.", Screen(play, cmds, 3));
+            Assert.True(File.Exists(play.FilePath("scenario.dat")));
+            Assert.DoesNotContain("[Exception]", play.Log);
+        }
+
+        // Job 6: the arrows browse the scenarios round; scenario 1 is bought with 300 star coins or a purchase: the purchase
+        // is refused, the coins pay.
+        [Fact]
+        public void ScenarioOneRefusesThePurchaseAndTakesThreeHundredCoins()
+        {
+            Play play = TutorialsDone(p => p.StarCoins = 350);
+            string[] cmds =
+            {
+                "tap Scenarios", "wait 1", "tap RightArrow[1]", "wait 1", "screen", "tap RightArrow[0]", "wait 1",
+                "tap RightArrow[0]", "wait 1", "screen", "tap Buy", "wait 1", "screen",
+                "wait 3", "tap Play", "wait 1", "tap ComixPage1", "wait 1", "tap ComixPage2", "wait 1", "tap ComixPage3",
+                "wait 1", "tap ComixPage4", "wait 3", "screen", "tap ScenarioButton", "wait 1", "screen"
+            };
+            play.Run(cmds);
+            Assert.Contains("Title  KText{Text=\"coming soon\"", Screen(play, cmds, 0));
+            string page = Screen(play, cmds, 1);
+            Assert.Contains("Title  KText{Text=\"amerigo first\"", page);
+            Assert.Contains("Counter  KText{Text=\"300\"", page);
+            Assert.Contains("The purchase was cancelled.", Screen(play, cmds, 2));
+            string world = Screen(play, cmds, 3);
+            Assert.Contains("Coins  Counter{Text=\"50\"", world);
+            Assert.Contains("ScenarioButton", world);
+            Assert.Contains("Conquer Great Asia within 25 turns.", Screen(play, cmds, 4));
+            Assert.DoesNotContain("[Exception]", play.Log);
+        }
+
+        // Job 7: language, music, sound and graphics choices are kept in the player file; restore purchases is cancelled;
+        // reset hints starts a campaign with the tutorial on again.
+        [Fact]
+        public void OptionsAreKeptAndResetHintsRestartsTheTutorial()
+        {
+            Play play = new Play();
+            string[] first = { "tap OptionsButton", "wait 1", "tap de", "tap Music", "tap Sound", "tap QualityButton", "wait 1",
+                "tap RestoreButton", "wait 1", "screen" };
+            play.Run(first);
+            Assert.Contains("The purchase was cancelled.", Screen(play, first, 0));
+            string[] second = { "tap OptionsButton", "wait 1", "screen", "tap ResetHintsButton", "wait 3", "screen" };
+            play.Run(second);
+            Assert.Contains("play menu_theme on MusicSource (muted)", play.Log);
+            Assert.DoesNotContain("ui_click", play.Log);
+            string options = Screen(play, second, 0);
+            Assert.Contains("QualityButton  KSlicedButton{Text=\"Simple graphics\"", options);
+            Assert.Matches(@"de  KSpriteButton.*\n\s+CurrentLocale", options);
+            Assert.Contains("Tyrania is under attack! Defend your country.", Screen(play, second, 1));
+            Assert.DoesNotContain("[Exception]", play.Log);
+        }
+
+        // Job 8: the statistics rows come from the player file (lost battles = battles - won), play time runs as H:MM:SS.
+        [Fact]
+        public void StatisticsShowThePlayerCountersAndPlayTime()
+        {
+            Play play = TutorialsDone(p =>
+            {
+                p.InGameTicks = new TimeSpan(1, 2, 3).Ticks;
+                p.TotalTurns = 12;
+                p.CardBattles = 5;
+                p.CardBattlesWon = 3;
+            });
+            string[] tops = { "Time", "MoneyIncome", "Achievements", "Bribes", "Agitprops", "PassionsAccepted", "RegionsInvaded", "SecurityKilled" };
+            List<string> cmds = new List<string> { "tap StatisticButton", "wait 1", "screen" };
+            for (int i = 1; i < tops.Length; i++)
+                cmds.AddRange(new[] { "drag Scroll/" + tops[i] + " Scroll/" + tops[i - 1], "wait 2", "screen" });
+            play.Run(cmds.ToArray());
+            string top = Screen(play, cmds.ToArray(), 0);
+            Assert.Matches("Time  TitledCounter\\{Text=\"1:02:0\\d\"", top);
+            Assert.Contains("Turns  TitledCounter{Text=\"12\"", top);
+            var rows = new Dictionary<string, string>();
+            for (int i = 0; i < tops.Length; i++)
+                foreach (Match m in Regex.Matches(Screen(play, cmds.ToArray(), i), "TitledCounter\\{Text=\"([^\"]*)\".*\\n\\s+Title  KText\\{Text=\"(.*?)\", Visible"))
+                    rows[m.Groups[2].Value] = m.Groups[1].Value;
+            Assert.Equal(33, rows.Count);
+            Assert.Equal("2", rows["Battles lost"]);
+            Assert.Equal("0 / 42", rows["Achievements gained"]);
+            Assert.DoesNotContain("[Exception]", play.Log);
+        }
+
+        // Job 9: every registered achievement is listed, a gained one with its own icon, the others locked; the native
+        // screens answer nothing and back returns to the general page.
+        [Fact]
+        public void AchievementsPageShowsGainedAndLockedOnes()
+        {
+            Play play = TutorialsDone(p => new Achievement("Favorite", 1).Value = 1);
+            string[] cmds = { "tap AchievementsButton", "wait 1", "screen", "tap achv", "tap lb", "wait 1", "screen", "back", "wait 1", "screen" };
+            play.Run(cmds);
+            string page = Screen(play, cmds, 0);
+            Assert.Matches("Favorite  AchievementView.*\\n\\s+Icon  KSprite\\{SpriteName=\"Favorite\"", page);
+            Assert.Matches("Mediator  AchievementView.*\\n\\s+Icon  KSprite\\{SpriteName=\"locked\"", page);
+            Assert.Contains("Description  KText{Text=\"Settle 500 disputes.\"", page);
+            Assert.Contains("MMAchievementsPage", Screen(play, cmds, 1));
+            Assert.Contains("MMGeneralPage", Screen(play, cmds, 2));
+            Assert.DoesNotContain("[Exception]", play.Log);
+        }
+
+        // Job 10: rating opens the review address and hides the rate button for good; Facebook login stays logged out;
+        // the cross-promo button opens its store page once; back on the general page quits.
+        [Fact]
+        public void RateFacebookCrossPromoAndQuit()
+        {
+            Play play = new Play();
+            string[] cmds = { "tap RateButton", "wait 1", "tap Yes", "wait 1", "tap Fb", "wait 2", "tap CrossyMaze", "wait 2", "screen", "back" };
+            play.Run(cmds);
+            string general = Screen(play, cmds, 0);
+            Assert.Contains("Fb  KSpriteButton", general);
+            Assert.DoesNotContain("Connected", general);
+            Assert.DoesNotContain("CrossyMaze", general);
+            Assert.Contains("OpenURL https://apps.apple.com/app/com.example.dictator2?action=write-review", play.Log);
+            Assert.Contains("OpenURL https://apps.apple.com/app/com.example.fiftycolors", play.Log);
+            Assert.Contains("[Application] Quit", play.Log);
+            Assert.DoesNotContain("[Exception]", play.Log);
+            play.Run("wait 3", "screen");
+            Assert.Contains("MMGeneralPage", play.Out(2));
+            Assert.DoesNotContain("RateButton", play.Out(2));
+            Assert.DoesNotContain("CrossyMaze", play.Out(2));
+        }
+
+        // Rules of job 6: the scenario list by id, what counts as bought, and each scenario's world with its win and loss.
+        [Fact]
+        public void ScenarioRulesWorldsAndTriggers()
+        {
+            Assert.Equal(-1, Scenarios.FindScenario(-7).Id);
+            Assert.Equal(1, Scenarios.FindScenario(1).Id);
+            Assert.Null(Scenarios.FindScenario(2));
+
+            Player.RealPlayer = new Player();
+            Assert.True(Player.RealPlayer.IsScenarioBought(Scenarios.FindScenario(0)));
+            Assert.False(Player.RealPlayer.IsScenarioBought(Scenarios.FindScenario(1)));
+            Player.RealPlayer.SaveScenarioBought(Scenarios.FindScenario(1));
+            Assert.True(Player.RealPlayer.IsScenarioBought(Scenarios.FindScenario(1)));
+
+            Scenario siberia = Scenarios.FindScenario(0);
+            GameSession.Current = new GameSession(siberia);
+            siberia.OnStart();
+            World world = GameSession.Current.World;
+            Assert.Same(world.Regions[(int)Region.Names.Siberia], world.Home);
+            Assert.All(world.Regions, r => Assert.Equal(Region.States.Owned, r.State));
+            Assert.False(siberia.WinTrigger());
+            Assert.False(siberia.LooseTrigger());
+            GameSession.Current.Turns = 21;
+            Assert.True(siberia.WinTrigger());
+            world.Regions[(int)Region.Names.Greendom].State = Region.States.Available;
+            Assert.True(siberia.LooseTrigger());
+
+            Scenario amerigo = Scenarios.FindScenario(1);
+            GameSession.Current = new GameSession(amerigo);
+            world = GameSession.Current.World;
+            Assert.Same(world.Regions[(int)Region.Names.Amerigo], world.Home);
+            Assert.Equal(1, world.GetOwnedRegionsCount());
+            Assert.False(amerigo.WinTrigger());
+            world.Regions[(int)Region.Names.GreatAsia].State = Region.States.Owned;
+            Assert.True(amerigo.WinTrigger());
+            GameSession.Current.Turns = 24;
+            Assert.False(amerigo.LooseTrigger());
+            GameSession.Current.Turns = 25;
+            Assert.True(amerigo.LooseTrigger());
+            GameSession.Current = null;
         }
     }
 }

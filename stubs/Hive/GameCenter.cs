@@ -103,6 +103,11 @@ namespace Hive.GameCenter
     {
         private readonly List<Leaderboard> _items = new List<Leaderboard>();
 
+        public Leaderboard Find(string identifier)
+        {
+            return _items.Find(l => l.Identifier == identifier);
+        }
+
         public void Add(Leaderboard leaderboard)
         {
             _items.RemoveAll(l => l.Identifier == leaderboard.Identifier);

@@ -41,6 +41,11 @@ namespace Hive.InAppPurchases
     {
         private readonly List<InAppProduct> _items = new List<InAppProduct>();
 
+        public int Count
+        {
+            get { return _items.Count; }
+        }
+
         // One entry per identifier: registering it again replaces it.
         public void Add(InAppProduct product)
         {

@@ -1,0 +1,461 @@
+using System;
+using System.IO;
+using System.Linq;
+using Alpha;
+using Xunit;
+
+namespace Tests
+{
+    // Jobs 13 (end turn), 14 (turn conditions), 18 (missile strike), 24 (result screen), 30 (tutorials), 31 (quests).
+    public class TurnTests
+    {
+        const string Cycle = "tap Tyrania|wait 3|tap Police|wait 4|tap NoButton|wait 4|tap CentralButton|wait 4";
+
+        // An audience in Tyrania (the police question, answered No: +50 000 profit), then End turn on the report.
+        static string[] Commands(params string[] parts)
+        {
+            return string.Join("|", parts).Split('|');
+        }
+
+        // A saved player past the tutorials with a saved campaign at turn 20 that the given change prepares, resumed at boot.
+        static Play SeededCampaign(Action<GameSession> prepare, Action<Player> player = null)
+        {
+            Play play = new Play();
+            Hive.HiveFoundation.Instance.InternalStoragePath = play.DataDir;
+            Player.RealPlayer = new Player();
+            Player.RealPlayer.LoadFromFile();
+            Player.RealPlayer.SkipTutorial();
+            GameSession.Current = new GameSession();
+            GameSession.Current.Turns = 20;
+            prepare(GameSession.Current);
+            GameSession.Current.Save();
+            GameSession.Current = null;
+            Player.RealPlayer.CurrentState = Player.SessionState.Campaign;
+            if (player != null) player(Player.RealPlayer);
+            Player.RealPlayer.SaveToFile(null, true);
+            return play;
+        }
+
+        static GameSession SavedSession(Play play)
+        {
+            Hive.HiveFoundation.Instance.InternalStoragePath = play.DataDir;
+            GameSession session = GameSession.Current = new GameSession();
+            Assert.True(StorageOld.Load(session, GameSession.CAMPAIGN_FILE_NAME));
+            return session;
+        }
+
+        static Player SavedPlayer(Play play)
+        {
+            Hive.HiveFoundation.Instance.InternalStoragePath = play.DataDir;
+            Player.RealPlayer = new Player();
+            Player.RealPlayer.LoadFromFile();
+            return Player.RealPlayer;
+        }
+
+        // Job 13: the report's central button ends the turn: income and costs, the turn counter, the saved session, and the
+        // outcomes of the turn (a faction over the top starts a war, whose popup shows on the region).
+        [Fact]
+        public void EndTurnFromTheReportPaysAndCountsTheTurn()
+        {
+            Play play = SeededCampaign(s =>
+            {
+                s.World.Home.Factions[0].Reputation = 0;   // the police answer (-1) finds no cross to take
+                s.World.Home.Factions[1].Reputation = 20;  // the military rise
+            });
+            play.Run(Commands(Cycle, "screen", "tap Tyrania", "wait 2", "screen"));
+            string map = play.Out(9);
+            Assert.Contains("Turns  TurnsCounter{Text=\"21\"", map);
+            // 1 500 000 + 50 000 profit - 100 000 upkeep - 100 000 for the war
+            Assert.Contains("Money  Counter{Text=\"1 350 000\"", map);
+            Assert.Contains("LastIncome  KText{Text=\"-150 000\"", map);
+            Assert.Contains("SpriteName=\"IconWar\"", map);
+            Assert.Contains("Military have taken up arms against you!", play.Out(12));
+            Assert.DoesNotContain("[Exception]", play.Log);
+            GameSession saved = SavedSession(play);
+            Assert.Equal(21, saved.Turns);
+            Assert.Equal(1350000, saved.Money);
+        }
+
+        // Job 14: a conquered region pays 300 000; the whole world owned shows the domination dialog and pays 350 stars.
+        [Fact]
+        public void ConquestAndWorldDominationArePaid()
+        {
+            Play play = SeededCampaign(s =>
+            {
+                s.MapRegionInvaded = 1;
+                foreach (Region r in s.World.Regions) r.State = Region.States.Owned;
+            });
+            play.Run("wait 1", "screen", "tap RewardDialog/button", "wait 2", "screen",
+                "tap ShareWorldDomination/Back/CloseButton", "wait 2", "screen", "tap RewardDialog/button", "wait 2", "screen");
+            Assert.Contains("REGION CONQUERED", play.Out(2));
+            Assert.Contains("Money  Counter{Text=\"1 800 000\"", play.Out(5));
+            Assert.Contains("WORLD DOMINATION", play.Out(5));
+            Assert.Contains("WORLD CONQUERED", play.Out(8));
+            Assert.Contains("Coins  Counter{Text=\"400\"", play.Out(11));
+            Assert.DoesNotContain("RewardDialog", play.Out(11));
+            Assert.DoesNotContain("[Exception]", play.Log);
+            GameSession saved = SavedSession(play);
+            Assert.True(saved.WorldInvaded);
+            Assert.Equal(-1, saved.MapRegionInvaded);
+        }
+
+        // Job 18: a missile that reaches its turn snaps the map to its target and opens the forced defence battle.
+        [Fact]
+        public void MissileHitStartsTheDefenceBattle()
+        {
+            Play play = SeededCampaign(s =>
+            {
+                Region from = s.World.Regions.First(r => r.State == Region.States.Available);
+                from.Missile = new Missile(from.Id, s.World.Home.Id);
+                from.Missile.HitTurn = 21;
+            });
+            play.Run(Commands("screen", Cycle, "screen"));
+            Assert.Contains("Missile  MapMissile", play.Out(1));
+            string after = play.Out(10);
+            Assert.Contains("Army  ArmyHall", after);
+            Assert.DoesNotContain("TheMap", after);
+            Assert.DoesNotContain("[Exception]", play.Log);
+            GameSession saved = SavedSession(play);
+            Assert.Equal(GameSession.States.Army, saved.State);
+            Assert.Empty(saved.HitMissiles);
+            Assert.True(saved.World.Regions.All(r => r.Missile == null));
+        }
+
+        // Jobs 14 and 24: a fatal assassination ends the game on the result screen (statistics, share); the saved result
+        // comes back at the next start and "Play again" opens a new campaign. A lost capital ends it too; "Menu" leaves.
+        [Fact]
+        public void GameOverShowsTheResultScreen()
+        {
+            Play play = SeededCampaign(s =>
+            {
+                s.World.Home.Factions[3].ActiveTrouble = new FactionTrouble(FactionTrouble.Types.Attempt);
+                s.World.Home.Factions[3].Reputation = 0;   // +2 from the answer: still 3 or less
+            });
+            play.Run(Commands(Cycle, "screen", "tap Panel/No", "wait 2", "screen", "tap Panel/Yes", "wait 4", "screen",
+                "tap Share", "wait 2"));
+            Assert.Contains("The oligarchs are planning to kill you!", play.Out(9));
+            Assert.Contains("The assassins have succeeded. Your reign is over!", play.Out(12));
+            string result = play.Out(15);
+            Assert.Contains("Result  ResultControl", result);
+            Assert.Contains("Text=\"Game over\"", result);
+            Assert.Contains("Label  KText{Text=\"21\"", result);
+            Assert.Contains("Label  KText{Text=\"1 / 13\"", result);
+            Assert.Contains("Share asked: I ruled Tyrania for 21 turns", play.Log);
+            Assert.Equal(GameSession.States.Result, SavedSession(play).State);
+
+            play.Run("wait 1", "screen", "tap AgainButton", "wait 2", "tap RemoveAdsDialog/CloseButton", "wait 5", "screen");
+            Assert.Contains("Result  ResultControl", play.Out(2));
+            Assert.Contains("TheMap  WorldMap", play.Out(7));
+            Assert.Contains("Turns  TurnsCounter{Text=\"1\"", play.Out(7));
+            Assert.DoesNotContain("[Exception]", play.Log);
+
+            Play lost = SeededCampaign(s => s.World.Home.Lost());
+            lost.Run("wait 2", "screen", "tap Panel/Yes", "wait 3", "tap HomeButton", "wait 2", "tap RemoveAdsDialog/CloseButton",
+                "wait 5", "screen");
+            Assert.Contains("The enemy has taken your capital.", lost.Out(2));
+            Assert.Contains("MainMenuController", lost.Out(9));
+            Assert.False(File.Exists(lost.FilePath("session.dat")));
+            Assert.DoesNotContain("[Exception]", lost.Log);
+        }
+
+        // Job 30: a new campaign runs the home-invasion battle, the first audience, the map and consul tutorials once, and
+        // the player file keeps them done.
+        [Fact]
+        public void TutorialsRunOnceFromANewCampaign()
+        {
+            Play play = new Play();
+            var c = new System.Collections.Generic.List<string> { "tap Campaign", "wait 3", "screen",
+                "tap Tutorial", "tap Tutorial", "tap Tutorial", "tap Tutorial", "wait 1",
+                "drag PlayerHand/Dog PlayerParty/Slot0", "wait 2", "tap Tutorial", "wait 1", "tap TurnButton", "wait 5",
+                "tap Tutorial", "drag PlayerParty/Dog EnemyParty/Fox", "wait 2" };
+            const string Attack = "drag PlayerParty/Dog EnemyHero|drag PlayerParty/Airplane EnemyHero|drag PlayerParty/Machinegunman EnemyHero|wait 1";
+            for (int i = 0; i < 6; i++)
+            {
+                c.AddRange(Commands("tap Tutorial|tap Tutorial|tap TurnButton|wait 5|tap Tutorial|tap Tutorial",
+                    "drag PlayerHand/Airplane PlayerParty/Slot1|drag PlayerHand/Machinegunman PlayerParty/Slot2|wait 1|tap Tutorial", Attack));
+            }
+            for (int i = 0; i < 7; i++)
+            {
+                c.AddRange(Commands("tap TurnButton|wait 5", Attack));
+            }
+            // the first audience, the map tour, an audience in Tyrania and its report, then the consul's audience
+            c.AddRange(Commands("wait 5|screen|tap Tutorial|wait 1|tap YesButton|wait 3|tap Tutorial|wait 3|screen",
+                "tap Tutorial|tap Tutorial|tap Tutorial|tap Tutorial|tap Tutorial|wait 1",
+                "tap Tyrania|wait 3|tap Riches|wait 4|screen|tap Tutorial|tap Tutorial|tap Tutorial|tap YesButton|wait 4|screen",
+                "tap Tutorial|tap Tutorial|tap Tutorial|wait 1|tap CentralButton|wait 4",
+                "tap Tyrania|wait 3|tap Police|wait 4|tap Tutorial|wait 1|tap ConsulButton|wait 1|tap Consul/Back/Panel/Yes|wait 2|screen",
+                "tap Tutorial|tap Tutorial|tap YesButton|wait 4|tap Tutorial|tap Tutorial|tap CentralButton|wait 4|screen"));
+            play.Run(c.ToArray());
+            string all = string.Join("\n", play.Outputs);
+            Assert.Contains("Tyrania is under attack! Defend your country.", play.Out(3));
+            Assert.Contains("Your first audience. The people are waiting for your word.", all);
+            Assert.Contains("This is the world map. Tyrania, in the middle, is your country.", all);
+            Assert.Contains("A faction asks you for something.", all);
+            Assert.Contains("Here you see how each faction feels about you now.", all);
+            Assert.Contains("The consul shows who will like you more after each answer.", all);
+            Assert.Contains("Turns  TurnsCounter{Text=\"3\"", play.Outputs.Last());
+            Assert.DoesNotContain("[Exception]", play.Log);
+            Player player = SavedPlayer(play);
+            Assert.False(player.HomeInvasionTutorialEnabled);
+            Assert.False(player.MapTutorialEnabled);
+            Assert.Equal(2, player.AudienceTutorialStep);
+
+            play.Run("wait 2", "screen");
+            Assert.Contains("TheMap  WorldMap", play.Out(2));
+            Assert.DoesNotContain("Tutorial  KGUI", play.Out(2));
+        }
+
+        // Job 31: the quest button shows today's quest and its progress; the last turn it needs pays the stars, and the
+        // progress is kept in the player file.
+        [Fact]
+        public void DailyQuestProgressesAndPays()
+        {
+            typeof(QuestManager).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                .SetValue(null, null);
+            Play play = SeededCampaign(s => { }, p =>
+            {
+                p.DataRoot.SetInt64("Quests.Day", DateTime.UtcNow.Date.Ticks, true);
+                p.DataRoot.SetInt32("Quests.Kind", 1, true);
+                p.DataRoot.SetInt32("Quests.Start", p.TotalTurns - 4, true);
+                p.DataRoot.SetBoolean("Quests.Done", false, true);
+            });
+            play.Run(Commands("tap QuestControlButton", "wait 1", "screen", "tap Panel/Yes", "wait 1", Cycle, "screen",
+                "tap QuestControlButton", "wait 1", "screen"));
+            Assert.Contains("Rule for 5 turns.\\n4 / 5", play.Out(3));
+            Assert.Contains("Coins  Counter{Text=\"55\"", play.Out(14));
+            Assert.Contains("Done! The stars are yours.", play.Out(17));
+            Assert.DoesNotContain("[Exception]", play.Log);
+            Assert.True(SavedPlayer(play).DataRoot.GetBoolean("Quests.Done", false));
+        }
+
+        // ---------------------------------------------------------------- rules (the game booted in this process)
+
+        // Boots the game here on a seeded campaign at turn 5 (no trouble nor missile starts before turn 15), on the map.
+        static Host.GameHost BootOnMap(Action<GameSession> prepare, Action<Player> player = null)
+        {
+            Play play = SeededCampaign(s => { s.Turns = 5; prepare(s); }, player);
+            Host.GameHost host = Host.GameHost.Boot(play.DataDir, 1, 640, 1136);
+            host.RunSeconds(2f);
+            Assert.NotNull(Gameplay.Instance);
+            return host;
+        }
+
+        static bool HasEvent(Region region, RegionEvent.Types type, int faction)
+        {
+            return region.Events.Any(e => e.Type == type && e.Faction == faction);
+        }
+
+        // Income of the owned regions: gold crosses, oil, the answer's profit, raised by the bank; costs: upkeep, wars, jails.
+        [Fact]
+        public void EndTurnIncomeAndCosts()
+        {
+            BootOnMap(s =>
+            {
+                Region home = s.World.Home;
+                home.Factions[0].Reputation = 12;
+                home.Factions[1].Reputation = 11;
+                home.Factions[2].StartWar();
+                home.Factions[3].SetJailed(GameConst.JAIL_BY);
+                home.OilDerrick.Level = 1;
+                home.Bank.Level = 2;
+                home.AdditionalOutcome = -50000;
+            });
+            GameSession session = GameSession.Current;
+            int money = session.Money, spent = session.MoneySpend, oil = Player.RealPlayer.MoneyFromOil;
+            Gameplay.Instance.EndTurn(session.World.Home.Id);
+            // (3 gold crosses * 20 000 + 50 000 oil + 50 000 profit) * 110% - (100 000 + 100 000 war + 20 000 jail)
+            Assert.Equal(-44000, session.World.Home.LastIncome);
+            Assert.Equal(money - 44000, session.Money);
+            Assert.Equal(spent + 220000, session.MoneySpend);
+            Assert.Equal(oil + 50000, Player.RealPlayer.MoneyFromOil);
+            Assert.Equal(0, session.World.Home.AdditionalOutcome);
+            Assert.Equal(6, session.Turns);
+        }
+
+        // Each turn a region without a mayor loses one cross of a faction; a mayor spends a turn instead; the region of the
+        // last audience is spared.
+        [Fact]
+        public void ReputationDecaysUnlessAMayorOrTheAudienceKeepsIt()
+        {
+            BootOnMap(s =>
+            {
+                foreach (Faction f in s.World.Home.Factions) f.Reputation = 0;
+                s.World.Home.Factions[0].Reputation = 8;
+            });
+            Region home = GameSession.Current.World.Home;
+            Gameplay.Instance.EndTurn(-1);
+            Assert.Equal(7, home.Factions[0].Reputation);
+            home.MayorLeft = 2;
+            Gameplay.Instance.EndTurn(-1);
+            Assert.Equal(7, home.Factions[0].Reputation);
+            Assert.Equal(1, home.MayorLeft);
+            home.MayorLeft = 0;
+            Gameplay.Instance.EndTurn(home.Id);
+            Assert.Equal(7, home.Factions[0].Reputation);
+        }
+
+        // Plots start at 3 crosses, end above them or turn into a war after 3 turns; 20 crosses start a war too; a war ends
+        // in victory at 10 crosses (everyone +1) or, at 0, loses an owned region or, at home, the game.
+        [Fact]
+        public void PlotsAndWarsFollowTheReputation()
+        {
+            Host.GameHost host = BootOnMap(s => { });
+            GameSession session = GameSession.Current;
+            Region home = session.World.Home;
+            Faction police = home.Factions[0], army = home.Factions[1], people = home.Factions[2];
+
+            police.Reputation = 3;
+            Gameplay.Instance.UpdateFactionsEvents(home);
+            Assert.Equal(FactionTrouble.Types.Plot, police.ActiveTrouble.Type);
+            Assert.True(HasEvent(home, RegionEvent.Types.PlotWarning, 0));
+            police.Reputation = 4;
+            Gameplay.Instance.UpdateFactionsEvents(home);
+            Assert.Null(police.ActiveTrouble);
+            Assert.False(HasEvent(home, RegionEvent.Types.PlotWarning, 0));
+            police.Reputation = 2;
+            Gameplay.Instance.UpdateFactionsEvents(home);
+            session.Turns += 3;
+            Gameplay.Instance.UpdateFactionsEvents(home);
+            Assert.Equal(FactionTrouble.Types.War, police.ActiveTrouble.Type);
+            Assert.True(HasEvent(home, RegionEvent.Types.War, 0));
+            Assert.Equal(GameConst.WAR_REPUTATION, police.Reputation);
+
+            army.Reputation = GameConst.REPUTATION_MAX_TWICE;
+            Gameplay.Instance.UpdateFactionsEvents(home);
+            Assert.Equal(FactionTrouble.Types.War, army.ActiveTrouble.Type);
+            army.Reputation = 10;
+            int peopleBefore = people.Reputation;
+            Gameplay.Instance.UpdateFactionsEvents(home);
+            Assert.Null(army.ActiveTrouble);
+            Assert.True(HasEvent(home, RegionEvent.Types.WarVictory, 1));
+            Assert.Equal(peopleBefore + 1, people.Reputation);
+
+            Region conquered = session.World.Regions[1];
+            conquered.State = Region.States.Owned;
+            conquered.Factions[2].StartWar();
+            conquered.Factions[2].Reputation = 0;
+            Gameplay.Instance.UpdateFactionsEvents(conquered);
+            Assert.NotEqual(Region.States.Owned, conquered.State);
+            host.RunSeconds(1f);
+            Assert.Contains("have won the war", host.ScreenText());
+
+            police.Reputation = 0;
+            Gameplay.Instance.UpdateFactionsEvents(home);
+            Assert.True(HasEvent(home, RegionEvent.Types.WarDefeat, 0));
+        }
+
+        // A faction jailed twice plots an assassination: at home the guards stop it or it succeeds; elsewhere it kills the
+        // mayor or wrecks a building; after 5 turns it is over. Popular passion at 20 asks for a feast, at 21 costs a cross.
+        [Fact]
+        public void AttemptsAndPopularPassion()
+        {
+            BootOnMap(s => { });
+            GameSession session = GameSession.Current;
+            Region home = session.World.Home, other = session.World.Regions[1];
+            other.State = Region.States.Owned;
+            Faction riches = home.Factions[3];
+
+            riches.JailedCounter = 2;
+            Gameplay.Instance.UpdateFactionsEvents(home);
+            Assert.Equal(FactionTrouble.Types.Attempt, riches.ActiveTrouble.Type);
+            Assert.True(HasEvent(home, RegionEvent.Types.AssassinationWarning, 3));
+            riches.Reputation = 2;
+            session.SecurityBought = true;
+            Gameplay.Instance.UpdateFactionsEvents(home);
+            Assert.False(session.SecurityBought);
+            Assert.Null(riches.ActiveTrouble);
+            Assert.False(HasEvent(home, RegionEvent.Types.AssassinationWarning, 3));
+            riches.ActiveTrouble = new FactionTrouble(FactionTrouble.Types.Attempt);
+            Gameplay.Instance.UpdateFactionsEvents(home);
+            Assert.True(HasEvent(home, RegionEvent.Types.Assassination, 3));
+
+            other.MayorLeft = 3;
+            other.Factions[0].Reputation = 1;
+            other.Factions[0].ActiveTrouble = new FactionTrouble(FactionTrouble.Types.Attempt);
+            Gameplay.Instance.UpdateFactionsEvents(other);
+            Assert.Equal(0, other.MayorLeft);
+            Assert.True(HasEvent(other, RegionEvent.Types.Assassination, 0));
+            other.OilDerrick.Level = 2;
+            other.Factions[0].ActiveTrouble = new FactionTrouble(FactionTrouble.Types.Attempt);
+            Gameplay.Instance.UpdateFactionsEvents(other);
+            Assert.Equal(0, other.OilDerrick.Level);
+            Assert.True(HasEvent(other, RegionEvent.Types.Sabotage, 0));
+            other.Factions[5].ActiveTrouble = new FactionTrouble(FactionTrouble.Types.Attempt);
+            session.Turns += 5;
+            Gameplay.Instance.UpdateFactionsEvents(other);
+            Assert.Null(other.Factions[5].ActiveTrouble);
+
+            Faction people = home.Factions[2];
+            people.PopularPassion = 20;
+            int policePassion = home.Factions[0].PopularPassion, policeRep = home.Factions[0].Reputation;
+            Gameplay.Instance.UpdateFactionsEvents(home);
+            Assert.True(HasEvent(home, RegionEvent.Types.PopularPassion, 2));
+            Assert.Equal(policePassion - 5, home.Factions[0].PopularPassion);
+            people.PopularPassion = 21;
+            Gameplay.Instance.UpdateFactionsEvents(home);
+            Assert.Equal(0, people.PopularPassion);
+            Assert.False(HasEvent(home, RegionEvent.Types.PopularPassion, 2));
+            Assert.Equal(policeRep - 1, home.Factions[0].Reputation);
+        }
+
+        // A plague takes a cross from three different factions each turn for 5 turns; a cataclysm ends after 5 turns; a
+        // missile hits on its turn and leaves its region a safe zone.
+        [Fact]
+        public void TroublesAndMissilesRunTheirCourse()
+        {
+            BootOnMap(s =>
+            {
+                s.World.Home.ActiveTrouble = new RegionTrouble(RegionTrouble.Types.Plague);
+                Region from = s.World.Regions.First(r => r.State == Region.States.Available);
+                from.Missile = new Missile(from.Id, s.World.Home.Id);
+                from.Missile.HitTurn = 6;
+            });
+            GameSession session = GameSession.Current;
+            Region home = session.World.Home;
+            Region origin = session.World.Regions.First(r => r.Missile != null);
+            for (int turn = 1; turn <= 4; turn++)
+            {
+                int[] before = home.Factions.Select(f => f.Reputation).ToArray();
+                Gameplay.Instance.EndTurn(home.Id);
+                Assert.Equal(3, home.Factions.Count(f => f.Reputation == before[f.Id] - 1));
+                Assert.Equal(3, home.Factions.Count(f => f.Reputation == before[f.Id]));
+                if (turn == 1)
+                {
+                    Assert.Null(origin.Missile);
+                    Assert.Single(session.HitMissiles);
+                    Assert.True(origin.WarSafeZone > 0);
+                }
+            }
+            Gameplay.Instance.EndTurn(home.Id);
+            Assert.Null(home.ActiveTrouble);
+
+            home.ActiveTrouble = new RegionTrouble(RegionTrouble.Types.Cataclysm);
+            home.ActiveTrouble.StartedTurn = session.Turns - 4;
+            Gameplay.Instance.EndTurn(home.Id);
+            Assert.Null(home.ActiveTrouble);
+        }
+
+        // Bankrupt after a turn: the no-money popup asks a million (and 100 stars) per started million of debt; paying the
+        // stars brings the money and the game goes on.
+        [Fact]
+        public void BankruptcyAsksForAMillionPerMillionOfDebt()
+        {
+            Host.GameHost host = BootOnMap(s =>
+            {
+                s.Money = 100000;
+                s.World.Home.AdditionalOutcome = 1200000;
+            }, p => p.StarCoins = 500);
+            Gameplay.Instance.EndTurn(GameSession.Current.World.Home.Id);
+            host.RunSeconds(1f);
+            Assert.Equal(-1200000, GameSession.Current.Money);
+            string screen = host.ScreenText();
+            Assert.Contains("+2 000 000", screen);
+            Assert.Contains("Counter  KText{Text=\"200\"", screen);
+            host.Execute("tap Panel/Yes");
+            host.RunSeconds(1f);
+            Assert.Equal(800000, GameSession.Current.Money);
+            Assert.Equal(300, Player.RealPlayer.StarCoins);
+            Assert.DoesNotContain("No money!", host.ScreenText());
+        }
+    }
+}
