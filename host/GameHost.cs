@@ -191,7 +191,9 @@ namespace Host
             Type sim = typeof(GameObject).Assembly.GetType("TouchScript.InputSimulator", false);
             MethodInfo m = sim == null ? null : sim.GetMethod(method, targets.Select(t => typeof(GameObject)).ToArray());
             if (m == null) { Console.Error.WriteLine("[Host] TouchScript.InputSimulator." + method + " is missing"); return false; }
-            return (bool)m.Invoke(null, targets);
+            // Like Unity, an exception in a touch handler is logged and the game goes on
+            try { return (bool)m.Invoke(null, targets); }
+            catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return true; }
         }
 
         // ---------------------------------------------------------------- paths

@@ -142,7 +142,7 @@ public static class StorageOld
     {
         if (!Load(instance, name, false, onFirstAttemptFailed))
         {
-            return Load(instance, name, true, onSecondAttemptFailed);
+            return _storage.FileExist(GetFileName(name, Postfix.Old)) && Load(instance, name, true, onSecondAttemptFailed);
         }
 
         return true;

@@ -56,7 +56,7 @@ namespace Tests
         }
 
         // Job 2: going to the background saves the map position, the play time, the player and the session and schedules the
-        // two notifications; coming back cancels them.
+        // two notifications; coming back cancels them. The next start shows the map where it was left.
         [Fact]
         public void PauseSavesTheGameAndSchedulesNotificationsResumeCancelsThem()
         {
@@ -66,6 +66,8 @@ namespace Tests
             Assert.Equal(0f, LoadSession(play).MapScale.x);
             DateTime sessionWritten = File.GetLastWriteTimeUtc(play.FilePath("session.dat"));
 
+            UnityEngine.Vector2 snapped = UnityEngine.Object.FindObjectOfType<MapContent>().Position;
+            host.Execute("drag Tyrania Whaleland");
             host.Execute("pause");
             Assert.True(File.GetLastWriteTimeUtc(play.FilePath("session.dat")) > sessionWritten);
             Assert.True(File.Exists(play.FilePath("session_old.dat")));
@@ -80,13 +82,17 @@ namespace Tests
             Assert.True(reloaded.InGameTicks > 0);
 
             LocalNotification quest = LocalNotifications.Scheduled.Single(n => n.Id == "quest");
-            Assert.Equal(12, quest.Date.Hour);
-            Assert.True(quest.Date > DateTime.Now && quest.Date <= DateTime.Now.AddDays(1));
+            Assert.Equal(DateTime.Today.AddHours(12).AddDays(DateTime.Now.Hour < 4 ? 0 : 1), quest.Date);
             LocalNotification brokers = LocalNotifications.Scheduled.Single(n => n.Id == "brokersboard");
             Assert.Equal(live.BrokerLastUse.AddSeconds(500000 / 25), brokers.Date);
 
             host.Execute("resume");
             Assert.Empty(LocalNotifications.Scheduled);
+
+            UnityEngine.Vector2 dragged = UnityEngine.Object.FindObjectOfType<MapContent>().Position;
+            Assert.NotEqual(snapped, dragged);
+            BootInProcess(play);
+            Assert.Equal(dragged, UnityEngine.Object.FindObjectOfType<MapContent>().Position);
         }
 
         // Job 5: a saved campaign left for the menu in the middle of a tutorial step continues where it was, with the tutorial
@@ -159,29 +165,29 @@ namespace Tests
         public void EveryScreenIsRestoredWhenTheSavedGameIsLoaded()
         {
             Play play = Seed(Player.SessionState.Campaign, p => p.CardPacks = 1);
-            play.Run("screen", "tap Tyrania", "wait 2"); Dump(play, "c1");
+            play.Run("screen", "tap Tyrania", "wait 2");
             Assert.Contains("TheMap  WorldMap", play.Out(1));
             string log = play.Log;
 
-            play.Run("screen", "tap Police", "wait 3", "screen"); Dump(play, "c2");
+            play.Run("screen", "tap Police", "wait 3", "screen");
             Assert.Contains("FractionsPanel  AudienceFactions", play.Out(1));
             string question = Line(play.Out(4), "Question  QuestionControl");
             log += play.Log;
 
-            play.Run("screen", "tap ConsulButton", "wait 1", "tap Yes", "wait 2", "screen"); Dump(play, "c3");
+            play.Run("screen", "tap ConsulButton", "wait 1", "tap Yes", "wait 2", "screen");
             Assert.Contains(question, play.Out(1));
             Assert.Contains("ConsulHint", play.Out(6));
             string hints = Lines(play.Out(6), "ReputationIcon");
             log += play.Log;
 
-            play.Run("screen", "tap YesButton", "wait 3", "screen"); Dump(play, "c4");
+            play.Run("screen", "tap YesButton", "wait 3", "screen");
             Assert.Contains(question, play.Out(1));
             Assert.Equal(hints, Lines(play.Out(1), "ReputationIcon"));
             string changes = Lines(play.Out(4), "Changes  KCounterText");
             Assert.Contains("Report  ReportControl", play.Out(4));
             log += play.Log;
 
-            play.Run("screen", "back", "wait 4", "screen", "tap card[0]", "wait 1", "back", "wait 1", "screen"); Dump(play, "c5");
+            play.Run("screen", "back", "wait 4", "screen", "tap card[0]", "wait 1", "back", "wait 1", "screen");
             Assert.Contains("Report  ReportControl", play.Out(1));
             Assert.Equal(changes, Lines(play.Out(1), "Changes  KCounterText"));
             Assert.Contains("CardsSplashController", play.Out(4));
@@ -189,40 +195,154 @@ namespace Tests
             Assert.NotEmpty(opened);
             log += play.Log;
 
-            play.Run("screen", "tap Button", "wait 4", "tap Button", "wait 3", "tap ConsulButton", "wait 3", "screen"); Dump(play, "c6");
+            play.Run("screen", "tap Button", "wait 4", "tap Button", "wait 3", "tap ConsulButton", "wait 3", "screen");
             Assert.Equal(opened, Lines(play.Out(1), "Status  KText"));
             Assert.Equal(9, play.Out(1).Split("CardBack").Length - 1);
             Assert.Contains("BrokersBoard  BrokersBoard", play.Out(8));
             log += play.Log;
 
-            play.Run("screen", "back", "wait 3", "tap Tarzania", "wait 1", "tap Yes", "wait 3", "tap AutoBuild", "wait 2", "screen"); Dump(play, "c7");
+            play.Run("screen", "back", "wait 3", "tap Tarzania", "wait 1", "tap Yes", "wait 3", "tap AutoBuild", "wait 2", "screen");
             Assert.Contains("BrokersBoard  BrokersBoard", play.Out(1));
             string hand = Lines(play.Out(10), "      ", "CardView");
             Assert.Contains("Army  ArmyHall", play.Out(10));
             log += play.Log;
 
-            play.Run("screen", "tap Attack", "wait 8", "screen"); Dump(play, "c8");
+            play.Run("screen", "tap Attack", "wait 8", "screen");
             Assert.Contains("Army  ArmyHall", play.Out(1));
             Assert.Equal(hand, Lines(play.Out(1), "      ", "CardView"));
             string battle = Lines(play.Out(4), "HP  KText");
             Assert.Contains("TurnButton", play.Out(4));
             log += play.Log;
 
-            play.Run("wait 1", "screen"); Dump(play, "c9");
+            play.Run("wait 1", "screen");
             Assert.Contains("TurnButton", play.Out(2));
             Assert.Equal(battle, Lines(play.Out(2), "HP  KText"));
             Assert.DoesNotContain("[Exception]", log + play.Log);
+        }
+
+        // Job 32: a bankrupt dictator who refuses the offer loses the game; the result screen is saved and comes back at the
+        // next start with the same statistics; the back key there plays again.
+        [Fact]
+        public void TheResultScreenIsRestoredAndBackPlaysAgain()
+        {
+            Play play = Seed(Player.SessionState.Campaign, null, null, s => { s.Money = 0; s.Turns = 9; });
+            play.Run("wait 2", "screen", "back", "wait 2", "screen", "tap Yes", "wait 4", "screen");
+            Assert.Contains("No money!  PopupDialog", play.Out(2));
+            Assert.Contains("Result  ResultControl", play.Out(8));
+            string result = Lines(play.Out(8), "      Label  KText");
+            Assert.Contains("Text=\"9\"", result);
+            string log = play.Log;
+
+            play.Run("wait 2", "screen", "back", "wait 4", "screen");
+            Assert.Contains("Result  ResultControl", play.Out(2));
+            Assert.Equal(result, Lines(play.Out(2), "      Label  KText"));
+            Assert.DoesNotContain("Result  ResultControl", play.Out(5));
+            Assert.Contains("TheMap  WorldMap", play.Out(5));
+            Assert.Contains("Turns  TurnsCounter{Text=\"1\"", play.Out(5));
+            Assert.DoesNotContain("[Exception]", log + play.Log);
+        }
+
+        // Saving keeps the previous file as the _old backup; loading falls back to it when the file is damaged, fails when
+        // both are or when there is no backup, and leaves the instance alone when there is no file at all.
+        [Fact]
+        public void StorageKeepsABackupAndFallsBackToIt()
+        {
+            Play play = new Play();
+            HiveFoundation.Instance.InternalStoragePath = play.DataDir;
+            DataTree tree = new DataTree();
+            Assert.True(StorageOld.Load(tree, "life"));
+            Assert.False(StorageOld.FileExists("life"));
+
+            tree.SetInt32("Value", 1, true);
+            StorageOld.Save(tree, "life");
+            tree.SetInt32("Value", 2, true);
+            StorageOld.Save(tree, "life");
+            Assert.False(File.Exists(play.FilePath("life_tmp.dat")));
+            DataTree loaded = new DataTree();
+            Assert.True(StorageOld.Load(loaded, "life"));
+            Assert.Equal(2, loaded.GetInt32("Value", 0));
+
+            File.WriteAllBytes(play.FilePath("life.dat"), new byte[] { 7 });
+            loaded = new DataTree();
+            int failures = 0;
+            Assert.True(StorageOld.Load(loaded, "life", e => failures++, e => failures += 10));
+            Assert.Equal(1, failures);
+            Assert.Equal(1, loaded.GetInt32("Value", 0));
+
+            File.WriteAllBytes(play.FilePath("life_old.dat"), new byte[] { 7 });
+            Assert.False(StorageOld.Load(new DataTree(), "life"));
+            File.Delete(play.FilePath("life_old.dat"));
+            Assert.False(StorageOld.Load(new DataTree(), "life"));
+            File.Delete(play.FilePath("life.dat"));
+            File.WriteAllBytes(play.FilePath("life_old.dat"), new byte[] { 7 });
+            Assert.True(StorageOld.FileExists("life"));
+            StorageOld.Delete("life");
+            Assert.False(StorageOld.FileExists("life"));
+        }
+
+        // A saved session comes back with its numbers, world, active region, map position, missiles and the screens' values;
+        // a scenario session comes back with its scenario and that scenario's world.
+        [Fact]
+        public void SessionSavesAndLoadsItsStateAndScenario()
+        {
+            UnityEngine.Engine.Reset();
+            Play play = new Play();
+            HiveFoundation.Instance.InternalStoragePath = play.DataDir;
+            GameSession session = GameSession.Current = new GameSession();
+            session.Money = 1234567;
+            session.Turns = 12;
+            session.State = GameSession.States.Report;
+            session.RemovedQuestions.AddRange(new[] { 3, 14 });
+            session.World.Regions[1].State = Region.States.Owned;
+            session.ActiveRegion = session.World.Regions[1];
+            session.MapPosition = new UnityEngine.Vector2(10f, -20f);
+            session.MapScale = new UnityEngine.Vector2(1.5f, 1.5f);
+            session.HitMissiles.Add(new Missile(2, 0));
+            session.AddValue("Int", 5);
+            session.AddValue("Text", "five");
+            session.AddValue("Flag", true);
+            session.AddValue("Byte", (byte)5);
+            session.AddValue("Float", 0.5f);
+            session.AddValue("Flag", false);
+            session.Save();
+            GameSession.Current = null;
+
+            GameSession loaded = GameSession.Current = new GameSession();
+            Assert.True(StorageOld.Load(loaded, GameSession.CAMPAIGN_FILE_NAME));
+            Assert.Null(loaded.Scenario);
+            Assert.Equal(1234567, loaded.Money);
+            Assert.Equal(12, loaded.Turns);
+            Assert.Equal(GameSession.States.Report, loaded.State);
+            Assert.Equal(new[] { 3, 14 }, loaded.RemovedQuestions);
+            Assert.Equal(Region.States.Owned, loaded.World.Regions[1].State);
+            Assert.Same(loaded.World.Regions[1], loaded.ActiveRegion);
+            Assert.Equal(session.MapPosition, loaded.MapPosition);
+            Assert.Equal(1.5f, loaded.MapScale.y);
+            Assert.Equal(2, loaded.HitMissiles.Single().Origin);
+            Assert.Equal(5, loaded.StateValues.Count);
+            Assert.Equal(5, loaded.StateValues["Int"].Value);
+            Assert.Equal("five", loaded.StateValues["Text"].Value);
+            Assert.Equal(false, loaded.StateValues["Flag"].Value);
+            Assert.Equal((byte)5, loaded.StateValues["Byte"].Value);
+            Assert.Equal(0.5f, loaded.StateValues["Float"].Value);
+
+            Scenario scenario = Scenarios.FindScenario(0);
+            GameSession.Current = new GameSession(scenario);
+            GameSession.Current.Turns = 4;
+            GameSession.Current.Save();
+            Assert.True(File.Exists(play.FilePath("scenario.dat")));
+            loaded = GameSession.Current = new GameSession();
+            Assert.True(StorageOld.Load(loaded, GameSession.SCENARIO_FILE_NAME));
+            GameSession.Current = null;
+            Assert.Same(scenario, loaded.Scenario);
+            Assert.Equal(4, loaded.Turns);
+            Assert.Equal(loaded.World.Regions.Length, loaded.World.GetOwnedRegionsCount());
         }
 
         // The lines of a screen that contain all the given parts, trimmed and sorted (restored objects may come in another order).
         static string Lines(string screen, params string[] parts)
         {
             return string.Join("\n", screen.Split('\n').Where(l => parts.All(p => l.Contains(p))).Select(l => l.Trim()).OrderBy(l => l, StringComparer.Ordinal));
-        }
-
-        static void Dump(Play play, string name)
-        {
-            File.WriteAllText("/tmp/life-" + name + ".txt", string.Join("\n>>>>>>>>>>>>> ", play.Outputs) + "\n" + play.Log);
         }
 
         static string Line(string screen, string part)
@@ -234,8 +354,10 @@ namespace Tests
 
         static GameSession LoadSession(Play play)
         {
-            GameSession session = new GameSession();
+            GameSession current = GameSession.Current;
+            GameSession session = GameSession.Current = new GameSession();
             Assert.True(StorageOld.Load(session, GameSession.CAMPAIGN_FILE_NAME));
+            GameSession.Current = current;
             return session;
         }
     }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Alpha;
+using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -42,7 +43,6 @@ namespace Tests
             c.AddRange(Taps(2));
             c.AddRange(new[] { "wait 3", "screen" });
             Base.Run(c.ToArray());
-            File.WriteAllText("/tmp/mapfix.out", string.Join("\n> ", Base.Outputs) + "\n-----\n" + Base.Log);
             Assert.Contains("TheMap  WorldMap", Base.Out(c.Count));
             Assert.DoesNotContain("[Exception]", Base.Log);
         }
@@ -124,30 +124,33 @@ namespace Tests
         public void WorldMapShowsRegionsAndOpensTheirPanels()
         {
             Play play = _campaign.Copy();
-            play.Run("screen", "tap Tarzania", "screen", "tap tarzania/Back/CloseButton", "tap TyraniaPin", "wait 1", "screen",
+            play.Run("screen", "tap Saharia", "tap Tarzania", "screen", "tap tarzania/Back/CloseButton", "tap TyraniaPin", "wait 1", "screen",
                      "tap RegionInfo/Back/Close", "wait 1", "drag Tyrania OldUnion", "pause", "resume", "tap Tyrania", "wait 2", "screen");
+            Assert.DoesNotContain("[Exception]", play.Log);
+            GameSession start = SavedSession(_campaign.Base.DataDir);
+            GameSession moved = SavedSession(play.DataDir);
 
             string map = play.Out(1);
             Assert.Contains(OWNED_HOME, Block(map, "Tyrania"));
             Assert.Contains(AVAILABLE, Block(map, "Tarzania"));
             Assert.Contains(AVAILABLE, Block(map, "Oceania"));
             Assert.Contains(UNAVAILABLE, Block(map, "Saharia"));
-            Assert.Contains("Text=\"-100 000\"", Line(Block(map, "Tyrania"), "LastIncome"));
+            Assert.Contains("Text=\"" + Help.FormatMoney(start.World.Home.LastIncome) + "\"", Line(Block(map, "Tyrania"), "LastIncome"));
             Assert.Contains("SpriteName=\"PinInfo\"", Block(map, "TyraniaPin"));
             Assert.DoesNotContain("TarzaniaPin", map);
 
-            Assert.Contains("Yes  DialogButton{Text=\"Invade\"", Block(play.Out(3), "tarzania"));
-            Assert.Contains("Title  KText{Text=\"Tyrania\"", Block(play.Out(7), "RegionInfo"));
-            Assert.Contains("FractionsPanel  AudienceFactions", play.Out(15));
-            Assert.DoesNotContain("[Exception]", play.Log);
+            Assert.Contains("Yes  DialogButton{Text=\"Invade\"", Block(play.Out(4), "tarzania"));
+            Assert.DoesNotContain("saharia", play.Out(4));
+            Assert.Contains("Title  KText{Text=\"Tyrania\"", Block(play.Out(8), "RegionInfo"));
+            Assert.Contains("FractionsPanel  AudienceFactions", play.Out(16));
 
-            GameSession start = SavedSession(_campaign.Base.DataDir);
-            GameSession moved = SavedSession(play.DataDir);
             Assert.NotEqual(start.MapPosition, moved.MapPosition);
             Assert.Equal(start.MapScale, moved.MapScale);
         }
+
         // Job 12: an audience with the Military: splash, a Military question of the data base with its cost, the consul's
-        // hints (the gains of each answer) and the star, Yes: the star coin if it was on Yes, the report with the gains, the cost left for the turn's end.
+        // hints (the gains of each answer) and the star; Yes: the star coin if it was on Yes, the report with the gains
+        // (the consul leaves out the losses), the cost left for the turn's end.
         [Fact]
         public void AudienceAsksAQuestionAndReportsTheReputation()
         {
@@ -175,7 +178,7 @@ namespace Tests
 
             string hints = Block(play.Out(12), "YesButton");
             for (int f = 0; f < 6; f++)
-                Assert.Equal(q.Positive.Reputation[f] > 0, hints.Contains("Text=\"+" + q.Positive.Reputation[f] + "\"") && Block(hints, f.ToString()) != "");
+                Assert.Equal(q.Positive.Reputation[f] > 0, Block(hints, f.ToString()).Contains("Text=\"+" + q.Positive.Reputation[f] + "\""));
 
             string report = Block(play.Out(15), "Table");
             Region home0 = before.World.Home, home1 = after.World.Home;
@@ -192,6 +195,7 @@ namespace Tests
             Assert.NotEqual(star, Block(play.Out(12), "NoButton").Contains("Star  KSprite"));
             Assert.Equal(Counter(play.Out(3), "Coins") + (star ? 1 : 0), Counter(play.Out(15), "Coins"));
         }
+
         // Job 15: in the audience the four buildings are built for money, the guards bought, the oil derrick upgraded (the
         // missing money comes from the rich uncle once); the region info on the map shows the levels and the guards.
         [Fact]
@@ -234,6 +238,7 @@ namespace Tests
             for (int i = 0; i < 4; i++)
                 Assert.Contains("Text=\"" + levels[i] + "\"", Line(Block(info, "BuildingsStatus"), "Level[" + i + "]"));
         }
+
         // Job 17: the brokers board (consul button on the map): a tap on the broker pays the level's income, the upgrade
         // costs 2 000 000 (the rich uncle pays the missing money once) and raises income and capacity; money accrues by the
         // real clock while the game is closed and the board is restored; Collect moves it to the treasury; back: the map.
@@ -265,6 +270,171 @@ namespace Tests
             Assert.Equal(Counter(play.Out(1), "Money") + collected, Counter(play.Out(4), "Money"));
             Assert.Equal(0, Counter(play.Out(4), "CollectButton"));
             Assert.Contains("TheMap  WorldMap", play.Out(7));
+        }
+
+        // Job 15 (mayor): at turn 4 the war tutorial sends the army into Tarzania (auto battle); the conquered region turns
+        // owned with its own pin, its audience offers a mayor for money, and its region info shows the mayor's 10 turns.
+        [Fact]
+        public void ConqueredRegionHiresAMayor()
+        {
+            Play play = _campaign.Copy();
+            List<string> c = new List<string> { "tap Tyrania", "wait 2", "tap Mafia", "wait 3.5", "tap NoButton", "wait 3", "tap Tutorial",
+                "tap Tutorial", "tap CentralButton", "wait 4", "tap Tutorial", "wait 1", "tap Tutorial", "wait 1", "tap Tarzania", "wait 1",
+                "tap tarzania/Back/Panel/Yes", "wait 3" };
+            c.AddRange(Enumerable.Repeat("tap Tutorial", 6));
+            c.AddRange(new[] { "tap AutoBuild", "wait 2", "tap Tutorial", "tap Tutorial", "tap Attack", "wait 5", "tap OpenButton",
+                "tap AutoBattleButton", "wait 60", "screen" });
+            int reward = c.Count;
+            c.AddRange(new[] { "tap RewardDialog/button", "wait 2", "screen" });
+            int map = c.Count;
+            c.AddRange(new[] { "tap Tarzania", "wait 2", "screen" });
+            int audience = c.Count;
+            c.AddRange(new[] { "tap Mayor", "wait 1", "tap Mayor/Back/Panel/Yes", "wait 2", "screen" });
+            int hired = c.Count;
+            c.AddRange(new[] { "tap CentralButton", "wait 2", "tap TarzaniaPin", "wait 1", "screen" });
+            play.Run(c.ToArray());
+            Assert.DoesNotContain("[Exception]", play.Log);
+
+            Assert.Contains("caption  KText{Text=\"REGION CONQUERED\"", play.Out(reward));
+            Assert.Contains("RegionColor1=RGBA(0.000, 0.627, 0.000, 1.000)", Block(play.Out(map), "Tarzania"));
+            Assert.Contains("SpriteName=\"PinInfo\"", Block(play.Out(map), "TarzaniaPin"));
+            Assert.Contains("Mayor  KSimpleButton", Block(play.Out(audience), "FractionsPanel"));
+            Assert.Contains("Leave  KSimpleButton", Block(play.Out(audience), "FractionsPanel"));
+            Assert.DoesNotContain("Security  KSimpleButton", play.Out(audience));
+            Assert.Equal(Counter(play.Out(audience), "Money") - GameConst.MAYOR_MONEY_COST, Counter(play.Out(hired), "Money"));
+            Assert.DoesNotContain("Mayor  KSimpleButton", play.Out(hired));
+            string info = Block(play.Out(c.Count), "RegionInfo");
+            Assert.Contains("Title  KText{Text=\"Tarzania\"", info);
+            Assert.Contains("SpriteName=\"Mayor\"", info);
+            Assert.Contains("ConsulCount  KText{Text=\"" + GameConst.MAYOR_LENGTH + "\"", info);
+        }
+
+        // A region's look on the map follows its state and events: the strongest pin (alert over war over warning), the
+        // icon of its trouble and of a war, the war colour as its second colour; a foreign region has no pin and no icon.
+        [Fact]
+        public void MapRegionShowsTheStrongestPinAndItsTroubles()
+        {
+            GameSession.Current = new GameSession();
+            Region home = GameSession.Current.World.Home;
+            Region foreign = GameSession.Current.World.Regions.First(r => r.State == Region.States.Available);
+            home.ActiveTrouble = new RegionTrouble(RegionTrouble.Types.Plague);
+            home.AddEvent(RegionEvent.Types.PlotWarning, 0);
+            home.AddEvent(RegionEvent.Types.War, 2);
+            MapController map = Host.PrefabsC2.BuildMap().GetComponent<MapController>();
+            MapRegion view = map.Regions[home.ViewId];
+            map.PrepareRegion(view, home);
+            map.PrepareRegion(map.Regions[foreign.ViewId], foreign);
+
+            Assert.Equal(MapRegionPins.War, view.PinObject.Pin);
+            Assert.Equal(RegionIcons.Epidemic | RegionIcons.War, view.IconsObject.Icons);
+            Assert.Equal((Color)new Color32(0, 120, 0, 255), view.RegionView.RegionColor1);
+            Assert.Equal((Color)new Color32(181, 0, 33, 255), view.RegionView.RegionColor2);
+            Assert.Equal(MapRegionPins.None, map.Regions[foreign.ViewId].PinObject.Pin);
+            Assert.Equal(RegionIcons.None, map.Regions[foreign.ViewId].IconsObject.Icons);
+
+            home.AddEvent(RegionEvent.Types.Assassination, 1);
+            home.ActiveTrouble = new RegionTrouble(RegionTrouble.Types.Cataclysm);
+            map.UpdateGameplayData();
+            Assert.Equal(MapRegionPins.Alert, view.PinObject.Pin);
+            Assert.Equal(RegionIcons.Disaster | RegionIcons.War, view.IconsObject.Icons);
+            UnityEngine.Object.DestroyImmediate(map.gameObject);
+            GameSession.Current = null;
+        }
+
+        // The audience pool gives each question of a faction once before any repeats; used up, it starts over and only the
+        // new pull stays marked as asked; plot questions come from their own pool.
+        [Fact]
+        public void QuestionsPoolRepeatsNothingUntilUsedUp()
+        {
+            GameSession.Current = new GameSession();
+            foreach (string pool in new[] { "_questions", "_plotQuestions" })
+                typeof(QuestionsPool).GetField(pool, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            int faction = GameConst.FACTIONS_ORDER[3];
+            int[] all = DataBase.Instance.Questions.Where(q => q.FactionId == faction && q.Type == Question.Types.Audience).Select(q => q.Id).ToArray();
+            Assert.True(all.Length >= 2);
+
+            List<int> pulled = new List<int>();
+            for (int i = 0; i < all.Length; i++)
+                pulled.Add(QuestionsPool.PullNewQuestion(faction).Id);
+            Assert.Equal(all.OrderBy(id => id), pulled.OrderBy(id => id));
+            Assert.Equal(all.OrderBy(id => id), GameSession.Current.RemovedQuestions.OrderBy(id => id));
+
+            Question again = QuestionsPool.PullNewQuestion(faction);
+            Assert.Contains(again.Id, all);
+            Assert.Equal(new[] { again.Id }, GameSession.Current.RemovedQuestions.ToArray());
+
+            Question plot = QuestionsPool.PullNewQuestion(faction, Question.Types.Plot);
+            Assert.Equal(Question.Types.Plot, plot.Type);
+            Assert.Equal(faction, plot.FactionId);
+            Assert.Same(plot, QuestionsPool.GetQuestionById(plot.Id));
+            GameSession.Current = null;
+        }
+
+        // A faction's reputation stays within 0..REPUTATION_MAX_TWICE (10 while at war) and doesn't move while jailed.
+        [Fact]
+        public void FactionReputationKeepsItsBounds()
+        {
+            GameSession.Current = new GameSession();
+            Faction faction = new Faction(0, "Riches");
+            faction.Reputation = -3;
+            Assert.Equal(0, faction.Reputation);
+            faction.Reputation = 100;
+            Assert.Equal(GameConst.REPUTATION_MAX_TWICE, faction.Reputation);
+            faction.ActiveTrouble = new FactionTrouble(FactionTrouble.Types.War);
+            faction.Reputation = 15;
+            Assert.Equal(10, faction.Reputation);
+            faction.ActiveTrouble = null;
+            faction.SetJailed(GameConst.JAIL_BY);
+            Assert.Equal(GameConst.JAILED_REPUTATION, faction.Reputation);
+            faction.Reputation = 1;
+            Assert.Equal(GameConst.JAILED_REPUTATION, faction.Reputation);
+            GameSession.Current = null;
+        }
+
+        // Upgrades cost the base price times 2 per level above the first; levels stop at 10. A jail holds one faction per
+        // level (up to 4) for JAIL_BY turns, and a jail that lost levels lets the extra prisoners out at reputation 7.
+        [Fact]
+        public void BuildingsCostMoreEachLevelAndJailsHoldOnePerLevel()
+        {
+            GameSession.Current = new GameSession();
+            Region region = GameSession.Current.World.Home;
+            Building bank = region.Bank;
+            bank.Level = 1;
+            Assert.Equal(GameConst.UPGRADE_BUILDING_MONEY_COST, bank.UpgradeMoneyCost);
+            bank.Level = 3;
+            Assert.Equal(GameConst.UPGRADE_BUILDING_MONEY_COST * 4, bank.UpgradeMoneyCost);
+            Assert.Equal(GameConst.UPGRADE_BUILDING_STARS_COST * 4, bank.UpgradeStarsCost);
+            bank.Level = 12;
+            Assert.Equal(Building.MAX_LEVEL, bank.Level);
+
+            Jail jail = region.Jail;
+            Assert.False(jail.JailFaction(region.Factions[0]));
+            jail.Level = 1;
+            Assert.True(jail.JailFaction(region.Factions[0]));
+            Assert.False(jail.JailFaction(region.Factions[1]));
+            for (int turn = 0; turn < GameConst.JAIL_BY; turn++)
+                jail.Update(region);
+            Assert.Equal(0, region.Factions[0].Jailed);
+            Assert.True(jail.JailFaction(region.Factions[1]));
+
+            jail.Level = 0;
+            jail.CheckJailedFactions(region);
+            Assert.Equal(0, region.Factions[1].Jailed);
+            Assert.Equal(GameConst.JAIL_DESTROYED_REPUTATION, region.Factions[1].Reputation);
+            Assert.False(jail.JailFaction(region.Factions[2]));
+            GameSession.Current = null;
+        }
+
+        // Brokers board levels past the table keep growing: +50 income, +200 000 capacity, +5 000 000 upgrade a level.
+        [Fact]
+        public void BrokersBoardLevelsGrowPastTheTable()
+        {
+            BrokersBoard.Level last = BrokersBoard.GetLevel(9);
+            BrokersBoard.Level next = BrokersBoard.GetLevel(12);
+            Assert.Equal(last.Income + 3 * 50, next.Income);
+            Assert.Equal(last.Capacity + 3 * 200000, next.Capacity);
+            Assert.Equal(last.Upgrade + 3 * 5000000, next.Upgrade);
+            Assert.Equal(25, BrokersBoard.GetLevel(0).Income);
         }
     }
 }

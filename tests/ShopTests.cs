@@ -250,6 +250,7 @@ namespace Tests
             finally
             {
                 Hive.InAppPurchases.InAppPurchases.TestAnswer = Hive.InAppPurchases.InAppResultCodes.Cancelled;
+                GameSession.Current = null;
             }
             Assert.Equal(1250, Saved(play).StarCoins);
         }
@@ -285,7 +286,7 @@ namespace Tests
             GameSession.Current = null;
         }
 
-        // Rule: achievements count only outside scenarios, one-session ones count the session value, a gained one is
+        // Rule: achievements count only outside scenarios, one-session ones count (and reset) the session value, one is
         // gained at its count, and the count is kept in the player file's tree.
         [Fact]
         public void AchievementProgressFollowsTheRules()

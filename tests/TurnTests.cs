@@ -121,6 +121,48 @@ namespace Tests
             Assert.True(saved.World.Regions.All(r => r.Missile == null));
         }
 
+        // A saved scenario one turn before its end, resumed at boot.
+        static Play SeededScenario(int id)
+        {
+            Play play = new Play();
+            Hive.HiveFoundation.Instance.InternalStoragePath = play.DataDir;
+            Player.RealPlayer = new Player();
+            Player.RealPlayer.LoadFromFile();
+            Player.RealPlayer.SkipTutorial();
+            Scenario scenario = Scenarios.FindScenario(id);
+            GameSession.Current = new GameSession(scenario);
+            if (scenario.OnStart != null) scenario.OnStart();
+            GameSession.Current.Turns = scenario.Turns - 1;
+            GameSession.Current.Save();
+            GameSession.Current = null;
+            Player.RealPlayer.CurrentState = Player.SessionState.Scenario;
+            Player.RealPlayer.SaveToFile(null, true);
+            return play;
+        }
+
+        // Job 14: a scenario ends on its own triggers: Siberia's 21 turns held win it (the reward card pack opens, then the
+        // result); Amerigo's 25 turns without Great Asia lose it.
+        [Fact]
+        public void ScenariosEndOnTheirTriggers()
+        {
+            Play win = SeededScenario(0);
+            win.Run("tap Siberia", "wait 3", "tap Police", "wait 4", "tap YesButton", "wait 4", "tap CentralButton", "wait 4", "screen",
+                "tap RewardDialog/button", "wait 4", "screen", "tap Background/Button", "wait 6", "tap Background/Button", "wait 5", "screen");
+            Assert.Contains("You have fulfilled the scenario task.", win.Out(9));
+            Assert.Contains("CardsSplashController", win.Out(12));
+            Assert.Contains("Result  ResultControl", win.Out(17));
+            Assert.DoesNotContain("CardsSplashController", win.Out(17));
+            Assert.DoesNotContain("[Exception]", win.Log);
+            Assert.True(SavedPlayer(win).IsScenarioCompleted(Scenarios.FindScenario(0)));
+
+            Play lose = SeededScenario(1);
+            lose.Run("tap Amerigo", "wait 3", "tap Police", "wait 4", "tap YesButton", "wait 4", "tap CentralButton", "wait 4", "screen",
+                "tap RewardDialog/button", "wait 4", "screen");
+            Assert.Contains("You have failed the scenario task.", lose.Out(9));
+            Assert.Contains("Result  ResultControl", lose.Out(12));
+            Assert.DoesNotContain("[Exception]", lose.Log);
+        }
+
         // Jobs 14 and 24: a fatal assassination ends the game on the result screen (statistics, share); the saved result
         // comes back at the next start and "Play again" opens a new campaign. A lost capital ends it too; "Menu" leaves.
         [Fact]
@@ -205,13 +247,52 @@ namespace Tests
             Assert.DoesNotContain("Tutorial  KGUI", play.Out(2));
         }
 
+        // Job 30: the later tutorials (a region warning, an epidemic, the quests, the buildings, the guards, an attempt) each
+        // show once: the next start shows none of them.
+        [Fact]
+        public void LaterTutorialsShowOnce()
+        {
+            Play play = SeededCampaign(s =>
+            {
+                Region home = s.World.Home;
+                home.ActiveTrouble = new RegionTrouble(RegionTrouble.Types.Plague);
+                home.Factions[3].ActiveTrouble = new FactionTrouble(FactionTrouble.Types.Attempt);
+                home.AddEvent(RegionEvent.Types.AssassinationWarning, 3);
+            }, p =>
+            {
+                p.RegionWarningTutorialEnabled = true;
+                p.EpidemicTutorialEnabled = true;
+                p.QuestsTutorialEnabled = true;
+                p.ConstructionTutorialEnabled = true;
+                p.SecurityTutorialEnabled = true;
+                p.AttemptTutorialEnabled = true;
+            });
+            string[] commands = Commands("wait 2|screen|tap Tutorial|wait 1|screen|tap Tutorial|wait 1",
+                "tap QuestControlButton|wait 1|screen|tap Tutorial|wait 1|tap Panel/Yes|wait 1",
+                "tap Tyrania|wait 3|screen|tap Tutorial|wait 1|screen|tap Tutorial|wait 1|screen|tap Tutorial|wait 1|screen");
+            play.Run(commands);
+            Assert.Contains("A region is in trouble! Watch its warning icons.", play.Out(2));
+            Assert.Contains("An epidemic in the region!", play.Out(5));
+            Assert.Contains("Every day brings a new quest.", play.Out(10));
+            Assert.Contains("Build here: oil derricks bring money", play.Out(17));
+            Assert.Contains("Hire guards: they stop the next attempt on your life.", play.Out(20));
+            Assert.Contains("A faction plans to kill!", play.Out(23));
+            Assert.DoesNotContain("Tutorial  KGUI", play.Out(26));
+            Assert.DoesNotContain("[Exception]", play.Log);
+            Player player = SavedPlayer(play);
+            Assert.False(player.RegionWarningTutorialEnabled || player.EpidemicTutorialEnabled || player.QuestsTutorialEnabled
+                || player.ConstructionTutorialEnabled || player.SecurityTutorialEnabled || player.AttemptTutorialEnabled);
+
+            play.Run("wait 2", "screen", "tap QuestControlButton", "wait 1", "screen");
+            Assert.DoesNotContain("Tutorial  KGUI", play.Out(2));
+            Assert.Contains("daily quest", play.Out(5));
+        }
+
         // Job 31: the quest button shows today's quest and its progress; the last turn it needs pays the stars, and the
         // progress is kept in the player file.
         [Fact]
         public void DailyQuestProgressesAndPays()
         {
-            typeof(QuestManager).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
-                .SetValue(null, null);
             Play play = SeededCampaign(s => { }, p =>
             {
                 p.DataRoot.SetInt64("Quests.Day", DateTime.UtcNow.Date.Ticks, true);
@@ -433,6 +514,53 @@ namespace Tests
             home.ActiveTrouble.StartedTurn = session.Turns - 4;
             Gameplay.Instance.EndTurn(home.Id);
             Assert.Null(home.ActiveTrouble);
+        }
+
+        // The luckiest dice: every chance happens, every pick is the first.
+        class FirstPick : System.Random
+        {
+            public override int Next(int maxValue) { return 0; }
+            public override int Next(int minValue, int maxValue) { return minValue; }
+            public override double NextDouble() { return 0.0; }
+        }
+
+        // From turn 15 chance starts troubles and missiles: a cataclysm caps the reputations at 10 and damages the
+        // buildings; the neighbours out of their safe zone launch missiles at the owned regions.
+        [Fact]
+        public void ChanceStartsCataclysmsAndMissilesFromTurn15()
+        {
+            BootOnMap(s =>
+            {
+                s.Turns = 15;
+                s.World.Home.Factions[0].Reputation = 15;
+                s.World.Home.OilDerrick.Level = 2;
+                s.World.Home.Bank.Level = 1;
+            });
+            GameSession session = GameSession.Current;
+            Region home = session.World.Home;
+            Region[] neighbours = session.World.Regions.Where(r => r.State == Region.States.Available).ToArray();
+            neighbours[0].WarSafeZone = 2;
+            Help.Random = new FirstPick();
+            try
+            {
+                Gameplay.Instance.EndTurn(home.Id);
+            }
+            finally
+            {
+                Help.Random = null;
+            }
+            Assert.Equal(RegionTrouble.Types.Cataclysm, home.ActiveTrouble.Type);
+            Assert.True(HasEvent(home, RegionEvent.Types.Cataclysm, -1));
+            Assert.Equal(10, home.Factions[0].Reputation);
+            Assert.Equal(1, home.OilDerrick.Level);
+            Assert.Equal(0, home.Bank.Level);
+            Assert.Null(neighbours[0].Missile);
+            Assert.Equal(1, neighbours[0].WarSafeZone);
+            foreach (Region r in neighbours.Skip(1))
+            {
+                Assert.Equal(home.Id, r.Missile.Target);
+                Assert.Equal(16 + session.World.GetDistanceBetween(r.Id, home.Id) * 3, r.Missile.HitTurn);
+            }
         }
 
         // Bankrupt after a turn: the no-money popup asks a million (and 100 stars) per started million of debt; paying the

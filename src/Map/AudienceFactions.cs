@@ -65,6 +65,43 @@ public class AudienceFactions : KGUI, IGameState
         base.Load();
         AnimateIn();
         ShowNews();
+        ShowTutorials();
+    }
+
+    /// <summary>
+    /// First audiences after the main tutorial explain the buildings, the guards, the mayor and an attempt on a life
+    /// </summary>
+    void ShowTutorials()
+    {
+        Alpha.Player player = Alpha.Player.RealPlayer;
+        if (player.MainTutorialEnabled)
+            return;
+
+        if (player.ConstructionTutorialEnabled)
+        {
+            player.ConstructionTutorialEnabled = false;
+            TutorialControl.Instance.AddStep(7, _buildings.transform.position, false, TutorialHand.DestroyHand);
+        }
+
+        KGUI security = _items.Find(i => i != null && i.name == "Security");
+        if (security != null && player.SecurityTutorialEnabled)
+        {
+            player.SecurityTutorialEnabled = false;
+            TutorialControl.Instance.AddStep(8, security.transform.position, false, TutorialHand.DestroyHand);
+        }
+
+        KGUI mayor = _items.Find(i => i != null && i.name == "Mayor");
+        if (mayor != null && player.MayorTutorialEnabled)
+        {
+            player.MayorTutorialEnabled = false;
+            TutorialControl.Instance.AddStep(9, mayor.transform.position, false, TutorialHand.DestroyHand);
+        }
+
+        if (player.AttemptTutorialEnabled && _region.Events.Exists(e => e.Type == RegionEvent.Types.AssassinationWarning))
+        {
+            player.AttemptTutorialEnabled = false;
+            TutorialControl.Instance.AddStep(10);
+        }
     }
 
     void AddManageButton(string name, string text, Color color, int side, System.Action onPressed)

@@ -10,7 +10,7 @@ public class QuestManager
 
     private static QuestManager _instance;
 
-    private bool _loaded;
+    private DataTreeNode _data;
     private long _day;
     private int _kind;
     private int _start;
@@ -80,25 +80,26 @@ public class QuestManager
 
     public void SaveProgress()
     {
-        if (!_loaded)
+        DataTreeNode data = Alpha.Player.RealPlayer.DataRoot;
+        if (_data != data)
         {
             return;
         }
-        DataTreeNode data = Alpha.Player.RealPlayer.DataRoot;
         data.SetInt64("Quests.Day", _day, true);
         data.SetInt32("Quests.Kind", _kind, true);
         data.SetInt32("Quests.Start", _start, true);
         data.SetBoolean("Quests.Done", _done, true);
     }
 
+    // The quest belongs to the player whose data it was read from; another player's data is read afresh.
     private void Load()
     {
-        if (_loaded)
+        DataTreeNode data = Alpha.Player.RealPlayer.DataRoot;
+        if (_data == data)
         {
             return;
         }
-        _loaded = true;
-        DataTreeNode data = Alpha.Player.RealPlayer.DataRoot;
+        _data = data;
         _day = data.GetInt64("Quests.Day", 0);
         _kind = Math.Max(0, Math.Min(Kinds.Length - 1, data.GetInt32("Quests.Kind", 0)));
         _start = data.GetInt32("Quests.Start", 0);

@@ -132,12 +132,7 @@ public class CardView : KGUI
             Level = Card.Level;
             HP = Card.HP;
             ATK = Card.ATK;
-            string abilities = string.Empty;
-            for (int i = 0; i < Card.Abilities.Count; i++)
-            {
-                abilities += (i > 0 ? " " : string.Empty) + Card.Abilities[i];
-            }
-            _abilities.Text = abilities;
+            _abilities.Text = AbilitiesText();
         }
         BoxCollider2D box = gameObject.AddComponent<BoxCollider2D>();
         box.size = CARD_SIZE;
@@ -301,7 +296,18 @@ public class CardView : KGUI
             {
                 Level = Card.Level;
             }
+            string abilities = AbilitiesText();
+            if (_abilities.Text != abilities)
+            {
+                _abilities.Text = abilities;
+            }
         }
+    }
+
+    // The abilities the card has now (shields, stealth and auras come and go in battle).
+    private string AbilitiesText()
+    {
+        return string.Join(" ", Card.Abilities.ConvertAll(a => a.ToString()).ToArray());
     }
 
     private void OnTapState(object sender, GestureStateChangeEventArgs e)

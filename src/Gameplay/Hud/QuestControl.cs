@@ -42,8 +42,19 @@ public class QuestControl : MonoBehaviour
         _button.gameObject.SetActive(false);
     }
 
-    // Today's quest and how far it has come.
+    // Today's quest and how far it has come; the first time, a tutorial step tells what quests are.
     private void OnButtonPressed(object sender, EventArgs e)
+    {
+        if (Player.RealPlayer.QuestsTutorialEnabled)
+        {
+            Player.RealPlayer.QuestsTutorialEnabled = false;
+            TutorialControl.Instance.AddStep(11, ShowQuest);
+            return;
+        }
+        ShowQuest();
+    }
+
+    private void ShowQuest()
     {
         QuestManager quests = QuestManager.Instance;
         quests.RefreshQuests();
