@@ -31,6 +31,7 @@ namespace Host
             Directory.CreateDirectory(host.DataDir);
             Engine.Reset("Boot");
             Engine.Seed(seed);
+            Help.Random = null;
             UnityEngine.Screen.SetResolution(width, height, true);
             Application.persistentDataPath = host.DataDir;
             Hive.HiveFoundation.Instance.InternalStoragePath = host.DataDir;

@@ -24,6 +24,7 @@ namespace Tests
             Player.RealPlayer.SkipTutorial();
             if (change != null) change(Player.RealPlayer);
             GameSession.Current = scenario != null ? new GameSession(scenario) : new GameSession();
+            if (scenario != null && scenario.OnStart != null) scenario.OnStart();
             if (prepare != null) prepare(GameSession.Current);
             GameSession.Current.Save();
             GameSession.Current = null;
@@ -53,6 +54,7 @@ namespace Tests
             Assert.False(SoundManager.Instance.MuteSfx);
             Assert.Contains("MMGeneralPage", host.ScreenText());
             Assert.Contains("Text=\"Campaign\"", host.ScreenText());
+            host.Execute("quit");
         }
 
         // Job 2: going to the background saves the map position, the play time, the player and the session and schedules the
@@ -91,8 +93,9 @@ namespace Tests
 
             UnityEngine.Vector2 dragged = UnityEngine.Object.FindObjectOfType<MapContent>().Position;
             Assert.NotEqual(snapped, dragged);
-            BootInProcess(play);
+            host = BootInProcess(play);
             Assert.Equal(dragged, UnityEngine.Object.FindObjectOfType<MapContent>().Position);
+            host.Execute("quit");
         }
 
         // Job 5: a saved campaign left for the menu in the middle of a tutorial step continues where it was, with the tutorial
@@ -239,6 +242,22 @@ namespace Tests
             Assert.DoesNotContain("Result  ResultControl", play.Out(5));
             Assert.Contains("TheMap  WorldMap", play.Out(5));
             Assert.Contains("Turns  TurnsCounter{Text=\"1\"", play.Out(5));
+            Assert.DoesNotContain("[Exception]", log + play.Log);
+        }
+
+        // Job 32: a scenario won while the game is saved with the win dialog still open gives its reward pack after the load.
+        [Fact]
+        public void AScenarioWonBeforeTheSaveStillGivesItsReward()
+        {
+            Play play = Seed(Player.SessionState.Scenario, null, Scenarios.FindScenario(0), s => s.Turns = 21);
+            play.Run("wait 2", "screen");
+            Assert.Contains("You have fulfilled the scenario task.", play.Out(2));
+            string log = play.Log;
+
+            play.Run("wait 2", "screen", "tap RewardDialog/button", "wait 3", "screen");
+            Assert.Contains("You have fulfilled the scenario task.", play.Out(2));
+            Assert.Contains("CardsSplashController", play.Out(5));
+            Assert.DoesNotContain("Result  ResultControl", play.Out(5));
             Assert.DoesNotContain("[Exception]", log + play.Log);
         }
 

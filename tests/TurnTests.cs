@@ -7,11 +7,18 @@ using Xunit;
 namespace Tests
 {
     // Jobs 13 (end turn), 14 (turn conditions), 18 (missile strike), 24 (result screen), 30 (tutorials), 31 (quests).
-    public class TurnTests
+    public class TurnTests : IDisposable
     {
-        const string Cycle = "tap Tyrania|wait 3|tap Police|wait 4|tap NoButton|wait 4|tap CentralButton|wait 4";
+        // The session these tests seeded, read or ran in this process is not left to the next test.
+        public void Dispose()
+        {
+            GameSession.Current = null;
+        }
 
         // An audience in Tyrania (the police question, answered No: +50 000 profit), then End turn on the report.
+        const string Cycle = "tap Tyrania|wait 3|tap Police|wait 4|tap NoButton|wait 4|tap CentralButton|wait 4";
+
+        // Commands written "a|b|c", one or more groups.
         static string[] Commands(params string[] parts)
         {
             return string.Join("|", parts).Split('|');

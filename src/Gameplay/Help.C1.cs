@@ -77,10 +77,11 @@ public static partial class Help
         }
         if (scenario.WinTrigger != null && scenario.WinTrigger())
         {
+            // Marked won when the player takes the reward, so that a game saved with this dialog open still gives it.
             bool firstWin = !Player.RealPlayer.IsScenarioCompleted(scenario);
-            Player.RealPlayer.SaveScenarioCompleded(scenario);
             SceneController.Instance.DialogsPool.ShowDialog(RewardDialog.CreateScenarioWin(delegate(DialogResult res)
             {
+                Player.RealPlayer.SaveScenarioCompleded(scenario);
                 if (!firstWin)
                 {
                     EndGame(false);

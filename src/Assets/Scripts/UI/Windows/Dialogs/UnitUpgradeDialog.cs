@@ -583,7 +583,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
 					}
 				})));
 		}
-		if (_upgradeForStars != null) { _upgradeForStars.UpdateCost(CalculateStarsCost); _upgradeForMoney.UpdateCost(CalculateMoneyCost); }
+		if (_upgradeForStars != null) { _upgradeForStars.Text = LangLibrary.GetText("Unit.Upgrade"); _upgradeForStars.UpdateCost(CalculateStarsCost); _upgradeForMoney.UpdateCost(CalculateMoneyCost); }
 	}
 
 	void OnUpgrade()
