@@ -281,9 +281,10 @@ namespace Tests
             List<string> c = new List<string> { "tap Tyrania", "wait 2", "tap Mafia", "wait 3.5", "tap NoButton", "wait 3", "tap Tutorial",
                 "tap Tutorial", "tap CentralButton", "wait 4", "tap Tutorial", "wait 1", "tap Tutorial", "wait 1", "tap Tarzania", "wait 1",
                 "tap tarzania/Back/Panel/Yes", "wait 3" };
-            c.AddRange(Enumerable.Repeat("tap Tutorial", 6));
-            c.AddRange(new[] { "tap AutoBuild", "wait 2", "tap Tutorial", "tap Tutorial", "tap Attack", "wait 5", "tap OpenButton",
-                "tap AutoBattleButton", "wait 60", "screen" });
+            c.AddRange(Enumerable.Repeat("tap Tutorial", 5));
+            c.AddRange(new[] { "tap Cards/Patrol", "wait 2", "back", "wait 2", "tap Tutorial", "drag Cards/Patrol PlayerHand", "wait 2",
+                "tap Factions/1", "wait 2", "tap Tutorial", "drag Cards/Miner PlayerHand", "wait 2", "tap Tutorial", "tap Attack", "wait 2",
+                "tap Tutorial", "tap Tutorial", "wait 8", "tap OpenButton", "tap AutoBattleButton", "wait 60", "screen" });
             int reward = c.Count;
             c.AddRange(new[] { "tap RewardDialog/button", "wait 2", "screen" });
             int map = c.Count;

@@ -19,6 +19,13 @@ public class TutorialControl : MonoBehaviour, IBackCatcher
         public bool Tap;
         public Action OnShow;
         public Action OnClose;
+        public UnityEngine.Object Screen;
+
+        // The screen the step points at or acts on is gone.
+        public bool Orphaned
+        {
+            get { return !ReferenceEquals(Screen, null) && Screen == null; }
+        }
     }
 
     private static TutorialControl _instance;
@@ -60,7 +67,12 @@ public class TutorialControl : MonoBehaviour, IBackCatcher
     // flip mirrors the hand; tap makes the hand tap instead of pointing.
     public void AddStep(int id, bool flip, Vector3? handPosition = null, bool tap = false, Action onShow = null, Action onClose = null)
     {
-        _steps.Enqueue(new Step { Id = id, Flip = flip, HandPosition = handPosition, Tap = tap, OnShow = onShow, OnClose = onClose });
+        Step step = new Step { Id = id, Flip = flip, HandPosition = handPosition, Tap = tap, OnShow = onShow, OnClose = onClose };
+        if (handPosition != null || onShow != null || onClose != null)
+        {
+            step.Screen = CurrentScreen;
+        }
+        _steps.Enqueue(step);
         if (_current == null)
         {
             ShowNext();
@@ -72,7 +84,14 @@ public class TutorialControl : MonoBehaviour, IBackCatcher
         get { return _current != null ? (System.Action)Close : null; }
     }
 
+    // The game screen shown now (map, audience, army hall...), if any.
+    internal static UnityEngine.Object CurrentScreen
+    {
+        get { return Gameplay.Instance != null ? Gameplay.Instance.RootControl as UnityEngine.Object : null; }
+    }
+
     // The bubble goes with the scene (or dialog) it was placed in: the steps left belong to that screen, so they are dropped.
+    // A step that points at or acts on a game screen (hand, callbacks) goes with that screen, and its hand too.
     private void Update()
     {
         if (_current != null && _bubble == null)
@@ -81,6 +100,13 @@ public class TutorialControl : MonoBehaviour, IBackCatcher
             _current = null;
             BackButtonHelper.Instance.Free(this);
         }
+        else if (_current != null && _current.Orphaned)
+        {
+            Destroy(_bubble.gameObject);
+            _bubble = null;
+            ShowNext();
+        }
+        TutorialHand.DestroyOrphaned();
     }
 
     // Puts a tutorial control over the open dialogs, or else into the current scene, at a world position.
@@ -101,6 +127,10 @@ public class TutorialControl : MonoBehaviour, IBackCatcher
 
     private void ShowNext()
     {
+        while (_steps.Count > 0 && _steps.Peek().Orphaned)
+        {
+            _steps.Dequeue();
+        }
         if (_steps.Count == 0)
         {
             _current = null;

@@ -10,6 +10,7 @@ public static class TutorialHand
     private const float PRESS_TIME = 0.2f;
 
     private static KSprite _hand;
+    private static Object _screen;
 
     public static void ShowHand(Vector3 position, int repeats = 0, bool tap = false)
     {
@@ -30,9 +31,19 @@ public static class TutorialHand
         _hand = null;
     }
 
+    // A hand shown over a game screen goes with it.
+    internal static void DestroyOrphaned()
+    {
+        if (_hand != null && !ReferenceEquals(_screen, null) && _screen == null)
+        {
+            DestroyHand();
+        }
+    }
+
     internal static void Show(Vector3 from, Vector3? to, int repeats, bool tap, bool flip)
     {
         DestroyHand();
+        _screen = TutorialControl.CurrentScreen;
 
         Vector3 start = new Vector3(from.x, from.y, Z);
         Vector3? end = to == null ? (Vector3?)null : new Vector3(to.Value.x, to.Value.y, Z);

@@ -44,7 +44,8 @@ public class ArmyHandView : KGUI
     public void SetMode(bool battle)
     {
         _battle = battle;
-        _autoBuild.gameObject.SetActive(!battle);
+        // The war tutorial leads the first hand building card by card: no auto-build meanwhile.
+        _autoBuild.gameObject.SetActive(!battle && !Player.RealPlayer.WarTutorialEnabled);
         Sort();
     }
 

@@ -1660,7 +1660,7 @@ public class ArmyHall : KGUI, IGameState, IBackCatcher
 		Animations.ApplyColor(_resultDescription, Palette.WhiteTransparent, 0.6f,
 				delegate()
 				{
-					if (Player.RealPlayer.HomeInvasionTutorialEnabled)
+					if (Player.RealPlayer.HomeInvasionTutorialEnabled && _battleResult)
 					{
 						QuestionControl qc = new GameObject("Question").AddComponent<QuestionControl>();
 						qc.transform.parent = Gameplay.Instance.transform;

@@ -1,0 +1,94 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Alpha;
+using Xunit;
+
+namespace Tests
+{
+    // Job 30 around the battles (jobs 20-22): tutorial steps go with their screen, the war tutorial can't be skipped
+    // into a dead end, a lost tutorial battle ends the game.
+    public class TutTests
+    {
+        // A saved player past the tutorials (the callback turns some back on) with a new campaign on the map of turn 1.
+        static Play Seeded(Action<Player> player)
+        {
+            Play play = new Play();
+            Hive.HiveFoundation.Instance.InternalStoragePath = play.DataDir;
+            Player.RealPlayer = new Player();
+            Player.RealPlayer.LoadFromFile();
+            Player.RealPlayer.SkipTutorial();
+            player(Player.RealPlayer);
+            GameSession.Current = new GameSession();
+            GameSession.Current.Save();
+            GameSession.Current = null;
+            Player.RealPlayer.CurrentState = Player.SessionState.Campaign;
+            Player.RealPlayer.SaveToFile(null, true);
+            return play;
+        }
+
+        static List<string> Screens(Play play)
+        {
+            return play.Outputs.Where(o => o.StartsWith("screen\n", StringComparison.Ordinal)).ToList();
+        }
+
+        // The auto-battle step shown in a battle (here at the turn with 6 power, auto battle already on through the back
+        // key) goes with the army hall: neither its bubble nor its hand stays on the map after the battle.
+        [Fact]
+        public void AutobattleStepEndsWithTheBattle()
+        {
+            Play play = Seeded(p =>
+            {
+                p.AutobattleTutorialEnabled = true;
+                foreach (CardData card in CardsLibrary.Cards.Where(d => !d.Locked))
+                {
+                    CardData data = card;
+                    data.Level = 5;
+                }
+            });
+            play.Run("wait 3", "tap Content/Tarzania", "wait 2", "tap tarzania/Back/Panel/Yes", "wait 4", "tap AutoBuild", "wait 5",
+                "tap Attack", "wait 8", "back", "wait 1", "tap AutoBattleButton", "wait 90", "screen", "pause");
+            string map = Screens(play)[0];
+            Assert.Contains("REGION CONQUERED", map);
+            Assert.DoesNotContain("Tired of fighting?", map);
+            Assert.DoesNotContain("TutorialHand", map);
+            Assert.DoesNotContain("[Exception]", play.Log);
+            Hive.HiveFoundation.Instance.InternalStoragePath = play.DataDir;
+            Player.RealPlayer = new Player();
+            Player.RealPlayer.LoadFromFile();
+            Assert.False(Player.RealPlayer.AutobattleTutorialEnabled);
+        }
+
+        // The first hand building is led by the war tutorial: no auto-build button that would skip it and leave the
+        // tutorial (and the map's central button) unfinished.
+        [Fact]
+        public void WarTutorialOffersNoAutoBuild()
+        {
+            Play play = Seeded(p => p.WarTutorialEnabled = true);
+            play.Run("wait 3", "tap Content/Tarzania", "wait 2", "tap tarzania/Back/Panel/Yes", "wait 4", "screen");
+            string hall = Screens(play)[0];
+            Assert.Contains("Build your hand from the cards of each faction.", hall);
+            Assert.DoesNotContain("AutoBuild", hall);
+            Assert.DoesNotContain("[Exception]", play.Log);
+        }
+
+        // Losing the home-invasion battle loses the capital: the turn ends on the map with the revolution dialog and the
+        // game is over, as after any lost defence of the capital (not a map the player can't leave).
+        [Fact]
+        public void LostTutorialBattleEndsTheGame()
+        {
+            Play play = new Play();
+            List<string> c = new List<string> { "tap Campaign", "wait 3" };
+            c.AddRange(Enumerable.Repeat("tap Tutorial", 4));
+            for (int turn = 0; turn < 8; turn++)
+                c.AddRange(new[] { "tap TurnButton", "wait 8" });
+            c.AddRange(new[] { "wait 5", "screen", "tap Revolution!/Back/Panel/Yes", "wait 4", "screen" });
+            play.Run(c.ToArray());
+            List<string> s = Screens(play);
+            Assert.Contains("The enemy has taken your capital.", s[0]);
+            Assert.DoesNotContain("Question  QuestionControl", s[0]);
+            Assert.Contains("Title  KText{Text=\"Game over\"", s[1]);
+            Assert.DoesNotContain("[Exception]", play.Log);
+        }
+    }
+}
