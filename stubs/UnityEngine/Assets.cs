@@ -16,23 +16,9 @@ namespace UnityEngine
         Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, BGRA32 = 14
     }
 
-    public enum FilterMode
-    {
-        Point = 0,
-        Bilinear = 1,
-        Trilinear = 2
-    }
-
-    public enum TextureWrapMode
-    {
-        Repeat = 0,
-        Clamp = 1
-    }
-
     public partial class Shader : Object
     {
         static readonly Dictionary<string, Shader> _shaders = new Dictionary<string, Shader>();
-        static readonly Dictionary<string, int> _ids = new Dictionary<string, int>();
 
         Shader() { }
 
@@ -43,14 +29,6 @@ namespace UnityEngine
             return s;
         }
 
-        public static int PropertyToID(string name)
-        {
-            int id;
-            if (!_ids.TryGetValue(name, out id)) _ids[name] = id = _ids.Count + 1;
-            return id;
-        }
-
-        public bool isSupported { get { return true; } }
         public int renderQueue { get { return 3000; } }
     }
 
@@ -74,12 +52,9 @@ namespace UnityEngine
 
         public Shader shader { get; set; }
         public int renderQueue { get; set; }
-        public string[] shaderKeywords { get; set; }
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-        public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-        public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 
         T Get<T>(string key, T fallback) { object v; return _props.TryGetValue(key, out v) && v is T ? (T)v : fallback; }
         static string Key(int id) { return "#" + id; }
@@ -98,19 +73,10 @@ namespace UnityEngine
         public int GetInt(string name) { return (int)Get(name, 0f); }
         public void SetVector(string name, Vector4 value) { _props[name] = value; }
         public void SetVector(int id, Vector4 value) { _props[Key(id)] = value; }
-        public Vector4 GetVector(string name) { return Get(name, Vector4.zero); }
         public void SetTexture(string name, Texture value) { _props[name] = value; }
         public void SetTexture(int id, Texture value) { _props[Key(id)] = value; }
         public Texture GetTexture(string name) { return Get<Texture>(name, null); }
         public Texture GetTexture(int id) { return Get<Texture>(Key(id), null); }
-        public void SetTextureOffset(string name, Vector2 value) { _props[name + "_ST.offset"] = value; }
-        public Vector2 GetTextureOffset(string name) { return Get(name + "_ST.offset", Vector2.zero); }
-        public void SetTextureScale(string name, Vector2 value) { _props[name + "_ST.scale"] = value; }
-        public Vector2 GetTextureScale(string name) { return Get(name + "_ST.scale", Vector2.one); }
-        public void EnableKeyword(string keyword) { _props["keyword:" + keyword] = true; }
-        public void DisableKeyword(string keyword) { _props.Remove("keyword:" + keyword); }
-        public bool IsKeywordEnabled(string keyword) { return _props.ContainsKey("keyword:" + keyword); }
-        public void CopyPropertiesFromMaterial(Material mat) { foreach (var p in mat._props) _props[p.Key] = p.Value; }
     }
 
     public partial class Texture : Object
@@ -118,17 +84,11 @@ namespace UnityEngine
         protected Texture() { }
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public FilterMode filterMode { get; set; }
-        public TextureWrapMode wrapMode { get; set; }
-        public int anisoLevel { get; set; }
-        public float mipMapBias { get; set; }
     }
 
     public partial class Texture2D : Texture
     {
-        Color[] _pixels;
-
-        Texture2D() { width = 2; height = 2; _pixels = new Color[4]; }
+        Texture2D() { width = 2; height = 2; }
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 
@@ -137,35 +97,19 @@ namespace UnityEngine
             this.width = width;
             this.height = height;
             this.format = format;
-            _pixels = new Color[Math.Max(0, width * height)];
             name = "";
         }
 
         public Texture2D(int width, int height, TextureFormat format, bool mipmap, bool linear) : this(width, height, format, mipmap) { }
 
         public TextureFormat format { get; private set; }
-        public int mipmapCount { get { return 1; } }
 
-        public static Texture2D whiteTexture { get { Texture2D t = new Texture2D(4, 4); t.SetPixels(Enumerable.Repeat(Color.white, 16).ToArray()); return t; } }
-        public static Texture2D blackTexture { get { Texture2D t = new Texture2D(4, 4); t.SetPixels(Enumerable.Repeat(Color.black, 16).ToArray()); return t; } }
-
-        public Color GetPixel(int x, int y) { return InRange(x, y) ? _pixels[y * width + x] : Color.clear; }
-        public void SetPixel(int x, int y, Color color) { if (InRange(x, y)) _pixels[y * width + x] = color; }
-        public Color GetPixelBilinear(float u, float v) { return GetPixel((int)(u * (width - 1)), (int)(v * (height - 1))); }
-        public Color[] GetPixels() { return (Color[])_pixels.Clone(); }
-        public void SetPixels(Color[] colors) { Array.Copy(colors, _pixels, Math.Min(colors.Length, _pixels.Length)); }
-        public Color32[] GetPixels32() { return _pixels.Select(c => (Color32)c).ToArray(); }
-        public void SetPixels32(Color32[] colors) { for (int i = 0; i < Math.Min(colors.Length, _pixels.Length); i++) _pixels[i] = colors[i]; }
+        public void SetPixel(int x, int y, Color color) { }
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
-        public bool Resize(int w, int h) { width = w; height = h; _pixels = new Color[w * h]; return true; }
         public void ReadPixels(Rect source, int destX, int destY) { }
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { }
-        public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
-        public byte[] EncodeToPNG() { return new byte[0]; }
-        public byte[] EncodeToJPG() { return new byte[0]; }
-        bool InRange(int x, int y) { return x >= 0 && y >= 0 && x < width && y < height; }
     }
 
     public partial class RenderTexture : Texture
@@ -228,13 +172,8 @@ namespace UnityEngine
         public Font(string name) { this.name = name; }
 
         public Material material { get; set; }
-        public string[] fontNames { get; set; }
-        public bool dynamic { get { return true; } }
         public int fontSize { get { return 16; } }
-        public int lineHeight { get { return 16; } }
-        public int ascent { get { return 13; } }
 
-        public bool HasCharacter(char c) { return true; }
         public void RequestCharactersInTexture(string characters) { }
         public void RequestCharactersInTexture(string characters, int size) { }
         public void RequestCharactersInTexture(string characters, int size, FontStyle style) { }
@@ -259,21 +198,11 @@ namespace UnityEngine
         public int samples { get; private set; }
         public int channels { get; private set; }
         public int frequency { get; private set; }
-        public bool LoadAudioData() { return true; }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
             return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
         }
-    }
-
-    public enum MeshTopology
-    {
-        Triangles = 0,
-        Quads = 2,
-        Lines = 3,
-        LineStrip = 4,
-        Points = 5
     }
 
     public sealed partial class Mesh : Object
@@ -282,7 +211,6 @@ namespace UnityEngine
         Vector3[] _normals = new Vector3[0];
         Vector4[] _tangents = new Vector4[0];
         Vector2[] _uv = new Vector2[0];
-        Vector2[] _uv2 = new Vector2[0];
         Color[] _colors = new Color[0];
         List<int[]> _submeshes = new List<int[]> { new int[0] };
 
@@ -290,13 +218,11 @@ namespace UnityEngine
 
         public Bounds bounds { get; set; }
         public int vertexCount { get { return _vertices.Length; } }
-        public bool isReadable { get { return true; } }
 
         public Vector3[] vertices { get { return (Vector3[])_vertices.Clone(); } set { _vertices = value == null ? new Vector3[0] : (Vector3[])value.Clone(); } }
         public Vector3[] normals { get { return (Vector3[])_normals.Clone(); } set { _normals = value == null ? new Vector3[0] : (Vector3[])value.Clone(); } }
         public Vector4[] tangents { get { return (Vector4[])_tangents.Clone(); } set { _tangents = value == null ? new Vector4[0] : (Vector4[])value.Clone(); } }
         public Vector2[] uv { get { return (Vector2[])_uv.Clone(); } set { _uv = value == null ? new Vector2[0] : (Vector2[])value.Clone(); } }
-        public Vector2[] uv2 { get { return (Vector2[])_uv2.Clone(); } set { _uv2 = value == null ? new Vector2[0] : (Vector2[])value.Clone(); } }
         public Color[] colors { get { return (Color[])_colors.Clone(); } set { _colors = value == null ? new Color[0] : (Color[])value.Clone(); } }
         public Color32[] colors32 { get { return _colors.Select(c => (Color32)c).ToArray(); } set { _colors = value == null ? new Color[0] : value.Select(c => (Color)c).ToArray(); } }
 
@@ -312,9 +238,6 @@ namespace UnityEngine
             set { while (_submeshes.Count < value) _submeshes.Add(new int[0]); while (_submeshes.Count > Math.Max(1, value)) _submeshes.RemoveAt(_submeshes.Count - 1); }
         }
 
-        public int[] GetTriangles(int submesh) { return (int[])_submeshes[submesh].Clone(); }
-        public int[] GetIndices(int submesh) { return GetTriangles(submesh); }
-
         public void SetTriangles(int[] triangles, int submesh)
         {
             triangles = triangles ?? new int[0];
@@ -325,28 +248,20 @@ namespace UnityEngine
         }
 
         public void SetTriangles(List<int> triangles, int submesh) { SetTriangles(triangles.ToArray(), submesh); }
-        public void SetIndices(int[] indices, MeshTopology topology, int submesh) { if (submesh >= _submeshes.Count) subMeshCount = submesh + 1; _submeshes[submesh] = (int[])indices.Clone(); }
-        public void SetVertices(List<Vector3> inVertices) { vertices = inVertices.ToArray(); }
-        public void SetNormals(List<Vector3> inNormals) { normals = inNormals.ToArray(); }
         public void SetColors(List<Color> inColors) { colors = inColors.ToArray(); }
         public void SetColors(List<Color32> inColors) { colors32 = inColors.ToArray(); }
-        public void SetUVs(int channel, List<Vector2> uvs) { if (channel == 0) uv = uvs.ToArray(); else uv2 = uvs.ToArray(); }
-        public void GetVertices(List<Vector3> list) { list.Clear(); list.AddRange(_vertices); }
 
         public void Clear() { Clear(true); }
 
         public void Clear(bool keepVertexLayout)
         {
             _vertices = new Vector3[0]; _normals = new Vector3[0]; _tangents = new Vector4[0];
-            _uv = new Vector2[0]; _uv2 = new Vector2[0]; _colors = new Color[0];
+            _uv = new Vector2[0]; _colors = new Color[0];
             _submeshes = new List<int[]> { new int[0] };
             bounds = new Bounds();
         }
 
         public void MarkDynamic() { }
-        public void UploadMeshData(bool markNoLongerReadable) { }
-        public void Optimize() { }
-        public void RecalculateTangents() { }
 
         public void RecalculateBounds()
         {

@@ -20,21 +20,13 @@ namespace UnityEngine
         public bool mute { get; set; }
         public bool loop { get; set; }
         public bool playOnAwake { get; set; } = true;
-        public float spatialBlend { get; set; }
         public int priority { get; set; } = 128;
-        public float panStereo { get; set; }
-        public bool ignoreListenerPause { get; set; }
-        public bool ignoreListenerVolume { get; set; }
-        public bool bypassEffects { get; set; }
-        public float minDistance { get; set; } = 1f;
-        public float maxDistance { get; set; } = 500f;
         [NonSerialized] bool _playing;
         [NonSerialized] bool _paused;
         [NonSerialized] float _time;
 
         public bool isPlaying { get { return _playing && !_paused; } }
         public float time { get { return _time; } set { _time = value; } }
-        public int timeSamples { get { return clip == null ? 0 : (int)(_time * clip.frequency); } set { _time = clip == null ? 0f : (float)value / clip.frequency; } }
 
         internal override bool NeedsTick { get { return _playing && !_paused; } }
 
@@ -66,25 +58,21 @@ namespace UnityEngine
         }
 
         public void Play(ulong delay) { Play(); }
-        public void PlayDelayed(float delay) { Play(); }
         public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1f); }
         public void PlayOneShot(AudioClip c, float volumeScale) { if (isActiveAndEnabled) Report("play one shot", c, this); }
         public static void PlayClipAtPoint(AudioClip c, Vector3 position) { if (AudioSource.ReportPlays) Console.Error.WriteLine("[Audio] play at point " + (c == null ? "(no clip)" : c.name)); }
         public static void PlayClipAtPoint(AudioClip c, Vector3 position, float volume) { PlayClipAtPoint(c, position); }
         public void Stop() { _playing = false; _paused = false; _time = 0f; }
         public void Pause() { if (_playing) _paused = true; }
-        public void UnPause() { _paused = false; }
     }
 
     public partial class AudioLowPassFilter : Behaviour
     {
         public float cutoffFrequency { get; set; } = 5000f;
-        public float lowpassResonanceQ { get; set; } = 1f;
     }
 
     public partial class AudioHighPassFilter : Behaviour
     {
         public float cutoffFrequency { get; set; } = 5000f;
-        public float highpassResonanceQ { get; set; } = 1f;
     }
 }

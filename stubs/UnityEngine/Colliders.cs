@@ -29,14 +29,12 @@ namespace UnityEngine
     public partial class MeshCollider : Collider
     {
         public Mesh sharedMesh { get; set; }
-        public bool convex { get; set; }
     }
 
     public partial class Collider2D : Behaviour
     {
         public Vector2 offset { get; set; }
         public bool isTrigger { get; set; }
-        public bool usedByEffector { get; set; }
 
         public virtual Bounds bounds { get { return new Bounds(transform.TransformPoint(offset), Vector3.zero); } }
 
@@ -51,7 +49,6 @@ namespace UnityEngine
     public partial class BoxCollider2D : Collider2D
     {
         public Vector2 size { get; set; } = Vector2.one;
-        public float edgeRadius { get; set; }
 
         public override Bounds bounds
         {
@@ -91,10 +88,6 @@ namespace UnityEngine
         List<Vector2[]> _paths = new List<Vector2[]> { new Vector2[0] };
 
         public Vector2[] points { get { return (Vector2[])_paths[0].Clone(); } set { _paths[0] = value == null ? new Vector2[0] : (Vector2[])value.Clone(); } }
-        public int pathCount { get { return _paths.Count; } set { while (_paths.Count < value) _paths.Add(new Vector2[0]); while (_paths.Count > Math.Max(1, value)) _paths.RemoveAt(_paths.Count - 1); } }
-        public int GetTotalPointCount() { return _paths.Sum(p => p.Length); }
-        public Vector2[] GetPath(int index) { return (Vector2[])_paths[index].Clone(); }
-        public void SetPath(int index, Vector2[] points) { if (index >= _paths.Count) pathCount = index + 1; _paths[index] = (Vector2[])points.Clone(); }
 
         public override Bounds bounds
         {
@@ -120,22 +113,11 @@ namespace UnityEngine
         }
     }
 
-    public enum RigidbodyType2D
-    {
-        Dynamic = 0,
-        Kinematic = 1,
-        Static = 2
-    }
-
     public partial class Rigidbody2D : Component
     {
         public Vector2 velocity { get; set; }
-        public float angularVelocity { get; set; }
-        public float gravityScale { get; set; } = 1f;
         public float mass { get; set; } = 1f;
         public bool isKinematic { get; set; }
-        public RigidbodyType2D bodyType { get; set; }
-        public bool simulated { get; set; } = true;
         public void AddForce(Vector2 force) { }
         public void MovePosition(Vector2 position) { transform.position = new Vector3(position.x, position.y, transform.position.z); }
     }
@@ -144,7 +126,6 @@ namespace UnityEngine
     {
         public Vector3 velocity { get; set; }
         public bool isKinematic { get; set; }
-        public bool useGravity { get; set; } = true;
         public float mass { get; set; } = 1f;
         public void AddForce(Vector3 force) { }
         public void MovePosition(Vector3 position) { transform.position = position; }
@@ -182,7 +163,5 @@ namespace UnityEngine
             Collider2D c = OverlapPoint(origin, layerMask);
             return new RaycastHit2D { collider = c, point = origin };
         }
-
-        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction) { return OverlapPointAll(origin).Select(c => new RaycastHit2D { collider = c, point = origin }).ToArray(); }
     }
 }

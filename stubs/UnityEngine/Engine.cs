@@ -153,13 +153,6 @@ namespace UnityEngine
         internal static SceneData CurrentScene { get { return _prefabMode > 0 ? null : _buildingScene ?? _activeScene; } }
         internal static SceneData DontDestroyScene { get { return _dontDestroyScene; } }
 
-        /// <summary>The loaded scenes in load order, then the DontDestroyOnLoad objects' scene.</summary>
-        public static IEnumerable<SceneManagement.Scene> LoadedScenes()
-        {
-            foreach (SceneData s in _scenes.ToArray()) yield return new SceneManagement.Scene(s);
-            yield return new SceneManagement.Scene(_dontDestroyScene);
-        }
-
         /// <summary>Root objects of all loaded scenes and of the DontDestroyOnLoad scene.</summary>
         public static IEnumerable<GameObject> AllRootObjects()
         {
@@ -181,13 +174,6 @@ namespace UnityEngine
             yield return go;
             foreach (Transform c in go._transform._children.ToArray())
                 foreach (GameObject d in Walk(c._gameObject)) yield return d;
-        }
-
-        internal static List<Transform> SiblingList(Transform t)
-        {
-            if (t._parent != null) return t._parent._children;
-            SceneData s = t._gameObject._scene;
-            return s != null ? s.roots : new List<Transform>();
         }
 
         internal static void SetScene(GameObject go, SceneData scene)

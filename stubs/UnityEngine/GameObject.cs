@@ -11,16 +11,6 @@ namespace UnityEngine
         DontRequireReceiver = 1
     }
 
-    public enum PrimitiveType
-    {
-        Sphere = 0,
-        Capsule = 1,
-        Cylinder = 2,
-        Cube = 3,
-        Plane = 4,
-        Quad = 5
-    }
-
     public sealed partial class GameObject : Object
     {
         internal readonly List<Component> _components = new List<Component>();
@@ -94,11 +84,6 @@ namespace UnityEngine
             bool now = IsLive;
             if (!was && now) Engine.Activate(this);
             else if (was && !now) Engine.Deactivate(this);
-        }
-
-        public void SetActiveRecursively(bool state)
-        {
-            foreach (Transform t in _transform.GetComponentsInChildren<Transform>(true)) t.gameObject.SetActive(state);
         }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
@@ -249,28 +234,6 @@ namespace UnityEngine
             foreach (GameObject go in Engine.AllLiveObjects())
                 if (go.name == name && go.IsLive) return go;
             return null;
-        }
-
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            foreach (GameObject go in Engine.AllLiveObjects())
-                if (go.IsLive && go.tag == tag) return go;
-            return null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return Engine.AllLiveObjects().Where(go => go.IsLive && go.tag == tag).ToArray();
-        }
-
-        public static GameObject CreatePrimitive(PrimitiveType type)
-        {
-            GameObject go = new GameObject(type.ToString());
-            go.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = type.ToString() };
-            go.AddComponent<MeshRenderer>();
-            return go;
         }
     }
 }

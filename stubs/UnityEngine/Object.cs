@@ -32,8 +32,6 @@ namespace UnityEngine
         public virtual string name { get { return _name; } set { _name = value; } }
         public HideFlags hideFlags { get; set; }
 
-        public int GetInstanceID() { return _instanceId; }
-
         static bool CompareBaseObjects(Object lhs, Object rhs)
         {
             bool lNull = (object)lhs == null, rNull = (object)rhs == null;

@@ -52,7 +52,6 @@ namespace UnityEngine
 
     public partial class ParticleSystemRenderer : Renderer
     {
-        public float sortingFudge { get; set; }
         public Mesh mesh { get; set; }
     }
 
@@ -64,11 +63,9 @@ namespace UnityEngine
             public float constant { get { return constantMax; } set { constantMax = value; constantMin = value; } }
             public float constantMin { get; set; }
             public float constantMax { get; set; }
-            public float curveMultiplier { get; set; }
 
             public MinMaxCurve(float constant) : this() { this.constant = constant; mode = ParticleSystemCurveMode.Constant; }
             public MinMaxCurve(float min, float max) : this() { constantMin = min; constantMax = max; mode = ParticleSystemCurveMode.TwoConstants; }
-            public float Evaluate(float time) { return constantMax; }
             public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve(constant); }
         }
 
@@ -82,15 +79,6 @@ namespace UnityEngine
             public MinMaxGradient(Color color) : this() { this.color = color; mode = ParticleSystemGradientMode.Color; }
             public MinMaxGradient(Color min, Color max) : this() { colorMin = min; colorMax = max; mode = ParticleSystemGradientMode.TwoColors; }
             public static implicit operator MinMaxGradient(Color color) { return new MinMaxGradient(color); }
-        }
-
-        public partial struct Burst
-        {
-            public Burst(float time, short count) : this() { this.time = time; minCount = count; maxCount = count; }
-            public Burst(float time, short min, short max) : this() { this.time = time; minCount = min; maxCount = max; }
-            public float time { get; set; }
-            public short minCount { get; set; }
-            public short maxCount { get; set; }
         }
 
         /// <summary>Settings shared by the modules (modules are views on their system, as in Unity).</summary>
@@ -114,7 +102,6 @@ namespace UnityEngine
             public bool emissionEnabled = true;
             public MinMaxCurve rateOverTime = 10f;
             public MinMaxCurve rateOverDistance = 0f;
-            public Burst[] bursts = new Burst[0];
             public bool shapeEnabled = true;
             public ParticleSystemShapeType shapeType = ParticleSystemShapeType.Cone;
             public float radius = 1f;
@@ -152,9 +139,6 @@ namespace UnityEngine
             public MinMaxCurve rateOverTime { get { return s.rateOverTime; } set { s.rateOverTime = value; } }
             public MinMaxCurve rateOverDistance { get { return s.rateOverDistance; } set { s.rateOverDistance = value; } }
             public MinMaxCurve rate { get { return s.rateOverTime; } set { s.rateOverTime = value; } }
-            public int burstCount { get { return s.bursts.Length; } }
-            public void SetBursts(Burst[] bursts) { s.bursts = (Burst[])bursts.Clone(); }
-            public int GetBursts(Burst[] bursts) { Array.Copy(s.bursts, bursts, Math.Min(bursts.Length, s.bursts.Length)); return s.bursts.Length; }
         }
 
         public partial struct ShapeModule
@@ -180,9 +164,6 @@ namespace UnityEngine
         public ShapeModule shape { get { return new ShapeModule(settings); } }
 
         public bool isPlaying { get { return _playing && !_paused; } }
-        public bool isPaused { get { return _paused; } }
-        public bool isStopped { get { return !_playing && !_paused; } }
-        public bool isEmitting { get { return isPlaying; } }
         public int particleCount { get { return isPlaying ? 1 : 0; } }
         public float time { get { return _time; } set { _time = value; } }
         public float duration { get { return settings.duration; } }
@@ -192,7 +173,6 @@ namespace UnityEngine
         public float startSize { get { return settings.startSize.constant; } set { settings.startSize = value; } }
         public float startSpeed { get { return settings.startSpeed.constant; } set { settings.startSpeed = value; } }
         public float startLifetime { get { return settings.startLifetime.constant; } set { settings.startLifetime = value; } }
-        public float emissionRate { get { return settings.rateOverTime.constant; } set { settings.rateOverTime = value; } }
 
         internal override bool NeedsTick { get { return _playing && !_paused; } }
 
@@ -215,7 +195,6 @@ namespace UnityEngine
         public void Pause(bool withChildren) { foreach (ParticleSystem p in Systems(withChildren)) if (p._playing) p._paused = true; }
         public void Clear() { }
         public void Clear(bool withChildren) { }
-        public void Emit(int count) { }
         public void Simulate(float t) { _time += t; }
         public void Simulate(float t, bool withChildren) { _time += t; }
         public void Simulate(float t, bool withChildren, bool restart) { _time = restart ? t : _time + t; }

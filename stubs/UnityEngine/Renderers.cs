@@ -28,14 +28,6 @@ namespace UnityEngine.Rendering
         BlendProbes = 1,
         UseProxyVolume = 2
     }
-
-    public enum BlendMode
-    {
-        Zero = 0,
-        One = 1,
-        SrcAlpha = 5,
-        OneMinusSrcAlpha = 10
-    }
 }
 
 namespace UnityEngine
@@ -47,16 +39,11 @@ namespace UnityEngine
         [NonSerialized] bool _instanced;
 
         public bool enabled { get { return _enabled; } set { _enabled = value; } }
-        public bool isVisible { get { return _enabled && gameObject.activeInHierarchy; } }
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public int sortingLayerID { get; set; }
         public ShadowCastingMode shadowCastingMode { get; set; }
         public bool receiveShadows { get; set; }
         public ReflectionProbeUsage reflectionProbeUsage { get; set; }
         public LightProbeUsage lightProbeUsage { get; set; }
-        public bool useLightProbes { get; set; }
-        public Transform probeAnchor { get; set; }
 
         public Material sharedMaterial
         {
@@ -110,7 +97,6 @@ namespace UnityEngine
 
     public partial class MeshRenderer : Renderer
     {
-        public Mesh additionalVertexStreams { get; set; }
     }
 
     public partial class SkinnedMeshRenderer : Renderer
@@ -118,20 +104,10 @@ namespace UnityEngine
         public Mesh sharedMesh { get; set; }
     }
 
-    public enum SpriteDrawMode
-    {
-        Simple = 0,
-        Sliced = 1,
-        Tiled = 2
-    }
-
     public partial class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
-        public SpriteDrawMode drawMode { get; set; }
         public Vector2 size { get; set; }
 
         public override Bounds bounds
@@ -148,27 +124,14 @@ namespace UnityEngine
 
     public partial class LineRenderer : Renderer
     {
-        Vector3[] _positions = new Vector3[0];
-
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;
-        public bool useWorldSpace { get; set; } = true;
         public bool loop { get; set; }
-        public float widthMultiplier { get; set; } = 1f;
-        public int numCapVertices { get; set; }
-        public int numCornerVertices { get; set; }
         public LineAlignment alignment { get; set; }
 
-        public int positionCount { get { return _positions.Length; } set { Array.Resize(ref _positions, Math.Max(0, value)); } }
-        public int numPositions { get { return positionCount; } set { positionCount = value; } }
-        public void SetVertexCount(int count) { positionCount = count; }
-        public void SetPosition(int index, Vector3 position) { _positions[index] = position; }
-        public Vector3 GetPosition(int index) { return _positions[index]; }
-        public void SetPositions(Vector3[] positions) { _positions = (Vector3[])positions.Clone(); }
-        public int GetPositions(Vector3[] positions) { Array.Copy(_positions, positions, Math.Min(positions.Length, _positions.Length)); return _positions.Length; }
-        public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
+        public void SetPositions(Vector3[] positions) { }
         public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
     }
 
@@ -177,7 +140,6 @@ namespace UnityEngine
         public float time { get; set; } = 5f;
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
-        public bool emitting { get; set; } = true;
         public void Clear() { }
     }
 
@@ -198,12 +160,6 @@ namespace UnityEngine
         public string text { get; set; } = "";
         public Font font { get; set; }
         public int fontSize { get; set; }
-        public FontStyle fontStyle { get; set; }
-        public float characterSize { get; set; } = 1f;
-        public float lineSpacing { get; set; } = 1f;
-        public float offsetZ { get; set; }
-        public float tabSize { get; set; } = 4f;
-        public bool richText { get; set; } = true;
         public TextAnchor anchor { get; set; }
         public TextAlignment alignment { get; set; }
         public Color color { get; set; } = Color.white;

@@ -28,7 +28,6 @@ namespace UnityEngine
             }
         }
 
-        public long dataSize { get { return _bytes.Length; } }
         public override string ToString() { return text; }
     }
 
@@ -56,8 +55,6 @@ namespace UnityEngine
             _prefabBuilders[path] = builder;
             _cache.Remove("GameObject:" + path);
         }
-
-        public static bool IsPrefabRegistered(string path) { return _prefabBuilders.ContainsKey(path); }
 
         public static Object Load(string path) { return Load(path, typeof(Object)); }
 
@@ -179,15 +176,6 @@ namespace UnityEngine
             ResourceRequest r = new ResourceRequest { _asset = Load(path, type) };
             r.Complete();
             return r;
-        }
-
-        public static void UnloadAsset(Object assetToUnload) { }
-
-        public static AsyncOperation UnloadUnusedAssets()
-        {
-            AsyncOperation op = new AsyncOperation();
-            op.Complete();
-            return op;
         }
     }
 }

@@ -40,8 +40,6 @@ namespace UnityEngine.SceneManagement
         public int buildIndex { get { return _data == null ? -1 : _data.buildIndex; } }
         public bool isLoaded { get { return _data != null && _data.isLoaded; } }
         public int handle { get { return _data == null ? 0 : _data.handle; } }
-        public int rootCount { get { return _data == null ? 0 : _data.roots.Count; } }
-        public bool IsValid() { return _data != null; }
 
         public GameObject[] GetRootGameObjects()
         {
@@ -68,7 +66,6 @@ namespace UnityEngine.SceneManagement
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
         public static event Action<Scene> sceneUnloaded;
-        public static event Action<Scene, Scene> activeSceneChanged;
 
         internal static void ResetState()
         {
@@ -76,7 +73,6 @@ namespace UnityEngine.SceneManagement
             _buildOrder.Clear();
             sceneLoaded = null;
             sceneUnloaded = null;
-            activeSceneChanged = null;
         }
 
         /// <summary>Host hook: what a scene holds. The builder creates the scene's objects (new GameObject/AddComponent);
@@ -87,22 +83,6 @@ namespace UnityEngine.SceneManagement
             _registry[name] = builder;
         }
 
-        public static bool IsRegistered(string name) { return _registry.ContainsKey(name); }
-
-        public static int sceneCount { get { return Engine._scenes.Count; } }
-        public static int sceneCountInBuildSettings { get { return _buildOrder.Count; } }
-
-        public static Scene GetActiveScene() { return new Scene(Engine._activeScene); }
-
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (scene._data == null || !Engine._scenes.Contains(scene._data)) return false;
-            Scene old = GetActiveScene();
-            Engine._activeScene = scene._data;
-            if (activeSceneChanged != null) activeSceneChanged(old, scene);
-            return true;
-        }
-
         public static Scene GetSceneAt(int index)
         {
             if (index < 0 || index >= Engine._scenes.Count) throw new ArgumentException("Invalid scene index " + index);
@@ -110,15 +90,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public static Scene GetSceneByName(string name) { return new Scene(Engine._scenes.FirstOrDefault(s => s.name == name)); }
-
-        public static Scene GetSceneByBuildIndex(int buildIndex) { return new Scene(Engine._scenes.FirstOrDefault(s => s.buildIndex == buildIndex)); }
-
-        public static Scene CreateScene(string sceneName)
-        {
-            SceneData s = new SceneData(sceneName, -1) { activated = true, isLoaded = true };
-            Engine._scenes.Add(s);
-            return new Scene(s);
-        }
 
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
 
@@ -200,12 +171,6 @@ namespace UnityEngine.SceneManagement
             src.isLoaded = false;
             Engine._scenes.Remove(src);
             if (Engine._activeScene == src) Engine._activeScene = dst;
-        }
-
-        public static void MoveGameObjectToScene(GameObject go, Scene scene)
-        {
-            if (go.transform.parent != null) { Debug.LogError("Gameobject is not a root in a scene"); return; }
-            Engine.MoveToScene(go, scene._data);
         }
     }
 }

@@ -14,12 +14,9 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
-        public static float timeSinceLevelLoad { get { return time; } }
-        public static float smoothDeltaTime { get { return deltaTime; } }
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; }
         public static float fixedDeltaTime { get; set; }
-        public static float fixedTime { get { return time; } }
         public static float maximumDeltaTime { get; set; }
 
         internal static void ResetState()
@@ -55,7 +52,6 @@ namespace UnityEngine
 
     public static partial class SleepTimeout
     {
-        public const int NeverSleep = -1;
         public const int SystemSetting = -2;
     }
 
@@ -69,11 +65,6 @@ namespace UnityEngine
         public static bool fullScreen { get; set; }
         public static ScreenOrientation orientation { get; set; }
         public static int sleepTimeout { get; set; }
-        public static bool autorotateToPortrait { get; set; }
-        public static bool autorotateToPortraitUpsideDown { get; set; }
-        public static bool autorotateToLandscapeLeft { get; set; }
-        public static bool autorotateToLandscapeRight { get; set; }
-        public static Rect safeArea { get { return new Rect(0f, 0f, width, height); } }
 
         internal static void ResetState()
         {
@@ -137,23 +128,15 @@ namespace UnityEngine
         static Application() { ResetState(); }
 
         public static string persistentDataPath { get; set; }
-        public static string temporaryCachePath { get { return Path.Combine(persistentDataPath ?? Path.GetTempPath(), "cache"); } }
-        public static string dataPath { get { return AppContext.BaseDirectory; } }
-        public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
-        public static bool isFocused { get { return !Engine.IsPaused; } }
         public static RuntimePlatform platform { get; set; }
         public static SystemLanguage systemLanguage { get; set; }
         public static int targetFrameRate { get; set; }
         public static bool runInBackground { get; set; }
         public static string version { get; set; }
         public static string identifier { get; set; }
-        public static string bundleIdentifier { get { return identifier; } }
         public static string productName { get; set; }
         public static string companyName { get; set; }
-        public static string unityVersion { get { return "5.6.0f3"; } }
         public static NetworkReachability internetReachability { get; set; }
         /// <summary>Addresses the game asked to open, in order (OpenURL).</summary>
         public static readonly List<string> OpenedUrls = new List<string>();
@@ -202,23 +185,10 @@ namespace UnityEngine
         F1 = 282, F2 = 283, F3 = 284, F4 = 285, F5 = 286, Menu = 319, Mouse0 = 323, Mouse1 = 324, Mouse2 = 325
     }
 
-    public enum TouchPhase
-    {
-        Began = 0,
-        Moved = 1,
-        Stationary = 2,
-        Ended = 3,
-        Canceled = 4
-    }
-
     public partial struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public float deltaTime { get; set; }
-        public int tapCount { get; set; }
-        public TouchPhase phase { get; set; }
     }
 
     public static partial class Input
@@ -231,11 +201,7 @@ namespace UnityEngine
         public static bool multiTouchEnabled { get; set; }
         public static bool simulateMouseWithTouches { get; set; }
         public static Vector3 mousePosition { get; set; }
-        public static bool anyKey { get { return _down.Count > 0; } }
-        public static bool anyKeyDown { get { return _down.Count > 0; } }
-        public static int touchCount { get { return 0; } }
         public static Touch[] touches { get { return new Touch[0]; } }
-        public static bool touchSupported { get { return true; } }
 
         internal static void ResetState()
         {
@@ -263,18 +229,10 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) { return _down.Contains(key); }
         public static bool GetKeyDown(string name) { KeyCode k; return Enum.TryParse(name, true, out k) && GetKeyDown(k); }
         public static bool GetKey(string name) { KeyCode k; return Enum.TryParse(name, true, out k) && GetKey(k); }
-        public static bool GetMouseButton(int button) { return false; }
-        public static bool GetMouseButtonDown(int button) { return false; }
-        public static bool GetMouseButtonUp(int button) { return false; }
-        public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
-        public static float GetAxis(string axisName) { return 0f; }
-        public static bool GetButtonDown(string buttonName) { return false; }
     }
 
     public static partial class Debug
     {
-        public static bool isDebugBuild { get { return true; } }
-
         static void Write(LogType type, string prefix, string message)
         {
             Console.Error.WriteLine(prefix + message);
@@ -306,7 +264,6 @@ namespace UnityEngine
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
         public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void Break() { }
     }
 
     /// <summary>Key/value settings kept in memory and in a file "playerprefs.txt" under persistentDataPath.</summary>
@@ -337,8 +294,6 @@ namespace UnityEngine
         static string Get(string key) { string v; return Values.TryGetValue(key, out v) ? v : null; }
 
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { Values.Remove(key); }
-        public static void DeleteAll() { Values.Clear(); }
         public static void SetInt(string key, int value) { Values[key] = value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
         public static void SetFloat(string key, float value) { Values[key] = value.ToString("R", System.Globalization.CultureInfo.InvariantCulture); }
         public static void SetString(string key, string value) { Values[key] = value; }
