@@ -3,17 +3,70 @@ using System.Collections.Generic;
 using Alpha;
 using UnityEngine;
 
+// A row of card views whose drag, drop and tap handlers the army hall sets.
+public abstract class ArmyCardsView : KGUI
+{
+    private CardInputHandler _drag;
+    private CardInputHandler _drop;
+    private CardInputHandler _tap;
+
+    protected abstract List<CardView> Views { get; }
+
+    public void SetCardsDragHandler(CardInputHandler handler)
+    {
+        _drag = handler;
+        ApplyHandlers();
+    }
+
+    public void SetCardsDropHandler(CardInputHandler handler)
+    {
+        _drop = handler;
+        ApplyHandlers();
+    }
+
+    public void SetCardsTapHandler(CardInputHandler handler)
+    {
+        _tap = handler;
+        ApplyHandlers();
+    }
+
+    private void ApplyHandlers()
+    {
+        for (int i = 0; i < Views.Count; i++)
+        {
+            ApplyHandlers(Views[i]);
+        }
+    }
+
+    protected void ApplyHandlers(CardView view)
+    {
+        if (view == null)
+        {
+            return;
+        }
+        if (_drag != null)
+        {
+            view.OnDrag = _drag;
+        }
+        if (_drop != null)
+        {
+            view.OnDrop = _drop;
+        }
+        if (_tap != null)
+        {
+            view.OnTap = _tap;
+        }
+    }
+}
+
 // The hand of an army: a row of cards (face down for the enemy), with the auto-build button while the deck is built.
-public class ArmyHandView : KGUI
+public class ArmyHandView : ArmyCardsView
 {
     private const float CARD_STEP = 150f;
 
     private CardsCollection _hand;
     private KSpriteButton _autoBuild;
     private bool _battle;
-    private CardInputHandler _drag;
-    private CardInputHandler _drop;
-    private CardInputHandler _tap;
     private readonly List<Card> _known = new List<Card>();
 
     public List<CardView> Cards = new List<CardView>();
@@ -49,50 +102,9 @@ public class ArmyHandView : KGUI
         Sort();
     }
 
-    public void SetCardsDragHandler(CardInputHandler handler)
+    protected override List<CardView> Views
     {
-        _drag = handler;
-        ApplyHandlers();
-    }
-
-    public void SetCardsDropHandler(CardInputHandler handler)
-    {
-        _drop = handler;
-        ApplyHandlers();
-    }
-
-    public void SetCardsTapHandler(CardInputHandler handler)
-    {
-        _tap = handler;
-        ApplyHandlers();
-    }
-
-    private void ApplyHandlers()
-    {
-        for (int i = 0; i < Cards.Count; i++)
-        {
-            ApplyHandlers(Cards[i]);
-        }
-    }
-
-    private void ApplyHandlers(CardView view)
-    {
-        if (view == null)
-        {
-            return;
-        }
-        if (_drag != null)
-        {
-            view.OnDrag = _drag;
-        }
-        if (_drop != null)
-        {
-            view.OnDrop = _drop;
-        }
-        if (_tap != null)
-        {
-            view.OnTap = _tap;
-        }
+        get { return Cards; }
     }
 
     public bool CanAddCard(CardView view)
@@ -202,14 +214,11 @@ public class ArmyHandView : KGUI
 }
 
 // The four party slots of an army and the units standing in them.
-public class ArmyPartyView : KGUI
+public class ArmyPartyView : ArmyCardsView
 {
     private const float SLOT_STEP = 150f;
 
     private CardsCollection _party;
-    private CardInputHandler _drag;
-    private CardInputHandler _drop;
-    private CardInputHandler _tap;
 
     public List<CardView> Cards = new List<CardView> { null, null, null, null };
     public PartySlot[] Slots;
@@ -229,45 +238,9 @@ public class ArmyPartyView : KGUI
         base.Load();
     }
 
-    public void SetCardsDragHandler(CardInputHandler handler)
+    protected override List<CardView> Views
     {
-        _drag = handler;
-        ApplyHandlers();
-    }
-
-    public void SetCardsDropHandler(CardInputHandler handler)
-    {
-        _drop = handler;
-        ApplyHandlers();
-    }
-
-    public void SetCardsTapHandler(CardInputHandler handler)
-    {
-        _tap = handler;
-        ApplyHandlers();
-    }
-
-    private void ApplyHandlers()
-    {
-        for (int i = 0; i < Cards.Count; i++)
-        {
-            if (Cards[i] == null)
-            {
-                continue;
-            }
-            if (_drag != null)
-            {
-                Cards[i].OnDrag = _drag;
-            }
-            if (_drop != null)
-            {
-                Cards[i].OnDrop = _drop;
-            }
-            if (_tap != null)
-            {
-                Cards[i].OnTap = _tap;
-            }
-        }
+        get { return Cards; }
     }
 
     // Follows the collection: slot i shows the view of the unit in slot i (restored units get one and are placed).
@@ -281,18 +254,7 @@ public class ArmyPartyView : KGUI
             {
                 view = card.ForceView();
                 view.transform.position = Slots[i].transform.position + new Vector3(0f, 0f, -0.1f);
-                if (_tap != null)
-                {
-                    view.OnTap = _tap;
-                }
-                if (_drag != null)
-                {
-                    view.OnDrag = _drag;
-                }
-                if (_drop != null)
-                {
-                    view.OnDrop = _drop;
-                }
+                ApplyHandlers(view);
             }
             if (view != null && view != Cards[i])
             {

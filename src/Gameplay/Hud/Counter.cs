@@ -25,6 +25,14 @@ public class MoneyUpdater : CounterUpdater
     }
 }
 
+public class TurnsUpdater : CounterUpdater
+{
+    public override int Value
+    {
+        get { return GameSession.Current == null ? 0 : GameSession.Current.Turns; }
+    }
+}
+
 public class CoinsUpdater : CounterUpdater
 {
     public override int Value
@@ -65,16 +73,16 @@ public class ConsulUpdater : CounterUpdater
 public class Counter : KGUI
 {
     private KSprite _icon;
-    private KText _text;
+    protected KText _text;
     private CounterUpdater _updater;
     private int _shown = int.MinValue;
 
-    public void Load<T>(Color textColor, string iconSprite) where T : CounterUpdater
+    public void Load<T>(Color textColor, string iconSprite, float iconX = -40f) where T : CounterUpdater
     {
         _updater = gameObject.AddComponent<T>();
         _icon = new GameObject("Icon").AddComponent<KSprite>();
         _icon.transform.parent = transform;
-        _icon.transform.localPosition = new Vector3(-40f, 0f, -0.1f);
+        _icon.transform.localPosition = new Vector3(iconX, 0f, -0.1f);
         _icon.Load("Atlases/Gameplay/Gameplay", iconSprite);
         _text = new GameObject("Value").AddComponent<KText>();
         _text.transform.parent = transform;
@@ -112,7 +120,7 @@ public class Counter : KGUI
         }
     }
 
-    private void Refresh()
+    protected void Refresh()
     {
         _shown = _updater.Value;
         _text.Text = _updater.Format(_shown);
