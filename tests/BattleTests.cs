@@ -14,9 +14,7 @@ namespace Tests
         static Play Seeded(Action<Player> player = null, Action<GameSession> session = null)
         {
             Play play = new Play();
-            Hive.HiveFoundation.Instance.InternalStoragePath = play.DataDir;
-            Player.RealPlayer = new Player();
-            Player.RealPlayer.LoadFromFile();
+            play.SavedPlayer();
             Player.RealPlayer.SkipTutorial();
             Player.RealPlayer.StarCoins = 1000;
             if (player != null)
@@ -36,20 +34,10 @@ namespace Tests
         }
 
         // The player file and the campaign the host left in the play's folder.
-        static Player Saved(Play play)
-        {
-            Hive.HiveFoundation.Instance.InternalStoragePath = play.DataDir;
-            Player.RealPlayer = new Player();
-            Player.RealPlayer.LoadFromFile();
-            return Player.RealPlayer;
-        }
-
         static GameSession SavedSession(Play play)
         {
-            Saved(play);
-            GameSession session = GameSession.Current = new GameSession();
-            Assert.True(StorageOld.Load(session, GameSession.CAMPAIGN_FILE_NAME));
-            return session;
+            play.SavedPlayer();
+            return play.SavedSession();
         }
 
         // What each `screen` command printed, in order.
@@ -122,7 +110,7 @@ namespace Tests
             Assert.Contains("Rank  KSprite{SpriteName=\"BigLevel2\"", upgraded);
             Assert.Contains("No money!", Modal(s[5]));
             Assert.DoesNotContain("[Exception]", play.Log);
-            Saved(play);
+            play.SavedPlayer();
             Assert.Equal(800, Player.RealPlayer.StarCoins);
             Assert.Equal(2, Library(Card.Type.Judge).Level);
             Assert.Equal(1, Library(Card.Type.Dog).Level);
@@ -292,7 +280,7 @@ namespace Tests
             Assert.Contains("Button  KSlicedButton{Text=\"OK\"", s[2]);
             Assert.DoesNotContain("CardsSplashController", s[3]);
             Assert.DoesNotContain("[Exception]", play.Log);
-            Saved(play);
+            play.SavedPlayer();
             Assert.Equal(0, Player.RealPlayer.CardPacks);
             foreach (Match m in opened)
             {
@@ -341,7 +329,7 @@ namespace Tests
             Assert.DoesNotContain("Army  ArmyHall", s[4]);
             Assert.Contains("Question  QuestionControl", s[4]);
             Assert.DoesNotContain("[Exception]", play.Log);
-            Assert.Equal(1, Saved(play).CardBattlesWon);
+            Assert.Equal(1, play.SavedPlayer().CardBattlesWon);
         }
 
         // Job 20, the first invasion: the war tutorial leads the hand building (look at a card, drag one, change
@@ -369,7 +357,7 @@ namespace Tests
             Assert.Contains("ExitControl  ExitBattleControl", s[4]);
             Assert.DoesNotContain("CardsPicker", s[4]);
             Assert.DoesNotContain("[Exception]", play.Log);
-            Assert.Equal(5, Saved(play).WarTutorialStep);
+            Assert.Equal(5, play.SavedPlayer().WarTutorialStep);
         }
 
         // ---- Rules of the card battle, in-process on the game's model (no views: everything runs at once) ----

@@ -18,9 +18,7 @@ namespace Tests
         {
             UnityEngine.Engine.Reset();
             Play play = new Play();
-            HiveFoundation.Instance.InternalStoragePath = play.DataDir;
-            Player.RealPlayer = new Player();
-            Player.RealPlayer.LoadFromFile();
+            play.SavedPlayer();
             Player.RealPlayer.SkipTutorial();
             if (change != null) change(Player.RealPlayer);
             GameSession.Current = scenario != null ? new GameSession(scenario) : new GameSession();

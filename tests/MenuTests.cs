@@ -31,9 +31,7 @@ namespace Tests
         static Play TutorialsDone(Action<Player> change = null)
         {
             Play play = new Play();
-            Hive.HiveFoundation.Instance.InternalStoragePath = play.DataDir;
-            Player.RealPlayer = new Player();
-            Player.RealPlayer.LoadFromFile();
+            play.SavedPlayer();
             Player.RealPlayer.SkipTutorial();
             if (change != null)
                 change(Player.RealPlayer);

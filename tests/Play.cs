@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using Alpha;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -54,5 +55,23 @@ namespace Tests
         public string Out(int i) { return Outputs[i]; }
 
         public string FilePath(string name) { return Path.Combine(DataDir, name); }
+
+        /// <summary>The player file in this folder, read the way the game reads it; it becomes Player.RealPlayer.</summary>
+        public Player SavedPlayer()
+        {
+            Hive.HiveFoundation.Instance.InternalStoragePath = DataDir;
+            Player.RealPlayer = new Player();
+            Player.RealPlayer.LoadFromFile();
+            return Player.RealPlayer;
+        }
+
+        /// <summary>The campaign saved in this folder, read the way the game reads it; it becomes GameSession.Current.</summary>
+        public GameSession SavedSession()
+        {
+            Hive.HiveFoundation.Instance.InternalStoragePath = DataDir;
+            GameSession session = GameSession.Current = new GameSession();
+            Assert.True(StorageOld.Load(session, GameSession.CAMPAIGN_FILE_NAME));
+            return session;
+        }
     }
 }

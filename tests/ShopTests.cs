@@ -13,9 +13,7 @@ namespace Tests
         static Play Seeded(int coins, Action<Player> player = null, Action<GameSession> session = null)
         {
             Play play = new Play();
-            Hive.HiveFoundation.Instance.InternalStoragePath = play.DataDir;
-            Player.RealPlayer = new Player();
-            Player.RealPlayer.LoadFromFile();
+            play.SavedPlayer();
             Player.RealPlayer.SkipTutorial();
             Player.RealPlayer.StarCoins = coins;
             if (player != null)
@@ -32,15 +30,6 @@ namespace Tests
             }
             Player.RealPlayer.SaveToFile(null, true);
             return play;
-        }
-
-        // The player file the host left in the play's folder.
-        static Player Saved(Play play)
-        {
-            Hive.HiveFoundation.Instance.InternalStoragePath = play.DataDir;
-            Player.RealPlayer = new Player();
-            Player.RealPlayer.LoadFromFile();
-            return Player.RealPlayer;
         }
 
         // The star coins shown on the HUD.
@@ -72,7 +61,7 @@ namespace Tests
             Assert.Contains("Coins  Counter{Text=\"440\"", play.Out(15));
             Assert.Contains("CardsSplashController", play.Out(15));
             Assert.DoesNotContain("[Exception]", play.Log);
-            Assert.Equal(440, Saved(play).StarCoins);
+            Assert.Equal(440, play.SavedPlayer().StarCoins);
         }
 
         // Job 16: a building the treasury can't pay opens the no-money popup; paying 100 stars adds 1 000 000.
@@ -112,7 +101,7 @@ namespace Tests
             Assert.DoesNotContain("Vungle  VungleButton", play.Out(9));
             Assert.Contains("The purchase was cancelled.", Modal(play.Out(12)));
             Assert.DoesNotContain("[Exception]", play.Log);
-            Player saved = Saved(play);
+            Player saved = play.SavedPlayer();
             Assert.Equal(100, saved.StarCoins);
             Assert.False(saved.IsNoAdsPurchased);
         }
@@ -135,7 +124,7 @@ namespace Tests
             Assert.Equal(Coins(world.Out(5)) + 350, Coins(world.Out(8)));
             Assert.DoesNotContain("Confetti(Clone)", world.Out(8));
             Assert.DoesNotContain("[Exception]", world.Log);
-            Assert.Equal(Coins(world.Out(8)), Saved(world).StarCoins);
+            Assert.Equal(Coins(world.Out(8)), world.SavedPlayer().StarCoins);
         }
 
         // Job 27: after the first battle, the like-it dialog gives the Like card and opens the studio page.
@@ -150,7 +139,7 @@ namespace Tests
             Assert.DoesNotContain("LikeItDialog", play.Out(11));
             Assert.Contains("OpenURL https://www.facebook.com/tigrido", play.Log);
             Assert.DoesNotContain("[Exception]", play.Log);
-            Player saved = Saved(play);
+            Player saved = play.SavedPlayer();
             Assert.True(saved.IsApplicationLiked);
             Assert.False(CardsLibrary.Cards[39].Locked);
         }
@@ -167,7 +156,7 @@ namespace Tests
             Assert.Contains("The purchase was cancelled.", ads.Out(9));
             Assert.Contains("MainMenuController", ads.Out(12));
             Assert.DoesNotContain("[Exception]", ads.Log);
-            Player saved = Saved(ads);
+            Player saved = ads.SavedPlayer();
             Assert.False(saved.IsNoAdsPurchased);
             Assert.Equal(1, saved.EndSessionDialogIndex);
 
@@ -178,7 +167,7 @@ namespace Tests
             Assert.Contains("MainMenuController", full.Out(9));
             Assert.Contains("OpenURL", full.Log);
             Assert.DoesNotContain("[Exception]", full.Log);
-            Assert.True(Saved(full).IsMovedToFullVersion);
+            Assert.True(full.SavedPlayer().IsMovedToFullVersion);
         }
 
         // Job 28: the edited avatar is saved in the player file and shown on the HUD and on the result screen.
@@ -189,7 +178,7 @@ namespace Tests
             play.Run("tap Campaign", "wait 3", "tap AvatarButton", "wait 2", "tap Hair_Chavez", "wait 1", "tap Color2",
                 "tap SaveButton", "wait 2", "screen");
             Assert.Contains("Top  KSprite{SpriteName=\"Hair_Chavez\"", play.Out(10));
-            Player saved = Saved(play);
+            Player saved = play.SavedPlayer();
             Assert.Equal(2, saved.AvatarSkinColor);
             Assert.Equal("Hair_Chavez", AvatarParts.Top[saved.AvatarTop]);
 
@@ -218,7 +207,7 @@ namespace Tests
             Assert.DoesNotContain("Achievement  AchievementDialog", play.Out(14));
             Assert.DoesNotContain("Confetti(Clone)", play.Out(14));
             Assert.DoesNotContain("[Exception]", play.Log);
-            Assert.Equal(20, Saved(play).DataRoot.GetInt32("Achievement.Brain", 0));
+            Assert.Equal(20, play.SavedPlayer().DataRoot.GetInt32("Achievement.Brain", 0));
         }
 
         // Rule: the billing answers decide; only a paid answer (set here, in-process) credits the pack with its bonus and
@@ -252,7 +241,7 @@ namespace Tests
                 Hive.InAppPurchases.InAppPurchases.TestAnswer = Hive.InAppPurchases.InAppResultCodes.Cancelled;
                 GameSession.Current = null;
             }
-            Assert.Equal(1250, Saved(play).StarCoins);
+            Assert.Equal(1250, play.SavedPlayer().StarCoins);
         }
 
         // Rule: the 700-star sale opens after three invasions for 59 minutes, then stays shut until two days passed;

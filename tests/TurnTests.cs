@@ -43,22 +43,6 @@ namespace Tests
             return play;
         }
 
-        static GameSession SavedSession(Play play)
-        {
-            Hive.HiveFoundation.Instance.InternalStoragePath = play.DataDir;
-            GameSession session = GameSession.Current = new GameSession();
-            Assert.True(StorageOld.Load(session, GameSession.CAMPAIGN_FILE_NAME));
-            return session;
-        }
-
-        static Player SavedPlayer(Play play)
-        {
-            Hive.HiveFoundation.Instance.InternalStoragePath = play.DataDir;
-            Player.RealPlayer = new Player();
-            Player.RealPlayer.LoadFromFile();
-            return Player.RealPlayer;
-        }
-
         // Job 13: the report's central button ends the turn: income and costs, the turn counter, the saved session, and the
         // outcomes of the turn (a faction over the top starts a war, whose popup shows on the region).
         [Fact]
@@ -78,7 +62,7 @@ namespace Tests
             Assert.Contains("SpriteName=\"IconWar\"", map);
             Assert.Contains("Military have taken up arms against you!", play.Out(12));
             Assert.DoesNotContain("[Exception]", play.Log);
-            GameSession saved = SavedSession(play);
+            GameSession saved = play.SavedSession();
             Assert.Equal(21, saved.Turns);
             Assert.Equal(1350000, saved.Money);
         }
@@ -101,7 +85,7 @@ namespace Tests
             Assert.Contains("Coins  Counter{Text=\"400\"", play.Out(11));
             Assert.DoesNotContain("RewardDialog", play.Out(11));
             Assert.DoesNotContain("[Exception]", play.Log);
-            GameSession saved = SavedSession(play);
+            GameSession saved = play.SavedSession();
             Assert.True(saved.WorldInvaded);
             Assert.Equal(-1, saved.MapRegionInvaded);
         }
@@ -122,7 +106,7 @@ namespace Tests
             Assert.Contains("Army  ArmyHall", after);
             Assert.DoesNotContain("TheMap", after);
             Assert.DoesNotContain("[Exception]", play.Log);
-            GameSession saved = SavedSession(play);
+            GameSession saved = play.SavedSession();
             Assert.Equal(GameSession.States.Army, saved.State);
             Assert.Empty(saved.HitMissiles);
             Assert.True(saved.World.Regions.All(r => r.Missile == null));
@@ -160,7 +144,7 @@ namespace Tests
             Assert.Contains("Result  ResultControl", win.Out(17));
             Assert.DoesNotContain("CardsSplashController", win.Out(17));
             Assert.DoesNotContain("[Exception]", win.Log);
-            Assert.True(SavedPlayer(win).IsScenarioCompleted(Scenarios.FindScenario(0)));
+            Assert.True(win.SavedPlayer().IsScenarioCompleted(Scenarios.FindScenario(0)));
 
             Play lose = SeededScenario(1);
             lose.Run("tap Amerigo", "wait 3", "tap Police", "wait 4", "tap YesButton", "wait 4", "tap CentralButton", "wait 4", "screen",
@@ -190,7 +174,7 @@ namespace Tests
             Assert.Contains("Label  KText{Text=\"21\"", result);
             Assert.Contains("Label  KText{Text=\"1 / 13\"", result);
             Assert.Contains("Share asked: I ruled Tyrania for 21 turns", play.Log);
-            Assert.Equal(GameSession.States.Result, SavedSession(play).State);
+            Assert.Equal(GameSession.States.Result, play.SavedSession().State);
 
             play.Run("wait 1", "screen", "tap AgainButton", "wait 2", "tap RemoveAdsDialog/CloseButton", "wait 5", "screen");
             Assert.Contains("Result  ResultControl", play.Out(2));
@@ -244,7 +228,7 @@ namespace Tests
             Assert.Contains("The consul shows who will like you more after each answer.", all);
             Assert.Contains("Turns  TurnsCounter{Text=\"3\"", play.Outputs.Last());
             Assert.DoesNotContain("[Exception]", play.Log);
-            Player player = SavedPlayer(play);
+            Player player = play.SavedPlayer();
             Assert.False(player.HomeInvasionTutorialEnabled);
             Assert.False(player.MapTutorialEnabled);
             Assert.Equal(2, player.AudienceTutorialStep);
@@ -286,7 +270,7 @@ namespace Tests
             Assert.Contains("A faction plans to kill!", play.Out(23));
             Assert.DoesNotContain("Tutorial  KGUI", play.Out(26));
             Assert.DoesNotContain("[Exception]", play.Log);
-            Player player = SavedPlayer(play);
+            Player player = play.SavedPlayer();
             Assert.False(player.RegionWarningTutorialEnabled || player.EpidemicTutorialEnabled || player.QuestsTutorialEnabled
                 || player.ConstructionTutorialEnabled || player.SecurityTutorialEnabled || player.AttemptTutorialEnabled);
 
@@ -313,7 +297,7 @@ namespace Tests
             Assert.Contains("Coins  Counter{Text=\"55\"", play.Out(14));
             Assert.Contains("Done! The stars are yours.", play.Out(17));
             Assert.DoesNotContain("[Exception]", play.Log);
-            Assert.True(SavedPlayer(play).DataRoot.GetBoolean("Quests.Done", false));
+            Assert.True(play.SavedPlayer().DataRoot.GetBoolean("Quests.Done", false));
         }
 
         // ---------------------------------------------------------------- rules (the game booted in this process)
