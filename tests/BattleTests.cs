@@ -173,11 +173,11 @@ namespace Tests
             List<string> s = Screens(play);
             Assert.Contains("Turns  KText{Text=\"3\"", Part(s[0], "Rest"));
             Assert.Contains("Restore  DialogButton", s[0]);
-            Assert.Contains("Counter  KText{Text=\"30\"", Part(s[0], "Restore"));
+            Assert.Contains("Counter  KText{Text=\"3\"", Part(s[0], "Restore"));
             Assert.DoesNotContain("AutoBuild", s[0]);
             Assert.DoesNotContain("Rest  ArmyRest", s[1]);
             Assert.Contains("AutoBuild  KSpriteButton", s[1]);
-            Assert.Contains("Coins  Counter{Text=\"970\"", s[1]);
+            Assert.Contains("Coins  Counter{Text=\"997\"", s[1]);
             Assert.DoesNotContain("[Exception]", play.Log);
             Assert.Equal(0, SavedSession(play).ArmyRest);
         }

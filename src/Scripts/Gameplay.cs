@@ -244,7 +244,7 @@ public class Gameplay : UnityObject, IBackCatcher
 		FBHelper.LoadLeadersData(null);
 		SoundManager.Instance.PlayMusic("Audio/BGM/map_theme");
 		BackButtonHelper.Instance.Add(this);
-		bool tutorialStart = Alpha.Player.RealPlayer.HomeInvasionTutorialEnabled;
+		bool tutorialStart = Alpha.Player.RealPlayer.HomeInvasionTutorialEnabled && GameSession.Current.State != GameSession.States.Result;
 		try
 		{
 			this.LoadSave(tutorialStart);

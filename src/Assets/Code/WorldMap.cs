@@ -518,7 +518,7 @@ public class WorldMap : KGUI, IGameState
                     ShowTutorialHand(Help.Translate(_controller.Regions[0].PinObject.transform.position, -10, -50));
                 }
 
-                if (GameSession.Current.Money > 100000 && player.WarTutorialStep == 0 && GameSession.Current.Turns == 4)
+                if (GameSession.Current.Money > 100000 && player.WarTutorialStep == 0 && GameSession.Current.Turns == 4 && GameSession.Current.Scenario == null)
                 {
                     SetControlsEnabled(false);
                     SetMapRegionsEnabled(false, 1);

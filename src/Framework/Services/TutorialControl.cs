@@ -68,7 +68,7 @@ public class TutorialControl : MonoBehaviour, IBackCatcher
     public void AddStep(int id, bool flip, Vector3? handPosition = null, bool tap = false, Action onShow = null, Action onClose = null)
     {
         Step step = new Step { Id = id, Flip = flip, HandPosition = handPosition, Tap = tap, OnShow = onShow, OnClose = onClose };
-        if (handPosition != null || onShow != null || onClose != null)
+        if (handPosition != null || onShow != null || onClose != null || CurrentScreen is WorldMap)
         {
             step.Screen = CurrentScreen;
         }
@@ -91,7 +91,8 @@ public class TutorialControl : MonoBehaviour, IBackCatcher
     }
 
     // The bubble goes with the scene (or dialog) it was placed in: the steps left belong to that screen, so they are dropped.
-    // A step that points at or acts on a game screen (hand, callbacks) goes with that screen, and its hand too.
+    // A step that points at or acts on a game screen (hand, callbacks), or is shown on the map, goes with that screen, and
+    // its hand too.
     private void Update()
     {
         if (_current != null && _bubble == null)

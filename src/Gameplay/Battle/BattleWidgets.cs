@@ -80,8 +80,6 @@ public class BattleHint : KGUI
 // The army's rest after a battle: turns left before it can fight again; stars restore it at once.
 public class ArmyRest : KGUI
 {
-    private const int RESTORE_PRICE_PER_TURN = 10;
-
     private KText _title;
     private KText _turns;
     private DialogButton _restore;
@@ -112,7 +110,7 @@ public class ArmyRest : KGUI
             _restore = new GameObject("Restore").AddComponent<DialogButton>();
             _restore.transform.parent = transform;
             _restore.transform.localPosition = new Vector3(0f, -100f, -0.1f);
-            _restore.Load(LangLibrary.GetText("Army.Restore"), DialogButton.Resource.Stars, RESTORE_PRICE_PER_TURN * GameSession.Current.ArmyRest, Palette.MoneyGreen);
+            _restore.Load(LangLibrary.GetText("Army.Restore"), DialogButton.Resource.Stars, GameConst.ARMY_RESTORE_FOR_TURN_STARS_COST * GameSession.Current.ArmyRest, Palette.MoneyGreen);
             _restore.OnPressed += OnRestore;
         }
         base.Load();

@@ -69,6 +69,7 @@ public class QuestControl : MonoBehaviour
     {
         if (GameSession.Current != null && GameSession.Current.Scenario != null)
         {
+            HideButton();
             return;
         }
         _visible = true;

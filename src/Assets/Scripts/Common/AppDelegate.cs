@@ -193,6 +193,7 @@ public class AppDelegate : AppDelegateBase
 
         Player player = Player.RealPlayer;
         player.InGameTicks += (DateTime.UtcNow.Ticks - AppDelegate.SessionTicks);
+        AppDelegate.SessionTicks = DateTime.UtcNow.Ticks;
         player.SaveToFile();
 
         if (GameSession.Current != null)
