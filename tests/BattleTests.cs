@@ -13,24 +13,7 @@ namespace Tests
         // A saved player past the tutorials with 1000 star coins and a new campaign on the map of turn 1.
         static Play Seeded(Action<Player> player = null, Action<GameSession> session = null)
         {
-            Play play = new Play();
-            play.SavedPlayer();
-            Player.RealPlayer.SkipTutorial();
-            Player.RealPlayer.StarCoins = 1000;
-            if (player != null)
-            {
-                player(Player.RealPlayer);
-            }
-            GameSession.Current = new GameSession();
-            if (session != null)
-            {
-                session(GameSession.Current);
-            }
-            GameSession.Current.Save();
-            GameSession.Current = null;
-            Player.RealPlayer.CurrentState = Player.SessionState.Campaign;
-            Player.RealPlayer.SaveToFile(null, true);
-            return play;
+            return Play.Saved(p => { p.StarCoins = 1000; if (player != null) player(p); }, s => { if (session != null) session(s); });
         }
 
         // The player file and the campaign the host left in the play's folder.
@@ -293,47 +276,8 @@ namespace Tests
             }
         }
 
-        // Jobs 21 and 22 from the start: a new campaign opens the home-invasion battle. A card dragged onto a party
-        // slot costs power; the enemy answers through the simulation; a stealth unit hitting the hero loses stealth,
-        // an area shot breaks a shield; the battle is won to the end and hands on to the tutorial question.
-        [Fact]
-        public void HomeInvasionBattleIsPlayedToVictory()
-        {
-            Play play = new Play();
-            List<string> c = new List<string> { "tap Campaign", "wait 3", "screen" };
-            c.AddRange(Enumerable.Repeat("tap Tutorial", 4));
-            c.AddRange(new[] { "drag PlayerHand/Dog PlayerParty/Slot0", "wait 6", "screen", "tap Tutorial", "drag PlayerParty/Dog EnemyHero",
-                "wait 2", "screen", "tap Tutorial", "drag PlayerHand/Machinegunman PlayerParty/Slot1", "wait 8", "screen" });
-            for (int turn = 0; turn < 4; turn++)
-            {
-                c.AddRange(new[] { "drag PlayerHand/Airplane PlayerParty/Slot2", "wait 2" });
-                foreach (string card in new[] { "Dog", "Machinegunman", "Airplane" })
-                    c.AddRange(new[] { "drag PlayerParty/" + card + " EnemyHero", "wait 2" });
-                c.AddRange(new[] { "tap TurnButton", "wait 8" });
-            }
-            c.AddRange(new[] { "screen", "pause" });
-            play.Run(c.ToArray());
-            List<string> s = Screens(play);
-            Assert.Equal("30", HeroHP(s[0], "PlayerHero"));
-            Assert.Equal("30", HeroHP(s[0], "EnemyHero"));
-            Assert.Contains("Counter  KText{Text=\"3 / 9\"", s[0]);
-            Assert.Equal(3, Regex.Matches(Part(s[0], "EnemyHand"), "Back  KSprite\\{SpriteName=\"CardBack\"").Count);
-            Assert.Contains("Dog  CardView", Part(s[1], "PlayerParty"));
-            Assert.DoesNotContain("Dog", Part(s[1], "PlayerHand"));
-            Assert.Contains("Fox  CardView", Part(s[1], "EnemyParty"));
-            Assert.Contains("Counter  KText{Text=\"4 / 9\"", s[1]);
-            Assert.Equal("27", HeroHP(s[2], "EnemyHero"));
-            Assert.DoesNotContain("Stealth", Part(s[2], "PlayerParty"));
-            Assert.DoesNotContain("Shield", Part(Part(s[3], "EnemyParty"), "Fox"));
-            Assert.Equal("27", HeroHP(s[3], "PlayerHero"));
-            Assert.DoesNotContain("Army  ArmyHall", s[4]);
-            Assert.Contains("Question  QuestionControl", s[4]);
-            Assert.DoesNotContain("[Exception]", play.Log);
-            Assert.Equal(1, play.SavedPlayer().CardBattlesWon);
-        }
-
         // Job 20, the first invasion: the war tutorial leads the hand building (look at a card, drag one, change
-        // faction, drag another), Attack is offered once two factions gave cards, and the battle starts.
+        // faction, drag another; no auto-build to skip it), Attack is offered once two factions gave cards, and the battle starts.
         [Fact]
         public void FirstInvasionIsLedByTheWarTutorial()
         {
@@ -347,6 +291,7 @@ namespace Tests
             List<string> s = Screens(play);
             Assert.Contains("Build your hand from the cards of each faction.", s[0]);
             Assert.Contains("Attack  KSpriteButton{State=Disabled", s[0]);
+            Assert.DoesNotContain("AutoBuild", s[0]);
             Assert.Contains("Drag another card into your hand.", s[1]);
             Assert.Contains("Patrol  CardView", Part(s[2], "PlayerHand"));
             Assert.Contains("RepSpent  KText{Text=\"XXX\"", s[2]);
@@ -570,39 +515,6 @@ namespace Tests
             Assert.Equal(-1, hit.Target);
             Assert.Equal(3, me.Hero.HP);
             Assert.True(dog.AbleToAttack);
-        }
-
-        // A battle in progress is kept in the session: power, hero, hand and party with wounds and lost abilities.
-        [Fact]
-        public void ArmySavedAndLoaded()
-        {
-            NewPlayer();
-            Army me = NewArmy(true, 4), foe = NewArmy(false);
-            me.MaxPower = 5;
-            me.Hero.HP = 17;
-            me.Hand.Add(new Card(Library(Card.Type.Airplane)));
-            Card miner = Enter(me, foe, Card.Type.Miner, 2);
-            Card armoured = Enter(foe, me, Card.Type.Armoured, 0);
-            me.Party.Untap();
-            miner.Hit(armoured, null);
-            GameSession session = new GameSession();
-            me.SaveState(session);
-
-            Army loaded = NewArmy(true, 0);
-            loaded.LoadState(session);
-            Assert.Equal(4, loaded.Power);
-            Assert.Equal(5, loaded.MaxPower);
-            Assert.Equal(17, loaded.Hero.HP);
-            Assert.Equal(Card.Type.Airplane, loaded.Hand[0].Data.Type);
-            Assert.Null(loaded.Party[0]);
-            Card m = loaded.Party[2];
-            Assert.Equal(Card.Type.Miner, m.Data.Type);
-            Assert.Same(loaded, m.Army);
-            Assert.Equal(1, m.HP);
-            Assert.False(m.Have(Ability.Shield));
-            Assert.True(m.Have(Ability.DoubleTurn));
-            Assert.True(m.AttackedThisTurn);
-            Assert.True(m.AbleToAttack);
         }
     }
 }

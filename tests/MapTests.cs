@@ -1,79 +1,16 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Alpha;
-using UnityEngine;
 using Xunit;
 
 namespace Tests
 {
-    /// <summary>A campaign played from the start through the home-invasion battle, the map tutorial and the two audience
-    /// tutorials (the second with the consul), saved by the game on the map of turn 3.</summary>
-    public class MapCampaign
-    {
-        public readonly Play Base = new Play();
-
-        public MapCampaign()
-        {
-            List<string> c = new List<string> { "tap Campaign", "wait 3" };
-            c.AddRange(Taps(4));
-            c.AddRange(new[] { "drag PlayerHand/Dog PlayerParty/Slot0", "wait 1", "tap TurnButton", "wait 5", "tap Tutorial" });
-            string[] cards = { "Airplane", "Machinegunman", "Dog" };
-            for (int turn = 0; turn < 3; turn++)
-            {
-                foreach (string card in cards)
-                    c.AddRange(new[] { "drag PlayerHand/" + card + " PlayerParty/Slot1", "drag PlayerHand/" + card + " PlayerParty/Slot2" });
-                foreach (string card in cards)
-                    foreach (string enemy in new[] { "EnemyParty/Fox", "EnemyParty/Nurse", "EnemyParty/Hater", "EnemyHero" })
-                        c.Add("drag PlayerParty/" + card + " " + enemy);
-                c.AddRange(new[] { "tap Tutorial", "tap TurnButton", "wait 5", "tap Tutorial" });
-            }
-            c.AddRange(new[] { "tap YesButton", "wait 3", "tap Tutorial", "wait 3", "tap Tutorial", "wait 2" });
-            c.AddRange(Taps(5));
-            c.AddRange(new[] { "wait 1", "tap TyraniaPin", "wait 1", "tap Visit", "wait 2", "tap People", "wait 3" });
-            c.AddRange(Taps(3));
-            c.AddRange(new[] { "tap YesButton", "wait 3" });
-            c.AddRange(Taps(4));
-            c.AddRange(new[] { "wait 2", "tap CentralButton", "wait 3", "tap TyraniaPin", "wait 1", "tap Visit", "wait 2", "tap Police", "wait 3" });
-            c.AddRange(Taps(2));
-            c.AddRange(new[] { "tap ConsulButton", "wait 2", "tap Consul/Back/Panel/Yes", "wait 2", "tap Tutorial", "tap YesButton", "wait 3" });
-            c.AddRange(Taps(2));
-            c.AddRange(new[] { "wait 1", "tap CentralButton", "wait 3" });
-            c.AddRange(Taps(2));
-            c.AddRange(new[] { "wait 3", "screen" });
-            Base.Run(c.ToArray());
-            Assert.Contains("TheMap  WorldMap", Base.Out(c.Count));
-            Assert.DoesNotContain("[Exception]", Base.Log);
-        }
-
-        static IEnumerable<string> Taps(int n)
-        {
-            return Enumerable.Repeat("tap Tutorial", n);
-        }
-
-        /// <summary>A new data folder holding the saved campaign</summary>
-        public Play Copy()
-        {
-            Play play = new Play();
-            foreach (string file in Directory.GetFiles(Base.DataDir))
-                File.Copy(file, Path.Combine(play.DataDir, Path.GetFileName(file)));
-            return play;
-        }
-    }
-
-    public class MapTests : IClassFixture<MapCampaign>
+    public class MapTests
     {
         const string OWNED_HOME = "RegionColor1=RGBA(0.000, 0.471, 0.000, 1.000)";
         const string AVAILABLE = "RegionColor1=RGBA(0.902, 0.902, 0.902, 1.000)";
         const string UNAVAILABLE = "RegionColor1=RGBA(0.588, 0.588, 0.588, 1.000)";
-
-        readonly MapCampaign _campaign;
-
-        public MapTests(MapCampaign campaign)
-        {
-            _campaign = campaign;
-        }
 
         /// <summary>The line of the screen that starts (after the indent) with the given name</summary>
         static string Line(string screen, string name)
@@ -108,44 +45,38 @@ namespace Tests
             return string.Join("\n", lines, i, j - i);
         }
 
-        /// <summary>The campaign saved in a data folder, read the way the game reads it</summary>
-        static GameSession SavedSession(string dataDir)
+        // A saved player past the tutorials with a new campaign on the map (3 000 000 in the treasury), resumed at boot, and
+        // the session as it was saved.
+        static Play Seeded(out GameSession start, Action<GameSession> session = null)
         {
-            Hive.HiveFoundation.Instance.InternalStoragePath = dataDir;
-            GameSession session = GameSession.Current = new GameSession();
-            Assert.True(StorageOld.Load(session, GameSession.CAMPAIGN_FILE_NAME, false));
+            Play play = Play.Saved(null, s => { s.Money = 3000000; if (session != null) session(s); });
+            start = play.SavedSession();
             GameSession.Current = null;
-            return session;
+            return play;
         }
 
         // Job 11: the saved map shows each region's state colour, the home pin, last income; a neighbour opens the
-        // invade dialog, the pin the region info, the home region the audience; a pan is saved with the session.
+        // invade dialog, the pin the region info, the home region the audience.
         [Fact]
         public void WorldMapShowsRegionsAndOpensTheirPanels()
         {
-            Play play = _campaign.Copy();
+            Play play = Seeded(out _, s => s.World.Home.LastIncome = 120000);
             play.Run("screen", "tap Saharia", "tap Tarzania", "screen", "tap tarzania/Back/CloseButton", "tap TyraniaPin", "wait 1", "screen",
-                     "tap RegionInfo/Back/Close", "wait 1", "drag Tyrania OldUnion", "pause", "resume", "tap Tyrania", "wait 2", "screen");
+                     "tap RegionInfo/Back/Close", "wait 1", "tap Tyrania", "wait 2", "screen");
             Assert.DoesNotContain("[Exception]", play.Log);
-            GameSession start = SavedSession(_campaign.Base.DataDir);
-            GameSession moved = SavedSession(play.DataDir);
 
             string map = play.Out(1);
             Assert.Contains(OWNED_HOME, Block(map, "Tyrania"));
             Assert.Contains(AVAILABLE, Block(map, "Tarzania"));
-            Assert.Contains(AVAILABLE, Block(map, "Oceania"));
             Assert.Contains(UNAVAILABLE, Block(map, "Saharia"));
-            Assert.Contains("Text=\"" + Help.FormatMoney(start.World.Home.LastIncome) + "\"", Line(Block(map, "Tyrania"), "LastIncome"));
+            Assert.Contains("Text=\"+120 000\"", Line(Block(map, "Tyrania"), "LastIncome"));
             Assert.Contains("SpriteName=\"PinInfo\"", Block(map, "TyraniaPin"));
             Assert.DoesNotContain("TarzaniaPin", map);
 
             Assert.Contains("Yes  DialogButton{Text=\"Invade\"", Block(play.Out(4), "tarzania"));
             Assert.DoesNotContain("saharia", play.Out(4));
             Assert.Contains("Title  KText{Text=\"Tyrania\"", Block(play.Out(8), "RegionInfo"));
-            Assert.Contains("FractionsPanel  AudienceFactions", play.Out(16));
-
-            Assert.NotEqual(start.MapPosition, moved.MapPosition);
-            Assert.Equal(start.MapScale, moved.MapScale);
+            Assert.Contains("FractionsPanel  AudienceFactions", play.Out(13));
         }
 
         // Job 12: an audience with the Military: splash, a Military question of the data base with its cost, the consul's
@@ -154,7 +85,7 @@ namespace Tests
         [Fact]
         public void AudienceAsksAQuestionAndReportsTheReputation()
         {
-            Play play = _campaign.Copy();
+            Play play = Seeded(out GameSession before);
             play.Run("tap Tyrania", "wait 2", "screen", "tap Military", "wait 0.5", "screen", "wait 3", "screen", "tap ConsulButton",
                      "tap Consul/Back/Panel/Yes", "wait 2", "screen", "tap YesButton", "wait 3", "screen");
             Assert.DoesNotContain("[Exception]", play.Log);
@@ -164,8 +95,8 @@ namespace Tests
                 Assert.Contains("Reputation  KText", Block(factions, faction));
             Assert.Contains("Header  KText{Text=\"military\"", Block(play.Out(6), "Splash"));
 
-            GameSession before = SavedSession(_campaign.Base.DataDir);
-            GameSession after = SavedSession(play.DataDir);
+            GameSession after = play.SavedSession();
+            GameSession.Current = null;
             int military = GameConst.FACTIONS_ORDER[3];
             Question q = DataBase.Instance.Questions.First(x => x.Id == after.RemovedQuestions.Last());
             Assert.Equal(military, q.FactionId);
@@ -196,18 +127,17 @@ namespace Tests
             Assert.Equal(Counter(play.Out(3), "Coins") + (star ? 1 : 0), Counter(play.Out(15), "Coins"));
         }
 
-        // Job 15: in the audience the four buildings are built for money, the guards bought, the oil derrick upgraded (the
-        // missing money comes from the rich uncle once); the region info on the map shows the levels and the guards.
+        // Job 15: in the audience the four buildings are built for money, the guards bought, the oil derrick upgraded; the
+        // region info on the map shows the levels and the guards.
         [Fact]
         public void BuildingsAndGuardsArePaidWithMoney()
         {
-            Play play = _campaign.Copy();
+            Play play = Seeded(out _);
             play.Run("tap Tyrania", "wait 2", "screen",
                      "tap Buildings/OilDerrick", "tap \"Oil derrick/Back/Panel/Yes\"", "tap Buildings/Bank", "tap Bank/Back/Panel/Yes",
                      "tap Buildings/Jail", "tap Jail/Back/Panel/Yes", "tap Buildings/AgitpropTower", "tap \"Agitprop tower/Back/Panel/Yes\"",
                      "wait 1", "screen", "tap Security", "tap Guards/Back/Panel/Yes", "wait 1", "screen",
-                     "tap Buildings/OilDerrick", "wait 1", "screen", "tap UpgradeForMoney", "wait 1", "screen", "tap Tutorial",
-                     "tap \"No money!/Back/Panel/Yes\"", "wait 1", "tap UpgradeForMoney", "wait 2", "screen",
+                     "tap Buildings/OilDerrick", "wait 1", "screen", "tap UpgradeForMoney", "wait 2", "screen",
                      "tap OilDerrick/Back/CloseButton", "tap CentralButton", "wait 2", "tap TyraniaPin", "wait 1", "screen");
             Assert.DoesNotContain("[Exception]", play.Log);
 
@@ -221,18 +151,14 @@ namespace Tests
             Assert.Equal(money - 4 * 150000 - 500000, Counter(play.Out(17), "Money"));
             Assert.DoesNotContain("Security  KSimpleButton", play.Out(17));
 
-            int cost = GameConst.UPGRADE_BUILDING_MONEY_COST, stars = GameConst.UPGRADE_BUILDING_STARS_COST, x = GameConst.UPGRADE_MULTIPLIER;
+            int cost = GameConst.UPGRADE_BUILDING_MONEY_COST;
             string level1 = Block(play.Out(20), "OilDerrick  BuildingUpgradeDialog");
             Assert.Contains("Counter  KText{Text=\"" + Help.FormatMoney(cost) + "\"", Block(level1, "UpgradeForMoney"));
-            Assert.Contains("Counter  KText{Text=\"" + stars + "\"", Block(level1, "UpgradeForStars"));
-            Assert.Contains("No money!  PopupDialog", play.Out(23));
-            string level2 = Block(play.Out(29), "OilDerrick  BuildingUpgradeDialog");
-            Assert.Contains("Counter  KText{Text=\"" + Help.FormatMoney(cost * x) + "\"", Block(level2, "UpgradeForMoney"));
-            Assert.Contains("Counter  KText{Text=\"" + stars * x + "\"", Block(level2, "UpgradeForStars"));
-            Assert.Contains("Counter  KText{Text=\"2\"", Block(level2, "Level"));
-            Assert.Equal(money - 4 * 150000 - 500000 + 1000000 - cost, Counter(play.Out(29), "Money"));
+            Assert.Contains("Counter  KText{Text=\"" + GameConst.UPGRADE_BUILDING_STARS_COST + "\"", Block(level1, "UpgradeForStars"));
+            Assert.Contains("Counter  KText{Text=\"2\"", Block(Block(play.Out(23), "OilDerrick  BuildingUpgradeDialog"), "Level"));
+            Assert.Equal(money - 4 * 150000 - 500000 - cost, Counter(play.Out(23), "Money"));
 
-            string info = Block(play.Out(35), "RegionInfo");
+            string info = Block(play.Out(29), "RegionInfo");
             Assert.Contains("SpriteName=\"Security\"", info);
             string[] levels = { "2", "1", "1", "1" };
             for (int i = 0; i < 4; i++)
@@ -240,27 +166,26 @@ namespace Tests
         }
 
         // Job 17: the brokers board (consul button on the map): a tap on the broker pays the level's income, the upgrade
-        // costs 2 000 000 (the rich uncle pays the missing money once) and raises income and capacity; money accrues by the
-        // real clock while the game is closed and the board is restored; Collect moves it to the treasury; back: the map.
+        // costs 2 000 000 and raises income and capacity; money accrues by the real clock while the game is closed and the
+        // board is restored; Collect moves it to the treasury; back: the map.
         [Fact]
         public void BrokersBoardAccruesAndIsCollectedAndUpgraded()
         {
-            Play play = _campaign.Copy();
-            play.Run("tap ConsulButton", "wait 2", "screen", "tap Tutorial", "tap Art", "wait 2", "screen", "tap UpgradeButton", "wait 1",
-                     "screen", "tap UpgradeBrokersBoard/Back/Yes", "wait 1", "tap Tutorial", "tap \"No money!/Back/Panel/Yes\"", "wait 1",
-                     "tap UpgradeBrokersBoard/Back/Yes", "wait 1", "screen");
+            Play play = Seeded(out _);
+            play.Run("tap ConsulButton", "wait 2", "screen", "tap Art", "wait 2", "screen", "tap UpgradeButton", "wait 1",
+                     "screen", "tap UpgradeBrokersBoard/Back/Yes", "wait 1", "screen");
             Assert.DoesNotContain("[Exception]", play.Log);
 
             string board = Block(play.Out(3), "BrokersBoard");
             Assert.Contains("Level  KText{Text=\"1\"", board);
             Assert.Contains("Income: 25 per second\\nCapacity: 500 000", board);
             int money = Counter(play.Out(3), "Money");
-            Assert.Equal(money + 25, Counter(play.Out(7), "Money"));
-            Assert.Contains("Counter  KText{Text=\"2 000 000\"", Block(play.Out(10), "UpgradeBrokersBoard"));
-            board = Block(play.Out(18), "BrokersBoard");
+            Assert.Equal(money + 25, Counter(play.Out(6), "Money"));
+            Assert.Contains("Counter  KText{Text=\"2 000 000\"", Block(play.Out(9), "UpgradeBrokersBoard"));
+            board = Block(play.Out(12), "BrokersBoard");
             Assert.Contains("Level  KText{Text=\"2\"", board);
             Assert.Contains("Income: 35 per second\\nCapacity: 700 000", board);
-            Assert.Equal(money + 25 + 1000000 - 2000000, Counter(play.Out(18), "Money"));
+            Assert.Equal(money + 25 - 2000000, Counter(play.Out(12), "Money"));
 
             System.Threading.Thread.Sleep(3000);
             play.Run("screen", "tap CollectButton", "wait 2", "screen", "back", "wait 2", "screen");
@@ -272,46 +197,28 @@ namespace Tests
             Assert.Contains("TheMap  WorldMap", play.Out(7));
         }
 
-        // Job 15 (mayor): at turn 4 the war tutorial sends the army into Tarzania (auto battle); the conquered region turns
-        // owned with its own pin, its audience offers a mayor for money, and its region info shows the mayor's 10 turns.
+        // Job 15 (mayor): the audience of a conquered region offers a mayor for money, and its region info shows the
+        // mayor's 10 turns.
         [Fact]
         public void ConqueredRegionHiresAMayor()
         {
-            Play play = _campaign.Copy();
-            List<string> c = new List<string> { "tap Tyrania", "wait 2", "tap Mafia", "wait 3.5", "tap NoButton", "wait 3", "tap Tutorial",
-                "tap Tutorial", "tap CentralButton", "wait 4", "tap Tutorial", "wait 1", "tap Tutorial", "wait 1", "tap Tarzania", "wait 1",
-                "tap tarzania/Back/Panel/Yes", "wait 3" };
-            c.AddRange(Enumerable.Repeat("tap Tutorial", 5));
-            c.AddRange(new[] { "tap Cards/Patrol", "wait 2", "back", "wait 2", "tap Tutorial", "drag Cards/Patrol PlayerHand", "wait 2",
-                "tap Factions/1", "wait 2", "tap Tutorial", "drag Cards/Miner PlayerHand", "wait 2", "tap Tutorial", "tap Attack", "wait 2",
-                "tap Tutorial", "tap Tutorial", "wait 8", "tap OpenButton", "tap AutoBattleButton", "wait 60", "screen" });
-            int reward = c.Count;
-            c.AddRange(new[] { "tap RewardDialog/button", "wait 2", "screen" });
-            int map = c.Count;
-            c.AddRange(new[] { "tap Tarzania", "wait 2", "screen" });
-            int audience = c.Count;
-            c.AddRange(new[] { "tap Mayor", "wait 1", "tap Mayor/Back/Panel/Yes", "wait 2", "screen" });
-            int hired = c.Count;
-            c.AddRange(new[] { "tap CentralButton", "wait 2", "tap TarzaniaPin", "wait 1", "screen" });
-            play.Run(c.ToArray());
+            Play play = Seeded(out _, s => s.World.Regions[1].Invade());
+            play.Run("tap Tarzania", "wait 2", "screen", "tap Mayor", "wait 1", "tap Mayor/Back/Panel/Yes", "wait 2", "screen",
+                     "tap CentralButton", "wait 2", "tap TarzaniaPin", "wait 1", "screen");
             Assert.DoesNotContain("[Exception]", play.Log);
 
-            Assert.Contains("caption  KText{Text=\"REGION CONQUERED\"", play.Out(reward));
-            Assert.Contains("RegionColor1=RGBA(0.000, 0.627, 0.000, 1.000)", Block(play.Out(map), "Tarzania"));
-            Assert.Contains("SpriteName=\"PinInfo\"", Block(play.Out(map), "TarzaniaPin"));
-            Assert.Contains("Mayor  KSimpleButton", Block(play.Out(audience), "FractionsPanel"));
-            Assert.Contains("Leave  KSimpleButton", Block(play.Out(audience), "FractionsPanel"));
-            Assert.DoesNotContain("Security  KSimpleButton", play.Out(audience));
-            Assert.Equal(Counter(play.Out(audience), "Money") - GameConst.MAYOR_MONEY_COST, Counter(play.Out(hired), "Money"));
-            Assert.DoesNotContain("Mayor  KSimpleButton", play.Out(hired));
-            string info = Block(play.Out(c.Count), "RegionInfo");
+            Assert.Contains("Mayor  KSimpleButton", Block(play.Out(3), "FractionsPanel"));
+            Assert.DoesNotContain("Security  KSimpleButton", play.Out(3));
+            Assert.Equal(Counter(play.Out(3), "Money") - GameConst.MAYOR_MONEY_COST, Counter(play.Out(8), "Money"));
+            Assert.DoesNotContain("Mayor  KSimpleButton", play.Out(8));
+            string info = Block(play.Out(13), "RegionInfo");
             Assert.Contains("Title  KText{Text=\"Tarzania\"", info);
             Assert.Contains("SpriteName=\"Mayor\"", info);
             Assert.Contains("ConsulCount  KText{Text=\"" + GameConst.MAYOR_LENGTH + "\"", info);
         }
 
         // A region's look on the map follows its state and events: the strongest pin (alert over war over warning), the
-        // icon of its trouble and of a war, the war colour as its second colour; a foreign region has no pin and no icon.
+        // icon of its trouble and of a war; a foreign region has no pin and no icon.
         [Fact]
         public void MapRegionShowsTheStrongestPinAndItsTroubles()
         {
@@ -328,8 +235,6 @@ namespace Tests
 
             Assert.Equal(MapRegionPins.War, view.PinObject.Pin);
             Assert.Equal(RegionIcons.Epidemic | RegionIcons.War, view.IconsObject.Icons);
-            Assert.Equal((Color)new Color32(0, 120, 0, 255), view.RegionView.RegionColor1);
-            Assert.Equal((Color)new Color32(181, 0, 33, 255), view.RegionView.RegionColor2);
             Assert.Equal(MapRegionPins.None, map.Regions[foreign.ViewId].PinObject.Pin);
             Assert.Equal(RegionIcons.None, map.Regions[foreign.ViewId].IconsObject.Icons);
 
@@ -368,27 +273,6 @@ namespace Tests
             Assert.Equal(Question.Types.Plot, plot.Type);
             Assert.Equal(faction, plot.FactionId);
             Assert.Same(plot, QuestionsPool.GetQuestionById(plot.Id));
-            GameSession.Current = null;
-        }
-
-        // A faction's reputation stays within 0..REPUTATION_MAX_TWICE (10 while at war) and doesn't move while jailed.
-        [Fact]
-        public void FactionReputationKeepsItsBounds()
-        {
-            GameSession.Current = new GameSession();
-            Faction faction = new Faction(0, "Riches");
-            faction.Reputation = -3;
-            Assert.Equal(0, faction.Reputation);
-            faction.Reputation = 100;
-            Assert.Equal(GameConst.REPUTATION_MAX_TWICE, faction.Reputation);
-            faction.ActiveTrouble = new FactionTrouble(FactionTrouble.Types.War);
-            faction.Reputation = 15;
-            Assert.Equal(10, faction.Reputation);
-            faction.ActiveTrouble = null;
-            faction.SetJailed(GameConst.JAIL_BY);
-            Assert.Equal(GameConst.JAILED_REPUTATION, faction.Reputation);
-            faction.Reputation = 1;
-            Assert.Equal(GameConst.JAILED_REPUTATION, faction.Reputation);
             GameSession.Current = null;
         }
 

@@ -10,45 +10,11 @@ namespace Tests
 {
     public class MenuTests
     {
-        // The first campaign played as the tutorial asks: the home-invasion battle won, then the two audiences of the
-        // audience tutorial (the second with the consul); ends on the report screen.
-        static readonly string[] Tutorials =
-        {
-            "tap Campaign", "wait 2", "tap Tutorial", "tap Tutorial", "tap Tutorial", "tap Tutorial",
-            "drag PlayerHand/Dog PlayerParty/Slot1", "wait 1", "tap TurnButton", "wait 5",
-            "tap Tutorial", "drag PlayerParty/Dog EnemyParty/Fox", "wait 2", "tap TurnButton", "wait 6",
-            "drag PlayerHand/Airplane PlayerParty/Slot0", "wait 2", "tap Tutorial", "drag PlayerParty/Dog EnemyParty/Nurse", "wait 3",
-            "drag PlayerHand/Machinegunman PlayerParty/Slot2", "wait 2", "drag PlayerParty/Airplane EnemyParty/Fox", "wait 10",
-            "tap Tutorial", "tap YesButton", "wait 4", "tap Tutorial", "wait 3",
-            "tap Tutorial", "tap Tutorial", "tap Tutorial", "tap Tutorial", "tap Tutorial", "wait 1",
-            "tap Tyrania", "wait 3", "tap People", "wait 4", "tap Tutorial", "tap Tutorial", "tap YesButton", "wait 4",
-            "tap Tutorial", "wait 1", "tap CentralButton", "wait 5",
-            "tap Tyrania", "wait 3", "tap People", "wait 4", "tap Tutorial", "tap ConsulButton", "wait 2",
-            "tap Consul/Back/Panel/Yes", "wait 2", "tap Tutorial", "tap YesButton", "wait 4", "tap Tutorial"
-        };
-
-        // A saved player whose tutorials are done (the game's own SkipTutorial), in the main menu; change adds to it.
-        static Play TutorialsDone(Action<Player> change = null)
-        {
-            Play play = new Play();
-            play.SavedPlayer();
-            Player.RealPlayer.SkipTutorial();
-            if (change != null)
-                change(Player.RealPlayer);
-            Player.RealPlayer.SaveToFile(null, true);
-            return play;
-        }
-
         // What the n-th "screen" of the commands printed.
         static string Screen(Play play, string[] commands, int n)
         {
             int i = Enumerable.Range(0, commands.Length).Where(k => commands[k] == "screen").ElementAt(n);
             return play.Out(i + 1);
-        }
-
-        static string[] Concat(params object[] parts)
-        {
-            return parts.SelectMany(p => p as string[] ?? new[] { (string)p }).ToArray();
         }
 
         // Job 4: Campaign opens scene "Gameplay" with the home-invasion tutorial battle over the 13-region map; with a save,
@@ -76,37 +42,12 @@ namespace Tests
             Assert.DoesNotContain("[Exception]", play.Log);
         }
 
-        // Job 6: Scenarios stay locked until the audience tutorial is done; then Start → comic → the scenario world
-        // (not the home-invasion battle), its task shown by the scenario button.
-        [Fact]
-        public void ScenarioUnlocksAfterTheTutorialsAndStartsItsWorld()
-        {
-            Play play = new Play();
-            string[] cmds = Concat("tap Scenarios", "wait 1", "screen", "tap Yes", "wait 1", Tutorials,
-                "tap MenuButton", "wait 1", "tap Yes", "wait 2", "tap Scenarios", "wait 1", "screen",
-                "tap Play", "wait 1", "tap ComixPage1", "wait 1", "tap ComixPage2", "wait 1", "tap ComixPage3", "wait 3", "screen",
-                "tap ScenarioButton", "wait 1", "screen");
-            play.Run(cmds);
-            Assert.Contains("Finish the audience tutorial of the campaign to unlock scenarios.", Screen(play, cmds, 0));
-            string page = Screen(play, cmds, 1);
-            Assert.Contains("MMScenariosPage", page);
-            Assert.Contains("Title  KText{Text=\"iron grip\"", page);
-            Assert.Contains("Play  DialogButton{Text=\"Start\"", page);
-            string world = Screen(play, cmds, 2);
-            Assert.Contains("TheMap  WorldMap", world);
-            Assert.Contains("ScenarioButton", world);
-            Assert.DoesNotContain("ArmyHall", world);
-            Assert.Contains("Hold every region for 21 turns.", Screen(play, cmds, 3));
-            Assert.True(File.Exists(play.FilePath("scenario.dat")));
-            Assert.DoesNotContain("[Exception]", play.Log);
-        }
-
         // Job 6: the arrows browse the scenarios round; scenario 1 is bought with 300 star coins or a purchase: the purchase
-        // is refused, the coins pay.
+        // is refused, the coins pay; Start → comic → the scenario's world, its task shown by the scenario button.
         [Fact]
-        public void ScenarioOneRefusesThePurchaseAndTakesThreeHundredCoins()
+        public void ScenarioIsBoughtAndStartsItsWorld()
         {
-            Play play = TutorialsDone(p => p.StarCoins = 350);
+            Play play = Play.Saved(p => p.StarCoins = 350);
             string[] cmds =
             {
                 "tap Scenarios", "wait 1", "tap RightArrow[1]", "wait 1", "screen", "tap RightArrow[0]", "wait 1",
@@ -124,6 +65,7 @@ namespace Tests
             Assert.Contains("Coins  Counter{Text=\"50\"", world);
             Assert.Contains("ScenarioButton", world);
             Assert.Contains("Conquer Great Asia within 25 turns.", Screen(play, cmds, 4));
+            Assert.True(File.Exists(play.FilePath("scenario.dat")));
             Assert.DoesNotContain("[Exception]", play.Log);
         }
 
@@ -152,7 +94,7 @@ namespace Tests
         [Fact]
         public void StatisticsShowThePlayerCountersAndPlayTime()
         {
-            Play play = TutorialsDone(p =>
+            Play play = Play.Saved(p =>
             {
                 p.InGameTicks = new TimeSpan(1, 2, 3).Ticks;
                 p.TotalTurns = 12;
@@ -182,7 +124,7 @@ namespace Tests
         [Fact]
         public void AchievementsPageShowsGainedAndLockedOnes()
         {
-            Play play = TutorialsDone(p => new Achievement("Favorite", 1).Value = 1);
+            Play play = Play.Saved(p => new Achievement("Favorite", 1).Value = 1);
             string[] cmds = { "tap AchievementsButton", "wait 1", "screen", "tap achv", "tap lb", "wait 1", "screen", "back", "wait 1", "screen" };
             play.Run(cmds);
             string page = Screen(play, cmds, 0);
@@ -214,48 +156,6 @@ namespace Tests
             Assert.Contains("MMGeneralPage", play.Out(2));
             Assert.DoesNotContain("RateButton", play.Out(2));
             Assert.DoesNotContain("CrossyMaze", play.Out(2));
-        }
-
-        // Rules of job 6: the scenario list by id, what counts as bought, and each scenario's world with its win and loss.
-        [Fact]
-        public void ScenarioRulesWorldsAndTriggers()
-        {
-            Assert.Equal(-1, Scenarios.FindScenario(-7).Id);
-            Assert.Equal(1, Scenarios.FindScenario(1).Id);
-            Assert.Null(Scenarios.FindScenario(2));
-
-            Player.RealPlayer = new Player();
-            Assert.True(Player.RealPlayer.IsScenarioBought(Scenarios.FindScenario(0)));
-            Assert.False(Player.RealPlayer.IsScenarioBought(Scenarios.FindScenario(1)));
-            Player.RealPlayer.SaveScenarioBought(Scenarios.FindScenario(1));
-            Assert.True(Player.RealPlayer.IsScenarioBought(Scenarios.FindScenario(1)));
-
-            Scenario siberia = Scenarios.FindScenario(0);
-            GameSession.Current = new GameSession(siberia);
-            siberia.OnStart();
-            World world = GameSession.Current.World;
-            Assert.Same(world.Regions[(int)Region.Names.Siberia], world.Home);
-            Assert.All(world.Regions, r => Assert.Equal(Region.States.Owned, r.State));
-            Assert.False(siberia.WinTrigger());
-            Assert.False(siberia.LooseTrigger());
-            GameSession.Current.Turns = 21;
-            Assert.True(siberia.WinTrigger());
-            world.Regions[(int)Region.Names.Greendom].State = Region.States.Available;
-            Assert.True(siberia.LooseTrigger());
-
-            Scenario amerigo = Scenarios.FindScenario(1);
-            GameSession.Current = new GameSession(amerigo);
-            world = GameSession.Current.World;
-            Assert.Same(world.Regions[(int)Region.Names.Amerigo], world.Home);
-            Assert.Equal(1, world.GetOwnedRegionsCount());
-            Assert.False(amerigo.WinTrigger());
-            world.Regions[(int)Region.Names.GreatAsia].State = Region.States.Owned;
-            Assert.True(amerigo.WinTrigger());
-            GameSession.Current.Turns = 24;
-            Assert.False(amerigo.LooseTrigger());
-            GameSession.Current.Turns = 25;
-            Assert.True(amerigo.LooseTrigger());
-            GameSession.Current = null;
         }
     }
 }

@@ -51,6 +51,27 @@ namespace Tests
             }
         }
 
+        /// <summary>A new data folder with a saved player past the tutorials (the game's own SkipTutorial) as the change
+        /// leaves it; with a session change or a scenario, a saved campaign or scenario that the boot resumes.</summary>
+        public static Play Saved(Action<Player> player = null, Action<GameSession> session = null, Scenario scenario = null)
+        {
+            UnityEngine.Engine.Reset();
+            Play play = new Play();
+            play.SavedPlayer().SkipTutorial();
+            if (player != null) player(Player.RealPlayer);
+            if (session != null || scenario != null)
+            {
+                GameSession.Current = scenario != null ? new GameSession(scenario) : new GameSession();
+                if (scenario != null && scenario.OnStart != null) scenario.OnStart();
+                if (session != null) session(GameSession.Current);
+                GameSession.Current.Save();
+                GameSession.Current = null;
+                Player.RealPlayer.CurrentState = scenario != null ? Player.SessionState.Scenario : Player.SessionState.Campaign;
+            }
+            Player.RealPlayer.SaveToFile(null, true);
+            return play;
+        }
+
         /// <summary>What the i-th command printed (0 = what the start printed).</summary>
         public string Out(int i) { return Outputs[i]; }
 

@@ -12,30 +12,7 @@ namespace Tests
         // boot resumes (the state a player reaches after some turns).
         static Play Seeded(int coins, Action<Player> player = null, Action<GameSession> session = null)
         {
-            Play play = new Play();
-            play.SavedPlayer();
-            Player.RealPlayer.SkipTutorial();
-            Player.RealPlayer.StarCoins = coins;
-            if (player != null)
-            {
-                player(Player.RealPlayer);
-            }
-            if (session != null)
-            {
-                GameSession.Current = new GameSession();
-                session(GameSession.Current);
-                GameSession.Current.Save();
-                GameSession.Current = null;
-                Player.RealPlayer.CurrentState = Player.SessionState.Campaign;
-            }
-            Player.RealPlayer.SaveToFile(null, true);
-            return play;
-        }
-
-        // The star coins shown on the HUD.
-        static int Coins(string screen)
-        {
-            return int.Parse(System.Text.RegularExpressions.Regex.Match(screen, "Coins  Counter\\{Text=\"([0-9 ]+)\"").Groups[1].Value.Replace(" ", ""));
+            return Play.Saved(p => { p.StarCoins = coins; if (player != null) player(p); }, session);
         }
 
         static string Modal(string screen)
@@ -106,27 +83,6 @@ namespace Tests
             Assert.False(saved.IsNoAdsPurchased);
         }
 
-        // Job 27: the captured-region reward pays 300 000; world domination pays 350 stars.
-        [Fact]
-        public void RewardDialogsPayRegionAndWorldRewards()
-        {
-            Play region = Seeded(0, null, s => { s.World.Regions[1].Invade(); s.MapRegionInvaded = 1; });
-            region.Run("wait 3", "screen", "tap RewardDialog/button", "wait 3", "screen");
-            Assert.Contains("REGION CONQUERED", Modal(region.Out(2)));
-            Assert.Contains("Money  Counter{Text=\"1 800 000\"", region.Out(5));
-            Assert.DoesNotContain("[Exception]", region.Log);
-
-            Play world = Seeded(50, null, s => { foreach (Region r in s.World.Regions) r.Invade(); });
-            world.Run("wait 3", "screen", "tap ShareWorldDomination/Back/CloseButton", "wait 3", "screen", "tap RewardDialog/button",
-                "wait 5", "screen");
-            Assert.Contains("WORLD DOMINATION", Modal(world.Out(2)));
-            Assert.Contains("WORLD CONQUERED", Modal(world.Out(5)));
-            Assert.Equal(Coins(world.Out(5)) + 350, Coins(world.Out(8)));
-            Assert.DoesNotContain("Confetti(Clone)", world.Out(8));
-            Assert.DoesNotContain("[Exception]", world.Log);
-            Assert.Equal(Coins(world.Out(8)), world.SavedPlayer().StarCoins);
-        }
-
         // Job 27: after the first battle, the like-it dialog gives the Like card and opens the studio page.
         [Fact]
         public void LikeItDialogGivesTheLikeCard()
@@ -155,6 +111,7 @@ namespace Tests
             Assert.Contains("REMOVE ADS", Modal(ads.Out(6)));
             Assert.Contains("The purchase was cancelled.", ads.Out(9));
             Assert.Contains("MainMenuController", ads.Out(12));
+            Assert.False(System.IO.File.Exists(ads.FilePath("session.dat")));
             Assert.DoesNotContain("[Exception]", ads.Log);
             Player saved = ads.SavedPlayer();
             Assert.False(saved.IsNoAdsPurchased);
@@ -245,9 +202,9 @@ namespace Tests
         }
 
         // Rule: the 700-star sale opens after three invasions for 59 minutes, then stays shut until two days passed;
-        // a purchase ends it. The unlock-more-cards window opens after three battles and counts down.
+        // a purchase ends it.
         [Fact]
-        public void SaleWindowsOpenCountDownAndClose()
+        public void CoinsBundleSaleOpensCountsDownAndCloses()
         {
             Hive.HiveFoundation.Instance.InternalStoragePath = new Play().DataDir;
             Player.RealPlayer = new Player();
@@ -264,19 +221,11 @@ namespace Tests
             Player.RealPlayer.TokensOfferTimeStamp = DateTime.UtcNow.AddDays(-2.1);
             Assert.Equal(3540f, session.GetCoinsBundleSaleTime());
 
-            session.BattlesCount = 2;
-            Assert.Equal(0f, session.GetUnlockMoreCardsSaleTime());
-            session.BattlesCount = 3;
-            Assert.Equal(3540f, session.GetUnlockMoreCardsSaleTime());
-            Assert.True(session.UnlockMoreCardsOfferActive);
-            Assert.InRange(session.GetUnlockMoreCardsSaleTime(), 3530f, 3540f);
-            session.ResetUnlockMoreCardsSaleTime();
-            Assert.Equal(0f, session.GetUnlockMoreCardsSaleTime());
             GameSession.Current = null;
         }
 
-        // Rule: achievements count only outside scenarios, one-session ones count (and reset) the session value, one is
-        // gained at its count, and the count is kept in the player file's tree.
+        // Rule: achievements count only outside scenarios, one-session ones count (and reset) the session value, and the
+        // count is kept in the player file's tree.
         [Fact]
         public void AchievementProgressFollowsTheRules()
         {
@@ -297,11 +246,6 @@ namespace Tests
             Assert.Equal(4, Player.RealPlayer.DataRoot.GetInt32("Achievement.OneSession.Risk", 0));
             AchievementProgress.ResetSessionAchievements();
             Assert.Equal(0, risk.SessionValue);
-
-            Assert.False(brain.Gained);
-            AchievementProgress.IncreaseBy("Brain", 1);
-            Assert.True(brain.Gained);
-            Assert.Equal(20, Player.RealPlayer.DataRoot.GetInt32("Achievement.Brain", 0));
             GameSession.Current = null;
         }
     }

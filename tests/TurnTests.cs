@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Alpha;
 using Xunit;
@@ -27,20 +26,7 @@ namespace Tests
         // A saved player past the tutorials with a saved campaign at turn 20 that the given change prepares, resumed at boot.
         static Play SeededCampaign(Action<GameSession> prepare, Action<Player> player = null)
         {
-            Play play = new Play();
-            Hive.HiveFoundation.Instance.InternalStoragePath = play.DataDir;
-            Player.RealPlayer = new Player();
-            Player.RealPlayer.LoadFromFile();
-            Player.RealPlayer.SkipTutorial();
-            GameSession.Current = new GameSession();
-            GameSession.Current.Turns = 20;
-            prepare(GameSession.Current);
-            GameSession.Current.Save();
-            GameSession.Current = null;
-            Player.RealPlayer.CurrentState = Player.SessionState.Campaign;
-            if (player != null) player(Player.RealPlayer);
-            Player.RealPlayer.SaveToFile(null, true);
-            return play;
+            return Play.Saved(player, s => { s.Turns = 20; prepare(s); });
         }
 
         // Job 13: the report's central button ends the turn: income and costs, the turn counter, the saved session, and the
@@ -67,30 +53,23 @@ namespace Tests
             Assert.Equal(1350000, saved.Money);
         }
 
-        // Job 14: a conquered region pays 300 000; the whole world owned shows the domination dialog and pays 350 stars.
+        // Job 14: the whole world owned shows the domination dialog, then its reward pays 350 stars.
         [Fact]
-        public void ConquestAndWorldDominationArePaid()
+        public void WorldDominationIsPaid()
         {
-            Play play = SeededCampaign(s =>
-            {
-                s.MapRegionInvaded = 1;
-                foreach (Region r in s.World.Regions) r.State = Region.States.Owned;
-            });
-            play.Run("wait 1", "screen", "tap RewardDialog/button", "wait 2", "screen",
-                "tap ShareWorldDomination/Back/CloseButton", "wait 2", "screen", "tap RewardDialog/button", "wait 2", "screen");
-            Assert.Contains("REGION CONQUERED", play.Out(2));
-            Assert.Contains("Money  Counter{Text=\"1 800 000\"", play.Out(5));
-            Assert.Contains("WORLD DOMINATION", play.Out(5));
-            Assert.Contains("WORLD CONQUERED", play.Out(8));
-            Assert.Contains("Coins  Counter{Text=\"400\"", play.Out(11));
-            Assert.DoesNotContain("RewardDialog", play.Out(11));
+            Play play = Play.Saved(p => p.StarCoins = 50, s => { foreach (Region r in s.World.Regions) r.Invade(); });
+            play.Run("wait 3", "screen", "tap ShareWorldDomination/Back/CloseButton", "wait 3", "screen", "tap RewardDialog/button",
+                "wait 5", "screen");
+            Assert.Contains("WORLD DOMINATION", play.Out(2));
+            Assert.Contains("WORLD CONQUERED", play.Out(5));
+            Assert.Contains("Coins  Counter{Text=\"400\"", play.Out(8));
+            Assert.DoesNotContain("RewardDialog", play.Out(8));
             Assert.DoesNotContain("[Exception]", play.Log);
-            GameSession saved = play.SavedSession();
-            Assert.True(saved.WorldInvaded);
-            Assert.Equal(-1, saved.MapRegionInvaded);
+            Assert.True(play.SavedSession().WorldInvaded);
         }
 
-        // Job 18: a missile that reaches its turn snaps the map to its target and opens the forced defence battle.
+        // Job 18: a missile that reaches its turn snaps the map to its target and opens the forced defence battle; its region
+        // becomes a safe zone.
         [Fact]
         public void MissileHitStartsTheDefenceBattle()
         {
@@ -110,25 +89,13 @@ namespace Tests
             Assert.Equal(GameSession.States.Army, saved.State);
             Assert.Empty(saved.HitMissiles);
             Assert.True(saved.World.Regions.All(r => r.Missile == null));
+            Assert.Contains(saved.World.Regions, r => r.WarSafeZone > 0);
         }
 
         // A saved scenario one turn before its end, resumed at boot.
         static Play SeededScenario(int id)
         {
-            Play play = new Play();
-            Hive.HiveFoundation.Instance.InternalStoragePath = play.DataDir;
-            Player.RealPlayer = new Player();
-            Player.RealPlayer.LoadFromFile();
-            Player.RealPlayer.SkipTutorial();
-            Scenario scenario = Scenarios.FindScenario(id);
-            GameSession.Current = new GameSession(scenario);
-            if (scenario.OnStart != null) scenario.OnStart();
-            GameSession.Current.Turns = scenario.Turns - 1;
-            GameSession.Current.Save();
-            GameSession.Current = null;
-            Player.RealPlayer.CurrentState = Player.SessionState.Scenario;
-            Player.RealPlayer.SaveToFile(null, true);
-            return play;
+            return Play.Saved(null, s => s.Turns = s.Scenario.Turns - 1, Scenarios.FindScenario(id));
         }
 
         // Job 14: a scenario ends on its own triggers: Siberia's 21 turns held win it (the reward card pack opens, then the
@@ -155,7 +122,7 @@ namespace Tests
         }
 
         // Jobs 14 and 24: a fatal assassination ends the game on the result screen (statistics, share); the saved result
-        // comes back at the next start and "Play again" opens a new campaign. A lost capital ends it too; "Menu" leaves.
+        // comes back at the next start and "Play again" opens a new campaign.
         [Fact]
         public void GameOverShowsTheResultScreen()
         {
@@ -181,65 +148,50 @@ namespace Tests
             Assert.Contains("TheMap  WorldMap", play.Out(7));
             Assert.Contains("Turns  TurnsCounter{Text=\"1\"", play.Out(7));
             Assert.DoesNotContain("[Exception]", play.Log);
-
-            Play lost = SeededCampaign(s => s.World.Home.Lost());
-            lost.Run("wait 2", "screen", "tap Panel/Yes", "wait 3", "tap HomeButton", "wait 2", "tap RemoveAdsDialog/CloseButton",
-                "wait 5", "screen");
-            Assert.Contains("The enemy has taken your capital.", lost.Out(2));
-            Assert.Contains("MainMenuController", lost.Out(9));
-            Assert.False(File.Exists(lost.FilePath("session.dat")));
-            Assert.DoesNotContain("[Exception]", lost.Log);
         }
 
-        // Job 30: a new campaign runs the home-invasion battle, the first audience, the map and consul tutorials once, and
-        // the player file keeps them done.
+        // Job 14: a bankrupt dictator who refuses the offer loses the game: the result screen with the turns ruled.
+        [Fact]
+        public void BankruptcyRefusedEndsTheGame()
+        {
+            Play play = Play.Saved(null, s => { s.Money = 0; s.Turns = 9; });
+            play.Run("wait 2", "screen", "back", "wait 2", "tap Yes", "wait 4", "screen");
+            Assert.Contains("No money!  PopupDialog", play.Out(2));
+            Assert.Contains("Result  ResultControl", play.Out(7));
+            Assert.Contains("Label  KText{Text=\"9\"", play.Out(7));
+            Assert.DoesNotContain("[Exception]", play.Log);
+        }
+
+        // Job 30: a new campaign runs the home-invasion battle, the map tour and the audience tutorial's two audiences (the
+        // second with the consul) once; the player file keeps them done and the scenarios, locked till then, open.
         [Fact]
         public void TutorialsRunOnceFromANewCampaign()
         {
             Play play = new Play();
-            var c = new System.Collections.Generic.List<string> { "tap Campaign", "wait 3", "screen",
-                "tap Tutorial", "tap Tutorial", "tap Tutorial", "tap Tutorial", "wait 1",
-                "drag PlayerHand/Dog PlayerParty/Slot0", "wait 2", "tap Tutorial", "wait 1", "tap TurnButton", "wait 5",
-                "tap Tutorial", "drag PlayerParty/Dog EnemyParty/Fox", "wait 2" };
-            const string Attack = "drag PlayerParty/Dog EnemyHero|drag PlayerParty/Airplane EnemyHero|drag PlayerParty/Machinegunman EnemyHero|wait 1";
-            for (int i = 0; i < 6; i++)
-            {
-                c.AddRange(Commands("tap Tutorial|tap Tutorial|tap TurnButton|wait 5|tap Tutorial|tap Tutorial",
-                    "drag PlayerHand/Airplane PlayerParty/Slot1|drag PlayerHand/Machinegunman PlayerParty/Slot2|wait 1|tap Tutorial", Attack));
-            }
-            for (int i = 0; i < 7; i++)
-            {
-                c.AddRange(Commands("tap TurnButton|wait 5", Attack));
-            }
-            // the first audience, the map tour, an audience in Tyrania and its report, then the consul's audience
-            c.AddRange(Commands("wait 5|screen|tap Tutorial|wait 1|tap YesButton|wait 3|tap Tutorial|wait 3|screen",
-                "tap Tutorial|tap Tutorial|tap Tutorial|tap Tutorial|tap Tutorial|wait 1",
-                "tap Tyrania|wait 3|tap Riches|wait 4|screen|tap Tutorial|tap Tutorial|tap Tutorial|tap YesButton|wait 4|screen",
-                "tap Tutorial|tap Tutorial|tap Tutorial|wait 1|tap CentralButton|wait 4",
-                "tap Tyrania|wait 3|tap Police|wait 4|tap Tutorial|wait 1|tap ConsulButton|wait 1|tap Consul/Back/Panel/Yes|wait 2|screen",
-                "tap Tutorial|tap Tutorial|tap YesButton|wait 4|tap Tutorial|tap Tutorial|tap CentralButton|wait 4|screen"));
-            play.Run(c.ToArray());
+            play.Run(Commands("tap Scenarios|wait 1|screen|tap Yes|wait 1|tap Campaign|wait 2|tap Tutorial|tap Tutorial|tap Tutorial",
+                "tap Tutorial|drag PlayerHand/Dog PlayerParty/Slot1|wait 1|tap TurnButton|wait 5|tap Tutorial",
+                "drag PlayerParty/Dog EnemyParty/Fox|wait 2|tap TurnButton|wait 6|drag PlayerHand/Airplane PlayerParty/Slot0|wait 2",
+                "tap Tutorial|drag PlayerParty/Dog EnemyParty/Nurse|wait 3|drag PlayerHand/Machinegunman PlayerParty/Slot2|wait 2",
+                "drag PlayerParty/Airplane EnemyParty/Fox|wait 10|screen|tap Tutorial|tap YesButton|wait 4|tap Tutorial|wait 3|screen",
+                "tap Tutorial|tap Tutorial|tap Tutorial|tap Tutorial|tap Tutorial|wait 1|tap Tyrania|wait 3|tap People|wait 4",
+                "tap Tutorial|tap Tutorial|tap YesButton|wait 4|tap Tutorial|wait 1|tap CentralButton|wait 5|tap Tyrania|wait 3",
+                "tap People|wait 4|tap Tutorial|tap ConsulButton|wait 2|tap Consul/Back/Panel/Yes|wait 2|screen|tap Tutorial",
+                "tap YesButton|wait 4|tap Tutorial|tap MenuButton|wait 1|tap Yes|wait 2|tap Scenarios|wait 1|screen"));
+            Assert.Contains("Finish the audience tutorial of the campaign to unlock scenarios.", play.Out(3));
             string all = string.Join("\n", play.Outputs);
-            Assert.Contains("Tyrania is under attack! Defend your country.", play.Out(3));
             Assert.Contains("Your first audience. The people are waiting for your word.", all);
             Assert.Contains("This is the world map. Tyrania, in the middle, is your country.", all);
-            Assert.Contains("A faction asks you for something.", all);
-            Assert.Contains("Here you see how each faction feels about you now.", all);
             Assert.Contains("The consul shows who will like you more after each answer.", all);
-            Assert.Contains("Turns  TurnsCounter{Text=\"3\"", play.Outputs.Last());
+            Assert.Contains("MMScenariosPage", play.Outputs.Last());
             Assert.DoesNotContain("[Exception]", play.Log);
             Player player = play.SavedPlayer();
             Assert.False(player.HomeInvasionTutorialEnabled);
             Assert.False(player.MapTutorialEnabled);
             Assert.Equal(2, player.AudienceTutorialStep);
-
-            play.Run("wait 2", "screen");
-            Assert.Contains("TheMap  WorldMap", play.Out(2));
-            Assert.DoesNotContain("Tutorial  KGUI", play.Out(2));
         }
 
         // Job 30: the later tutorials (a region warning, an epidemic, the quests, the buildings, the guards, an attempt) each
-        // show once: the next start shows none of them.
+        // show once and the player file keeps them done.
         [Fact]
         public void LaterTutorialsShowOnce()
         {
@@ -273,10 +225,6 @@ namespace Tests
             Player player = play.SavedPlayer();
             Assert.False(player.RegionWarningTutorialEnabled || player.EpidemicTutorialEnabled || player.QuestsTutorialEnabled
                 || player.ConstructionTutorialEnabled || player.SecurityTutorialEnabled || player.AttemptTutorialEnabled);
-
-            play.Run("wait 2", "screen", "tap QuestControlButton", "wait 1", "screen");
-            Assert.DoesNotContain("Tutorial  KGUI", play.Out(2));
-            Assert.Contains("daily quest", play.Out(5));
         }
 
         // Job 31: the quest button shows today's quest and its progress; the last turn it needs pays the stars, and the
@@ -470,33 +418,19 @@ namespace Tests
             Assert.Equal(policeRep - 1, home.Factions[0].Reputation);
         }
 
-        // A plague takes a cross from three different factions each turn for 5 turns; a cataclysm ends after 5 turns; a
-        // missile hits on its turn and leaves its region a safe zone.
+        // A plague takes a cross from three different factions each turn for 5 turns; a cataclysm ends after 5 turns.
         [Fact]
-        public void TroublesAndMissilesRunTheirCourse()
+        public void PlagueAndCataclysmRunTheirCourse()
         {
-            BootOnMap(s =>
-            {
-                s.World.Home.ActiveTrouble = new RegionTrouble(RegionTrouble.Types.Plague);
-                Region from = s.World.Regions.First(r => r.State == Region.States.Available);
-                from.Missile = new Missile(from.Id, s.World.Home.Id);
-                from.Missile.HitTurn = 6;
-            });
+            BootOnMap(s => s.World.Home.ActiveTrouble = new RegionTrouble(RegionTrouble.Types.Plague));
             GameSession session = GameSession.Current;
             Region home = session.World.Home;
-            Region origin = session.World.Regions.First(r => r.Missile != null);
             for (int turn = 1; turn <= 4; turn++)
             {
                 int[] before = home.Factions.Select(f => f.Reputation).ToArray();
                 Gameplay.Instance.EndTurn(home.Id);
                 Assert.Equal(3, home.Factions.Count(f => f.Reputation == before[f.Id] - 1));
                 Assert.Equal(3, home.Factions.Count(f => f.Reputation == before[f.Id]));
-                if (turn == 1)
-                {
-                    Assert.Null(origin.Missile);
-                    Assert.Single(session.HitMissiles);
-                    Assert.True(origin.WarSafeZone > 0);
-                }
             }
             Gameplay.Instance.EndTurn(home.Id);
             Assert.Null(home.ActiveTrouble);

@@ -6,27 +6,9 @@ using Xunit;
 
 namespace Tests
 {
-    // Job 30 around the battles (jobs 20-22): tutorial steps go with their screen, the war tutorial can't be skipped
-    // into a dead end, a lost tutorial battle ends the game.
+    // Job 30 around the battles (jobs 20-22): tutorial steps go with their screen, a lost tutorial battle ends the game.
     public class TutTests
     {
-        // A saved player past the tutorials (the callback turns some back on) with a new campaign on the map of turn 1.
-        static Play Seeded(Action<Player> player)
-        {
-            Play play = new Play();
-            Hive.HiveFoundation.Instance.InternalStoragePath = play.DataDir;
-            Player.RealPlayer = new Player();
-            Player.RealPlayer.LoadFromFile();
-            Player.RealPlayer.SkipTutorial();
-            player(Player.RealPlayer);
-            GameSession.Current = new GameSession();
-            GameSession.Current.Save();
-            GameSession.Current = null;
-            Player.RealPlayer.CurrentState = Player.SessionState.Campaign;
-            Player.RealPlayer.SaveToFile(null, true);
-            return play;
-        }
-
         static List<string> Screens(Play play)
         {
             return play.Outputs.Where(o => o.StartsWith("screen\n", StringComparison.Ordinal)).ToList();
@@ -37,7 +19,7 @@ namespace Tests
         [Fact]
         public void AutobattleStepEndsWithTheBattle()
         {
-            Play play = Seeded(p =>
+            Play play = Play.Saved(p =>
             {
                 p.AutobattleTutorialEnabled = true;
                 foreach (CardData card in CardsLibrary.Cards.Where(d => !d.Locked))
@@ -45,7 +27,7 @@ namespace Tests
                     CardData data = card;
                     data.Level = 5;
                 }
-            });
+            }, s => { });
             play.Run("wait 3", "tap Content/Tarzania", "wait 2", "tap tarzania/Back/Panel/Yes", "wait 4", "tap AutoBuild", "wait 5",
                 "tap Attack", "wait 8", "back", "wait 1", "tap AutoBattleButton", "wait 90", "screen", "pause");
             string map = Screens(play)[0];
@@ -53,23 +35,7 @@ namespace Tests
             Assert.DoesNotContain("Tired of fighting?", map);
             Assert.DoesNotContain("TutorialHand", map);
             Assert.DoesNotContain("[Exception]", play.Log);
-            Hive.HiveFoundation.Instance.InternalStoragePath = play.DataDir;
-            Player.RealPlayer = new Player();
-            Player.RealPlayer.LoadFromFile();
-            Assert.False(Player.RealPlayer.AutobattleTutorialEnabled);
-        }
-
-        // The first hand building is led by the war tutorial: no auto-build button that would skip it and leave the
-        // tutorial (and the map's central button) unfinished.
-        [Fact]
-        public void WarTutorialOffersNoAutoBuild()
-        {
-            Play play = Seeded(p => p.WarTutorialEnabled = true);
-            play.Run("wait 3", "tap Content/Tarzania", "wait 2", "tap tarzania/Back/Panel/Yes", "wait 4", "screen");
-            string hall = Screens(play)[0];
-            Assert.Contains("Build your hand from the cards of each faction.", hall);
-            Assert.DoesNotContain("AutoBuild", hall);
-            Assert.DoesNotContain("[Exception]", play.Log);
+            Assert.False(play.SavedPlayer().AutobattleTutorialEnabled);
         }
 
         // Losing the home-invasion battle loses the capital: the turn ends on the map with the revolution dialog and the
