@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Alpha;
 using Xunit;
+using static Tests.Play;
 
 namespace Tests
 {
@@ -23,39 +24,9 @@ namespace Tests
             return play.SavedSession();
         }
 
-        // What each `screen` command printed, in order.
-        static List<string> Screens(Play play)
-        {
-            return play.Outputs.Where(o => o.StartsWith("screen\n", StringComparison.Ordinal)).ToList();
-        }
-
-        static string Modal(string screen)
-        {
-            int i = screen.IndexOf("modalCamera(Clone)\n  ", StringComparison.Ordinal);
-            return i < 0 ? "" : screen.Substring(i);
-        }
-
-        // The lines of one object's subtree as `screen` prints it.
-        static string Part(string screen, string name)
-        {
-            string[] lines = screen.Split('\n');
-            int start = Array.FindIndex(lines, l => l.TrimStart() == name || l.TrimStart().StartsWith(name + "  ", StringComparison.Ordinal));
-            if (start < 0)
-            {
-                return "";
-            }
-            int indent = lines[start].Length - lines[start].TrimStart().Length;
-            List<string> part = new List<string> { lines[start] };
-            for (int i = start + 1; i < lines.Length && lines[i].Length - lines[i].TrimStart().Length > indent; i++)
-            {
-                part.Add(lines[i]);
-            }
-            return string.Join("\n", part);
-        }
-
         static string HeroHP(string screen, string hero)
         {
-            return Regex.Match(Part(screen, hero), "HP  KText\\{Text=\"(-?\\d+)\"").Groups[1].Value;
+            return Regex.Match(Block(screen, hero), "HP  KText\\{Text=\"(-?\\d+)\"").Groups[1].Value;
         }
 
         static CardData Library(Card.Type type)
@@ -78,18 +49,18 @@ namespace Tests
             c.AddRange(new[] { "screen", "tap Cards/Judge", "wait 2", "tap UpgradeForStars", "wait 4", "screen", "tap UpgradeForMoney",
                 "wait 2", "screen", "pause" });
             play.Run(c.ToArray());
-            List<string> s = Screens(play);
+            List<string> s = play.Screens();
             Assert.Contains("Rest  ArmyRest", s[0]);
-            Assert.Contains("Dog  CardView", Part(s[0], "Cards"));
+            Assert.Contains("Dog  CardView", Block(s[0], "Cards"));
             Assert.Contains("UnlockForStars  DialogButton{Text=\"Unlock\"", Modal(s[1]));
             Assert.Contains("Judge  UnitUpgradeDialog", Modal(s[2]));
             Assert.Contains("New card!", Modal(s[2]));
             Assert.Contains("Coins  Counter{Text=\"900\"", s[2]);
-            Assert.Contains("Judge  CardView", Part(s[3], "Cards"));
+            Assert.Contains("Judge  CardView", Block(s[3], "Cards"));
             string upgraded = Modal(s[4]);
             Assert.Contains("Coins  Counter{Text=\"800\"", s[4]);
             Assert.Contains("Counter  KText{Text=\"200\"", upgraded);
-            Assert.Contains("Text  KText{Text=\"4\"", Part(upgraded, "HP"));
+            Assert.Contains("Text  KText{Text=\"4\"", Block(upgraded, "HP"));
             Assert.Contains("Rank  KSprite{SpriteName=\"BigLevel2\"", upgraded);
             Assert.Contains("No money!", Modal(s[5]));
             Assert.DoesNotContain("[Exception]", play.Log);
@@ -118,22 +89,22 @@ namespace Tests
                 "drag Cards/Dog PlayerHand", "wait 2", "screen", "drag Cards/Armoured PlayerHand", "wait 2", "drag Cards/Patrol PlayerHand",
                 "wait 2", "screen", "tap AutoBuild", "wait 5", "screen", "tap Attack", "wait 8", "screen",
                 "tap OpenButton", "wait 1", "tap AutoBattleButton", "wait 60", "screen", "tap RewardDialog/button", "wait 2", "screen", "pause");
-            List<string> s = Screens(play);
+            List<string> s = play.Screens();
             Assert.Contains("Send your army to conquer this country?", Modal(s[0]));
             Assert.Equal("40", HeroHP(Modal(s[0]), "Rival"));
             Assert.Contains("Attack  KSpriteButton{State=Disabled", s[1]);
             Assert.Contains("RepLeft  KText{Text=\"XXXXXXX\"", s[1]);
-            Assert.Contains("Dog  CardView", Part(s[2], "PlayerHand"));
+            Assert.Contains("Dog  CardView", Block(s[2], "PlayerHand"));
             Assert.Contains("RepLeft  KText{Text=\"XXXXX\"", s[2]);
             Assert.Contains("RepSpent  KText{Text=\"XX\"", s[2]);
-            Assert.Contains("Armoured  CardView", Part(s[3], "PlayerHand"));
-            Assert.DoesNotContain("Patrol", Part(s[3], "PlayerHand"));
+            Assert.Contains("Armoured  CardView", Block(s[3], "PlayerHand"));
+            Assert.DoesNotContain("Patrol", Block(s[3], "PlayerHand"));
             Assert.Contains("RepLeft  KText{Text=\"X\"", s[3]);
             Assert.Contains("Attack  KSpriteButton{State=Normal", s[4]);
-            Assert.True(Regex.Matches(Part(s[4], "PlayerHand"), "  CardView").Count > 2);
+            Assert.True(Regex.Matches(Block(s[4], "PlayerHand"), "  CardView").Count > 2);
             Assert.Equal("42", HeroHP(s[5], "PlayerHero"));
             Assert.Equal("40", HeroHP(s[5], "EnemyHero"));
-            Assert.Contains("CardView", Part(s[5], "EnemyHand"));
+            Assert.Contains("CardView", Block(s[5], "EnemyHand"));
             Assert.Contains("Text  KText{Text=\"Surrender and lose the battle?\"", s[5]);
             Assert.Contains("REGION CONQUERED", Modal(s[6]));
             Assert.Contains("Turns  TurnsCounter{Text=\"2\"", s[6]);
@@ -153,10 +124,10 @@ namespace Tests
             Play play = Seeded(null, s => s.ArmyRest = 3);
             play.Run("wait 3", "tap Content/Tarzania", "wait 2", "tap tarzania/Back/Panel/Yes", "wait 4", "screen", "tap Restore",
                 "wait 3", "screen", "pause");
-            List<string> s = Screens(play);
-            Assert.Contains("Turns  KText{Text=\"3\"", Part(s[0], "Rest"));
+            List<string> s = play.Screens();
+            Assert.Contains("Turns  KText{Text=\"3\"", Block(s[0], "Rest"));
             Assert.Contains("Restore  DialogButton", s[0]);
-            Assert.Contains("Counter  KText{Text=\"30\"", Part(s[0], "Restore"));
+            Assert.Contains("Counter  KText{Text=\"30\"", Block(s[0], "Restore"));
             Assert.DoesNotContain("AutoBuild", s[0]);
             Assert.DoesNotContain("Rest  ArmyRest", s[1]);
             Assert.Contains("AutoBuild  KSpriteButton", s[1]);
@@ -196,19 +167,19 @@ namespace Tests
             });
             play.Run("wait 3", "screen", "drag PlayerParty/Airplane EnemyParty/Dog", "wait 1", "screen", "drag PlayerParty/Airplane EnemyHero",
                 "wait 1", "screen", "drag PlayerParty/Airplane EnemyParty/Rapper", "wait 2", "screen", "tap TurnButton", "wait 8", "screen");
-            List<string> s = Screens(play);
+            List<string> s = play.Screens();
             Assert.Equal("20", HeroHP(s[0], "PlayerHero"));
             Assert.Equal("25", HeroHP(s[0], "EnemyHero"));
             Assert.Contains("Counter  KText{Text=\"3 / 9\"", s[0]);
             Assert.Contains("This unit is hidden and cannot be attacked.", s[1]);
             Assert.Contains("Attack the units with taunt first.", s[2]);
             Assert.Equal("25", HeroHP(s[2], "EnemyHero"));
-            string rapper = Part(Part(s[3], "EnemyParty"), "Rapper");
+            string rapper = Block(Block(s[3], "EnemyParty"), "Rapper");
             Assert.Contains("HP  KText{Text=\"2\"", rapper);
             Assert.DoesNotContain("Shield", rapper);
-            Assert.Contains("HP  KText{Text=\"3\"", Part(Part(s[3], "PlayerParty"), "Airplane"));
-            Assert.Contains("Fox  CardView", Part(s[4], "EnemyParty"));
-            Assert.DoesNotContain("CardView", Part(s[4], "EnemyHand"));
+            Assert.Contains("HP  KText{Text=\"3\"", Block(Block(s[3], "PlayerParty"), "Airplane"));
+            Assert.Contains("Fox  CardView", Block(s[4], "EnemyParty"));
+            Assert.DoesNotContain("CardView", Block(s[4], "EnemyHand"));
             Assert.DoesNotContain("[Exception]", play.Log);
         }
 
@@ -221,7 +192,7 @@ namespace Tests
             play.Run("wait 3", "tap Content/Tarzania", "wait 2", "tap tarzania/Back/Panel/Yes", "wait 4", "tap AutoBuild", "wait 5",
                 "tap Attack", "wait 8", "tap PlayerHand/Sniper", "wait 2", "screen", "back", "wait 2", "back", "wait 1", "tap ExitButton",
                 "wait 6", "screen", "wait 5", "screen", "pause");
-            List<string> s = Screens(play);
+            List<string> s = play.Screens();
             string info = Modal(s[0]);
             Assert.Contains("Sniper  UnitUpgradeDialog", info);
             Assert.Contains("Ok  DialogButton{Text=\"OK\"", info);
@@ -248,15 +219,15 @@ namespace Tests
             play.Run("wait 3", "tap Coins", "wait 2", "tap CardsTab", "wait 2", "tap \"Cards Bundle[0]/Back/Button\"", "wait 3", "screen",
                 "tap card[0]", "wait 4", "screen", "back", "wait 3", "tap Background/Button", "wait 10", "screen", "tap Background/Button", "wait 4", "screen",
                 "pause");
-            List<string> s = Screens(play);
-            Assert.Equal(10, Regex.Matches(Part(s[0], "CardsSplashController"), "  card\\[\\d\\]  CardView").Count);
+            List<string> s = play.Screens();
+            Assert.Equal(10, Regex.Matches(Block(s[0], "CardsSplashController"), "  card\\[\\d\\]  CardView").Count);
             Assert.Contains("Button  KSlicedButton{Text=\"Open all\"", s[0]);
             Assert.Contains("Coins  Counter{Text=\"800\"", s[0]);
             Assert.Contains("UnitUpgradeDialog", Modal(s[1]));
             Assert.Contains("New card!", Modal(s[1]));
             Assert.Contains("UpgradeForStars  DialogButton{Text=\"Upgrade\"", Modal(s[1]));
-            Assert.Contains("Counter  KText{Text=\"100\"", Part(Modal(s[1]), "UpgradeForStars"));
-            MatchCollection opened = Regex.Matches(Part(s[2], "CardsSplashController"),
+            Assert.Contains("Counter  KText{Text=\"100\"", Block(Modal(s[1]), "UpgradeForStars"));
+            MatchCollection opened = Regex.Matches(Block(s[2], "CardsSplashController"),
                 "\n    (\\w+)  CardView[^\n]*(?:\n      [^\n]*)*?\n      Status  KText\\{Text=\"([^\"]+)\"");
             Assert.Equal(10, opened.Count);
             Assert.Equal(10, opened.Select(m => m.Groups[1].Value).Distinct().Count());
@@ -288,15 +259,15 @@ namespace Tests
                 "screen", "tap Factions/1", "wait 2", "tap Tutorial", "drag Cards/Airplane PlayerHand", "wait 2", "screen", "tap Tutorial",
                 "tap Attack", "wait 2", "tap Tutorial", "tap Tutorial", "wait 8", "screen", "pause" });
             play.Run(c.ToArray());
-            List<string> s = Screens(play);
+            List<string> s = play.Screens();
             Assert.Contains("Build your hand from the cards of each faction.", s[0]);
             Assert.Contains("Attack  KSpriteButton{State=Disabled", s[0]);
             Assert.DoesNotContain("AutoBuild", s[0]);
             Assert.Contains("Drag another card into your hand.", s[1]);
-            Assert.Contains("Patrol  CardView", Part(s[2], "PlayerHand"));
+            Assert.Contains("Patrol  CardView", Block(s[2], "PlayerHand"));
             Assert.Contains("RepSpent  KText{Text=\"XXX\"", s[2]);
             Assert.Contains("Now choose another faction.", s[2]);
-            Assert.Contains("Airplane  CardView", Part(s[3], "PlayerHand"));
+            Assert.Contains("Airplane  CardView", Block(s[3], "PlayerHand"));
             Assert.Contains("Attack  KSpriteButton{State=Normal", s[3]);
             Assert.Equal("40", HeroHP(s[4], "EnemyHero"));
             Assert.Contains("ExitControl  ExitBattleControl", s[4]);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Alpha;
 using Xunit;
+using static Tests.Play;
 
 namespace Tests
 {
@@ -12,37 +13,12 @@ namespace Tests
         const string AVAILABLE = "RegionColor1=RGBA(0.902, 0.902, 0.902, 1.000)";
         const string UNAVAILABLE = "RegionColor1=RGBA(0.588, 0.588, 0.588, 1.000)";
 
-        /// <summary>The line of the screen that starts (after the indent) with the given name</summary>
-        static string Line(string screen, string name)
-        {
-            return screen.Split('\n').FirstOrDefault(l => Named(l, name)) ?? "";
-        }
-
-        static bool Named(string line, string name)
-        {
-            string t = line.TrimStart();
-            return t.StartsWith(name) && (t.Length == name.Length || t[name.Length] == ' ' || t[name.Length] == '{');
-        }
-
         /// <summary>The number a HUD counter (Money, Coins) shows</summary>
         static int Counter(string screen, string name)
         {
             string line = Line(screen, name);
             int i = line.IndexOf("Text=\"") + 6;
             return int.Parse(line.Substring(i, line.IndexOf('"', i) - i).Replace(" ", ""));
-        }
-
-        static string Block(string screen, string name)
-        {
-            string[] lines = screen.Split('\n');
-            int i = Array.FindIndex(lines, l => Named(l, name));
-            if (i < 0)
-                return "";
-            int indent = lines[i].Length - lines[i].TrimStart().Length;
-            int j = i + 1;
-            while (j < lines.Length && lines[j].Length - lines[j].TrimStart().Length > indent)
-                j++;
-            return string.Join("\n", lines, i, j - i);
         }
 
         // A saved player past the tutorials with a new campaign on the map (3 000 000 in the treasury), resumed at boot, and

@@ -69,25 +69,26 @@ namespace Tests
             Assert.DoesNotContain("[Exception]", play.Log);
         }
 
-        // Job 7: language, music, sound and graphics choices are kept in the player file; restore purchases is cancelled;
+        // Job 7: restore purchases is cancelled; language, music, sound and graphics choices are kept in the player file;
         // reset hints starts a campaign with the tutorial on again.
         [Fact]
         public void OptionsAreKeptAndResetHintsRestartsTheTutorial()
         {
             Play play = new Play();
-            string[] first = { "tap OptionsButton", "wait 1", "tap de", "tap Music", "tap Sound", "tap QualityButton", "wait 1",
-                "tap RestoreButton", "wait 1", "screen" };
-            play.Run(first);
-            Assert.Contains("The purchase was cancelled.", Screen(play, first, 0));
-            string[] second = { "tap OptionsButton", "wait 1", "screen", "tap ResetHintsButton", "wait 3", "screen" };
-            play.Run(second);
-            Assert.Contains("play menu_theme on MusicSource (muted)", play.Log);
-            Assert.DoesNotContain("ui_click", play.Log);
-            string options = Screen(play, second, 0);
+            string[] cmds = { "tap OptionsButton", "wait 1", "tap RestoreButton", "wait 1", "screen", "back", "wait 1", "tap de",
+                "tap Music", "tap Sound", "tap QualityButton", "wait 1", "screen", "tap ResetHintsButton", "wait 3", "screen" };
+            play.Run(cmds);
+            Assert.Contains("The purchase was cancelled.", Screen(play, cmds, 0));
+            string options = Screen(play, cmds, 1);
+            Assert.DoesNotContain("The purchase was cancelled.", options);
             Assert.Contains("QualityButton  KSlicedButton{Text=\"Simple graphics\"", options);
             Assert.Matches(@"de  KSpriteButton.*\n\s+CurrentLocale", options);
-            Assert.Contains("Tyrania is under attack! Defend your country.", Screen(play, second, 1));
+            Assert.Contains("Tyrania is under attack! Defend your country.", Screen(play, cmds, 2));
             Assert.DoesNotContain("[Exception]", play.Log);
+            Player saved = play.SavedPlayer();
+            Assert.Equal("de", saved.Language);
+            Assert.False(saved.MusicEnabled || saved.SfxEnabled);
+            Assert.True(saved.SimpleGraphic);
         }
 
         // Job 8: the statistics rows come from the player file (lost battles = battles - won), play time runs as H:MM:SS.

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Alpha;
 using Xunit;
 
@@ -74,6 +75,45 @@ namespace Tests
 
         /// <summary>What the i-th command printed (0 = what the start printed).</summary>
         public string Out(int i) { return Outputs[i]; }
+
+        /// <summary>What each "screen" command printed, in order.</summary>
+        public List<string> Screens()
+        {
+            return Outputs.Where(o => o.StartsWith("screen\n", StringComparison.Ordinal)).ToList();
+        }
+
+        /// <summary>The line of a screen that starts (after the indent) with the name and the lines of its subtree; "" if none.</summary>
+        public static string Block(string screen, string name)
+        {
+            string[] lines = screen.Split('\n');
+            int i = Array.FindIndex(lines, l => Named(l, name));
+            if (i < 0)
+                return "";
+            int indent = lines[i].Length - lines[i].TrimStart().Length;
+            int j = i + 1;
+            while (j < lines.Length && lines[j].Length - lines[j].TrimStart().Length > indent)
+                j++;
+            return string.Join("\n", lines, i, j - i);
+        }
+
+        /// <summary>The first line of a screen that starts (after the indent) with the name; "" if none.</summary>
+        public static string Line(string screen, string name)
+        {
+            return screen.Split('\n').FirstOrDefault(l => Named(l, name)) ?? "";
+        }
+
+        static bool Named(string line, string name)
+        {
+            string t = line.TrimStart();
+            return t.StartsWith(name, StringComparison.Ordinal) && (t.Length == name.Length || t[name.Length] == ' ' || t[name.Length] == '{');
+        }
+
+        /// <summary>The dialogs of a screen: what is printed under the modal camera.</summary>
+        public static string Modal(string screen)
+        {
+            int i = screen.IndexOf("modalCamera(Clone)\n  ", StringComparison.Ordinal);
+            return i < 0 ? "" : screen.Substring(i);
+        }
 
         public string FilePath(string name) { return Path.Combine(DataDir, name); }
 

@@ -2,6 +2,7 @@ using System;
 using Alpha;
 using Hive.GameCenter;
 using Xunit;
+using static Tests.Play;
 
 namespace Tests
 {
@@ -13,12 +14,6 @@ namespace Tests
         static Play Seeded(int coins, Action<Player> player = null, Action<GameSession> session = null)
         {
             return Play.Saved(p => { p.StarCoins = coins; if (player != null) player(p); }, session);
-        }
-
-        static string Modal(string screen)
-        {
-            int i = screen.IndexOf("modalCamera(Clone)\n  ", StringComparison.Ordinal);
-            return i < 0 ? "" : screen.Substring(i);
         }
 
         // Job 25: a star pack purchase is refused (cancelled page, no stars), card bundles are bought with stars.

@@ -9,11 +9,6 @@ namespace Tests
     // Job 30 around the battles (jobs 20-22): tutorial steps go with their screen, a lost tutorial battle ends the game.
     public class TutTests
     {
-        static List<string> Screens(Play play)
-        {
-            return play.Outputs.Where(o => o.StartsWith("screen\n", StringComparison.Ordinal)).ToList();
-        }
-
         // The auto-battle step shown in a battle (here at the turn with 6 power, auto battle already on through the back
         // key) goes with the army hall: neither its bubble nor its hand stays on the map after the battle.
         [Fact]
@@ -30,7 +25,7 @@ namespace Tests
             }, s => { });
             play.Run("wait 3", "tap Content/Tarzania", "wait 2", "tap tarzania/Back/Panel/Yes", "wait 4", "tap AutoBuild", "wait 5",
                 "tap Attack", "wait 8", "back", "wait 1", "tap AutoBattleButton", "wait 90", "screen", "pause");
-            string map = Screens(play)[0];
+            string map = play.Screens()[0];
             Assert.Contains("REGION CONQUERED", map);
             Assert.DoesNotContain("Tired of fighting?", map);
             Assert.DoesNotContain("TutorialHand", map);
@@ -50,7 +45,7 @@ namespace Tests
                 c.AddRange(new[] { "tap TurnButton", "wait 8" });
             c.AddRange(new[] { "wait 5", "screen", "tap Revolution!/Back/Panel/Yes", "wait 4", "screen" });
             play.Run(c.ToArray());
-            List<string> s = Screens(play);
+            List<string> s = play.Screens();
             Assert.Contains("The enemy has taken your capital.", s[0]);
             Assert.DoesNotContain("Question  QuestionControl", s[0]);
             Assert.Contains("Title  KText{Text=\"Game over\"", s[1]);
