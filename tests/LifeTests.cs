@@ -33,12 +33,13 @@ namespace Tests
             host.Execute("quit");
         }
 
-        // Job 2: going to the background saves the map position, the play time, the player and the session and schedules the
-        // two notifications; coming back cancels them. The next start shows the map where it was left.
+        // Job 2: going to the background saves the map position, the play time (each span once, also after a save at the end
+        // of a turn), the player and the session and schedules the two notifications; coming back cancels them. The next start shows the map where it was left.
         [Fact]
         public void PauseSavesTheGameAndSchedulesNotificationsResumeCancelsThem()
         {
             Play play = Play.Saved(null, s => { });
+            long booted = DateTime.UtcNow.Ticks;
             GameHost host = BootInProcess(play);
             Assert.Contains("TheMap  WorldMap", host.ScreenText());
             Assert.Equal(0f, LoadSession(play).MapScale.x);
@@ -46,6 +47,7 @@ namespace Tests
 
             UnityEngine.Vector2 snapped = UnityEngine.Object.FindObjectOfType<MapContent>().Position;
             host.Execute("drag Tyrania Whaleland");
+            AppDelegate.SaveStates();
             host.Execute("pause");
             Assert.True(File.GetLastWriteTimeUtc(play.FilePath("session.dat")) > sessionWritten);
             Assert.True(File.Exists(play.FilePath("session_old.dat")));
@@ -53,7 +55,7 @@ namespace Tests
             Assert.True(saved.MapScale.x > 0f);
             Assert.Equal(GameSession.Current.MapPosition, saved.MapPosition);
             Player live = Player.RealPlayer;
-            Assert.True(live.InGameTicks > 0);
+            Assert.InRange(live.InGameTicks, 1, DateTime.UtcNow.Ticks - booted);
             Player reloaded = new Player();
             Player.RealPlayer = reloaded;
             reloaded.LoadFromFile();

@@ -43,7 +43,7 @@ namespace Tests
         }
 
         // Job 6: the arrows browse the scenarios round; scenario 1 is bought with 300 star coins or a purchase: the purchase
-        // is refused, the coins pay; Start → comic → the scenario's world, its task shown by the scenario button.
+        // is refused, the coins pay; Start → comic → the scenario's world, its task shown by the scenario button, no quest button.
         [Fact]
         public void ScenarioIsBoughtAndStartsItsWorld()
         {
@@ -64,6 +64,7 @@ namespace Tests
             string world = Screen(play, cmds, 3);
             Assert.Contains("Coins  Counter{Text=\"50\"", world);
             Assert.Contains("ScenarioButton", world);
+            Assert.DoesNotContain("QuestControlButton", world);
             Assert.Contains("Conquer Great Asia within 25 turns.", Screen(play, cmds, 4));
             Assert.True(File.Exists(play.FilePath("scenario.dat")));
             Assert.DoesNotContain("[Exception]", play.Log);

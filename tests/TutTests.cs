@@ -34,7 +34,8 @@ namespace Tests
         }
 
         // Losing the home-invasion battle loses the capital: the turn ends on the map with the revolution dialog and the
-        // game is over, as after any lost defence of the capital (not a map the player can't leave).
+        // game is over, as after any lost defence of the capital (not a map the player can't leave), with no tutorial step
+        // over the result screen, which comes back at the next start.
         [Fact]
         public void LostTutorialBattleEndsTheGame()
         {
@@ -49,6 +50,25 @@ namespace Tests
             Assert.Contains("The enemy has taken your capital.", s[0]);
             Assert.DoesNotContain("Question  QuestionControl", s[0]);
             Assert.Contains("Title  KText{Text=\"Game over\"", s[1]);
+            Assert.DoesNotContain("Tutorial  KGUI", s[1]);
+            Assert.DoesNotContain("[Exception]", play.Log);
+            play.Run("wait 3", "screen");
+            Assert.Contains("Title  KText{Text=\"Game over\"", play.Out(2));
+            Assert.DoesNotContain("ArmyHall", play.Out(2));
+        }
+
+        // The war tutorial belongs to the campaign: a scenario at its fourth turn, with the war tutorial pending, leaves its
+        // regions open to invasion.
+        [Fact]
+        public void WarTutorialDoesNotStartInAScenario()
+        {
+            Play play = Play.Saved(p => p.WarTutorialEnabled = true, s => s.Turns = 3, Scenarios.FindScenario(1));
+            play.Run("tap Amerigo", "wait 3", "tap Police", "wait 4", "tap NoButton", "wait 4", "tap CentralButton", "wait 6",
+                "tap Content/Amazonia", "wait 2", "screen");
+            string map = play.Screens()[0];
+            Assert.Contains("Turns  TurnsCounter{Text=\"4\"", map);
+            Assert.DoesNotContain("Tutorial  KGUI", map);
+            Assert.Contains("amazonia  PopupDialog", map);
             Assert.DoesNotContain("[Exception]", play.Log);
         }
     }
