@@ -407,7 +407,7 @@ public class GameSession : ISerializable
 
         // POINT OF IMPLEMENTING V1.3 GAME STATE
 
-        if (Help.ToVersion(Version) < new System.Version(1, 3))
+        if (Version.ToVersion() < new System.Version(1, 3))
         {
             reader.ReadBoolean();
         } 

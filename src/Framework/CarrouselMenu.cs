@@ -225,6 +225,12 @@ public class CarrouselMenu : KGUI
         }
     }
 
+    // Callable by the owner to lay the carrousel out at once (CardPicker does so after filling it).
+    public new void Start()
+    {
+        base.Start();
+    }
+
     public override void Load()
     {
         SetPositions();

@@ -27,15 +27,18 @@ public class StackPanel : KGUI
         get { return _childs[index]; }
     }
 
+    // A control that is already in the panel keeps its place.
     public void AddChild(KGUI child, int index = -1)
     {
         child.transform.parent = transform;
+        child.Layer = Layer;
+        child.SortingOrder = SortingOrder;
+        if (_childs.Contains(child))
+            return;
         if (index < 0 || index >= _childs.Count)
             _childs.Add(child);
         else
             _childs.Insert(index, child);
-        child.Layer = Layer;
-        child.SortingOrder = SortingOrder;
     }
 
     public void RemoveChild(KGUI child)

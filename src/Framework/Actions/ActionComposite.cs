@@ -205,7 +205,7 @@ namespace Alpha
         }
     }
 
-    // Destroys a game object.
+    // Destroys a game object (given itself or by one of its components).
     public class ActionDestroy : ActionInstant
     {
         private readonly GameObject _gameObject;
@@ -213,6 +213,11 @@ namespace Alpha
         public ActionDestroy(GameObject gameObject)
         {
             _gameObject = gameObject;
+        }
+
+        public ActionDestroy(Component component)
+            : this(component.gameObject)
+        {
         }
 
         protected override void Execute()

@@ -19,39 +19,40 @@ namespace Alpha
             get { return Owner == null; }
         }
 
-        private Transform OwnerTransform
+        // The transform that the actions move (callers reach the object's hierarchy through it).
+        public Transform transform
         {
             get { return Owner.transform; }
         }
 
         public Vector3 Position
         {
-            get { return _local ? OwnerTransform.localPosition : OwnerTransform.position; }
+            get { return _local ? transform.localPosition : transform.position; }
             set
             {
                 if (_local)
-                    OwnerTransform.localPosition = value;
+                    transform.localPosition = value;
                 else
-                    OwnerTransform.position = value;
+                    transform.position = value;
             }
         }
 
         public Vector3 Rotation
         {
-            get { return _local ? OwnerTransform.localRotation.eulerAngles : OwnerTransform.rotation.eulerAngles; }
+            get { return _local ? transform.localRotation.eulerAngles : transform.rotation.eulerAngles; }
             set
             {
                 if (_local)
-                    OwnerTransform.localRotation = Quaternion.Euler(value);
+                    transform.localRotation = Quaternion.Euler(value);
                 else
-                    OwnerTransform.rotation = Quaternion.Euler(value);
+                    transform.rotation = Quaternion.Euler(value);
             }
         }
 
         public Vector3 Scale
         {
-            get { return OwnerTransform.localScale; }
-            set { OwnerTransform.localScale = value; }
+            get { return transform.localScale; }
+            set { transform.localScale = value; }
         }
 
         public virtual Color Color

@@ -91,7 +91,7 @@ public static partial class Help
         return amount.ToString("N0", MoneyFormat);
     }
 
-    public static Version ToVersion(string version)
+    public static Version ToVersion(this string version)
     {
         return new Version(version);
     }

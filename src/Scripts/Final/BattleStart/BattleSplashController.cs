@@ -56,6 +56,6 @@ public class BattleSplashController : MonoBehaviour
         _rightRayTarget.RunAction(new ActionSequence(new ActionDelay(delay), new ActionEaseExponentialIn(new ActionRotateBy(new Vector3(0, 0, -90), 0.5f))));
        
         _leftSwordTarget.RunAction(new ActionSequence(new ActionDelay(delay+0.3f),new ActionEaseExponentialIn(new ActionUnion(new ActionRotateBy(new Vector3(0, 0, 90), 0.7f), new ActionPositionBy(new Vector3(-_swordsOffset, 0, 0), 0.5f)))));
-        _rightSwordTarget.RunAction(new ActionSequence(new ActionDelay(delay + 0.3f), new ActionCallFunc(delegate(IActionTarget arg) { SoundManager.Instance.PlaySfx("Audio/SFX/ui_stripes_out"); }), new ActionEaseExponentialIn(new ActionUnion(new ActionRotateBy(new Vector3(0, 0, -90), 0.7f), new ActionPositionBy(new Vector3(_swordsOffset, 0, 0), 0.5f))), new ActionCallFunc(delegate(IActionTarget arg) { RightSword.transform.parent.Translate(0,0,5); if (callBack != null) { callBack(); } })));        
+        _rightSwordTarget.RunAction(new ActionSequence(new ActionDelay(delay + 0.3f), new ActionCallFunc(delegate(IActionTarget arg) { SoundManager.Instance.PlaySfx("Audio/SFX/ui_stripes_out"); }), new ActionEaseExponentialIn(new ActionUnion(new ActionRotateBy(new Vector3(0, 0, -90), 0.7f), new ActionPositionBy(new Vector3(_swordsOffset, 0, 0), 0.5f))), new ActionCallFunc(delegate(IActionTarget arg) { _rightSwordTarget.transform.parent.Translate(0,0,5); if (callBack != null) { callBack(); } })));        
     }
 }

@@ -145,7 +145,7 @@ public class MMGeneralPage : MMPage
 		_btnScenarios.OnPressed += (sender, e)=>{
 				if(Player.RealPlayer.AudienceTutorialStep < 2)
 				{
-					SceneController.Instance.DialogsPool.ShowDialog(Dialogs.ScenaliosLocked(null));
+					SceneController.Instance.DialogsPool.ShowDialog(Dialogs.ScenaliosLocked());
 				}
 				else if(StorageOld.FileExists("scenario"))
 				{
@@ -269,7 +269,7 @@ public class MMGeneralPage : MMPage
 			btn.State = KButton.States.Disabled;
 			btn.RunAction(new ActionSequence(
 				new ActionEaseExponentialOut(new ActionScaleTo(0, 0.5f)),
-				new ActionDestroy(btn.gameObject)
+				new ActionDestroy(btn)
 				));
 		};
 		

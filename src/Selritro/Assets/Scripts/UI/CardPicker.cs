@@ -90,6 +90,7 @@ public class CardPicker : KGUI
 		};
 		
 		UpdateCardsView(0);
+		CardsMenu.Start();
 		
 		_left = new GameObject("Left").AddComponent<KSprite>();
 		_left.transform.parent = transform;

@@ -317,6 +317,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
 			else
 			{
 				LoadOkButton();
+				_content.AddChild(_progress);
 			}
 
 			_content.AddChild(_upgradeForMoney);
@@ -346,6 +347,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
 		{
 			LoadMaxLvlLabel();
 
+			_content.AddChild(_maxLevel);
 			_content.AddChild(_maxLevel);
 			LoadOkButton();
 			_content.AddChild(_upgradeForMoney);
