@@ -585,7 +585,12 @@ public class UnitUpgradeDialog : CardFlippableDialog
 					}
 				})));
 		}
-		if (_upgradeForStars != null) { _upgradeForStars.Text = LangLibrary.GetText("Unit.Upgrade"); _upgradeForStars.UpdateCost(CalculateStarsCost); _upgradeForMoney.UpdateCost(CalculateMoneyCost); }
+		if (_upgradeForStars != null)
+		{
+			_upgradeForStars.Text = LangLibrary.GetText("Unit.Upgrade");
+			_upgradeForStars.UpdateCost(CalculateStarsCost);
+			_upgradeForMoney.UpdateCost(CalculateMoneyCost);
+		}
 	}
 
 	void OnUpgrade()
@@ -727,7 +732,10 @@ public class UnitUpgradeDialog : CardFlippableDialog
 			_cardView.HP = _card.HP[_card.Level - 1];
 			_cardView.ATK = _card.ATK[_card.Level - 1];
 			_cardView.Level = _card.Level;
-			if (_cardView.Card != null) _cardView.Card.Level = _card.Level;
+			if (_cardView.Card != null)
+			{
+				_cardView.Card.Level = _card.Level;
+			}
 		}
 
 		_upgradeStarted = false;
