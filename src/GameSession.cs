@@ -403,7 +403,8 @@ public class GameSession : ISerializable
     public void Deserialize(BinaryReader reader)
     {
         Version = reader.ReadString();
-        RemovedQuestions.Clear(); StateValues.Clear();
+        RemovedQuestions.Clear();
+        StateValues.Clear();
 
         // POINT OF IMPLEMENTING V1.3 GAME STATE
 

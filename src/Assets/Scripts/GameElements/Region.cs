@@ -323,7 +323,10 @@ public class Region : ISerializable
     public void Deserialize(BinaryReader reader)
     {
         Id = reader.ReadInt32();
-        Events.Clear(); Missile = null; _activeTrouble = null; _buildings = null;
+        Events.Clear();
+        Missile = null;
+        _activeTrouble = null;
+        _buildings = null;
         Factions = new Faction[6];
         for (int i = 0; i < 6; i++)
         {
