@@ -265,7 +265,10 @@ public class BlackMarketDialog : BaseAnimationDialog
 				{
 					if (res == GameOfferResultCode.Accepted)
 					{
-						if (Gameplay.Instance != null) Callback += Gameplay.Instance.LoadCardsSplash;
+						if (Gameplay.Instance != null)
+						{
+							Callback += Gameplay.Instance.LoadCardsSplash;
+						}
 						OnCloseHandler (DialogResult.Positive);
 					}
 				};
