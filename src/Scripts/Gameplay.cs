@@ -84,11 +84,6 @@ public class Gameplay : UnityObject, IBackCatcher
 		Gameplay.Instance = this;
 	}
 
-	private void OnDestroy()
-	{
-		BackButtonHelper.Instance.Free(this);
-	}
-
     public System.Action OnBackButtonPressed
     {
         get
@@ -472,7 +467,7 @@ public class Gameplay : UnityObject, IBackCatcher
 					}
 				}
 			}
-			else if (region.MayorLeft > 0)
+			else
 			{
 				region.MayorLeft--;
 			}

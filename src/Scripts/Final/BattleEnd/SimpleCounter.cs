@@ -96,7 +96,6 @@ public class SimpleCounter : KGUI
 
         _counter.Text = counter.ToString();
         _counter.transform.localPosition = new Vector3(0, -4, -4);
-        _counter.Load();
 
         _label = new GameObject("Label").AddComponent<KText>();        
         _label.transform.parent = transform;

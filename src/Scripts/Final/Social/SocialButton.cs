@@ -54,7 +54,6 @@ public class SocialButton : KSlicedButton
                 }
                 
                 GameObject.Destroy(_waitingIndicator.gameObject);
-                _waitingIndicator = null;
 
                 State = States.Normal;
             }

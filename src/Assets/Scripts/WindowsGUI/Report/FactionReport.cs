@@ -572,7 +572,5 @@ public class FactionReport : KSlicedSprite
 
         if (_panelTarget != null)
             _panelTarget.StopAllActions();
-
-        base.OnDestroy();
     }
 }

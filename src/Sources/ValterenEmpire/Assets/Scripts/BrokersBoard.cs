@@ -522,7 +522,6 @@ public class BrokersBoard : KGUI, IGameState, IBackCatcher
     public void LoadState(GameSession session)
     {
         GameSession.Current.Money += (int) (session.StateValues["BrokerMoney"].Value);
-        Load();
     }
 
     #endregion //IGameState

@@ -1834,7 +1834,7 @@ public class ArmyHall : KGUI, IGameState, IBackCatcher
 				Gameplay.Instance.ShowBack(
 				delegate()
 				{
-					if(_battleBack != null) Destroy(_battleBack.gameObject);
+					Destroy(_battleBack.gameObject);
 				});
 			Destroy(this.gameObject);
 		});
@@ -1844,7 +1844,6 @@ public class ArmyHall : KGUI, IGameState, IBackCatcher
 	{
 		Events.Instance.RemoveListener<CardZoneChangedEvent>(OnCardZoneChanged);
 		BackButtonHelper.Instance.Free(this);
-		Time.timeScale = 1f;
 		if(_battleBack != null)
 			Destroy(_battleBack.gameObject);
 		base.OnDestroy();
