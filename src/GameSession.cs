@@ -403,11 +403,12 @@ public class GameSession : ISerializable
     public void Deserialize(BinaryReader reader)
     {
         Version = reader.ReadString();
-        RemovedQuestions.Clear(); StateValues.Clear();
+        RemovedQuestions.Clear();
+        StateValues.Clear();
 
         // POINT OF IMPLEMENTING V1.3 GAME STATE
 
-        if (Help.ToVersion(Version) < new System.Version(1, 3))
+        if (Version.ToVersion() < new System.Version(1, 3))
         {
             reader.ReadBoolean();
         } 

@@ -317,6 +317,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
 			else
 			{
 				LoadOkButton();
+				_content.AddChild(_progress);
 			}
 
 			_content.AddChild(_upgradeForMoney);
@@ -346,6 +347,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
 		{
 			LoadMaxLvlLabel();
 
+			_content.AddChild(_maxLevel);
 			_content.AddChild(_maxLevel);
 			LoadOkButton();
 			_content.AddChild(_upgradeForMoney);
@@ -583,7 +585,12 @@ public class UnitUpgradeDialog : CardFlippableDialog
 					}
 				})));
 		}
-		if (_upgradeForStars != null) { _upgradeForStars.Text = LangLibrary.GetText("Unit.Upgrade"); _upgradeForStars.UpdateCost(CalculateStarsCost); _upgradeForMoney.UpdateCost(CalculateMoneyCost); }
+		if (_upgradeForStars != null)
+		{
+			_upgradeForStars.Text = LangLibrary.GetText("Unit.Upgrade");
+			_upgradeForStars.UpdateCost(CalculateStarsCost);
+			_upgradeForMoney.UpdateCost(CalculateMoneyCost);
+		}
 	}
 
 	void OnUpgrade()
@@ -725,7 +732,10 @@ public class UnitUpgradeDialog : CardFlippableDialog
 			_cardView.HP = _card.HP[_card.Level - 1];
 			_cardView.ATK = _card.ATK[_card.Level - 1];
 			_cardView.Level = _card.Level;
-			if (_cardView.Card != null) _cardView.Card.Level = _card.Level;
+			if (_cardView.Card != null)
+			{
+				_cardView.Card.Level = _card.Level;
+			}
 		}
 
 		_upgradeStarted = false;
