@@ -9,8 +9,6 @@ namespace Facebook.Unity
 
     public interface IResult
     {
-        string Error { get; }
-        bool Cancelled { get; }
     }
 
     public interface ILoginResult : IResult
@@ -45,15 +43,6 @@ namespace Facebook.Unity
 
         private class LoginResult : ILoginResult
         {
-            public string Error
-            {
-                get { return null; }
-            }
-
-            public bool Cancelled
-            {
-                get { return true; }
-            }
         }
     }
 }

@@ -12,7 +12,6 @@ namespace Hive.InAppPurchases
 
     public enum InAppProductState
     {
-        Unknown,
         PriceUpdated
     }
 

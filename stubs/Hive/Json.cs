@@ -7,12 +7,6 @@ namespace Hive.Json
     {
         private readonly JsonElement _root;
 
-        public JsonObject(string json)
-        {
-            using (JsonDocument document = JsonDocument.Parse(json))
-                _root = document.RootElement.Clone();
-        }
-
         public bool OptBoolean(string key, bool fallback)
         {
             JsonElement value;

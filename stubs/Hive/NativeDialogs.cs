@@ -8,11 +8,6 @@ namespace Hive.NativeDialogs
     {
         private static readonly List<string> _messages = new List<string>();
 
-        public static IList<string> Messages
-        {
-            get { return _messages.AsReadOnly(); }
-        }
-
         public static void Show(string message, Texture2D image)
         {
             _messages.Add(message);

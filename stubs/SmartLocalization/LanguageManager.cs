@@ -46,21 +46,6 @@ namespace SmartLocalization
             ChangeLanguage(DefaultLanguage);
         }
 
-        public List<SmartCultureInfo> GetSupportedLanguages()
-        {
-            var languages = new List<SmartCultureInfo>();
-            if (!Directory.Exists(Folder))
-                return languages;
-            var files = Directory.GetFiles(Folder, FilePrefix + "*" + FileSuffix);
-            Array.Sort(files, StringComparer.Ordinal);
-            foreach (string file in files)
-            {
-                string name = Path.GetFileName(file);
-                languages.Add(Culture(name.Substring(FilePrefix.Length, name.Length - FilePrefix.Length - FileSuffix.Length)));
-            }
-            return languages;
-        }
-
         // An unknown code falls back to English.
         public void ChangeLanguage(string languageCode)
         {
@@ -83,11 +68,6 @@ namespace SmartLocalization
             }
             _texts = texts;
             CurrentlyLoadedCulture = Culture(languageCode);
-        }
-
-        public bool HasKey(string key)
-        {
-            return key != null && _texts.ContainsKey(key);
         }
 
         // Null when the key is missing, as SmartLocalization answers.

@@ -7,13 +7,12 @@ namespace UnityEngine
 {
     public enum SpriteMeshType
     {
-        FullRect = 0,
-        Tight = 1
+        FullRect = 0
     }
 
     public enum TextureFormat
     {
-        Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, BGRA32 = 14
+        RGBA32 = 4
     }
 
     public partial class Shader : Object
@@ -28,8 +27,6 @@ namespace UnityEngine
             if (!_shaders.TryGetValue(name, out s)) _shaders[name] = s = new Shader { name = name };
             return s;
         }
-
-        public int renderQueue { get { return 3000; } }
     }
 
     public partial class Material : Object
@@ -48,8 +45,6 @@ namespace UnityEngine
             renderQueue = source.renderQueue;
         }
 
-        public Material(string contents) { shader = Shader.Find("Default"); name = ""; }
-
         public Shader shader { get; set; }
         public int renderQueue { get; set; }
 
@@ -57,26 +52,12 @@ namespace UnityEngine
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
         T Get<T>(string key, T fallback) { object v; return _props.TryGetValue(key, out v) && v is T ? (T)v : fallback; }
-        static string Key(int id) { return "#" + id; }
 
-        public bool HasProperty(string name) { return _props.ContainsKey(name) || name == "_Color" || name == "_MainTex"; }
-        public bool HasProperty(int id) { return _props.ContainsKey(Key(id)); }
         public void SetColor(string name, Color value) { _props[name] = value; }
-        public void SetColor(int id, Color value) { _props[Key(id)] = value; }
         public Color GetColor(string name) { return Get(name, Color.white); }
-        public Color GetColor(int id) { return Get(Key(id), Color.white); }
         public void SetFloat(string name, float value) { _props[name] = value; }
-        public void SetFloat(int id, float value) { _props[Key(id)] = value; }
-        public float GetFloat(string name) { return Get(name, 0f); }
-        public float GetFloat(int id) { return Get(Key(id), 0f); }
-        public void SetInt(string name, int value) { _props[name] = (float)value; }
-        public int GetInt(string name) { return (int)Get(name, 0f); }
-        public void SetVector(string name, Vector4 value) { _props[name] = value; }
-        public void SetVector(int id, Vector4 value) { _props[Key(id)] = value; }
         public void SetTexture(string name, Texture value) { _props[name] = value; }
-        public void SetTexture(int id, Texture value) { _props[Key(id)] = value; }
         public Texture GetTexture(string name) { return Get<Texture>(name, null); }
-        public Texture GetTexture(int id) { return Get<Texture>(Key(id), null); }
     }
 
     public partial class Texture : Object
@@ -100,25 +81,10 @@ namespace UnityEngine
             name = "";
         }
 
-        public Texture2D(int width, int height, TextureFormat format, bool mipmap, bool linear) : this(width, height, format, mipmap) { }
-
         public TextureFormat format { get; private set; }
 
         public void SetPixel(int x, int y, Color color) { }
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
-        public void ReadPixels(Rect source, int destX, int destY) { }
-        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { }
-    }
-
-    public partial class RenderTexture : Texture
-    {
-        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; name = ""; }
-        public int depth { get; set; }
-        public static RenderTexture active { get; set; }
-        public bool Create() { return true; }
-        public void Release() { }
     }
 
     public sealed partial class Sprite : Object
@@ -131,7 +97,6 @@ namespace UnityEngine
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; }
         public Vector4 border { get; private set; }
-        public Bounds bounds { get { return new Bounds(new Vector3((rect.width / 2f - pivot.x) / pixelsPerUnit, (rect.height / 2f - pivot.y) / pixelsPerUnit, 0f), new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f)); } }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType, Vector4 border)
         {
@@ -139,55 +104,11 @@ namespace UnityEngine
         }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType) { return Create(texture, rect, pivot, pixelsPerUnit, extrude, meshType, Vector4.zero); }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude) { return Create(texture, rect, pivot, pixelsPerUnit, extrude, SpriteMeshType.Tight, Vector4.zero); }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) { return Create(texture, rect, pivot, pixelsPerUnit, 0, SpriteMeshType.Tight, Vector4.zero); }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f, 0, SpriteMeshType.Tight, Vector4.zero); }
-    }
-
-    public enum FontStyle
-    {
-        Normal = 0,
-        Bold = 1,
-        Italic = 2,
-        BoldAndItalic = 3
-    }
-
-    public partial struct CharacterInfo
-    {
-        public int index;
-        public int size;
-        public FontStyle style;
-        public int advance;
-        public int glyphWidth;
-        public int glyphHeight;
-        public int minX;
-        public int maxX;
-        public int minY;
-        public int maxY;
     }
 
     public sealed partial class Font : Object
     {
         public Font() { name = ""; }
-        public Font(string name) { this.name = name; }
-
-        public Material material { get; set; }
-        public int fontSize { get { return 16; } }
-
-        public void RequestCharactersInTexture(string characters) { }
-        public void RequestCharactersInTexture(string characters, int size) { }
-        public void RequestCharactersInTexture(string characters, int size, FontStyle style) { }
-
-        /// <summary>Plain metrics: every glyph is a box half as wide as the size.</summary>
-        public bool GetCharacterInfo(char ch, out CharacterInfo info, int size, FontStyle style)
-        {
-            int s = size > 0 ? size : fontSize;
-            info = new CharacterInfo { index = ch, size = s, style = style, advance = s / 2, glyphWidth = s / 2, glyphHeight = s, minX = 0, maxX = s / 2, minY = 0, maxY = s };
-            return true;
-        }
-
-        public bool GetCharacterInfo(char ch, out CharacterInfo info, int size) { return GetCharacterInfo(ch, out info, size, FontStyle.Normal); }
-        public bool GetCharacterInfo(char ch, out CharacterInfo info) { return GetCharacterInfo(ch, out info, 0, FontStyle.Normal); }
     }
 
     public sealed partial class AudioClip : Object
@@ -198,11 +119,6 @@ namespace UnityEngine
         public int samples { get; private set; }
         public int channels { get; private set; }
         public int frequency { get; private set; }
-
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-        {
-            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
-        }
     }
 
     public sealed partial class Mesh : Object
@@ -246,10 +162,6 @@ namespace UnityEngine
             if (submesh >= _submeshes.Count) subMeshCount = submesh + 1;
             _submeshes[submesh] = (int[])triangles.Clone();
         }
-
-        public void SetTriangles(List<int> triangles, int submesh) { SetTriangles(triangles.ToArray(), submesh); }
-        public void SetColors(List<Color> inColors) { colors = inColors.ToArray(); }
-        public void SetColors(List<Color32> inColors) { colors32 = inColors.ToArray(); }
 
         public void Clear() { Clear(true); }
 

@@ -20,13 +20,11 @@ namespace UnityEngine
         public bool mute { get; set; }
         public bool loop { get; set; }
         public bool playOnAwake { get; set; } = true;
-        public int priority { get; set; } = 128;
         [NonSerialized] bool _playing;
         [NonSerialized] bool _paused;
         [NonSerialized] float _time;
 
         public bool isPlaying { get { return _playing && !_paused; } }
-        public float time { get { return _time; } set { _time = value; } }
 
         internal override bool NeedsTick { get { return _playing && !_paused; } }
 
@@ -57,21 +55,12 @@ namespace UnityEngine
             Report("play", clip, this);
         }
 
-        public void Play(ulong delay) { Play(); }
         public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1f); }
         public void PlayOneShot(AudioClip c, float volumeScale) { if (isActiveAndEnabled) Report("play one shot", c, this); }
-        public static void PlayClipAtPoint(AudioClip c, Vector3 position) { if (AudioSource.ReportPlays) Console.Error.WriteLine("[Audio] play at point " + (c == null ? "(no clip)" : c.name)); }
-        public static void PlayClipAtPoint(AudioClip c, Vector3 position, float volume) { PlayClipAtPoint(c, position); }
         public void Stop() { _playing = false; _paused = false; _time = 0f; }
-        public void Pause() { if (_playing) _paused = true; }
     }
 
     public partial class AudioLowPassFilter : Behaviour
-    {
-        public float cutoffFrequency { get; set; } = 5000f;
-    }
-
-    public partial class AudioHighPassFilter : Behaviour
     {
         public float cutoffFrequency { get; set; } = 5000f;
     }

@@ -11,7 +11,6 @@ namespace UnityEngine
 {
     public class UnityException : Exception
     {
-        public UnityException() { }
         public UnityException(string message) : base(message) { }
     }
 
@@ -114,13 +113,6 @@ namespace UnityEngine
             ResumeCoroutines(true);
             ProcessDestroyQueue();
             Input.EndFrame();
-        }
-
-        /// <summary>Runs frames of <paramref name="dt"/> seconds until <paramref name="seconds"/> of game time passed.</summary>
-        public static void Run(float seconds, float dt = 1f / 60f)
-        {
-            int frames = Math.Max(1, (int)Math.Round(seconds / dt));
-            for (int i = 0; i < frames && !HasQuit; i++) Step(dt);
         }
 
         /// <summary>The app goes to the background (true) or comes back (false): OnApplicationPause and OnApplicationFocus.</summary>
@@ -363,31 +355,6 @@ namespace UnityEngine
             }
         }
 
-        internal static bool SendMessageTo(MonoBehaviour mb, string method, object value)
-        {
-            MethodInfo m = FindMethod(mb.GetType(), method, 1) ?? FindMethod(mb.GetType(), method, 0);
-            if (m == null) return false;
-            try { m.Invoke(mb, m.GetParameters().Length == 0 ? null : new[] { value }); }
-            catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e, mb); }
-            return true;
-        }
-
-        internal static Type FindType(string name)
-        {
-            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                Type t = a.GetType(name, false);
-                if (t != null) return t;
-            }
-            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                Type[] types;
-                try { types = a.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(x => x != null).ToArray(); }
-                foreach (Type t in types) if (t.Name == name) return t;
-            }
-            return null;
-        }
-
         // ---------------------------------------------------------------- coroutines
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, Coroutine parent)
@@ -464,19 +431,9 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- Invoke
 
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
-        {
-            _invokes.Add(new InvokeEntry { Owner = owner, Method = method, Time = Time.time + time, Repeat = repeat });
-        }
-
         internal static void CancelInvoke(MonoBehaviour owner, string method)
         {
             _invokes.RemoveAll(e => e.Owner == (object)owner && (method == null || e.Method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return _invokes.Any(e => e.Owner == (object)owner && (method == null || e.Method == method));
         }
 
         static void RunInvokes()

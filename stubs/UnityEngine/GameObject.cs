@@ -5,12 +5,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum SendMessageOptions
-    {
-        RequireReceiver = 0,
-        DontRequireReceiver = 1
-    }
-
     public sealed partial class GameObject : Object
     {
         internal readonly List<Component> _components = new List<Component>();
@@ -22,11 +16,6 @@ namespace UnityEngine
         public GameObject() : this("New Game Object") { }
 
         public GameObject(string name) : this(name, Engine.CurrentScene) { }
-
-        public GameObject(string name, params Type[] components) : this(name, Engine.CurrentScene)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
 
         internal GameObject(string name, SceneData scene)
         {
@@ -41,7 +30,6 @@ namespace UnityEngine
         public Transform transform { get { return _transform; } }
         public GameObject gameObject { get { return this; } }
         public string tag { get; set; }
-        public bool CompareTag(string t) { return tag == t; }
 
         public int layer
         {
@@ -54,8 +42,6 @@ namespace UnityEngine
         }
 
         public bool activeSelf { get { return _activeSelf; } }
-
-        public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 
         /// <summary>True while this object and all its parents are active and it lives in a loaded scene (prefab assets are never).</summary>
         public bool activeInHierarchy { get { return IsLive; } }
@@ -71,8 +57,6 @@ namespace UnityEngine
         }
 
         internal bool IsLive { get { return !_destroyed && _scene != null && _scene.activated && ActiveInChain; } }
-
-        public SceneManagement.Scene scene { get { return new SceneManagement.Scene(_scene); } }
 
         public bool isStatic { get; set; }
 
@@ -90,13 +74,6 @@ namespace UnityEngine
 
         public Component AddComponent(Type componentType) { return Engine.AddComponent(this, componentType); }
 
-        public Component AddComponent(string className)
-        {
-            Type t = Engine.FindType(className);
-            if (t == null) { Debug.LogError("AddComponent: class '" + className + "' not found"); return null; }
-            return AddComponent(t);
-        }
-
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 
         public Component GetComponent(Type type)
@@ -106,18 +83,7 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in _components)
-                if (!c._destroyed && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
-            return null;
-        }
-
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null && !(component is Object && (Object)(object)component == null); }
-
         public T[] GetComponents<T>() { return GetComponents(typeof(T)).Cast<T>().ToArray(); }
-
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
 
         public Component[] GetComponents(Type type)
         {
@@ -129,7 +95,6 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T), false); }
         public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
-        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
 
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
@@ -147,9 +112,6 @@ namespace UnityEngine
 
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren(typeof(T), false).Cast<T>().ToArray(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
-        public void GetComponentsInChildren<T>(List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(false)); }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { result.Clear(); result.AddRange(GetComponentsInChildren<T>(includeInactive)); }
-        public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
 
         public Component[] GetComponentsInChildren(Type type, bool includeInactive)
         {
@@ -164,56 +126,6 @@ namespace UnityEngine
                 if (!c._destroyed && type.IsInstanceOfType(c)) list.Add(c);
             foreach (Transform child in _transform._children)
                 if (includeInactive || child._gameObject._activeSelf) child._gameObject.CollectInChildren(type, includeInactive, list);
-        }
-
-        public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
-        public T GetComponentInParent<T>(bool includeInactive) { return (T)(object)GetComponentInParent(typeof(T), includeInactive); }
-        public Component GetComponentInParent(Type type) { return GetComponentInParent(type, false); }
-
-        public Component GetComponentInParent(Type type, bool includeInactive)
-        {
-            for (Transform t = _transform; t != null; t = t._parent)
-            {
-                if (!includeInactive && !t._gameObject.ActiveInChain) continue;
-                Component c = t._gameObject.GetComponent(type);
-                if (c != null) return c;
-            }
-            return null;
-        }
-
-        public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            List<T> list = new List<T>();
-            for (Transform t = _transform; t != null; t = t._parent)
-                if (includeInactive || t._gameObject.ActiveInChain) list.AddRange(t._gameObject.GetComponents<T>());
-            return list.ToArray();
-        }
-
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            bool found = false;
-            foreach (Component c in _components.ToArray())
-                if (c is MonoBehaviour && !c._destroyed) found |= Engine.SendMessageTo((MonoBehaviour)c, methodName, value);
-            if (!found && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            for (Transform t = _transform; t != null; t = t._parent) t._gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            if (!IsLive) return;
-            SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-            foreach (Transform child in _transform._children.ToArray())
-                if (child._gameObject.IsLive) child._gameObject.BroadcastMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
         }
 
         public static GameObject Find(string name)

@@ -14,7 +14,6 @@ namespace UnityEngine
         byte[] _bytes = new byte[0];
 
         public TextAsset() { }
-        public TextAsset(string text) { _bytes = Encoding.UTF8.GetBytes(text ?? ""); }
         internal TextAsset(byte[] bytes) { _bytes = bytes; }
 
         public byte[] bytes { get { return (byte[])_bytes.Clone(); } }
@@ -149,33 +148,6 @@ namespace UnityEngine
             }
             _cache[key] = asset;
             return asset;
-        }
-
-        public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
-
-        public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
-
-        public static Object[] LoadAll(string path, Type systemTypeInstance)
-        {
-            string dir = Path.Combine(RootPath, path.Replace('/', Path.DirectorySeparatorChar));
-            List<Object> list = new List<Object>();
-            if (Directory.Exists(dir) && systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
-                foreach (string f in Directory.GetFiles(dir).OrderBy(f => f, StringComparer.Ordinal))
-                {
-                    TextAsset ta = LoadText((path.Length > 0 ? path + "/" : "") + Path.GetFileNameWithoutExtension(f));
-                    if (ta != null) list.Add(ta);
-                }
-            return list.ToArray();
-        }
-
-        public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
-
-        public static ResourceRequest LoadAsync(string path, Type type)
-        {
-            ResourceRequest r = new ResourceRequest { _asset = Load(path, type) };
-            r.Complete();
-            return r;
         }
     }
 }

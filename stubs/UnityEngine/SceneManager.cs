@@ -36,21 +36,7 @@ namespace UnityEngine.SceneManagement
         internal Scene(SceneData data) { _data = data; }
 
         public string name { get { return _data == null ? null : _data.name; } }
-        public string path { get { return _data == null ? null : "Assets/Scenes/" + _data.name + ".unity"; } }
-        public int buildIndex { get { return _data == null ? -1 : _data.buildIndex; } }
-        public bool isLoaded { get { return _data != null && _data.isLoaded; } }
         public int handle { get { return _data == null ? 0 : _data.handle; } }
-
-        public GameObject[] GetRootGameObjects()
-        {
-            return _data == null ? new GameObject[0] : _data.roots.Select(t => t._gameObject).ToArray();
-        }
-
-        public void GetRootGameObjects(List<GameObject> rootGameObjects)
-        {
-            rootGameObjects.Clear();
-            rootGameObjects.AddRange(GetRootGameObjects());
-        }
 
         public static bool operator ==(Scene lhs, Scene rhs) { return ReferenceEquals(lhs._data, rhs._data); }
         public static bool operator !=(Scene lhs, Scene rhs) { return !ReferenceEquals(lhs._data, rhs._data); }
@@ -89,17 +75,6 @@ namespace UnityEngine.SceneManagement
             return new Scene(Engine._scenes[index]);
         }
 
-        public static Scene GetSceneByName(string name) { return new Scene(Engine._scenes.FirstOrDefault(s => s.name == name)); }
-
-        public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-
-        /// <summary>Like Unity, the scene is loaded at the start of the next frame.</summary>
-        public static void LoadScene(string sceneName, LoadSceneMode mode) { LoadSceneAsync(sceneName, mode); }
-
-        public static void LoadScene(int sceneBuildIndex) { LoadScene(_buildOrder[sceneBuildIndex]); }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
-
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             if (!_registry.ContainsKey(sceneName))
@@ -111,8 +86,6 @@ namespace UnityEngine.SceneManagement
             Engine._pendingLoads.Add(new KeyValuePair<AsyncOperation, Action>(op, () => BuildScene(sceneName, mode)));
             return op;
         }
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { return LoadSceneAsync(_buildOrder[sceneBuildIndex], mode); }
 
         internal static SceneData BuildScene(string name, LoadSceneMode mode)
         {
@@ -143,19 +116,6 @@ namespace UnityEngine.SceneManagement
             if (Engine._activeScene == s) Engine._activeScene = Engine._scenes.FirstOrDefault();
             if (sceneUnloaded != null) sceneUnloaded(new Scene(s));
         }
-
-        public static AsyncOperation UnloadSceneAsync(Scene scene)
-        {
-            AsyncOperation op = new AsyncOperation();
-            if (scene._data != null && Engine._scenes.Contains(scene._data)) Unload(scene._data);
-            op.Complete();
-            return op;
-        }
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName) { return UnloadSceneAsync(GetSceneByName(sceneName)); }
-
-        public static bool UnloadScene(Scene scene) { UnloadSceneAsync(scene); return true; }
-        public static bool UnloadScene(string sceneName) { UnloadSceneAsync(sceneName); return true; }
 
         /// <summary>Moves the source scene's root objects into the destination scene and removes the source scene.</summary>
         public static void MergeScenes(Scene sourceScene, Scene destinationScene)

@@ -9,13 +9,7 @@ public abstract class tk2dBaseSprite : MonoBehaviour
     {
         LowerLeft,
         LowerCenter,
-        LowerRight,
-        MiddleLeft,
-        MiddleCenter,
-        MiddleRight,
-        UpperLeft,
-        UpperCenter,
-        UpperRight
+        MiddleCenter
     }
 
     private tk2dSpriteCollectionData _collection;
@@ -23,21 +17,6 @@ public abstract class tk2dBaseSprite : MonoBehaviour
     private Color _color = Color.white;
     private Vector3 _scale = Vector3.one;
     private int _sortingOrder;
-
-    public tk2dSpriteCollectionData Collection
-    {
-        get { return _collection; }
-    }
-
-    public int spriteId
-    {
-        get { return _spriteId; }
-    }
-
-    public tk2dSpriteDefinition CurrentSprite
-    {
-        get { return _collection == null ? null : _collection.GetDefinition(_spriteId); }
-    }
 
     public Color color
     {

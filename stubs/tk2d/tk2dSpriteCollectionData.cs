@@ -21,11 +21,6 @@ public class tk2dSpriteCollectionData : ScriptableObject
         }
         return id;
     }
-
-    internal tk2dSpriteDefinition GetDefinition(int id)
-    {
-        return id >= 0 && id < _definitions.Count ? _definitions[id] : _definitions[0];
-    }
 }
 
 public class tk2dSpriteDefinition
