@@ -51,7 +51,7 @@ namespace Alpha
             get { return 1f; }
         }
 
-        public new Camera camera
+        public Camera camera
         {
             get { return GetComponent<Camera>(); }
         }

@@ -17,11 +17,6 @@ public class MapObject : ActionObject
         }
     }
 
-    public Color DisplayedColor
-    {
-        get { return _displayedColor; }
-    }
-
     /// <summary>
     /// Recompute the own displayed colour from the parents and pass it down to the children
     /// </summary>

@@ -3,13 +3,8 @@ namespace GameAnalyticsSDK
 {
     public static class GameAnalytics
     {
-        public static void Initialize()
-        {
-        }
-
         public static void Start()
         {
-            Initialize();
         }
 
         public static void NewDesignEvent(string eventName, float eventValue)

@@ -1,5 +1,4 @@
 // Stand-in for Hive's CMS (remote config): there is no server, so every service keeps its defaults.
-using System.Collections.Generic;
 using Hive.Json;
 
 namespace Hive.Cms
@@ -13,18 +12,13 @@ namespace Hive.Cms
 
     public class HiveCmsConfig
     {
-        private string _backendUrl;
-        private readonly List<CustomConfigCmsService> _services = new List<CustomConfigCmsService>();
-
         public HiveCmsConfig UseLegacyAzureStorageBackend(string url)
         {
-            _backendUrl = url;
             return this;
         }
 
         public HiveCmsConfig AddService(CustomConfigCmsService service)
         {
-            _services.Add(service);
             return this;
         }
     }
@@ -32,7 +26,6 @@ namespace Hive.Cms
     public class HiveCms
     {
         private static HiveCms _instance;
-        private HiveCmsConfig _config;
 
         public static HiveCms Instance
         {
@@ -42,7 +35,6 @@ namespace Hive.Cms
         // No config is ever downloaded: FillProperties is never called.
         public void Start(HiveCmsConfig config)
         {
-            _config = config;
         }
 
         public void OnApplicationResume()

@@ -89,12 +89,10 @@ namespace Hive.GameCenter
 
     public class Leaderboard
     {
-        public string Name { get; private set; }
         public string Identifier { get; private set; }
 
         public Leaderboard(string name, string identifier)
         {
-            Name = name;
             Identifier = identifier;
         }
     }

@@ -32,13 +32,11 @@ namespace Hive
     public class LocalNotification
     {
         public string Id { get; private set; }
-        public string Text { get; private set; }
         public DateTime Date { get; private set; }
 
         public LocalNotification(string id, string text, DateTime date)
         {
             Id = id;
-            Text = text;
             Date = date;
         }
     }

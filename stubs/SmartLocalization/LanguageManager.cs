@@ -1,7 +1,5 @@
 // Stand-in for SmartLocalization: loads the shipped Resources/Localization/Language.<code>.txt files (key<TAB>text a line).
-using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 
 namespace SmartLocalization
@@ -9,14 +7,10 @@ namespace SmartLocalization
     public class SmartCultureInfo
     {
         public string languageCode;
-        public string englishName;
-        public string nativeName;
 
-        public SmartCultureInfo(string languageCode, string englishName, string nativeName)
+        public SmartCultureInfo(string languageCode)
         {
             this.languageCode = languageCode;
-            this.englishName = englishName;
-            this.nativeName = nativeName;
         }
     }
 
@@ -79,15 +73,7 @@ namespace SmartLocalization
 
         private static SmartCultureInfo Culture(string code)
         {
-            try
-            {
-                var culture = CultureInfo.GetCultureInfo(code);
-                return new SmartCultureInfo(code, culture.EnglishName, culture.NativeName);
-            }
-            catch (CultureNotFoundException)
-            {
-                return new SmartCultureInfo(code, code, code);
-            }
+            return new SmartCultureInfo(code);
         }
     }
 }

@@ -7,12 +7,10 @@ namespace TouchScript.Gestures
     public class GestureStateChangeEventArgs : EventArgs
     {
         public Gesture.GestureState State { get; private set; }
-        public Gesture.GestureState PreviousState { get; private set; }
 
-        public GestureStateChangeEventArgs(Gesture.GestureState state, Gesture.GestureState previousState)
+        public GestureStateChangeEventArgs(Gesture.GestureState state)
         {
             State = state;
-            PreviousState = previousState;
         }
     }
 
@@ -39,22 +37,19 @@ namespace TouchScript.Gestures
         }
 
         public Vector2 ScreenPosition { get; private set; }
-        public Vector2 PreviousScreenPosition { get; private set; }
 
         internal void MoveTo(Vector2 screenPosition)
         {
-            PreviousScreenPosition = ScreenPosition;
             ScreenPosition = screenPosition;
         }
 
-        // Sets the state, raises the gesture's own event, then StateChanged; a finished gesture goes back to Possible.
+        // Sets the state, raises StateChanged; a finished gesture goes back to Possible.
         internal void SetState(GestureState state)
         {
-            var previous = _state;
             _state = state;
             OnStateSet(state);
             if (StateChanged != null)
-                StateChanged(this, new GestureStateChangeEventArgs(state, previous));
+                StateChanged(this, new GestureStateChangeEventArgs(state));
             if (state == GestureState.Ended || state == GestureState.Cancelled || state == GestureState.Failed)
                 _state = GestureState.Possible;
         }
@@ -67,36 +62,14 @@ namespace TouchScript.Gestures
     public class TapGesture : Gesture
     {
         public float TimeLimit = float.PositiveInfinity;
-
-        public event EventHandler<EventArgs> Tapped;
-
-        protected override void OnStateSet(GestureState state)
-        {
-            if (state == GestureState.Recognized && Tapped != null)
-                Tapped(this, EventArgs.Empty);
-        }
     }
 
     public class PressGesture : Gesture
     {
-        public event EventHandler<EventArgs> Pressed;
-
-        protected override void OnStateSet(GestureState state)
-        {
-            if (state == GestureState.Recognized && Pressed != null)
-                Pressed(this, EventArgs.Empty);
-        }
     }
 
     public class ReleaseGesture : Gesture
     {
-        public event EventHandler<EventArgs> Released;
-
-        protected override void OnStateSet(GestureState state)
-        {
-            if (state == GestureState.Recognized && Released != null)
-                Released(this, EventArgs.Empty);
-        }
     }
 }
 
@@ -104,28 +77,19 @@ namespace TouchScript.Gestures.Simple
 {
     public class SimplePanGesture : Gesture
     {
-        public event EventHandler<EventArgs> PanStarted;
         public event EventHandler<EventArgs> Panned;
-        public event EventHandler<EventArgs> PanCompleted;
 
         public Vector3 WorldDeltaPosition { get; private set; }
-        public Vector3 LocalDeltaPosition { get; private set; }
 
         internal void SetDelta(Vector3 worldFrom, Vector3 worldTo)
         {
             WorldDeltaPosition = worldTo - worldFrom;
-            var parent = transform.parent;
-            LocalDeltaPosition = parent == null ? WorldDeltaPosition : parent.InverseTransformPoint(worldTo) - parent.InverseTransformPoint(worldFrom);
         }
 
         protected override void OnStateSet(GestureState state)
         {
-            if (state == GestureState.Began && PanStarted != null)
-                PanStarted(this, EventArgs.Empty);
             if ((state == GestureState.Began || state == GestureState.Changed) && Panned != null)
                 Panned(this, EventArgs.Empty);
-            if (state == GestureState.Ended && PanCompleted != null)
-                PanCompleted(this, EventArgs.Empty);
         }
     }
 }

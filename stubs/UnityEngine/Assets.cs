@@ -63,25 +63,18 @@ namespace UnityEngine
     public partial class Texture : Object
     {
         protected Texture() { }
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
     }
 
     public partial class Texture2D : Texture
     {
-        Texture2D() { width = 2; height = 2; }
+        Texture2D() { }
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 
         public Texture2D(int width, int height, TextureFormat format, bool mipmap)
         {
-            this.width = width;
-            this.height = height;
-            this.format = format;
             name = "";
         }
-
-        public TextureFormat format { get; private set; }
 
         public void SetPixel(int x, int y, Color color) { }
         public void Apply() { }
@@ -94,13 +87,10 @@ namespace UnityEngine
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
         public Rect textureRect { get { return rect; } }
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; }
-        public Vector4 border { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType, Vector4 border)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit, border = border, name = texture != null ? texture.name : "" };
+            return new Sprite { texture = texture, rect = rect, name = texture != null ? texture.name : "" };
         }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType) { return Create(texture, rect, pivot, pixelsPerUnit, extrude, meshType, Vector4.zero); }
@@ -113,11 +103,10 @@ namespace UnityEngine
 
     public sealed partial class AudioClip : Object
     {
-        AudioClip() { frequency = 44100; channels = 1; samples = 44100; }
+        AudioClip() { frequency = 44100; samples = 44100; }
 
         public float length { get { return frequency > 0 ? (float)samples / frequency : 0f; } }
         public int samples { get; private set; }
-        public int channels { get; private set; }
         public int frequency { get; private set; }
     }
 

@@ -1,14 +1,8 @@
-// Stand-in for UnityEngine.AudioSource and AudioListener: sources "play" (reported on standard error) for the clip's length.
+// Stand-in for UnityEngine.AudioSource: sources "play" (reported on standard error) for the clip's length.
 using System;
 
 namespace UnityEngine
 {
-    public partial class AudioListener : Behaviour
-    {
-        public static float volume { get; set; }
-        public static bool pause { get; set; }
-    }
-
     public partial class AudioSource : Behaviour
     {
         /// <summary>Reports each started sound on standard error when true (host default).</summary>

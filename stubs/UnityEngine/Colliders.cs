@@ -1,8 +1,5 @@
-// Stand-in for UnityEngine's colliders and rigid bodies (Collider, BoxCollider, Collider2D, BoxCollider2D, PolygonCollider2D,
-// CircleCollider2D, Rigidbody(2D)) and simple Physics2D point queries; no simulation runs.
-using System;
+// Stand-in for UnityEngine's colliders (Collider, BoxCollider, Collider2D, BoxCollider2D, PolygonCollider2D); no simulation runs.
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {

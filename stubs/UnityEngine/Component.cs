@@ -1,7 +1,6 @@
-// Stand-in for UnityEngine.Component, Behaviour and MonoBehaviour (life cycle driven by Engine; coroutines, Invoke).
+// Stand-in for UnityEngine.Component, Behaviour and MonoBehaviour (life cycle driven by Engine; coroutines).
 using System;
 using System.Collections;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -96,18 +95,14 @@ namespace UnityEngine
     public partial class AsyncOperation : YieldInstruction
     {
         internal bool _isDone;
-        internal float _progress;
         bool _allowSceneActivation = true;
 
         public bool isDone { get { return _isDone; } }
         public bool allowSceneActivation { get { return _allowSceneActivation; } set { _allowSceneActivation = value; } }
-        public event Action<AsyncOperation> completed;
 
         internal void Complete()
         {
             _isDone = true;
-            _progress = 1f;
-            if (completed != null) completed(this);
         }
     }
 

@@ -1,5 +1,5 @@
 // Stand-in for the Unity player loop: the host's driver (Step, Pause, Quit, Reset) and the machinery behind objects,
-// components, life-cycle messages, coroutines, Invoke, delayed Destroy and Instantiate.
+// components, life-cycle messages, coroutines, delayed Destroy and Instantiate.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -31,16 +31,7 @@ namespace UnityEngine
         static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
         static readonly List<Coroutine> _coroutines = new List<Coroutine>();
         static readonly List<KeyValuePair<Object, float>> _destroyQueue = new List<KeyValuePair<Object, float>>();
-        static readonly List<InvokeEntry> _invokes = new List<InvokeEntry>();
         internal static readonly List<KeyValuePair<AsyncOperation, Action>> _pendingLoads = new List<KeyValuePair<AsyncOperation, Action>>();
-
-        class InvokeEntry
-        {
-            public MonoBehaviour Owner;
-            public string Method;
-            public float Time;
-            public float Repeat;
-        }
 
         static Engine() { Reset(); }
 
@@ -48,8 +39,6 @@ namespace UnityEngine
         public static bool QuitRequested { get; internal set; }
         /// <summary>True after Quit(): OnApplicationQuit was sent and every object destroyed.</summary>
         public static bool HasQuit { get; private set; }
-        /// <summary>True between Pause(true) and Pause(false).</summary>
-        public static bool IsPaused { get; private set; }
         /// <summary>Number of errors and exceptions logged through Debug since the last Reset.</summary>
         public static int ErrorCount { get; internal set; }
 
@@ -67,13 +56,11 @@ namespace UnityEngine
             _behaviours.Clear();
             _coroutines.Clear();
             _destroyQueue.Clear();
-            _invokes.Clear();
             _pendingLoads.Clear();
             _prefabMode = 0;
             _buildingScene = null;
             QuitRequested = false;
             HasQuit = false;
-            IsPaused = false;
             ErrorCount = 0;
             Time.ResetState();
             Input.ResetState();
@@ -81,19 +68,16 @@ namespace UnityEngine
             Application.ResetState();
             Resources.ResetState();
             SceneManagement.SceneManager.ResetState();
-            PlayerPrefs.ResetState();
-            AudioListener.volume = 1f;
-            AudioListener.pause = false;
             Random.InitState(0);
-            _dontDestroyScene = new SceneData("DontDestroyOnLoad", -1) { activated = true, isLoaded = true };
-            _activeScene = new SceneData(firstScene, 0) { activated = true, isLoaded = true };
+            _dontDestroyScene = new SceneData("DontDestroyOnLoad") { activated = true };
+            _activeScene = new SceneData(firstScene) { activated = true };
             _scenes.Add(_activeScene);
         }
 
         /// <summary>Seeds UnityEngine.Random (and the stand-in's other random sources).</summary>
         public static void Seed(int seed) { Random.InitState(seed); }
 
-        /// <summary>One frame: advance time, load pending scenes, Start, Update, Invoke, coroutines, LateUpdate,
+        /// <summary>One frame: advance time, load pending scenes, Start, Update, coroutines, LateUpdate,
         /// end-of-frame coroutines, then the queued Destroys.</summary>
         public static void Step(float dt)
         {
@@ -104,7 +88,6 @@ namespace UnityEngine
             RunStarts();
             foreach (MonoBehaviour mb in _behaviours.ToArray())
                 if (mb._started && IsRunning(mb)) CallMessage(mb, "Update");
-            RunInvokes();
             ResumeCoroutines(false);
             foreach (Component c in _components.ToArray())
                 if (c.NeedsTick && !c._destroyed && c._gameObject.IsLive) c.EngineTick(Time.deltaTime);
@@ -118,7 +101,6 @@ namespace UnityEngine
         /// <summary>The app goes to the background (true) or comes back (false): OnApplicationPause and OnApplicationFocus.</summary>
         public static void Pause(bool paused)
         {
-            IsPaused = paused;
             foreach (MonoBehaviour mb in LiveBehaviours()) CallMessage(mb, "OnApplicationPause", paused);
             foreach (MonoBehaviour mb in LiveBehaviours()) CallMessage(mb, "OnApplicationFocus", !paused);
         }
@@ -429,24 +411,6 @@ namespace UnityEngine
                 if (c._owner == (object)owner && !c._done && which(c)) Finish(c, false);
         }
 
-        // ---------------------------------------------------------------- Invoke
-
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
-        {
-            _invokes.RemoveAll(e => e.Owner == (object)owner && (method == null || e.Method == method));
-        }
-
-        static void RunInvokes()
-        {
-            foreach (InvokeEntry e in _invokes.ToArray())
-            {
-                if (e.Owner._destroyed) { _invokes.Remove(e); continue; }
-                if (Time.time < e.Time || !e.Owner._gameObject.IsLive) continue;
-                if (e.Repeat > 0f) e.Time += e.Repeat; else _invokes.Remove(e);
-                CallMessage(e.Owner, e.Method);
-            }
-        }
-
         // ---------------------------------------------------------------- destruction
 
         internal static void QueueDestroy(Object obj, float delay)
@@ -507,7 +471,6 @@ namespace UnityEngine
             if (mb != null)
             {
                 StopCoroutines(mb, x => true);
-                CancelInvoke(mb, null);
                 _behaviours.Remove(mb);
             }
             _components.Remove(c);
@@ -681,7 +644,6 @@ namespace UnityEngine
             foreach (var pending in _pendingLoads.ToArray())
             {
                 AsyncOperation op = pending.Key;
-                if (op._progress < 0.9f) { op._progress = 0.9f; if (!op.allowSceneActivation) continue; }
                 if (!op.allowSceneActivation) continue;
                 _pendingLoads.Remove(pending);
                 pending.Value();

@@ -29,9 +29,8 @@ namespace UnityEngine
     public static partial class Random
     {
         static System.Random _random = new System.Random(0);
-        static int _seed;
 
-        public static void InitState(int seed) { _seed = seed; _random = new System.Random(seed); }
+        public static void InitState(int seed) { _random = new System.Random(seed); }
 
         public static float Range(float min, float max) { return min + (float)_random.NextDouble() * (max - min); }
 

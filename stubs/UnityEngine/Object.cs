@@ -1,9 +1,7 @@
 // Stand-in for UnityEngine.Object: identity, fake-null after destruction, Destroy/Instantiate/DontDestroyOnLoad/FindObjectsOfType.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine
 {

@@ -3,54 +3,24 @@ using System;
 
 namespace UnityEngine
 {
-    public enum ParticleSystemCurveMode
-    {
-        Constant = 0
-    }
-
-    public enum ParticleSystemGradientMode
-    {
-        Color = 0
-    }
-
-    public enum ParticleSystemSimulationSpace
-    {
-    }
-
-    public enum ParticleSystemScalingMode
-    {
-    }
-
     public enum ParticleSystemStopBehavior
     {
         StopEmitting = 1
-    }
-
-    public enum ParticleSystemShapeType
-    {
     }
 
     public partial class ParticleSystem : Component
     {
         public partial struct MinMaxCurve
         {
-            public ParticleSystemCurveMode mode { get; set; }
-            public float constant { get { return constantMax; } set { constantMax = value; constantMin = value; } }
-            public float constantMin { get; set; }
             public float constantMax { get; set; }
 
-            public MinMaxCurve(float constant) : this() { this.constant = constant; mode = ParticleSystemCurveMode.Constant; }
+            public MinMaxCurve(float constant) : this() { constantMax = constant; }
             public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve(constant); }
         }
 
         public partial struct MinMaxGradient
         {
-            public ParticleSystemGradientMode mode { get; set; }
-            public Color color { get { return colorMax; } set { colorMax = value; colorMin = value; } }
-            public Color colorMin { get; set; }
-            public Color colorMax { get; set; }
-
-            public MinMaxGradient(Color color) : this() { this.color = color; mode = ParticleSystemGradientMode.Color; }
+            public MinMaxGradient(Color color) : this() { }
             public static implicit operator MinMaxGradient(Color color) { return new MinMaxGradient(color); }
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's renderers and mesh holders (Renderer, MeshRenderer, SpriteRenderer, LineRenderer, TextMesh,
+// Stand-in for UnityEngine's renderers and mesh holders (Renderer, MeshRenderer, SpriteRenderer,
 // MeshFilter) and UnityEngine.Rendering's enums: data holders, nothing is drawn.
 using System;
 using System.Linq;

@@ -12,12 +12,10 @@ namespace UnityEngine
         static int _nextHandle;
         internal readonly int handle = ++_nextHandle;
         internal readonly string name;
-        internal readonly int buildIndex;
         internal readonly List<Transform> roots = new List<Transform>();
         internal bool activated;
-        internal bool isLoaded;
 
-        internal SceneData(string name, int buildIndex) { this.name = name; this.buildIndex = buildIndex; }
+        internal SceneData(string name) { this.name = name; }
     }
 }
 
@@ -48,24 +46,16 @@ namespace UnityEngine.SceneManagement
     public static partial class SceneManager
     {
         static readonly Dictionary<string, Action> _registry = new Dictionary<string, Action>();
-        static readonly List<string> _buildOrder = new List<string>();
-
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static event Action<Scene> sceneUnloaded;
 
         internal static void ResetState()
         {
             _registry.Clear();
-            _buildOrder.Clear();
-            sceneLoaded = null;
-            sceneUnloaded = null;
         }
 
         /// <summary>Host hook: what a scene holds. The builder creates the scene's objects (new GameObject/AddComponent);
         /// they get all their components before any of them wakes up.</summary>
         public static void RegisterScene(string name, Action builder)
         {
-            if (!_registry.ContainsKey(name)) _buildOrder.Add(name);
             _registry[name] = builder;
         }
 
@@ -93,28 +83,24 @@ namespace UnityEngine.SceneManagement
             if (!_registry.TryGetValue(name, out builder)) throw new ArgumentException("Scene '" + name + "' is not registered");
             if (mode == LoadSceneMode.Single)
                 foreach (SceneData old in Engine._scenes.ToArray()) Unload(old);
-            SceneData s = new SceneData(name, _buildOrder.IndexOf(name));
+            SceneData s = new SceneData(name);
             Engine._scenes.Add(s);
             SceneData previous = Engine._buildingScene;
             Engine._buildingScene = s;
             try { builder(); }
             finally { Engine._buildingScene = previous; }
-            s.isLoaded = true;
             s.activated = true;
             if (mode == LoadSceneMode.Single || Engine._activeScene == null) Engine._activeScene = s;
             foreach (Transform root in s.roots.ToArray())
                 if (root._gameObject.IsLive) Engine.Activate(root._gameObject);
-            if (sceneLoaded != null) sceneLoaded(new Scene(s), mode);
             return s;
         }
 
         static void Unload(SceneData s)
         {
             foreach (Transform root in s.roots.ToArray()) Engine.DestroyNow(root._gameObject);
-            s.isLoaded = false;
             Engine._scenes.Remove(s);
             if (Engine._activeScene == s) Engine._activeScene = Engine._scenes.FirstOrDefault();
-            if (sceneUnloaded != null) sceneUnloaded(new Scene(s));
         }
 
         /// <summary>Moves the source scene's root objects into the destination scene and removes the source scene.</summary>
@@ -128,7 +114,6 @@ namespace UnityEngine.SceneManagement
                 Engine.SetScene(root._gameObject, dst);
                 dst.roots.Add(root);
             }
-            src.isLoaded = false;
             Engine._scenes.Remove(src);
             if (Engine._activeScene == src) Engine._activeScene = dst;
         }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Time, Screen, Application, Input, Debug and PlayerPrefs (state advanced and set by the host).
+// Stand-in for UnityEngine.Time, Screen, Application, Input and Debug (state advanced and set by the host).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,43 +10,29 @@ namespace UnityEngine
         static Time() { ResetState(); }
 
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; }
-        public static float fixedDeltaTime { get; set; }
         public static float maximumDeltaTime { get; set; }
 
         internal static void ResetState()
         {
-            deltaTime = unscaledDeltaTime = time = unscaledTime = realtimeSinceStartup = 0f;
+            deltaTime = time = unscaledTime = realtimeSinceStartup = 0f;
             frameCount = 0;
             timeScale = 1f;
-            fixedDeltaTime = 0.02f;
             maximumDeltaTime = 0.3333333f;
         }
 
         internal static void Advance(float dt)
         {
             frameCount++;
-            unscaledDeltaTime = dt;
             deltaTime = Math.Min(dt, maximumDeltaTime) * timeScale;
             time += deltaTime;
             unscaledTime += dt;
             realtimeSinceStartup += dt;
         }
-    }
-
-    public enum ScreenOrientation
-    {
-        LandscapeLeft = 3
-    }
-
-    public static partial class SleepTimeout
-    {
-        public const int SystemSetting = -2;
     }
 
     public static partial class Screen
@@ -55,38 +41,20 @@ namespace UnityEngine
 
         public static int width { get; private set; }
         public static int height { get; private set; }
-        public static float dpi { get; set; }
-        public static bool fullScreen { get; set; }
-        public static ScreenOrientation orientation { get; set; }
-        public static int sleepTimeout { get; set; }
 
         internal static void ResetState()
         {
             width = 1280;
             height = 720;
-            dpi = 160f;
-            fullScreen = true;
-            orientation = ScreenOrientation.LandscapeLeft;
-            sleepTimeout = SleepTimeout.SystemSetting;
         }
 
         /// <summary>Host hook: the device's screen size in pixels.</summary>
-        public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; fullScreen = fullscreen; }
-    }
-
-    public enum RuntimePlatform
-    {
-        Android = 11
+        public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
     }
 
     public enum SystemLanguage
     {
         English = 10, Russian = 30
-    }
-
-    public enum NetworkReachability
-    {
-        NotReachable = 0
     }
 
     public enum LogType
@@ -100,40 +68,21 @@ namespace UnityEngine
 
     public static partial class Application
     {
-        public delegate void LogCallback(string condition, string stackTrace, LogType type);
-
-        public static event LogCallback logMessageReceived;
-
         static Application() { ResetState(); }
 
         public static string persistentDataPath { get; set; }
         public static bool isPlaying { get { return true; } }
-        public static RuntimePlatform platform { get; set; }
         public static SystemLanguage systemLanguage { get; set; }
         public static int targetFrameRate { get; set; }
-        public static bool runInBackground { get; set; }
-        public static string version { get; set; }
-        public static string identifier { get; set; }
-        public static string productName { get; set; }
-        public static string companyName { get; set; }
-        public static NetworkReachability internetReachability { get; set; }
         /// <summary>Addresses the game asked to open, in order (OpenURL).</summary>
         public static readonly List<string> OpenedUrls = new List<string>();
 
         internal static void ResetState()
         {
             persistentDataPath = Path.Combine(Path.GetTempPath(), "unity-stand-in");
-            platform = RuntimePlatform.Android;
             systemLanguage = SystemLanguage.English;
             targetFrameRate = -1;
-            runInBackground = false;
-            version = "1.0";
-            identifier = "com.alpha.dictator2";
-            productName = "Dictator 2";
-            companyName = "Alpha";
-            internetReachability = NetworkReachability.NotReachable;
             OpenedUrls.Clear();
-            logMessageReceived = null;
         }
 
         public static void Quit()
@@ -146,11 +95,6 @@ namespace UnityEngine
         {
             Console.Error.WriteLine("[Application] OpenURL " + url);
             OpenedUrls.Add(url);
-        }
-
-        internal static void Report(string condition, string stackTrace, LogType type)
-        {
-            if (logMessageReceived != null) logMessageReceived(condition, stackTrace, type);
         }
     }
 
@@ -167,19 +111,15 @@ namespace UnityEngine
         static Input() { ResetState(); }
 
         public static bool multiTouchEnabled { get; set; }
-        public static bool simulateMouseWithTouches { get; set; }
-        public static Vector3 mousePosition { get; set; }
 
         internal static void ResetState()
         {
             _pending.Clear();
             _down.Clear();
             multiTouchEnabled = true;
-            simulateMouseWithTouches = true;
-            mousePosition = Vector3.zero;
         }
 
-        /// <summary>Host hook: the key is pressed and released; GetKeyDown/GetKeyUp/GetKey report it during the next frame.</summary>
+        /// <summary>Host hook: the key is pressed and released; GetKeyDown reports it during the next frame.</summary>
         public static void PressKey(KeyCode key) { _pending.Add(key); }
 
         internal static void BeginFrame()
@@ -200,7 +140,6 @@ namespace UnityEngine
         {
             Console.Error.WriteLine(prefix + message);
             if (type == LogType.Error || type == LogType.Exception || type == LogType.Assert) Engine.ErrorCount++;
-            Application.Report(message, "", type);
         }
 
         static string Text(object message) { return message == null ? "Null" : message.ToString(); }
@@ -212,13 +151,5 @@ namespace UnityEngine
         public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
         public static void LogException(Exception exception) { Write(LogType.Exception, "[Exception] ", exception.ToString()); }
         public static void LogException(Exception exception, Object context) { LogException(exception); }
-    }
-
-    /// <summary>Key/value settings kept in memory and in a file "playerprefs.txt" under persistentDataPath.</summary>
-    public static partial class PlayerPrefs
-    {
-        static Dictionary<string, string> _values;
-
-        internal static void ResetState() { _values = null; }
     }
 }

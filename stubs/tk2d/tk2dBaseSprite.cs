@@ -1,4 +1,4 @@
-// Stand-in for 2D Toolkit's sprite base class (holds collection, sprite id/name, colour, scale, sorting; draws nothing).
+// Stand-in for 2D Toolkit's sprite base class (holds colour, scale, sorting; draws nothing).
 using UnityEngine;
 
 [RequireComponent(typeof(MeshRenderer))]
@@ -12,8 +12,6 @@ public abstract class tk2dBaseSprite : MonoBehaviour
         MiddleCenter
     }
 
-    private tk2dSpriteCollectionData _collection;
-    private int _spriteId;
     private Color _color = Color.white;
     private Vector3 _scale = Vector3.one;
     private int _sortingOrder;
@@ -50,8 +48,6 @@ public abstract class tk2dBaseSprite : MonoBehaviour
 
     public void SetSprite(tk2dSpriteCollectionData newCollection, string spriteName)
     {
-        _collection = newCollection;
-        _spriteId = newCollection == null ? 0 : newCollection.GetSpriteIdByName(spriteName);
     }
 
     // Local-space bounds of the sprite's mesh.

@@ -4,7 +4,6 @@ using UnityEngine;
 
 public class tk2dSpriteCollectionData : ScriptableObject
 {
-    private readonly List<tk2dSpriteDefinition> _definitions = new List<tk2dSpriteDefinition> { new tk2dSpriteDefinition(string.Empty) };
     private readonly Dictionary<string, int> _ids = new Dictionary<string, int>();
 
     // Id 0 stays free: callers read 0 as "no such sprite" (KSpriteButton.DisabledSpritePath).
@@ -15,8 +14,7 @@ public class tk2dSpriteCollectionData : ScriptableObject
             return 0;
         if (!_ids.TryGetValue(name, out id))
         {
-            id = _definitions.Count;
-            _definitions.Add(new tk2dSpriteDefinition(name));
+            id = _ids.Count + 1;
             _ids.Add(name, id);
         }
         return id;
@@ -27,11 +25,4 @@ public class tk2dSpriteDefinition
 {
     // Blank art: every sprite measures the same.
     internal static readonly Vector2 BlankSize = new Vector2(64f, 64f);
-
-    public string name;
-
-    internal tk2dSpriteDefinition(string name)
-    {
-        this.name = name;
-    }
 }
