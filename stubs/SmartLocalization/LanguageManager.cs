@@ -1,7 +1,5 @@
 // Stand-in for SmartLocalization: loads the shipped Resources/Localization/Language.<code>.txt files (key<TAB>text a line).
-using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 
 namespace SmartLocalization
@@ -9,14 +7,10 @@ namespace SmartLocalization
     public class SmartCultureInfo
     {
         public string languageCode;
-        public string englishName;
-        public string nativeName;
 
-        public SmartCultureInfo(string languageCode, string englishName, string nativeName)
+        public SmartCultureInfo(string languageCode)
         {
             this.languageCode = languageCode;
-            this.englishName = englishName;
-            this.nativeName = nativeName;
         }
     }
 
@@ -46,21 +40,6 @@ namespace SmartLocalization
             ChangeLanguage(DefaultLanguage);
         }
 
-        public List<SmartCultureInfo> GetSupportedLanguages()
-        {
-            var languages = new List<SmartCultureInfo>();
-            if (!Directory.Exists(Folder))
-                return languages;
-            var files = Directory.GetFiles(Folder, FilePrefix + "*" + FileSuffix);
-            Array.Sort(files, StringComparer.Ordinal);
-            foreach (string file in files)
-            {
-                string name = Path.GetFileName(file);
-                languages.Add(Culture(name.Substring(FilePrefix.Length, name.Length - FilePrefix.Length - FileSuffix.Length)));
-            }
-            return languages;
-        }
-
         // An unknown code falls back to English.
         public void ChangeLanguage(string languageCode)
         {
@@ -85,11 +64,6 @@ namespace SmartLocalization
             CurrentlyLoadedCulture = Culture(languageCode);
         }
 
-        public bool HasKey(string key)
-        {
-            return key != null && _texts.ContainsKey(key);
-        }
-
         // Null when the key is missing, as SmartLocalization answers.
         public string GetTextValue(string key)
         {
@@ -99,15 +73,7 @@ namespace SmartLocalization
 
         private static SmartCultureInfo Culture(string code)
         {
-            try
-            {
-                var culture = CultureInfo.GetCultureInfo(code);
-                return new SmartCultureInfo(code, culture.EnglishName, culture.NativeName);
-            }
-            catch (CultureNotFoundException)
-            {
-                return new SmartCultureInfo(code, code, code);
-            }
+            return new SmartCultureInfo(code);
         }
     }
 }

@@ -12,12 +12,10 @@ namespace UnityEngine
         static int _nextHandle;
         internal readonly int handle = ++_nextHandle;
         internal readonly string name;
-        internal readonly int buildIndex;
         internal readonly List<Transform> roots = new List<Transform>();
         internal bool activated;
-        internal bool isLoaded;
 
-        internal SceneData(string name, int buildIndex) { this.name = name; this.buildIndex = buildIndex; }
+        internal SceneData(string name) { this.name = name; }
     }
 }
 
@@ -36,21 +34,7 @@ namespace UnityEngine.SceneManagement
         internal Scene(SceneData data) { _data = data; }
 
         public string name { get { return _data == null ? null : _data.name; } }
-        public string path { get { return _data == null ? null : "Assets/Scenes/" + _data.name + ".unity"; } }
-        public int buildIndex { get { return _data == null ? -1 : _data.buildIndex; } }
-        public bool isLoaded { get { return _data != null && _data.isLoaded; } }
         public int handle { get { return _data == null ? 0 : _data.handle; } }
-
-        public GameObject[] GetRootGameObjects()
-        {
-            return _data == null ? new GameObject[0] : _data.roots.Select(t => t._gameObject).ToArray();
-        }
-
-        public void GetRootGameObjects(List<GameObject> rootGameObjects)
-        {
-            rootGameObjects.Clear();
-            rootGameObjects.AddRange(GetRootGameObjects());
-        }
 
         public static bool operator ==(Scene lhs, Scene rhs) { return ReferenceEquals(lhs._data, rhs._data); }
         public static bool operator !=(Scene lhs, Scene rhs) { return !ReferenceEquals(lhs._data, rhs._data); }
@@ -62,24 +46,16 @@ namespace UnityEngine.SceneManagement
     public static partial class SceneManager
     {
         static readonly Dictionary<string, Action> _registry = new Dictionary<string, Action>();
-        static readonly List<string> _buildOrder = new List<string>();
-
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static event Action<Scene> sceneUnloaded;
 
         internal static void ResetState()
         {
             _registry.Clear();
-            _buildOrder.Clear();
-            sceneLoaded = null;
-            sceneUnloaded = null;
         }
 
         /// <summary>Host hook: what a scene holds. The builder creates the scene's objects (new GameObject/AddComponent);
         /// they get all their components before any of them wakes up.</summary>
         public static void RegisterScene(string name, Action builder)
         {
-            if (!_registry.ContainsKey(name)) _buildOrder.Add(name);
             _registry[name] = builder;
         }
 
@@ -88,17 +64,6 @@ namespace UnityEngine.SceneManagement
             if (index < 0 || index >= Engine._scenes.Count) throw new ArgumentException("Invalid scene index " + index);
             return new Scene(Engine._scenes[index]);
         }
-
-        public static Scene GetSceneByName(string name) { return new Scene(Engine._scenes.FirstOrDefault(s => s.name == name)); }
-
-        public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-
-        /// <summary>Like Unity, the scene is loaded at the start of the next frame.</summary>
-        public static void LoadScene(string sceneName, LoadSceneMode mode) { LoadSceneAsync(sceneName, mode); }
-
-        public static void LoadScene(int sceneBuildIndex) { LoadScene(_buildOrder[sceneBuildIndex]); }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
@@ -112,50 +77,31 @@ namespace UnityEngine.SceneManagement
             return op;
         }
 
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { return LoadSceneAsync(_buildOrder[sceneBuildIndex], mode); }
-
         internal static SceneData BuildScene(string name, LoadSceneMode mode)
         {
             Action builder;
             if (!_registry.TryGetValue(name, out builder)) throw new ArgumentException("Scene '" + name + "' is not registered");
             if (mode == LoadSceneMode.Single)
                 foreach (SceneData old in Engine._scenes.ToArray()) Unload(old);
-            SceneData s = new SceneData(name, _buildOrder.IndexOf(name));
+            SceneData s = new SceneData(name);
             Engine._scenes.Add(s);
             SceneData previous = Engine._buildingScene;
             Engine._buildingScene = s;
             try { builder(); }
             finally { Engine._buildingScene = previous; }
-            s.isLoaded = true;
             s.activated = true;
             if (mode == LoadSceneMode.Single || Engine._activeScene == null) Engine._activeScene = s;
             foreach (Transform root in s.roots.ToArray())
                 if (root._gameObject.IsLive) Engine.Activate(root._gameObject);
-            if (sceneLoaded != null) sceneLoaded(new Scene(s), mode);
             return s;
         }
 
         static void Unload(SceneData s)
         {
             foreach (Transform root in s.roots.ToArray()) Engine.DestroyNow(root._gameObject);
-            s.isLoaded = false;
             Engine._scenes.Remove(s);
             if (Engine._activeScene == s) Engine._activeScene = Engine._scenes.FirstOrDefault();
-            if (sceneUnloaded != null) sceneUnloaded(new Scene(s));
         }
-
-        public static AsyncOperation UnloadSceneAsync(Scene scene)
-        {
-            AsyncOperation op = new AsyncOperation();
-            if (scene._data != null && Engine._scenes.Contains(scene._data)) Unload(scene._data);
-            op.Complete();
-            return op;
-        }
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName) { return UnloadSceneAsync(GetSceneByName(sceneName)); }
-
-        public static bool UnloadScene(Scene scene) { UnloadSceneAsync(scene); return true; }
-        public static bool UnloadScene(string sceneName) { UnloadSceneAsync(sceneName); return true; }
 
         /// <summary>Moves the source scene's root objects into the destination scene and removes the source scene.</summary>
         public static void MergeScenes(Scene sourceScene, Scene destinationScene)
@@ -168,7 +114,6 @@ namespace UnityEngine.SceneManagement
                 Engine.SetScene(root._gameObject, dst);
                 dst.roots.Add(root);
             }
-            src.isLoaded = false;
             Engine._scenes.Remove(src);
             if (Engine._activeScene == src) Engine._activeScene = dst;
         }

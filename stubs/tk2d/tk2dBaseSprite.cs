@@ -1,4 +1,4 @@
-// Stand-in for 2D Toolkit's sprite base class (holds collection, sprite id/name, colour, scale, sorting; draws nothing).
+// Stand-in for 2D Toolkit's sprite base class (holds colour, scale, sorting; draws nothing).
 using UnityEngine;
 
 [RequireComponent(typeof(MeshRenderer))]
@@ -9,35 +9,12 @@ public abstract class tk2dBaseSprite : MonoBehaviour
     {
         LowerLeft,
         LowerCenter,
-        LowerRight,
-        MiddleLeft,
-        MiddleCenter,
-        MiddleRight,
-        UpperLeft,
-        UpperCenter,
-        UpperRight
+        MiddleCenter
     }
 
-    private tk2dSpriteCollectionData _collection;
-    private int _spriteId;
     private Color _color = Color.white;
     private Vector3 _scale = Vector3.one;
     private int _sortingOrder;
-
-    public tk2dSpriteCollectionData Collection
-    {
-        get { return _collection; }
-    }
-
-    public int spriteId
-    {
-        get { return _spriteId; }
-    }
-
-    public tk2dSpriteDefinition CurrentSprite
-    {
-        get { return _collection == null ? null : _collection.GetDefinition(_spriteId); }
-    }
 
     public Color color
     {
@@ -71,8 +48,6 @@ public abstract class tk2dBaseSprite : MonoBehaviour
 
     public void SetSprite(tk2dSpriteCollectionData newCollection, string spriteName)
     {
-        _collection = newCollection;
-        _spriteId = newCollection == null ? 0 : newCollection.GetSpriteIdByName(spriteName);
     }
 
     // Local-space bounds of the sprite's mesh.
