@@ -17,7 +17,7 @@ namespace Host
                 switch (args[i])
                 {
                     case "--data": data = next; i++; break;
-                    case "--seed": seed = int.Parse(next); i++; break;
+                    case "--seed": if (!int.TryParse(next, out seed)) return Usage(); i++; break;
                     case "--script": script = next; i++; break;
                     case "--screen":
                         string[] wh = (next ?? "").ToLowerInvariant().Split('x');

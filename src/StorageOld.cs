@@ -223,7 +223,7 @@ public static class StorageOld
         {
             if (nowFileExists)
             {
-                string tempFilePath = Path.Combine(newPath, GetShortFileName(name, Postfix.Temp));
+                string tempFilePath = Path.Combine(newPath, GetShortFileName(Path.GetFileNameWithoutExtension(name), Postfix.Temp));
                 if (File.Exists(tempFilePath))
                 {
                     File.Delete(tempFilePath);

@@ -57,6 +57,7 @@ namespace Tests
             Assert.Contains("New card!", Modal(s[2]));
             Assert.Contains("Coins  Counter{Text=\"900\"", s[2]);
             Assert.Contains("Judge  CardView", Block(s[3], "Cards"));
+            Assert.DoesNotContain("CardsSplashController", s[3]);
             string upgraded = Modal(s[4]);
             Assert.Contains("Coins  Counter{Text=\"800\"", s[4]);
             Assert.Contains("Counter  KText{Text=\"200\"", upgraded);
@@ -460,6 +461,18 @@ namespace Tests
             Enter(me, foe, Card.Type.Sniper, 3);
             Assert.True(foe.Party.IsEmpty);
             Assert.Null(patrol.Army.Party[3]);
+
+            // A hand steal played without data (as the enemy's simulation plays it) records the cards it took.
+            CardData thief = Library(Card.Type.Hammer);
+            thief.Abilities = new[] { Ability.ControlHH2 };
+            foe.Hand.Add(new Card(Library(Card.Type.Dog)));
+            foe.Hand.Add(new Card(Library(Card.Type.Fox)));
+            Army thieves = NewArmy(true);
+            Card stealer = new Card(thief);
+            thieves.Party.Insert(0, stealer);
+            Dictionary<Ability, object> used = Card.OnCardPlay(stealer, foe, null, null);
+            Assert.Equal(2, thieves.Hand.Cards.Count);
+            Assert.Equal(2, ((int[])used[Ability.ControlHH2]).Length);
         }
 
         // The enemy's move (CCG.Simulation): a lethal attack on the hero is taken, an affordable card is played

@@ -101,6 +101,12 @@ namespace Tests
             bool star = Block(play.Out(12), "YesButton").Contains("Star  KSprite");
             Assert.NotEqual(star, Block(play.Out(12), "NoButton").Contains("Star  KSprite"));
             Assert.Equal(Counter(play.Out(3), "Coins") + (star ? 1 : 0), Counter(play.Out(15), "Coins"));
+
+            // A plotter jailed by the first Yes of its plot question counts once for the "Conqueror" achievement.
+            play = Seeded(out _, s => { s.World.Home.Jail.Level = 1; s.World.Home.Factions[0].ActiveTrouble = new FactionTrouble(FactionTrouble.Types.Plot); });
+            play.Run("tap Tyrania", "wait 2", "tap Police", "wait 4", "screen", "tap YesButton", "wait 3", "screen", "pause");
+            Assert.Contains("Question", play.Out(5));
+            Assert.Equal(1, play.SavedPlayer().DataRoot.GetInt32("Achievement.Conqueror", 0));
         }
 
         // Job 15: in the audience the four buildings are built for money, the guards bought, the oil derrick upgraded; the

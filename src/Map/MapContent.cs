@@ -63,7 +63,9 @@ public class MapContent : MonoBehaviour
         get
         {
             if (_gesture == null)
-                _gesture = GetComponent<MapGesture>() ?? gameObject.AddComponent<MapGesture>();
+                _gesture = GetComponent<MapGesture>();
+            if (_gesture == null)
+                _gesture = gameObject.AddComponent<MapGesture>();
             return _gesture;
         }
     }

@@ -13,7 +13,9 @@ public class MapGesture : MonoBehaviour
     void Awake()
     {
         _content = GetComponent<MapContent>();
-        _pan = GetComponent<SimplePanGesture>() ?? gameObject.AddComponent<SimplePanGesture>();
+        _pan = GetComponent<SimplePanGesture>();
+        if (_pan == null)
+            _pan = gameObject.AddComponent<SimplePanGesture>();
         _pan.Panned += OnPanned;
     }
 

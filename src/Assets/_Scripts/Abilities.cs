@@ -329,7 +329,7 @@ public static class Abilities
 				if (card.Army.HandView != null) {
 					card.Army.HandView.Sort();
 				}
-				if (abilityData != null) {
+				if (pair != null) {
 					time = Mathf.Max (time, PANEL_TIME);
 					usedAbilitiesData.Add (Ability.ControlHH2, pair);
 				}

@@ -32,8 +32,8 @@ public class CentralButton : KSpriteButton
     {
         CollectionPath = "Atlases/Gameplay/Gameplay";
         NormalSpritePath = SpriteFor(type);
-        _type = type;
         Load();
+        ApplyType(type);
         OnPressed += OnCentralPressed;
     }
 

@@ -425,6 +425,7 @@ public class CardsSplashController : MonoBehaviour, IGameState
             {
                 _back.RunAction(new ActionSequence(new ActionDelay(0.5f), new ActionOpacityTo(0, 0.5f), new ActionDestroy(gameObject)));
             }
+            else { Destroy(gameObject, 1f); }
             if (_button != null) { Animations.HorizontalFlipOut(_button); }
 
             SoundManager.Instance.PlaySfx("Audio/SFX/window_open");

@@ -296,7 +296,7 @@ public class MapRegionInfo : Dialog
         {
             _consulBack.gameObject.SetActive(true);
 							
-			if (GameSession.Current.World.Home.Id == Region.Id)
+			if (GameSession.Current.World.Home.Id == Region.Id && GameSession.Current.SecurityBought)
 			{
                 _consulBack.Color = Palette.SecurityButton;
 				_consul.SpriteName = "Security";

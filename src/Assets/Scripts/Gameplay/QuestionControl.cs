@@ -147,6 +147,8 @@ public class QuestionControl : KText, IGameState
                         TutorialControl.Instance.AddStep(46);
                     }
                     _region.LastAudienceFaction = -1;
+                    AchievementProgress.IncreaseBy("Visionary", 1);
+                    AchievementProgress.IncreaseBy("Conqueror", 1);
                     return true;
                 }
 
@@ -179,9 +181,6 @@ public class QuestionControl : KText, IGameState
                     }));
                 }
 
-                AchievementProgress.IncreaseBy("Visionary", 1);
-                AchievementProgress.IncreaseBy("Conqueror", 1);
-                
                 return false;
             };
             NoAction += () =>

@@ -140,10 +140,9 @@ public class PolygonMesh : MonoBehaviour
           Destroy(_material);
         else
           DestroyImmediate(_material);
-
-        _material = null;
       }
 
+      _material = null;
       _colorMode = value;
 
       _dirty |= DirtyFlags.UpdateMaterial;

@@ -47,7 +47,7 @@ public class KSkewedSimpleButton : KButton
     {
         var skewArea = Vector2.zero;
         if (Skew.x != 0)
-            skewArea.x = Size.y / Skew.x * 0.5f;
+            skewArea.x = Size.y * Skew.x * 0.5f;
         if (Skew.y != 0)
             skewArea.y = Size.x * Skew.y * 0.5f;
 

@@ -478,7 +478,12 @@ public static class Animations
 				new Alpha.ActionEaseExponentialOut(
 					new Alpha.ActionUnion(
 						new Alpha.ActionRotateBy(new Vector3(0f, 0f, Help.Random.Next(-90, 90)), 1f),
-						new Alpha.ActionPositionRandom(collapsePoint, 300f, 100f, 1f)))));
+						new Alpha.ActionPositionRandom(collapsePoint, 300f, 100f, 1f))),
+				new Alpha.ActionCallFunc((Alpha.IActionTarget arg) =>
+				{
+					if (callBack != null)
+						callBack();
+				})));
 	}
 
 	public static void FastShow(Alpha.IActionTarget target, float startOffset, float delay, System.Action callBack = null)
@@ -495,13 +500,19 @@ public static class Animations
 						new Alpha.ActionColorTo(
 							new Color(target.Color.r, target.Color.g, target.Color.b, 1f),
 							0.5f),
-						new Alpha.ActionPositionBy(offset, 0.5f)))));
+						new Alpha.ActionPositionBy(offset, 0.5f))),
+				new Alpha.ActionCallFunc((Alpha.IActionTarget arg) =>
+				{
+					if (callBack != null)
+						callBack();
+				})));
 	}
 
 	public static void FastHide(Alpha.IActionTarget target, float startOffset, float delay, System.Action callBack = null)
 	{
 		target.RunAction(
 			new Alpha.ActionSequence(
+				new Alpha.ActionDelay(delay),
 				new Alpha.ActionEaseExponentialIn(
 					new Alpha.ActionUnion(
 						new Alpha.ActionColorTo(

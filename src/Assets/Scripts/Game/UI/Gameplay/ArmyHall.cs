@@ -1287,6 +1287,7 @@ public class ArmyHall : KGUI, IGameState, IBackCatcher
 		{
 			_cards.SetCardsDrag(OnCardPickDrag, false);
 			_cards.SetCardsDrop(OnCardPickDrop, false);
+			_cards.SetCardsDragFailed(OnCardDragFailed, false);
 		}
 	}
 
@@ -1834,7 +1835,8 @@ public class ArmyHall : KGUI, IGameState, IBackCatcher
 				Gameplay.Instance.ShowBack(
 				delegate()
 				{
-					Destroy(_battleBack.gameObject);
+					if(_battleBack != null)
+						Destroy(_battleBack.gameObject);
 				});
 			Destroy(this.gameObject);
 		});

@@ -140,7 +140,7 @@ public class ResultControl : KGUI, IBackCatcher
                 }
                 else friend.Load(null, GameSession.Current.Turns, true, i == 0);
             }
-            else if (leaders == null || leaders.Count <= i) friend.Load(null, leaders == null && i == 0 ?
+            else if (leaders == null || leaders.Count <= i) friend.Load(null, i == 0 ?
                     (Int32)(GameSession.Current.Turns * 1.33f) + 3 : (Int32)((_friends[i - 1] as FriendControl).Turns * 0.9f), false, i == 0);
             else
             {

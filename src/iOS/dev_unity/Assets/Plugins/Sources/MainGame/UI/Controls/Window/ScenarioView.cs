@@ -182,7 +182,8 @@ public class ScenarioView : ActionObject
 
                 // Оффер... может быть нулевым, если ID уровня <= 0 или нет оффера для этого ID
                 _iapButton = InAppOfferButton.Create(_scenario.Product, null, SMALL_BUTTON_SIZE, InAppOfferFlags.Autoload);
-                _iapButton.OfferResult += OnLevelBought;
+                if (_iapButton != null)
+                    _iapButton.OfferResult += OnLevelBought;
             }
 
             _panel.AddChild(_playButton);
