@@ -104,7 +104,7 @@ namespace Tests
 
             // A plotter jailed by the first Yes of its plot question counts once for the "Conqueror" achievement.
             play = Seeded(out _, s => { s.World.Home.Jail.Level = 1; s.World.Home.Factions[0].ActiveTrouble = new FactionTrouble(FactionTrouble.Types.Plot); });
-            play.Run("tap Tyrania", "wait 2", "tap Police", "wait 4", "screen", "tap YesButton", "wait 3", "screen", "pause");
+            play.Run("tap Tyrania", "wait 2", "tap Police", "wait 4", "screen", "tap YesButton", "wait 3", "pause");
             Assert.Contains("Question", play.Out(5));
             Assert.Equal(1, play.SavedPlayer().DataRoot.GetInt32("Achievement.Conqueror", 0));
         }
