@@ -115,7 +115,7 @@ public class Splash : KGUI, IGameState
             Destroy(gameObject);
         });
 
-        if (_sfxPath == null)
+        if (string.IsNullOrEmpty(_sfxPath))
         {
             SoundManager.Instance.PlaySfx("Audio/SFX/ui_stripes_out");
         }

@@ -34,7 +34,7 @@ public class SplashController : MonoBehaviour
         _frontRightTarget = new ActionMeshRendererTarget(FrontRight);
 
         BackLeft.transform.localPosition = new Vector3(-Help.ScreenCenter.x - BackLeft.GetComponent<PolygonMesh>().Size.x, -300, BackLeft.transform.localPosition.z);
-        BackRight.transform.localPosition = new Vector3(Help.ScreenCenter.x + BackLeft.GetComponent<PolygonMesh>().Size.x, -300, BackRight.transform.localPosition.z);
+        BackRight.transform.localPosition = new Vector3(Help.ScreenCenter.x + BackRight.GetComponent<PolygonMesh>().Size.x, -300, BackRight.transform.localPosition.z);
         FrontLeft.transform.localPosition = new Vector3(-Help.ScreenCenter.x - FrontLeft.GetComponent<PolygonMesh>().Size.x, -240, FrontLeft.transform.localPosition.z);
         FrontRight.transform.localPosition = new Vector3(Help.ScreenCenter.x + FrontRight.GetComponent<PolygonMesh>().Size.x, -240, FrontRight.transform.localPosition.z);
         transform.localScale = new Vector3(Help.TargetScreenScale.x, 1, 1);

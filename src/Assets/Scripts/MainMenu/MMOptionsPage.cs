@@ -67,7 +67,7 @@ public class MMOptionsPage : MMPage
             break;
         }
 
-        if (Help.TargetScreenSize.x < _languages.DistanceStep * _languages[0].Size.x)
+        if (Help.TargetScreenSize.x < _languages.DistanceStep * _languages.Count)
         {
             KSprite rArrow = new GameObject("rArrow").AddComponent<KSprite>();
             rArrow.transform.parent = transform;

@@ -79,6 +79,8 @@ public class UIWaitingIndicator : UnityObject
         if (_dots != null)
             for (int i = 0; i < _dots.Length; i++)
                 _dots[i].StopAllActions();
+        if (_dotSprite != null)
+            Destroy(_dotSprite);
     }
 
     public Color Color

@@ -54,6 +54,7 @@ public class SocialButton : KSlicedButton
                 }
                 
                 GameObject.Destroy(_waitingIndicator.gameObject);
+                _waitingIndicator = null;
 
                 State = States.Normal;
             }

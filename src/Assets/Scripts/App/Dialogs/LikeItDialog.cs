@@ -99,7 +99,7 @@ public class LikeItDialog : PromotionDialog
     {
         if (_confetti != null)
         {
-            _confetti.layer = 0;
+            _confetti.SetLayer(0);
         }
 
         base.OnDestroy();

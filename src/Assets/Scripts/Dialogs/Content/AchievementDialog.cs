@@ -104,7 +104,7 @@ public class AchievementDialog : BaseAnimationDialog
             _scrRect = new Rect(Help.ScreenSize.x * 0.1f + 2, _description.transform.position.y - _description.Size.y * 0.5f - 20, Help.ScreenSize.x * 0.8f - 4, _icon.transform.position.y - _description.transform.position.y + (_icon.Size.y + _description.Size.y) * 0.5f + 40);
             Alpha.SceneController.Instance.TakeScreenshot(Alpha.ViewType.World, _scrRect, tex =>
             {
-                Hive.NativeDialogs.ShareDialog.Show(string.Format(LangLibrary.GetText(achievement.Caption), LangLibrary.GetText(achievement.Caption)), tex);
+                Hive.NativeDialogs.ShareDialog.Show(string.Format(LangLibrary.GetText(achievement.Desctiption), Help.FormatMoney(achievement.Count)), tex);
                 _shareButton.Waiting = false;
             });
         };

@@ -162,7 +162,7 @@ public abstract class CardFlippableDialog : Dialog
                     _cardView.RunAction(new ActionEaseExponentialOut(new ActionRotateTo(_cardRotation, 0.5f)));
                     _cardView.RunAction(new ActionEaseExponentialOut(new ActionScaleTo(_cardScale, 0.2f, Axes.All)));
                     _cardView.RunAction(new ActionSequence(new ActionPositionTo(_cardPosition, 0.2f),
-                        new ActionCallFunc(delegate { _cardView.transform.Translate(0.0f, 0.0f, 1.0f); })));
+                        new ActionCallFunc(delegate { _cardView.transform.Translate(0.0f, 0.0f, 10.0f); })));
                     Destroy(gameObject);
                 })));
         }

@@ -257,10 +257,12 @@ public class FactionReport : KSlicedSprite
     {
         if (_wBack == null) return;
 
+        var back = _wBack;
+        var text = _wText;
         _wBack.RunAction(new Alpha.ActionOpacityTo(0, 0.5f));
         _wText.RunAction(new Alpha.ActionSequence(
             new Alpha.ActionOpacityTo(0, 0.5f),
-            new Alpha.ActionCallFunc((obj) => { Destroy(_wBack.gameObject); Destroy(_wText.gameObject); })
+            new Alpha.ActionCallFunc((obj) => { Destroy(back.gameObject); Destroy(text.gameObject); })
         ));
     }
 
