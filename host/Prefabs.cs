@@ -8,22 +8,21 @@ namespace Host
     {
         public static void Register()
         {
-            // Example: Resources.RegisterPrefab("Prefabs/Maps/Default", PrefabsC2.BuildMap);
-            Resources.RegisterPrefab("Prefabs/Maps/Default", PrefabsC2.BuildMap);
-            Resources.RegisterPrefab("Prefabs/modalCamera", PrefabsF2.BuildModalCamera);
-            Resources.RegisterPrefab("SceneShadow", PrefabsF2.BuildSceneShadow);
-            Resources.RegisterPrefab("Prefabs/Splash", PrefabsC2.BuildSplash);
-            Resources.RegisterPrefab("Prefabs/MainMenuLogo", PrefabsDM.BuildMainMenuLogo);
-            Resources.RegisterPrefab("Prefabs/Mask", PrefabsDM.BuildMask);
-            Resources.RegisterPrefab("Prefabs/BattleSplash", PrefabsC1.BuildBattleSplash);
-            Resources.RegisterPrefab("Prefabs/CardPointer", PrefabsC1.BuildCardPointer);
-            Resources.RegisterPrefab("Particles/Rain", PrefabsC1.BuildRain);
-            Resources.RegisterPrefab("Particles/Clouds", PrefabsC1.BuildClouds);
-            Resources.RegisterPrefab("Particles/CardFlames", PrefabsC1.BuildCardFlames);
-            Resources.RegisterPrefab("Particles/Confetti", () => PrefabsC1.BuildParticles("Confetti"));
-            Resources.RegisterPrefab("Particles/Charge", () => PrefabsC1.BuildParticles("Charge"));
-            Resources.RegisterPrefab("Particles/Release", () => PrefabsC1.BuildParticles("Release"));
-            Resources.RegisterPrefab("Particles/Heal", () => PrefabsC1.BuildParticles("Heal"));
+            Resources.RegisterPrefab("Prefabs/Maps/Default", MapPrefabs.BuildMap);
+            Resources.RegisterPrefab("Prefabs/modalCamera", DialogPrefabs.BuildModalCamera);
+            Resources.RegisterPrefab("SceneShadow", DialogPrefabs.BuildSceneShadow);
+            Resources.RegisterPrefab("Prefabs/Splash", MapPrefabs.BuildSplash);
+            Resources.RegisterPrefab("Prefabs/MainMenuLogo", MenuPrefabs.BuildMainMenuLogo);
+            Resources.RegisterPrefab("Prefabs/Mask", MenuPrefabs.BuildMask);
+            Resources.RegisterPrefab("Prefabs/BattleSplash", BattlePrefabs.BuildBattleSplash);
+            Resources.RegisterPrefab("Prefabs/CardPointer", BattlePrefabs.BuildCardPointer);
+            Resources.RegisterPrefab("Particles/Rain", BattlePrefabs.BuildRain);
+            Resources.RegisterPrefab("Particles/Clouds", BattlePrefabs.BuildClouds);
+            Resources.RegisterPrefab("Particles/CardFlames", BattlePrefabs.BuildCardFlames);
+            Resources.RegisterPrefab("Particles/Confetti", () => BattlePrefabs.BuildParticles("Confetti"));
+            Resources.RegisterPrefab("Particles/Charge", () => BattlePrefabs.BuildParticles("Charge"));
+            Resources.RegisterPrefab("Particles/Release", () => BattlePrefabs.BuildParticles("Release"));
+            Resources.RegisterPrefab("Particles/Heal", () => BattlePrefabs.BuildParticles("Heal"));
         }
     }
 }

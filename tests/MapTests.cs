@@ -31,7 +31,7 @@ namespace Tests
             return play;
         }
 
-        // Job 11: the saved map shows each region's state colour, the home pin, last income; a neighbour opens the
+        // The saved map shows each region's state colour, the home pin, last income; a neighbour opens the
         // invade dialog, the pin the region info, the home region the audience.
         [Fact]
         public void WorldMapShowsRegionsAndOpensTheirPanels()
@@ -55,7 +55,7 @@ namespace Tests
             Assert.Contains("FractionsPanel  AudienceFactions", play.Out(13));
         }
 
-        // Job 12: an audience with the Military: splash, a Military question of the data base with its cost, the consul's
+        // An audience with the Military: splash, a Military question of the data base with its cost, the consul's
         // hints (the gains of each answer) and the star; Yes: the star coin if it was on Yes, the report with the gains
         // (the consul leaves out the losses), the cost left for the turn's end.
         [Fact]
@@ -109,7 +109,7 @@ namespace Tests
             Assert.Equal(1, play.SavedPlayer().DataRoot.GetInt32("Achievement.Conqueror", 0));
         }
 
-        // Job 15: in the audience the four buildings are built for money, the guards bought, the oil derrick upgraded; the
+        // In the audience the four buildings are built for money, the guards bought, the oil derrick upgraded; the
         // region info on the map shows the levels and the guards.
         [Fact]
         public void BuildingsAndGuardsArePaidWithMoney()
@@ -147,7 +147,7 @@ namespace Tests
                 Assert.Contains("Text=\"" + levels[i] + "\"", Line(Block(info, "BuildingsStatus"), "Level[" + i + "]"));
         }
 
-        // Job 17: the brokers board (consul button on the map): a tap on the broker pays the level's income, the upgrade
+        // The brokers board (consul button on the map): a tap on the broker pays the level's income, the upgrade
         // costs 2 000 000 and raises income and capacity; money accrues by the real clock while the game is closed and the
         // board is restored; Collect moves it to the treasury; back: the map.
         [Fact]
@@ -179,7 +179,7 @@ namespace Tests
             Assert.Contains("TheMap  WorldMap", play.Out(7));
         }
 
-        // Job 15 (mayor): the audience of a conquered region offers a mayor for money, and its region info shows the
+        // The mayor: the audience of a conquered region offers a mayor for money, and its region info shows the
         // mayor's 10 turns.
         [Fact]
         public void ConqueredRegionHiresAMayor()
@@ -210,7 +210,7 @@ namespace Tests
             home.ActiveTrouble = new RegionTrouble(RegionTrouble.Types.Plague);
             home.AddEvent(RegionEvent.Types.PlotWarning, 0);
             home.AddEvent(RegionEvent.Types.War, 2);
-            MapController map = Host.PrefabsC2.BuildMap().GetComponent<MapController>();
+            MapController map = Host.MapPrefabs.BuildMap().GetComponent<MapController>();
             MapRegion view = map.Regions[home.ViewId];
             map.PrepareRegion(view, home);
             map.PrepareRegion(map.Regions[foreign.ViewId], foreign);

@@ -1,10 +1,10 @@
-// Prefabs of the dialogs and the scene switch (tag F2): the objects and components the code takes from them, blank art.
+// Prefabs of the dialogs and the scene switch: the objects and components the code takes from them, blank art.
 using TouchScript.Layers;
 using UnityEngine;
 
 namespace Host
 {
-    public static class PrefabsF2
+    public static class DialogPrefabs
     {
         /// <summary>"Prefabs/modalCamera": the dialogs' camera (renders layer 8 over the scene) and its touch layer</summary>
         public static GameObject BuildModalCamera()

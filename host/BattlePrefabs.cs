@@ -1,9 +1,9 @@
-// Prefabs of the battle and its effects (tag C1): the objects and components the code takes from them, blank art.
+// Prefabs of the battle and its effects: the objects and components the code takes from them, blank art.
 using UnityEngine;
 
 namespace Host
 {
-    public static class PrefabsC1
+    public static class BattlePrefabs
     {
         /// <summary>"Prefabs/BattleSplash": two rays (polygon meshes) and two swords under a common parent</summary>
         public static GameObject BuildBattleSplash()

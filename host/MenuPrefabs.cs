@@ -1,9 +1,9 @@
-// Prefabs of the main menu and the avatar editor (tag DM): the objects and components the code takes from them, blank art.
+// Prefabs of the main menu and the avatar editor: the objects and components the code takes from them, blank art.
 using UnityEngine;
 
 namespace Host
 {
-    public static class PrefabsDM
+    public static class MenuPrefabs
     {
         /// <summary>"Prefabs/MainMenuLogo": the title sprite (its size gives the menu buttons' width) with the "Fist" and
         /// "Version" sprites that the logo animation moves</summary>

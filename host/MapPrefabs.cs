@@ -1,9 +1,9 @@
-// Prefabs of the world map and the audience splash (tag C2): the objects and components the code takes from them, blank art.
+// Prefabs of the world map and the audience splash: the objects and components the code takes from them, blank art.
 using UnityEngine;
 
 namespace Host
 {
-    public static class PrefabsC2
+    public static class MapPrefabs
     {
         const float CELL_X = 200f, CELL_Y = 160f;
         const int COLUMNS = 5;
