@@ -8,7 +8,7 @@ using static Tests.Play;
 
 namespace Tests
 {
-    // Jobs 19-23: army hall, invasion, card battle, battle end, card packs.
+    // Army hall, invasion, card battle, battle end, card packs.
     public class BattleTests
     {
         // A saved player past the tutorials with 1000 star coins and a new campaign on the map of turn 1.
@@ -34,7 +34,7 @@ namespace Tests
             return CardsLibrary.Cards[(int)type];
         }
 
-        // Job 19: the army hall from the map; a card unlocked for stars joins the collection, a card upgraded for
+        // The army hall from the map; a card unlocked for stars joins the collection, a card upgraded for
         // stars gains a level, an upgrade for money the treasury can't pay opens the no-money popup.
         [Fact]
         public void ArmyHallUnlocksAndUpgradesCards()
@@ -71,7 +71,7 @@ namespace Tests
             Assert.Equal(1, Library(Card.Type.Dog).Level);
         }
 
-        // Jobs 20 and 22: invade a neighbour: the dialog shows its power; a card dragged from the picker into the hand
+        // Invade a neighbour: the dialog shows its power; a card dragged from the picker into the hand
         // spends its faction's reputation (one it can't pay stays out), auto-build spends the rest; Attack opens the
         // battle (heroes with the home reputation and the region's power); an auto battle won with strong cards
         // invades the region: reward dialog, +300,000 money, the turn ended, the army resting.
@@ -117,7 +117,7 @@ namespace Tests
             Assert.Equal(1, Player.RealPlayer.CardBattlesWon);
         }
 
-        // Job 20: an army that fought lately rests: the hall shows the turns left; paying stars readies it for the
+        // An army that fought lately rests: the hall shows the turns left; paying stars readies it for the
         // hand building.
         [Fact]
         public void TiredArmyRestsOrIsReadiedForStars()
@@ -137,7 +137,7 @@ namespace Tests
             Assert.Equal(0, SavedSession(play).ArmyRest);
         }
 
-        // Job 21 from a saved battle (player's turn): a hidden unit can't be attacked, nor the hero past a taunter
+        // From a saved battle (player's turn): a hidden unit can't be attacked, nor the hero past a taunter
         // (hints); a Shot unit hitting the taunter breaks its shield and takes no strike back; the turn button hands
         // the turn to the enemy, which answers.
         [Fact]
@@ -184,7 +184,7 @@ namespace Tests
             Assert.DoesNotContain("[Exception]", play.Log);
         }
 
-        // Jobs 21 and 22: in battle a card's info opens in view mode (OK only); the back key opens the exit panel,
+        // In battle a card's info opens in view mode (OK only); the back key opens the exit panel,
         // Surrender loses the battle: "Defeat", then the map with the turn ended; the region stays foreign.
         [Fact]
         public void SurrenderLosesTheBattleAndEndsTheTurn()
@@ -210,7 +210,7 @@ namespace Tests
             Assert.Equal(0, Player.RealPlayer.CardBattlesWon);
         }
 
-        // Job 23: a pack bought on the black market opens as 10 different face-down cards; a tapped card opens in the
+        // A pack bought on the black market opens as 10 different face-down cards; a tapped card opens in the
         // upgrade dialog (a new card already unlocked, offered its next level); "Open all" turns the rest: new cards
         // are unlocked, copies of known ones level them up.
         [Fact]
@@ -248,7 +248,7 @@ namespace Tests
             }
         }
 
-        // Job 20, the first invasion: the war tutorial leads the hand building (look at a card, drag one, change
+        // The first invasion: the war tutorial leads the hand building (look at a card, drag one, change
         // faction, drag another; no auto-build to skip it), Attack is offered once two factions gave cards, and the battle starts.
         [Fact]
         public void FirstInvasionIsLedByTheWarTutorial()

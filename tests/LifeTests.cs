@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Start and life cycle (jobs 1, 2, 3, 5) and saving and loading (job 32).
+    // Start and life cycle, saving and loading.
     public class LifeTests
     {
         static GameHost BootInProcess(Play play)
@@ -20,7 +20,7 @@ namespace Tests
             return GameHost.Boot(play.DataDir, 1, 1280, 720);
         }
 
-        // Job 1: boot loads the player's settings, registers the achievements, the leaderboard and the products, opens the menu.
+        // Boot loads the player's settings, registers the achievements, the leaderboard and the products, opens the menu.
         [Fact]
         public void BootRegistersTheServicesAndOpensTheMenu()
         {
@@ -33,7 +33,7 @@ namespace Tests
             host.Execute("quit");
         }
 
-        // Job 2: going to the background saves the map position, the play time (each span once, also after a save at the end
+        // Going to the background saves the map position, the play time (each span once, also after a save at the end
         // of a turn), the player and the session and schedules the two notifications; coming back cancels them. The next start shows the map where it was left.
         [Fact]
         public void PauseSavesTheGameAndSchedulesNotificationsResumeCancelsThem()
@@ -76,7 +76,7 @@ namespace Tests
             host.Execute("quit");
         }
 
-        // Job 5: a saved campaign left for the menu in the middle of a tutorial step continues where it was, with the tutorial
+        // A saved campaign left for the menu in the middle of a tutorial step continues where it was, with the tutorial
         // shown again.
         [Fact]
         public void ContinueTheSavedCampaign()
@@ -90,7 +90,7 @@ namespace Tests
             Assert.DoesNotContain("[Exception]", play.Log);
         }
 
-        // Job 3: the back key on the map asks to leave, on a dialog cancels it, on a menu sub-page goes to the general page,
+        // The back key on the map asks to leave, on a dialog cancels it, on a menu sub-page goes to the general page,
         // and there quits.
         [Fact]
         public void BackKeyAnswersOnEveryScreen()
@@ -106,7 +106,7 @@ namespace Tests
             Assert.DoesNotContain("[Exception]", play.Log);
         }
 
-        // Job 32: the game is saved when it ends and each kind of screen comes back as it was at the next start: a question
+        // The game is saved when it ends and each kind of screen comes back as it was at the next start: a question
         // with the consul's hints, an open card pack with its turned card, the army hall with its hand.
         [Fact]
         public void EveryScreenIsRestoredWhenTheSavedGameIsLoaded()
@@ -136,7 +136,7 @@ namespace Tests
             Assert.DoesNotContain("[Exception]", log + play.Log);
         }
 
-        // Job 32: a scenario won while the game is saved with the win dialog still open gives its reward pack after the load.
+        // A scenario won while the game is saved with the win dialog still open gives its reward pack after the load.
         [Fact]
         public void AScenarioWonBeforeTheSaveStillGivesItsReward()
         {

@@ -17,7 +17,7 @@ namespace Tests
             return play.Out(i + 1);
         }
 
-        // Job 4: Campaign opens scene "Gameplay" with the home-invasion tutorial battle over the 13-region map; with a save,
+        // Campaign opens scene "Gameplay" with the home-invasion tutorial battle over the 13-region map; with a save,
         // Campaign asks new/continue and "New game" starts over.
         [Fact]
         public void NewCampaignOpensTheTutorialBattleAndAsksWhenASaveExists()
@@ -42,7 +42,7 @@ namespace Tests
             Assert.DoesNotContain("[Exception]", play.Log);
         }
 
-        // Job 6: the arrows browse the scenarios round; scenario 1 is bought with 300 star coins or a purchase: the purchase
+        // The arrows browse the scenarios round; scenario 1 is bought with 300 star coins or a purchase: the purchase
         // is refused, the coins pay; Start → comic → the scenario's world, its task shown by the scenario button, no quest button.
         [Fact]
         public void ScenarioIsBoughtAndStartsItsWorld()
@@ -70,7 +70,7 @@ namespace Tests
             Assert.DoesNotContain("[Exception]", play.Log);
         }
 
-        // Job 7: restore purchases is cancelled; language, music, sound and graphics choices are kept in the player file;
+        // Restore purchases is cancelled; language, music, sound and graphics choices are kept in the player file;
         // reset hints starts a campaign with the tutorial on again.
         [Fact]
         public void OptionsAreKeptAndResetHintsRestartsTheTutorial()
@@ -92,7 +92,7 @@ namespace Tests
             Assert.True(saved.SimpleGraphic);
         }
 
-        // Job 8: the statistics rows come from the player file (lost battles = battles - won), play time runs as H:MM:SS.
+        // The statistics rows come from the player file (lost battles = battles - won), play time runs as H:MM:SS.
         [Fact]
         public void StatisticsShowThePlayerCountersAndPlayTime()
         {
@@ -121,7 +121,7 @@ namespace Tests
             Assert.DoesNotContain("[Exception]", play.Log);
         }
 
-        // Job 9: every registered achievement is listed, a gained one with its own icon, the others locked; the native
+        // Every registered achievement is listed, a gained one with its own icon, the others locked; the native
         // screens answer nothing and back returns to the general page.
         [Fact]
         public void AchievementsPageShowsGainedAndLockedOnes()
@@ -138,7 +138,7 @@ namespace Tests
             Assert.DoesNotContain("[Exception]", play.Log);
         }
 
-        // Job 10: rating opens the review address and hides the rate button for good; Facebook login stays logged out;
+        // Rating opens the review address and hides the rate button for good; Facebook login stays logged out;
         // the cross-promo button opens its store page once; back on the general page quits.
         [Fact]
         public void RateFacebookCrossPromoAndQuit()

@@ -6,7 +6,7 @@ using static Tests.Play;
 
 namespace Tests
 {
-    // Jobs 16 and 25-29: black market, offers, reward and promotion dialogs, avatar, achievements, no money.
+    // Black market, offers, reward and promotion dialogs, avatar, achievements, no money.
     public class ShopTests
     {
         // A saved player past the tutorials with the given star coins; with a session edit, a saved campaign that the
@@ -16,7 +16,7 @@ namespace Tests
             return Play.Saved(p => { p.StarCoins = coins; if (player != null) player(p); }, session);
         }
 
-        // Job 25: a star pack purchase is refused (cancelled page, no stars), card bundles are bought with stars.
+        // A star pack purchase is refused (cancelled page, no stars), card bundles are bought with stars.
         [Fact]
         public void BlackMarketRefusesPaymentAndSellsCardsForStars()
         {
@@ -36,7 +36,7 @@ namespace Tests
             Assert.Equal(440, play.SavedPlayer().StarCoins);
         }
 
-        // Job 16: a building the treasury can't pay opens the no-money popup; paying 100 stars adds 1 000 000.
+        // A building the treasury can't pay opens the no-money popup; paying 100 stars adds 1 000 000.
         [Fact]
         public void NoMoneyPopupSellsMoneyForStars()
         {
@@ -53,7 +53,7 @@ namespace Tests
             Assert.DoesNotContain("[Exception]", play.Log);
         }
 
-        // Job 26: after three invasions the 700-star sale opens with its countdown; buying is refused; the market
+        // After three invasions the 700-star sale opens with its countdown; buying is refused; the market
         // shows the sale row; the no-ads row is refused too; no ad is loaded, so no rewarded video is offered.
         [Fact]
         public void CoinsBundleSaleShowsCountdownAndIsRefused()
@@ -78,7 +78,7 @@ namespace Tests
             Assert.False(saved.IsNoAdsPurchased);
         }
 
-        // Job 27: after the first battle, the like-it dialog gives the Like card and opens the studio page.
+        // After the first battle, the like-it dialog gives the Like card and opens the studio page.
         [Fact]
         public void LikeItDialogGivesTheLikeCard()
         {
@@ -95,7 +95,7 @@ namespace Tests
             Assert.False(CardsLibrary.Cards[39].Locked);
         }
 
-        // Job 27: leaving the result screen offers no-ads (refused), the next time the full version.
+        // Leaving the result screen offers no-ads (refused), the next time the full version.
         [Fact]
         public void EndSessionOffersRemoveAdsThenFullVersion()
         {
@@ -122,7 +122,7 @@ namespace Tests
             Assert.True(full.SavedPlayer().IsMovedToFullVersion);
         }
 
-        // Job 28: the edited avatar is saved in the player file and shown on the HUD and on the result screen.
+        // The edited avatar is saved in the player file and shown on the HUD and on the result screen.
         [Fact]
         public void AvatarIsSavedAndShown()
         {
@@ -146,7 +146,7 @@ namespace Tests
             Assert.DoesNotContain("[Exception]", play.Log);
         }
 
-        // Job 29: the 20th consul use gains "Brain": the popup shows, the count is saved, the confetti ends.
+        // The 20th consul use gains "Brain": the popup shows, the count is saved, the confetti ends.
         [Fact]
         public void ConsulUseGainsAchievement()
         {

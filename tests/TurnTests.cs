@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Jobs 13 (end turn), 14 (turn conditions), 18 (missile strike), 24 (result screen), 30 (tutorials), 31 (quests).
+    // End turn, turn conditions, missile strike, result screen, tutorials, quests.
     public class TurnTests : IDisposable
     {
         // The session these tests seeded, read or ran in this process is not left to the next test.
@@ -29,7 +29,7 @@ namespace Tests
             return Play.Saved(player, s => { s.Turns = 20; prepare(s); });
         }
 
-        // Job 13: the report's central button ends the turn: income and costs, the turn counter, the saved session, and the
+        // The report's central button ends the turn: income and costs, the turn counter, the saved session, and the
         // outcomes of the turn (a faction over the top starts a war, whose popup shows on the region).
         [Fact]
         public void EndTurnFromTheReportPaysAndCountsTheTurn()
@@ -53,7 +53,7 @@ namespace Tests
             Assert.Equal(1350000, saved.Money);
         }
 
-        // Job 14: the whole world owned shows the domination dialog, then its reward pays 350 stars.
+        // The whole world owned shows the domination dialog, then its reward pays 350 stars.
         [Fact]
         public void WorldDominationIsPaid()
         {
@@ -68,7 +68,7 @@ namespace Tests
             Assert.True(play.SavedSession().WorldInvaded);
         }
 
-        // Job 18: a missile that reaches its turn snaps the map to its target and opens the forced defence battle; its region
+        // A missile that reaches its turn snaps the map to its target and opens the forced defence battle; its region
         // becomes a safe zone.
         [Fact]
         public void MissileHitStartsTheDefenceBattle()
@@ -98,7 +98,7 @@ namespace Tests
             return Play.Saved(null, s => s.Turns = s.Scenario.Turns - 1, Scenarios.FindScenario(id));
         }
 
-        // Job 14: a scenario ends on its own triggers: Siberia's 21 turns held win it (the reward card pack opens, then the
+        // A scenario ends on its own triggers: Siberia's 21 turns held win it (the reward card pack opens, then the
         // result); Amerigo's 25 turns without Great Asia lose it.
         [Fact]
         public void ScenariosEndOnTheirTriggers()
@@ -121,7 +121,7 @@ namespace Tests
             Assert.DoesNotContain("[Exception]", lose.Log);
         }
 
-        // Jobs 14 and 24: a fatal assassination ends the game on the result screen (statistics, share); the saved result
+        // A fatal assassination ends the game on the result screen (statistics, share); the saved result
         // comes back at the next start and "Play again" opens a new campaign.
         [Fact]
         public void GameOverShowsTheResultScreen()
@@ -150,7 +150,7 @@ namespace Tests
             Assert.DoesNotContain("[Exception]", play.Log);
         }
 
-        // Job 14: a bankrupt dictator who refuses the offer loses the game: the result screen with the turns ruled.
+        // A bankrupt dictator who refuses the offer loses the game: the result screen with the turns ruled.
         [Fact]
         public void BankruptcyRefusedEndsTheGame()
         {
@@ -162,7 +162,7 @@ namespace Tests
             Assert.DoesNotContain("[Exception]", play.Log);
         }
 
-        // Job 30: a new campaign runs the home-invasion battle, the map tour and the audience tutorial's two audiences (the
+        // A new campaign runs the home-invasion battle, the map tour and the audience tutorial's two audiences (the
         // second with the consul) once; the player file keeps them done and the scenarios, locked till then, open.
         [Fact]
         public void TutorialsRunOnceFromANewCampaign()
@@ -190,7 +190,7 @@ namespace Tests
             Assert.Equal(2, player.AudienceTutorialStep);
         }
 
-        // Job 30: the later tutorials (a region warning, an epidemic, the quests, the buildings, the guards, an attempt) each
+        // The later tutorials (a region warning, an epidemic, the quests, the buildings, the guards, an attempt) each
         // show once and the player file keeps them done.
         [Fact]
         public void LaterTutorialsShowOnce()
@@ -227,7 +227,7 @@ namespace Tests
                 || player.ConstructionTutorialEnabled || player.SecurityTutorialEnabled || player.AttemptTutorialEnabled);
         }
 
-        // Job 31: the quest button shows today's quest and its progress; the last turn it needs pays the stars, and the
+        // The quest button shows today's quest and its progress; the last turn it needs pays the stars, and the
         // progress is kept in the player file.
         [Fact]
         public void DailyQuestProgressesAndPays()

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Job 30 around the battles (jobs 20-22): tutorial steps go with their screen, a lost tutorial battle ends the game.
+    // Tutorials around the battles: tutorial steps go with their screen, a lost tutorial battle ends the game.
     public class TutTests
     {
         // The auto-battle step shown in a battle (here at the turn with 6 power, auto battle already on through the back
