@@ -22,7 +22,7 @@ public class ScenarioDialog : Dialog
         {
             InvokeClosing(DialogResult.Positive);
         }, true);
-        _view.gameObject.SetLayer(8);
+        _view.gameObject.SetLayer(Layers.Dialog1);
         Load();
     }
 

@@ -5,7 +5,7 @@ class BlackMarketCardsPage : BlackMarketBundlesPage
 {
    public override void Load()
    {
-      Layer = 8;
+      Layer = Layers.Dialog1;
       ZOffset = -0.1f;
       Offset = 0;
       

@@ -80,11 +80,11 @@ public class BlackMarketDialog : BaseAnimationDialog
 		base.Load();
 
 		openSfx = SoundManager.Instance.GetClip ("Audio/SFX/click_shop");
-		gameObject.layer = 8;
+		gameObject.layer = Layers.Dialog1;
 		
 		// Image of Capony on top of dialog
 		_capony = new GameObject("Capony").AddComponent<KSprite>();
-		_capony.gameObject.layer = 8;
+		_capony.gameObject.layer = Layers.Dialog1;
 		_capony.Load("Atlases/Gameplay/Gameplay", "Capony");
 		_capony.transform.parent = transform;
 		_size.x = _capony.Size.x;
@@ -104,14 +104,14 @@ public class BlackMarketDialog : BaseAnimationDialog
 		// Back panel
 		_back = new GameObject("Back").AddComponent<KSlicedSprite>();
 		_back.transform.parent = transform;
-		_back.gameObject.layer = 8;
+		_back.gameObject.layer = Layers.Dialog1;
 		_back.Load("Atlases/Gameplay/Gameplay", "DialogBack");
 		_back.SetBorder(.5f, .5f, .5f, .5f);
 		_back.Color = Palette.Red;
 		
 		// Close button
 		_closeButton = new GameObject("CloseButton").AddComponent<KSpriteButton>();
-		_closeButton.gameObject.layer = 8;
+		_closeButton.gameObject.layer = Layers.Dialog1;
 		_closeButton.CollectionPath = "Atlases/Gameplay/Gameplay";
 		_closeButton.NormalSpritePath = "CloseButton";
 		_closeButton.NormalColor = Color.white;
@@ -133,7 +133,7 @@ public class BlackMarketDialog : BaseAnimationDialog
 		
 		_tyrantsTab = new GameObject("TyrantsTab").AddComponent<KSlicedButton>();
 		_tyrantsTab.transform.parent = transform;
-		_tyrantsTab.Layer = 8;
+		_tyrantsTab.Layer = Layers.Dialog1;
 		_tyrantsTab.ActionsLocalMode = true;
 		_tyrantsTab.CollectionPath = "Atlases/Dialogs/Dialogs";
 		_tyrantsTab.NormalSpritePath = "Rect";
@@ -152,7 +152,7 @@ public class BlackMarketDialog : BaseAnimationDialog
 		
 		_cardsTab = new GameObject("CardsTab").AddComponent<KSlicedButton>();
 		_cardsTab.transform.parent = transform;
-		_cardsTab.Layer = 8;
+		_cardsTab.Layer = Layers.Dialog1;
 		_cardsTab.ActionsLocalMode = true;
 		_cardsTab.CollectionPath = "Atlases/Dialogs/Dialogs";
 		_cardsTab.NormalSpritePath = "Rect";

@@ -7,7 +7,7 @@ class BlackMarketGoodsPage : BlackMarketBundlesPage
 {
 	public override void Load()
 	{
-		Layer = 8;
+		Layer = Layers.Dialog1;
 		ZOffset = -0.1f;
 		Offset = 0;
 		

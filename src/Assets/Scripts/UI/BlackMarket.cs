@@ -11,7 +11,7 @@ internal class BlackMarketWaitingPage : KGUI, IBlackMarketPage
 	{
 		base.Load();
 		this._text = new GameObject("Test").AddComponent<KText>();
-		this._text.gameObject.layer = 8;
+		this._text.gameObject.layer = Layers.Dialog1;
 		this._text.FontPath = "Fonts/MyriadPro";
 		this._text.FontSize = 30;
 		this._text.MaxWidth = this.Size.x * 0.899999976f;
@@ -24,7 +24,7 @@ internal class BlackMarketWaitingPage : KGUI, IBlackMarketPage
 		this._indicator.transform.parent = this.transform;
 		this._indicator.transform.localPosition = new Vector3(0f, -60f, -0.100000001f);
 		this._indicator.transform.localScale = new Vector3(1f, 1f, 1f);
-		this._indicator.LayerId = 8;
+		this._indicator.LayerId = Layers.Dialog1;
 		this._indicator.Color = Color.white;
 	}
 	public void Show(bool animate = true, Action callback = null)

@@ -12,7 +12,7 @@ internal class BlackMarketAlertPage : KGUI, IBlackMarketPage
     {
         base.Load();
         _text = new GameObject("Test").AddComponent<KText>();
-        _text.gameObject.layer = 8;
+        _text.gameObject.layer = Layers.Dialog1;
         _text.FontPath = "Fonts/MyriadPro";
         _text.FontSize = 30;
         _text.Color = Color.white;
@@ -34,7 +34,7 @@ internal class BlackMarketAlertPage : KGUI, IBlackMarketPage
         Button.Size = new Vector2(300, 80);
         Button.transform.parent = transform;
         Button.transform.localScale = new Vector3(1, 1, 1f);
-        Button.Layer = 8;
+        Button.Layer = Layers.Dialog1;
         Button.OnPressed += delegate(object sender, EventArgs args)
         {
             BlackMarketDialog.Instance.SwitchToOffersPage();

@@ -42,18 +42,18 @@ public class AchievementDialog : BaseAnimationDialog
 
     private void Load(Achievement achievement)
     {
-        gameObject.layer = 8;
+        gameObject.layer = Layers.Dialog1;
         float dialogWidth = Help.ScreenSize.x * 0.9f;
         _back = new GameObject("Back").AddComponent<KSlicedSprite>();
         _back.transform.parent = transform;
-        _back.gameObject.layer = 8;
+        _back.gameObject.layer = Layers.Dialog1;
         _back.Color = Palette.Rate;
         _back.Load("Atlases/Gameplay/Gameplay", "DialogBack");
         _back.SetBorder(0.5f, 0.5f, 0.5f, 0.5f);
         _panel = new GameObject("Panel").AddComponent<StackPanel>();
         _panel.transform.parent = _back.transform;
         _panel.transform.localPosition = new Vector3(0, 0, -0.1f);
-        _panel.Layer = 8;
+        _panel.Layer = Layers.Dialog1;
         _panel.Margin = TOP_BOTTON_MARGIN;
         _panel.Offset = 40;
         _panel.ZOffset = -0.02f;
@@ -117,7 +117,7 @@ public class AchievementDialog : BaseAnimationDialog
         _back.Size = new Vector2(dialogWidth, _panel.Size.y + 40 + 50);
         _close = new GameObject("CloseButton").AddComponent<KSpriteButton>();
         _close.transform.parent = _back.transform;
-        _close.gameObject.layer = 8;
+        _close.gameObject.layer = Layers.Dialog1;
         _close.CollectionPath = "Atlases/Gameplay/Gameplay";
         _close.NormalSpritePath = "CloseButton";
         _close.Load();
@@ -132,7 +132,7 @@ public class AchievementDialog : BaseAnimationDialog
             new Alpha.ActionCallFunc(fu => {
                 _confetti = Instantiate(Resources.Load<GameObject>("Particles/Confetti"));
                 _confetti.transform.position = _icon.transform.position + new Vector3(0, 0, 3);
-                Alpha.RuntimeTools.SetLayer(_confetti, 8, true);
+                Alpha.RuntimeTools.SetLayer(_confetti, Layers.Dialog1, true);
             }),
             new Alpha.ActionDelay(0.5f),
             new Alpha.ActionCallFunc(fu => {
