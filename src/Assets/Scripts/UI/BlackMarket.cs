@@ -5,7 +5,6 @@ internal class BlackMarketWaitingPage : KGUI, IBlackMarketPage
 {
 	public BlackMarketWaitingPage() : base()
 	{
-		return;
 	}
 	public override void Load()
 	{
@@ -14,15 +13,15 @@ internal class BlackMarketWaitingPage : KGUI, IBlackMarketPage
 		this._text.gameObject.layer = Layers.Dialog1;
 		this._text.FontPath = "Fonts/MyriadPro";
 		this._text.FontSize = 30;
-		this._text.MaxWidth = this.Size.x * 0.899999976f;
+		this._text.MaxWidth = this.Size.x * 0.9f;
 		this._text.Color = Color.white;
 		this._text.Text = LangLibrary.GetText("IAP.PleaseWait");
 		this._text.Load();
 		this._text.transform.parent = this.transform;
-		this._text.transform.localPosition = new Vector3(0f, 50f, -0.100000001f);
+		this._text.transform.localPosition = new Vector3(0f, 50f, -0.1f);
 		this._indicator = new GameObject("Waiting").AddComponent<UIWaitingIndicator>();
 		this._indicator.transform.parent = this.transform;
-		this._indicator.transform.localPosition = new Vector3(0f, -60f, -0.100000001f);
+		this._indicator.transform.localPosition = new Vector3(0f, -60f, -0.1f);
 		this._indicator.transform.localScale = new Vector3(1f, 1f, 1f);
 		this._indicator.LayerId = Layers.Dialog1;
 		this._indicator.Color = Color.white;
@@ -42,7 +41,7 @@ internal class BlackMarketWaitingPage : KGUI, IBlackMarketPage
 		{
 			this.RunAction(new Alpha.ActionSequence(new Alpha.ActionFiniteTime[]
 			{
-				new Alpha.ActionEaseElasticOut(new Alpha.ActionOpacityTo(1f, 0.5f), 0.785398185f),
+				new Alpha.ActionEaseElasticOut(new Alpha.ActionOpacityTo(1f, 0.5f), Mathf.PI / 4f),
 				new Alpha.ActionCallFunc(delegate(Alpha.IActionTarget target)
 				{
 					if (callback != null)
@@ -67,7 +66,7 @@ internal class BlackMarketWaitingPage : KGUI, IBlackMarketPage
 		{
 			this.RunAction(new Alpha.ActionSequence(new Alpha.ActionFiniteTime[]
 			{
-				new Alpha.ActionEaseElasticIn(new Alpha.ActionOpacityTo(0f, 0.5f), -0.785398185f),
+				new Alpha.ActionEaseElasticIn(new Alpha.ActionOpacityTo(0f, 0.5f), -Mathf.PI / 4f),
 				new Alpha.ActionCallFunc(delegate(Alpha.IActionTarget target)
 				{
 					if (callback != null)
