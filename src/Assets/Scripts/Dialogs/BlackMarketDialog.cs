@@ -258,10 +258,10 @@ public class BlackMarketDialog : BaseAnimationDialog
 
 		for (int i = 0; i < page.ItemsCount; i++)
 		{
-			CardsBundleOffer co = page[i] as CardsBundleOffer;
-			if (co != null)
+			CardsBundleOffer cardsOffer = page[i] as CardsBundleOffer;
+			if (cardsOffer != null)
 			{
-				co.OfferResult += (GameOffer sender, GameOfferResultCode res) => 
+				cardsOffer.OfferResult += (GameOffer sender, GameOfferResultCode res) => 
 				{
 					if (res == GameOfferResultCode.Accepted)
 					{

@@ -19,10 +19,10 @@ public class MMOptionsPage : MMPage
     private void Awake()
     {
         _title = CreateHeader(LangLibrary.GetText("Settings.Title"));
-        KSprite p = new GameObject("PageIcon").AddComponent<KSprite>();
-        p.transform.parent = transform;
-        p.transform.localPosition = new Vector3(Help.ScreenCenter.x, _guiTopLevel, -1f);
-        p.Load("Atlases/MainMenu/MainMenu", "Settings");
+        KSprite icon = new GameObject("PageIcon").AddComponent<KSprite>();
+        icon.transform.parent = transform;
+        icon.transform.localPosition = new Vector3(Help.ScreenCenter.x, _guiTopLevel, -1f);
+        icon.Load("Atlases/MainMenu/MainMenu", "Settings");
 
         _backButton = CreateBackButton();
         _backButton.OnPressed += (sender, e) => _mm.SwithToPage(MainMenuPages.General);

@@ -69,12 +69,12 @@ public class MMScenariosPage : MMPage
         };
     }
 
-    private void LoadScenarioDialog(Animation a)
+    private void LoadScenarioDialog(Animation animation)
     {
-        if (a != Animation.None && _view != null)
+        if (animation != Animation.None && _view != null)
         {
             SceneController.Instance.TouchEnabled = false;
-            _view.AnimateOut(a == Animation.Left, null);
+            _view.AnimateOut(animation == Animation.Left, null);
         }
 
         _view = ScenarioView.Load(_scenario, () =>
@@ -110,9 +110,9 @@ public class MMScenariosPage : MMPage
         _view.transform.parent = transform;
         _view.transform.position = Help.ScreenCenter;
 
-        if (a != Animation.None)
+        if (animation != Animation.None)
         {
-            _view.AnimateIn(a == Animation.Left, () =>
+            _view.AnimateIn(animation == Animation.Left, () =>
             {
                 SceneController.Instance.TouchEnabled = true;
             });

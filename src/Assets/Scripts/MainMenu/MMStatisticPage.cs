@@ -13,10 +13,10 @@ public class MMStatisticPage : MMPage
     {
         CreateHeader(LangLibrary.GetText("Stats.Title"));
 
-        var i = new GameObject("PageIcon").AddComponent<KSprite>();
-        i.transform.parent = transform;
-        i.transform.localPosition = new Vector3(Help.ScreenCenter.x, _guiTopLevel);
-        i.Load("Atlases/MainMenu/MainMenu", "Stats");
+        var icon = new GameObject("PageIcon").AddComponent<KSprite>();
+        icon.transform.parent = transform;
+        icon.transform.localPosition = new Vector3(Help.ScreenCenter.x, _guiTopLevel);
+        icon.Load("Atlases/MainMenu/MainMenu", "Stats");
 
         _backButton = CreateBackButton();
         _backButton.OnPressed += (sender, e) => _mm.SwithToPage(MainMenuPages.General);
@@ -69,13 +69,13 @@ public class MMStatisticPage : MMPage
         LoadItem("RevoltsCrushed", LangLibrary.GetText("Stats.RevoltsCrushed"), Player.RealPlayer.RevoltsCrushed.ToString());
         LoadItem("SuccededRevolts", LangLibrary.GetText("Stats.RevoltsSucceded"), Player.RealPlayer.RevoltsSucceded.ToString());
         LoadItem("Cataclysms", LangLibrary.GetText("Stats.Cataclysms"), Player.RealPlayer.Cataclysms.ToString());
-        var p = LoadItem("Plagues", LangLibrary.GetText("Stats.Plagues"), Player.RealPlayer.Plagues.ToString());
+        var lastItem = LoadItem("Plagues", LangLibrary.GetText("Stats.Plagues"), Player.RealPlayer.Plagues.ToString());
 
         fields.transform.parent = transform;
         fields.transform.localPosition = new Vector3(Help.ScreenCenter.x, guiLayoutLevel + (guiItemLevel - guiLayoutLevel) * 0.5f, 0f);
         fields.Orientation = CarrouselMenu.ScrollOrientation.Vertical;
         fields.Style = CarrouselMenu.ScrollStyle.Round;
-        fields.DistanceStep = p.Size.y + 50;
+        fields.DistanceStep = lastItem.Size.y + 50;
         fields.ScaleStep = 0.3f;
         containerSize = Help.ScreenSize * .8f;
         containerSize.y = fields.DistanceStep * 5.5f;

@@ -117,9 +117,9 @@ public class AvatarDialog : BaseAnimationDialog
         mask.transform.localScale = new Vector3(1000, 300, 0.8f);
         mask.transform.localPosition = _items.transform.localPosition+new Vector3((_back.Size.x + mask.transform.localScale.x) * 0.5f - 16,0,0);
 
-        GameObject mask1 = GameObject.Instantiate(mask) as GameObject;
-        mask1.transform.parent = mask.transform.parent;
-        mask1.transform.localPosition = new Vector3(-mask.transform.localPosition.x, mask.transform.localPosition.y, mask.transform.localPosition.z);
+        GameObject leftMask = GameObject.Instantiate(mask) as GameObject;
+        leftMask.transform.parent = mask.transform.parent;
+        leftMask.transform.localPosition = new Vector3(-mask.transform.localPosition.x, mask.transform.localPosition.y, mask.transform.localPosition.z);
 
         _rightArrow = new GameObject("RightArrow").AddComponent<KSprite>();
         _rightArrow.transform.parent = _items.transform;
@@ -239,10 +239,10 @@ public class AvatarDialog : BaseAnimationDialog
             _skinColorButtons[i].NormalColor = Palette.SkinColors[i];
             _skinColorButtons[i].Load();
 
-            int i1 = i;
+            int colorIndex = i;
             _skinColorButtons[i].OnPressed += delegate(object sender, EventArgs e)
             {
-                SwitchSkinTo(i1);
+                SwitchSkinTo(colorIndex);
             };
         }
 
@@ -354,9 +354,9 @@ public class AvatarDialog : BaseAnimationDialog
             if (active != i) elements[i].gameObject.SetActive(false);
             else
             {
-                var temp = elements[i].transform.localPosition;
-                temp.x = 0;
-                elements[i].transform.localPosition = temp;
+                var position = elements[i].transform.localPosition;
+                position.x = 0;
+                elements[i].transform.localPosition = position;
             }
         }
 
