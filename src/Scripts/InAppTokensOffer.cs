@@ -30,15 +30,15 @@ public class InAppTokensOffer : InAppOffer
     public static InAppTokensOffer Create(string keyName, InAppProduct product, InAppProduct additionalProduct,
         Vector2 size, string iconName, int quantity, int bonus, Color backColor, InAppOfferFlags flags = InAppOfferFlags.Autoload)
     {
-        InAppTokensOffer o = new GameObject("TokensOffer").AddComponent<InAppTokensOffer>();
-        o.KeyName = keyName;
-        o.Quantity = quantity;
-        o.IncludedBonus = bonus;
+        InAppTokensOffer offer = new GameObject("TokensOffer").AddComponent<InAppTokensOffer>();
+        offer.KeyName = keyName;
+        offer.Quantity = quantity;
+        offer.IncludedBonus = bonus;
 
-        o.Load(product, additionalProduct, size, flags);
-        o.BackColor = backColor;
-        o.Icon.Load(GameOffer.OfferAtlas, iconName);
-        return o;
+        offer.Load(product, additionalProduct, size, flags);
+        offer.BackColor = backColor;
+        offer.Icon.Load(GameOffer.OfferAtlas, iconName);
+        return offer;
     }
 
     protected override void Awake()
@@ -178,9 +178,9 @@ public class InAppTokensOffer : InAppOffer
         else
         {
             _bonusText.gameObject.SetActive(false);
-            Vector3 qp = _quantityText.transform.localPosition;
-            qp.y = -3;
-            _quantityText.transform.localPosition = qp;
+            Vector3 quantityPosition = _quantityText.transform.localPosition;
+            quantityPosition.y = -3;
+            _quantityText.transform.localPosition = quantityPosition;
         }
 
         posOrigin += 100;

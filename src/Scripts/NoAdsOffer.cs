@@ -20,11 +20,11 @@ public class NoAdsOffer : InAppOffer
 
     public static NoAdsOffer Create(InAppProduct product, Vector2 size, InAppOfferFlags flags = InAppOfferFlags.None)
     {
-        NoAdsOffer o = new GameObject("NoAdsOffer").AddComponent<NoAdsOffer>();
-        o.KeyName = "No Ads";
-        o.Load(product, null, size, flags);
-        o.BackColor = new Color32(188, 59, 255, 255);
-        return o;
+        NoAdsOffer offer = new GameObject("NoAdsOffer").AddComponent<NoAdsOffer>();
+        offer.KeyName = "No Ads";
+        offer.Load(product, null, size, flags);
+        offer.BackColor = new Color32(188, 59, 255, 255);
+        return offer;
     }
 
     protected override void Awake()

@@ -8,8 +8,8 @@ public class RewardedVideoOffer : GameOffer
 {
     // UI
     private KSimpleButton _button;
-    private KSprite _icon1;
-    private KSprite _icon2;
+    private KSprite _adIcon;
+    private KSprite _moneyIcon;
     private KText _txt;
 
     public RewardedVideoOffer()
@@ -18,11 +18,11 @@ public class RewardedVideoOffer : GameOffer
 
     public static RewardedVideoOffer Create(Vector2 size)
     {
-        RewardedVideoOffer o = new GameObject("RewardedVideoOffer").AddComponent<RewardedVideoOffer>();
-        o.name = "Rewarded Video";
-        o.Size = size;
-        o.Load();
-        return o;
+        RewardedVideoOffer offer = new GameObject("RewardedVideoOffer").AddComponent<RewardedVideoOffer>();
+        offer.name = "Rewarded Video";
+        offer.Size = size;
+        offer.Load();
+        return offer;
     }
 
     public override int Layer
@@ -42,14 +42,14 @@ public class RewardedVideoOffer : GameOffer
         base.Awake();
 
         // UI
-        _icon1 = new GameObject("Icon").AddComponent<KSprite>();
-        _icon1.transform.parent = transform;
-        _icon1.Load("Atlases/Gameplay/Gameplay", "AdIconBig");
-        _icon1.Color = Palette.VungleGreen;
+        _adIcon = new GameObject("Icon").AddComponent<KSprite>();
+        _adIcon.transform.parent = transform;
+        _adIcon.Load("Atlases/Gameplay/Gameplay", "AdIconBig");
+        _adIcon.Color = Palette.VungleGreen;
         
-        _icon2 = new GameObject("Icon").AddComponent<KSprite>();
-        _icon2.transform.parent = transform;
-        _icon2.Load("Atlases/Gameplay/Gameplay", "MoneyToBuy");
+        _moneyIcon = new GameObject("Icon").AddComponent<KSprite>();
+        _moneyIcon.transform.parent = transform;
+        _moneyIcon.Load("Atlases/Gameplay/Gameplay", "MoneyToBuy");
 
         _txt = new GameObject("Text").AddComponent<KText>();
         _txt.FontPath = "Fonts/Rodchenko";
@@ -84,8 +84,8 @@ public class RewardedVideoOffer : GameOffer
         float pos = _txt.Size.x * 0.5f + 80;
         
         _txt.transform.localPosition = new Vector3(-10f, 0f, -0.1f);
-        _icon1.transform.localPosition = new Vector3(-pos, 0, -0.1f);
-        _icon2.transform.localPosition = new Vector3(pos, 0, -0.1f);
+        _adIcon.transform.localPosition = new Vector3(-pos, 0, -0.1f);
+        _moneyIcon.transform.localPosition = new Vector3(pos, 0, -0.1f);
     }
 
     protected override void LockInterface()

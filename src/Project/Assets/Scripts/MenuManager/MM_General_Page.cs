@@ -229,21 +229,21 @@ public class MMGeneralPage : MMPage
 		
 		if(effect)
 		{
-			float dt = 0;
-			Animations.MMBubble(_btnAchievements, dt += 0.1f);
+			float delay = 0;
+			Animations.MMBubble(_btnAchievements, delay += 0.1f);
 			
 			if(_btnRate != null)
 			{
-				Animations.MMBubble(_btnRate, dt += 0.1f);
+				Animations.MMBubble(_btnRate, delay += 0.1f);
 			}
 			
-			Animations.MMBubble(_btnStatistic, dt += 0.1f);
-			Animations.MMBubble(_btnOptions, dt += 0.1f);
+			Animations.MMBubble(_btnStatistic, delay += 0.1f);
+			Animations.MMBubble(_btnOptions, delay += 0.1f);
 			
-			dt = 0f;
-			Animations.MMBubble(_btnCampaign, dt += 0.1f);
-			Animations.MMBubble(_btnScenarios, dt += 0.1f);
-			Animations.MMBubble(_btnFb, dt += 0.1f);
+			delay = 0f;
+			Animations.MMBubble(_btnCampaign, delay += 0.1f);
+			Animations.MMBubble(_btnScenarios, delay += 0.1f);
+			Animations.MMBubble(_btnFb, delay += 0.1f);
 		}
 		
 		base.OnEnterTransitionComplete (effect);
@@ -289,7 +289,7 @@ public class MMGeneralPage : MMPage
 		btn.transform.localPosition = p;
 		btn.RunAction(new ActionSequence(
 					new ActionEaseElasticOut(new ActionScaleTo(1f, 0.5f), Mathf.PI * 0.25f),
-					new ActionCallFunc((IActionTarget obj)=>{
+					new ActionCallFunc((IActionTarget target)=>{
 						btn.RunAction(RuntimeTools.CreatePulseAction(0, 0, 0));
 					})
 					));
