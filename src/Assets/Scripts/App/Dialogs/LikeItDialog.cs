@@ -73,7 +73,7 @@ public class LikeItDialog : PromotionDialog
                 Animations.VerticalFlipIn(cardView);
             });
 
-            _confetti = GameObject.Instantiate(Resources.Load<GameObject>("Particles/Confetti")) as GameObject;
+            _confetti = GameObject.Instantiate(Resources.Load<GameObject>("Particles/Confetti"));
             _confetti.transform.position = Help.ScreenCenter + new Vector3(0f, 400f, -10f);
             _confetti.SetLayer(Layers.Dialog1);
 

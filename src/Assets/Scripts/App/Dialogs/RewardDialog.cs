@@ -143,7 +143,7 @@ public class RewardDialog : BaseAnimationDialog
 			{
 				if (!_playConfetti) return;
 				
-				_confetti = Instantiate(Resources.Load<GameObject>("Particles/Confetti")) as GameObject;
+				_confetti = Instantiate(Resources.Load<GameObject>("Particles/Confetti"));
 				_confetti.transform.position = _sprite.transform.position + new Vector3(0, 0, 3f);
 				_confetti.SetLayer(Layers.Dialog1);
 			}),

@@ -80,7 +80,7 @@ public class MMGeneralPage : MMPage
 
 		p = new Vector3(Help.ScreenCenter.x, Help.ScreenCenter.y - 40f);
 		
-		_logo = GameObject.Instantiate(Resources.Load< MainMenuLogo >("Prefabs/MainMenuLogo")) as MainMenuLogo;
+		_logo = GameObject.Instantiate(Resources.Load< MainMenuLogo >("Prefabs/MainMenuLogo"));
 		_logo.transform.parent = transform;
 		_logo.transform.localPosition = Help.Translate(p, 0, 0, -1);
 		

@@ -111,13 +111,13 @@ public class AvatarDialog : BaseAnimationDialog
 
         _items.SetSelection(_top);
 
-        GameObject mask = GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/Mask")) as GameObject;
+        GameObject mask = GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/Mask"));
         mask.layer = Layers.Dialog1;
         mask.transform.parent = _items.transform.parent;
         mask.transform.localScale = new Vector3(1000, 300, 0.8f);
         mask.transform.localPosition = _items.transform.localPosition+new Vector3((_back.Size.x + mask.transform.localScale.x) * 0.5f - 16,0,0);
 
-        GameObject leftMask = GameObject.Instantiate(mask) as GameObject;
+        GameObject leftMask = GameObject.Instantiate(mask);
         leftMask.transform.parent = mask.transform.parent;
         leftMask.transform.localPosition = new Vector3(-mask.transform.localPosition.x, mask.transform.localPosition.y, mask.transform.localPosition.z);
 
