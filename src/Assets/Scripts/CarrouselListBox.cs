@@ -26,7 +26,7 @@ public class CarrouselListBox : CarrouselMenu
                 scale = 1 - squareRatio*squareRatio*threshold2;
             }
 
-            var e = scale > 0;
+            var visible = scale > 0;
 
             var pos = _positions[i];
             //hack for long building listbox
@@ -42,10 +42,10 @@ public class CarrouselListBox : CarrouselMenu
                 }
             }
 
-            e = e && IsPositionInside(pos);
+            visible = visible && IsPositionInside(pos);
 
-            child.gameObject.SetActive(e);
-            if (e)
+            child.gameObject.SetActive(visible);
+            if (visible)
             {
                 child.transform.localPosition = Orientation == ScrollOrientation.Vertical
                     ? new Vector3(0, pos, ChildsZMargin)

@@ -29,21 +29,21 @@ public static class Dialogs
         ico.transform.localPosition = new Vector3(0,0,-0.1f);
         ico.Load("Atlases/Gameplay/Gameplay", icon);
         
-        var timestamp = new GameObject("Text").AddComponent<KText>();
-        timestamp.transform.parent = indicator.transform;
-        timestamp.gameObject.layer = 8;
-        timestamp.SortingOrder = 1;
-        timestamp.transform.localPosition = new Vector3(0,-5,-4);
-        timestamp.FontPath = "Fonts/Rodchenko";
-        timestamp.FontSize =45;
-        timestamp.Text = text;
-        timestamp.Color = Color.black;
-        timestamp.Load();
+        var label = new GameObject("Text").AddComponent<KText>();
+        label.transform.parent = indicator.transform;
+        label.gameObject.layer = 8;
+        label.SortingOrder = 1;
+        label.transform.localPosition = new Vector3(0,-5,-4);
+        label.FontPath = "Fonts/Rodchenko";
+        label.FontSize =45;
+        label.Text = text;
+        label.Color = Color.black;
+        label.Load();
 
-        ico.transform.Translate(timestamp.Size.x * -.5f - 10, 0, 0);
-        timestamp.transform.Translate(ico.Size.x * .5f + 10, 0, 0);
+        ico.transform.Translate(label.Size.x * -.5f - 10, 0, 0);
+        label.transform.Translate(ico.Size.x * .5f + 10, 0, 0);
 
-        indicator.Size = new Vector2(ico.Size.x + timestamp.Size.x + 70, ico.Size.y + 40);
+        indicator.Size = new Vector2(ico.Size.x + label.Size.x + 70, ico.Size.y + 40);
         return indicator;    
     }
 

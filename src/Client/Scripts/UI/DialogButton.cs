@@ -122,32 +122,32 @@ public class DialogButton : KSlicedButton
 			this.NormalColor = Palette.ButtonsGray;
 		}
 		this.DisabledColor = this.NormalColor;
-		UnityEngine.Color color2 = UnityEngine.Color.white;
-		string text2 = string.Empty;
+		UnityEngine.Color iconColor = UnityEngine.Color.white;
+		string iconName = string.Empty;
 		switch (type)
 		{
 		case DialogButton.Resource.Money:
-			text2 = "MoneyIcon";
+			iconName = "MoneyIcon";
 			this.ClickSfx = SoundManager.Instance.GetClip("Audio/SFX/ui_buy");
 			break;
 		case DialogButton.Resource.Stars:
-			text2 = "CoinsIcon";
+			iconName = "CoinsIcon";
 			this.ClickSfx = SoundManager.Instance.GetClip("Audio/SFX/ui_buy_star");
 			break;
 		case DialogButton.Resource.RewardedVideo:
-			text2 = "AdsIcon";
-			color2 = Palette.VungleGreen;
+			iconName = "AdsIcon";
+			iconColor = Palette.VungleGreen;
 			break;
 		}
 		base.Load();
-		if (!string.IsNullOrEmpty(text2))
+		if (!string.IsNullOrEmpty(iconName))
 		{
 			this._icon = new UnityEngine.GameObject("Icon").AddComponent<KSprite>();
 			this._icon.transform.parent = this.transform;
 			this._icon.SortingOrder = this.SortingOrder;
 			this._icon.gameObject.layer = this.Layer;
-			this._icon.Load("Atlases/Gameplay/Gameplay", text2);
-			this._icon.Color = color2;
+			this._icon.Load("Atlases/Gameplay/Gameplay", iconName);
+			this._icon.Color = iconColor;
 			if (count >= 0)
 			{
 				this._count = new UnityEngine.GameObject("Counter").AddComponent<KText>();
@@ -167,21 +167,21 @@ public class DialogButton : KSlicedButton
 	{
 		this._cost = cost;
 		this.Label.transform.localPosition = new UnityEngine.Vector3(0f, this.TextOffsetY, -2f);
-		float num = (this.Label.Text == string.Empty) ? 20f : (this.Label.Size.x + 40f);
+		float width = (this.Label.Text == string.Empty) ? 20f : (this.Label.Size.x + 40f);
 		if (this._icon != null)
 		{
-			num += this._icon.Size.x + 10f;
+			width += this._icon.Size.x + 10f;
 			this._icon.transform.localPosition = new UnityEngine.Vector3(0f, 0f, -0.1f);
 			if (this._count != null)
 			{
 				this._count.Text = Help.FormatMoney(this._cost);
 				this._count.transform.localPosition = new UnityEngine.Vector3((this._icon.Size.x - this.Label.Size.x) * 0.5f, -4f, -4f);
-				num += this._count.Size.x + 10f;
+				width += this._count.Size.x + 10f;
 			}
 			this._icon.transform.Translate((this.Label.Size.x + ((this._count != null) ? this._count.Size.x : 0f)) * -0.5f - 5f, 0f, 0f);
 			this.Label.transform.Translate((this._icon.Size.x + ((this._count != null) ? this._count.Size.x : 0f)) * 0.5f + 5f, 0f, 0f);
 		}
-		this.Size = ((num > DialogButton.SIZE.x) ? new UnityEngine.Vector2(num, DialogButton.SIZE.y) : DialogButton.SIZE);
+		this.Size = ((width > DialogButton.SIZE.x) ? new UnityEngine.Vector2(width, DialogButton.SIZE.y) : DialogButton.SIZE);
 	}
 
 	private bool CheckResources()
@@ -189,8 +189,8 @@ public class DialogButton : KSlicedButton
 		DialogButton.Resource currentResource = this._currentResource;
 		if (currentResource == DialogButton.Resource.Stars)
 		{
-			bool flag = Alpha.Player.RealPlayer.StarCoins >= this._cost;
-			if (!flag)
+			bool enoughCoins = Alpha.Player.RealPlayer.StarCoins >= this._cost;
+			if (!enoughCoins)
 			{
 				if (this.NotEnoughStartsAction != null)
 				{
@@ -209,7 +209,7 @@ public class DialogButton : KSlicedButton
 					GameSession.Current.CoinsSpend += this._cost;
 				}
 			}
-			return flag;
+			return enoughCoins;
 		}
 		if (currentResource != DialogButton.Resource.Money)
 		{
@@ -229,8 +229,8 @@ public class DialogButton : KSlicedButton
 			}
 			return true;
 		}
-		bool flag2 = GameSession.Current.Money >= this._cost;
-		if (!flag2)
+		bool enoughMoney = GameSession.Current.Money >= this._cost;
+		if (!enoughMoney)
 		{
 			int multiplier = (GameSession.Current.Money - this._cost) / -1000000 + 1;
 			Alpha.SceneController.Instance.DialogsPool.ShowDialogImmediate(Dialogs.NoMoney(multiplier, delegate(DialogResult res)
@@ -246,7 +246,7 @@ public class DialogButton : KSlicedButton
 			GameSession.Current.Money -= this._cost;
 			GameSession.Current.MoneySpend += this._cost;
 		}
-		return flag2;
+		return enoughMoney;
 	}
 
 	private void InvokeBasePress()

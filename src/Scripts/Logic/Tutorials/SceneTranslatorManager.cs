@@ -42,12 +42,12 @@ public class SceneTranslatorManager : MonoBehaviour
 	private void TranslateScenes()
 	{
 		SceneController.Instance.TouchEnabled = false;
-		Transform[] go = Transform.FindObjectsOfType <Transform> ();
-		for (int i = 0; i < go.Length; i++)
+		Transform[] transforms = Transform.FindObjectsOfType <Transform> ();
+		for (int i = 0; i < transforms.Length; i++)
 		{
-			if(go[i].name == ROOT_NAME && go[i].gameObject != _translator.OldScene)
+			if(transforms[i].name == ROOT_NAME && transforms[i].gameObject != _translator.OldScene)
 			{
-				_translator.NewScene = go[i].gameObject;
+				_translator.NewScene = transforms[i].gameObject;
 			}
 		}
 		

@@ -14,12 +14,12 @@ public class VerticalSceneTranslator : SceneTranslator
 
 	public override void AnimateTranslation()
 	{
-        Vector2 s = new Vector2(Help.TargetScreenSize.x, 1);
+        Vector2 shadowScale = new Vector2(Help.TargetScreenSize.x, 1);
         OldScene.transform.Translate(0, 0, Z_OFFSET);
-        GameObject sh = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("SceneShadow"));
-        sh.transform.parent = OldScene.transform;
-        sh.transform.position = new Vector3(Help.ScreenSize.x * 0.5f, Help.TargetScreenMax.y, OldScene.transform.position.z + 1f);
-        sh.transform.localScale = s;
+        GameObject shadow = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("SceneShadow"));
+        shadow.transform.parent = OldScene.transform;
+        shadow.transform.position = new Vector3(Help.ScreenSize.x * 0.5f, Help.TargetScreenMax.y, OldScene.transform.position.z + 1f);
+        shadow.transform.localScale = shadowScale;
 
         new ActionTransformTarget(OldScene.transform)
             .RunAction(new ActionSequence(new ActionDelay(_delay),

@@ -90,9 +90,9 @@ public class KProgressBar : KSprite
     {
         var start = Value;
         var end = start + boostValue;
-        for (short prgrss = 1; prgrss <= 40; ++prgrss)
+        for (short step = 1; step <= 40; ++step)
         {
-           Value = Mathf.Lerp(start, end, prgrss * 0.025f);
+           Value = Mathf.Lerp(start, end, step * 0.025f);
            yield return null;
         }
         if (callback != null)

@@ -127,12 +127,12 @@ public class KSprite : KGUI
 
     public KSprite Clone()
     {
-        var button = new GameObject(gameObject.name + "Copy").AddComponent<KSprite>();
-        button.Layer = Layer;
-        button.transform.parent = transform.parent;
-        button.transform.localPosition = transform.localPosition;
-        button.Load(CollectionPath,
+        var copy = new GameObject(gameObject.name + "Copy").AddComponent<KSprite>();
+        copy.Layer = Layer;
+        copy.transform.parent = transform.parent;
+        copy.transform.localPosition = transform.localPosition;
+        copy.Load(CollectionPath,
                            SpriteName);
-        return button;
+        return copy;
     }
 }
