@@ -19,7 +19,7 @@ public class LinearSceneTranslator : SceneTranslator
 
 	public override void AnimateTranslation()
 	{
-		float x = (int) _type == (int) Type.Left ? -Help.TargetScreenSize.x : Help.TargetScreenSize.x;
+		float x = _type == Type.Left ? -Help.TargetScreenSize.x : Help.TargetScreenSize.x;
 		NewScene.transform.Translate(-x, 0, 0);
 		new ActionTransformTarget (OldScene.transform).RunAction (new ActionEaseExponentialInOut(new ActionPositionBy(new Vector3(x, 0, 0), 0.5f)));
 		new ActionTransformTarget(NewScene.transform)
