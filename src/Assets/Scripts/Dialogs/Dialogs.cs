@@ -24,14 +24,14 @@ public static class Dialogs
 
         var ico = new GameObject("Icon").AddComponent<KSprite>();
         ico.transform.parent = indicator.transform;;
-        ico.gameObject.layer = 8;
+        ico.gameObject.layer = Layers.Dialog1;
         ico.SortingOrder = 1;
         ico.transform.localPosition = new Vector3(0,0,-0.1f);
         ico.Load("Atlases/Gameplay/Gameplay", icon);
         
         var label = new GameObject("Text").AddComponent<KText>();
         label.transform.parent = indicator.transform;
-        label.gameObject.layer = 8;
+        label.gameObject.layer = Layers.Dialog1;
         label.SortingOrder = 1;
         label.transform.localPosition = new Vector3(0,-5,-4);
         label.FontPath = "Fonts/Rodchenko";
@@ -71,7 +71,7 @@ public static class Dialogs
     public static PopupDialog Build(Building building,DialogHandler callBack)
     {
         var dialog = PopupDialog.Show(LangLibrary.GetText(building.KeyName+".Title"), LangLibrary.GetText(building.KeyName+".Text"), building.KeyName, callBack);
-        dialog.YesButton.Load(LangLibrary.GetText("Building.Buy"), DialogButton.Resource.Money, 150000);
+        dialog.YesButton.Load(LangLibrary.GetText("Building.Buy"), DialogButton.Resource.Money, GameConst.BUILDING_MONEY_COST);
         dialog.YesButton.ClickSfx = SoundManager.Instance.GetClip("Audio/SFX/build_" + building.KeyName);
         
         dialog.Sort();
@@ -87,9 +87,9 @@ public static class Dialogs
     public static PopupDialog BuyMayor(DialogHandler callBack)
     {
         var dialog = PopupDialog.Show(LangLibrary.GetText("Mayor.Title"), LangLibrary.GetText("Mayor.BuyText"), "Mayor", callBack,true);
-        dialog.NoButton.Load(LangLibrary.GetText("Mayor.BuyButton"),DialogButton.Resource.Stars , 10);
+        dialog.NoButton.Load(LangLibrary.GetText("Mayor.BuyButton"),DialogButton.Resource.Stars , GameConst.MAYOR_STARS_COST);
         dialog.YesButton.Load(string.Empty,DialogButton.Resource.Money, GameConst.MAYOR_MONEY_COST);
-        dialog.Sort(CreateHint("TimerHint", string.Format("{0} {1}",10,LangLibrary.GetText("Mayor.Turns") )));
+        dialog.Sort(CreateHint("TimerHint", string.Format("{0} {1}",GameConst.MAYOR_LENGTH,LangLibrary.GetText("Mayor.Turns") )));
         
 
         dialog.OnCloseHandler += delegate(DialogResult res) {
@@ -152,7 +152,7 @@ public static class Dialogs
             string.Format(LangLibrary.GetText("Attempt.HomeTextYou"), LangLibrary.GetGroupText(faction,who)), "Attempt", callBack,true,null,"Audio/SFX/event_attempt");
 
         dialog.NoButton.Load(LangLibrary.GetText("Message.No"), DialogButton.Resource.None, -1, Palette.MoneyGreen);
-        dialog.YesButton.Load(LangLibrary.GetText("Manage.HireSecurity"), DialogButton.Resource.Stars, 100);
+        dialog.YesButton.Load(LangLibrary.GetText("Manage.HireSecurity"), DialogButton.Resource.Stars, GameConst.SECURITY_STARS_COST);
         dialog.YesButton.Size = new Vector2(Mathf.Max( dialog.YesButton.Size.x, DialogButton.BIG_SIZE.x), 
                                             DialogButton.BIG_SIZE.y );
         dialog.Sort();
@@ -215,9 +215,9 @@ public static class Dialogs
     public static PopupDialog BuyConsul(DialogHandler callBack)
     {
         var dialog = PopupDialog.Show(LangLibrary.GetText("Consul.BuyTitle"), LangLibrary.GetText("Consul.BuyText"), "Consul", callBack);
-        dialog.YesButton.Load(LangLibrary.GetText("Consul.BuyButton"), DialogButton.Resource.Stars, 100);
+        dialog.YesButton.Load(LangLibrary.GetText("Consul.BuyButton"), DialogButton.Resource.Stars, GameConst.CONSUL_STARS_COST);
 
-           dialog.Sort(CreateHint("ConsulToBuy",string.Format("+{0}",10)));
+           dialog.Sort(CreateHint("ConsulToBuy",string.Format("+{0}",GameConst.CONSULS_IN_PACK)));
         return dialog;
     }
 
@@ -229,8 +229,8 @@ public static class Dialogs
         return NoMoneyTutor(multiplier, callBack);
       }
         var dialog = PopupDialog.Show(LangLibrary.GetText("NoMoney.Title"), LangLibrary.GetText("NoMoney.Text"), "NoMoney", callBack);
-        dialog.YesButton.Load(LangLibrary.GetText("NoMoney.ButtonText"), DialogButton.Resource.Stars, 100*multiplier);
-          dialog.Sort(CreateHint("MoneyToBuy",string.Format("+{0}",Help.FormatMoney(1000000*multiplier))));
+        dialog.YesButton.Load(LangLibrary.GetText("NoMoney.ButtonText"), DialogButton.Resource.Stars, GameConst.MONEY_PACK_STARS_COST*multiplier);
+          dialog.Sort(CreateHint("MoneyToBuy",string.Format("+{0}",Help.FormatMoney(GameConst.MONEY_IN_PACK*multiplier))));
         return dialog;
     }
 
@@ -244,7 +244,7 @@ public static class Dialogs
                             -1,
                             Palette.MoneyGreen);
 
-      dialog.Sort(CreateHint("MoneyToBuy", string.Format("+{0}",Help.FormatMoney(1000000 * multiplier))));
+      dialog.Sort(CreateHint("MoneyToBuy", string.Format("+{0}",Help.FormatMoney(GameConst.MONEY_IN_PACK * multiplier))));
       dialog.OnOpened += () =>
       {
         TutorialControl.Instance.AddStep(67);
@@ -257,7 +257,7 @@ public static class Dialogs
     public static PopupDialog BuySecurity(DialogHandler callBack)
     {
         var dialog = PopupDialog.Show(LangLibrary.GetText("Security.Title"), LangLibrary.GetText("Security.Text"), "Security", callBack);
-        dialog.YesButton.Load(string.Empty, DialogButton.Resource.Money, 500000);
+        dialog.YesButton.Load(string.Empty, DialogButton.Resource.Money, GameConst.SECURITY_MONEY_COST);
 
         dialog.Sort();
         dialog.OnCloseHandler += delegate(DialogResult res) {
@@ -292,7 +292,7 @@ public static class Dialogs
     dialog.DefaultCloseAnswer = DialogResult.Positive;
     dialog.NoButton.Load(LangLibrary.GetText("War.Missiles"), 
                          DialogButton.Resource.Stars,
-                         10);
+                         GameConst.REMOVE_WAR_STARS_COST);
     dialog.NoButton.ClickSfx = SoundManager.Instance.GetClip("Audio/SFX/suppression_of_uprising");
     dialog.YesButton.Load(LangLibrary.GetText("War.Defence"), DialogButton.Resource.None, -1, Palette.MoneyGreen);
     
@@ -400,7 +400,7 @@ public static class Dialogs
     {
         var audioctrl =AudioControl.Create(160);
         audioctrl.SortingOrder = 1;
-        audioctrl.Layer = 8;
+        audioctrl.Layer = Layers.Dialog1;
         audioctrl.Load();
         audioctrl.HideText();
 

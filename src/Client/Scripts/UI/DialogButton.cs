@@ -232,12 +232,12 @@ public class DialogButton : KSlicedButton
 		bool enoughMoney = GameSession.Current.Money >= this._cost;
 		if (!enoughMoney)
 		{
-			int multiplier = (GameSession.Current.Money - this._cost) / -1000000 + 1;
+			int multiplier = (GameSession.Current.Money - this._cost) / -GameConst.MONEY_IN_PACK + 1;
 			Alpha.SceneController.Instance.DialogsPool.ShowDialogImmediate(Dialogs.NoMoney(multiplier, delegate(DialogResult res)
 			{
 				if (res == DialogResult.OK)
 				{
-					GameSession.Current.Money += 1000000 * multiplier;
+					GameSession.Current.Money += GameConst.MONEY_IN_PACK * multiplier;
 				}
 			}));
 		}
