@@ -85,7 +85,7 @@ public class Region : ISerializable
             _activeTrouble = value;
             if (_activeTrouble == null)
             {
-                SafeZoneUntil = GameSession.Current.Turns + 3;
+                SafeZoneUntil = GameSession.Current.Turns + GameConst.EVENTS_SAFE_ZONE;
             }
         }
     }
@@ -233,7 +233,7 @@ public class Region : ISerializable
         }
         LastAudienceFaction = -1;
         MayorLeft = 0;
-        WarSafeZone = 5;
+        WarSafeZone = GameConst.WAR_SAFE_ZONE;
         OilDerrick = new OilDerrick();
         Jail = new Jail();
         Bank = new Bank();

@@ -25,7 +25,7 @@ public class Faction : ISerializable
         Id = id;
         KeyName = keyName;
         Name = LangLibrary.GetText("Fractions."+keyName);
-        Reputation = 7;
+        Reputation = GameConst.STARTING_REPUTATION;
         Jailed = -1;
         JailedCounter = 0;
         _warnings = 0;
@@ -53,7 +53,7 @@ public class Faction : ISerializable
                 return;
             }
             int rMax = ActiveTrouble != null && ActiveTrouble.Type == FactionTrouble.Types.War ?
-                10
+                GameConst.REPUTATION_MAX_LEVEL
                 : GameConst.REPUTATION_MAX_TWICE;
 
             int result = value < 0 ? 0 : value > rMax ? rMax : value;
@@ -85,13 +85,13 @@ public class Faction : ISerializable
     {
         PopularPassion = 0;
         ActiveTrouble = new FactionTrouble(FactionTrouble.Types.War);
-        Reputation = 5;
+        Reputation = GameConst.WAR_REPUTATION;
         ReputationChanges = 0;
     }
 
     public void SetJailed(int jailBy)
     {
-        Reputation = 5;
+        Reputation = GameConst.JAILED_REPUTATION;
         Jailed = jailBy;
         JustJailed = true;
         JailedCounter++;
