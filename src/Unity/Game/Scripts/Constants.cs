@@ -41,7 +41,7 @@ public static class GameConst
     public static int REPUTATION_MAX_TWICE { get
         {
             if (_reputationMaxTwice == int.MaxValue) {
-                _reputationMaxTwice = TURNS_TO_POPULAR_PASSION;
+                _reputationMaxTwice = REPUTATION_MAX_LEVEL * 2;
             }
             return _reputationMaxTwice;
         } }
