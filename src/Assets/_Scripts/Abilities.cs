@@ -86,8 +86,8 @@ public static class Abilities
 				break;
 			case Ability.DoubleShot3:
 				time = Mathf.Max (time, PARTY_TIME);
-				List<Card> targets = new List<Card>(4);
-				for (int j = 0; j < 4; j++) {
+				List<Card> targets = new List<Card>(CardsCollection.PARTY_SIZE);
+				for (int j = 0; j < CardsCollection.PARTY_SIZE; j++) {
 					if (enemy.Party.Cards[j] != null) {
 						targets.Add(enemy.Party.Cards[j]);
 					}
@@ -250,7 +250,7 @@ public static class Abilities
 				time = Mathf.Max (time, PANEL_TIME);
 				enemy.Party.ApplyToAllUnits(c => c.Freezed = true);
 				if (card.View != null) {
-					SoundManager.Instance.PlaySfx ("Audio/Cards/Abilities/blizzard", false);
+					SoundManager.Instance.PlaySfx (Audio.CardBlizzard, false);
 				}
 				break;
 			case Ability.GiveTauntR:
@@ -271,7 +271,7 @@ public static class Abilities
 			case Ability.WildWind:
 				time = Mathf.Max (time, PANEL_TIME);
 				bool enemyHandChanged = false;
-				for (int j = 0; j < 4; j++) {
+				for (int j = 0; j < CardsCollection.PARTY_SIZE; j++) {
 					CardsCollection party = enemy.Party;
 					if (party.Cards[j] == null) {
 						continue;
@@ -353,7 +353,7 @@ public static class Abilities
 			case Ability.PartySwap:
 				time = Mathf.Max (time, PANEL_TIME);
 				Army ours = card.Army;
-				for (int k = 0; k < 4; k++) {
+				for (int k = 0; k < CardsCollection.PARTY_SIZE; k++) {
 					if (enemy.Party[k] != null) {
 						enemy.Party[k].PrepareForExclude (ours);
 					}
@@ -361,7 +361,7 @@ public static class Abilities
 						ours.Party[k].PrepareForExclude (enemy);
 					}
 				}
-				for (int k = 0; k < 4; k++) {
+				for (int k = 0; k < CardsCollection.PARTY_SIZE; k++) {
 					if (enemy.Party[k] != null) {
 						if (ours.Party[k] != null) {
 							Card save = ours.Party[k];
@@ -381,7 +381,7 @@ public static class Abilities
 						enemy.Party.Insert(k, save);
 					}
 				}
-				for (int k = 0; k < 4; k++) {
+				for (int k = 0; k < CardsCollection.PARTY_SIZE; k++) {
 					if (enemy.Party[k] != null) {
 						enemy.Party[k].PostInclude (ours, k);
 					}
@@ -416,14 +416,14 @@ public static class Abilities
 				Card.SummonToken (Card.Type.SoldierToken, card.Level, card.Army, index);
 				break;
 			case Ability.ReleaseBikers:
-				for (int k = 0; k < 4; k++) {
+				for (int k = 0; k < CardsCollection.PARTY_SIZE; k++) {
 					if (card.Army.Party.Cards[k] == null) {
 						Card.SummonToken (Card.Type.BikerToken, card.Level, card.Army, k);
 					}
 				}
 				break;
 			case Ability.ReleaseLikes:
-				for (int k = 0; k < 4; k++) {
+				for (int k = 0; k < CardsCollection.PARTY_SIZE; k++) {
 					if (card.Army.Party.Cards[k] == null) {
 						Card.SummonToken (Card.Type.LikeToken, card.Level, card.Army, k);
 					}
@@ -544,7 +544,7 @@ public static class Abilities
 	private static void DispellAura (Card source, Ability aura, Ability auraEffect, Action<Card> dispell)
 	{
 		Card target = null;
-		for (int i = 0; i < 4; i++) {
+		for (int i = 0; i < CardsCollection.PARTY_SIZE; i++) {
 			if (source.Army.Party.Cards[i] == source || source.Army.Party.Cards[i] == null ||
 				source.Army.Party.Cards[i].Abilities == null) {
 				continue;
@@ -679,7 +679,7 @@ public static class Abilities
 
 	private static void HealEffect (this Transform target)
 	{
-		SoundManager.Instance.PlaySfx ("Audio/Cards/Abilities/heal", false);
+		SoundManager.Instance.PlaySfx (Audio.CardHeal, false);
 		GameObject prefab = Resources.Load <GameObject>("Particles/Heal");
 		GameObject eff = UnityEngine.Object.Instantiate (prefab) as GameObject;
 		eff.transform.position = target.position + new Vector3(0, -10, -2);
@@ -762,7 +762,7 @@ public static class Abilities
 		bool doubleTurnAura = false;
 		int attackDifference = 0;
 
-		for (int i = 0; i < 4; i++) {
+		for (int i = 0; i < CardsCollection.PARTY_SIZE; i++) {
 			if (card.Army.Party.Cards[i] != null && card.Army.Party.Cards[i] != card) {
 				for (int j = 0; j < card.Army.Party.Cards[i].Abilities.Count; j++) {
 					switch (card.Army.Party.Cards[i].Abilities[j]) {
