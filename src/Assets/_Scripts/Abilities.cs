@@ -311,14 +311,14 @@ public static class Abilities
 					
 					pair[j] = (abilityData != null ? ((int[])abilityData)[j] : 
 								Help.Random.Next(enemy.Hand.Cards.Count));
-					Card card_ = enemy.Hand.Cards[pair[j]];
-					enemy.Hand.Remove(card_);
-					dest.Add(card_);
-					if (card_.View != null) {
-						((card_.View as CardView)).FixZoneView(card.Army.IsPlayer);
+					Card stolen = enemy.Hand.Cards[pair[j]];
+					enemy.Hand.Remove(stolen);
+					dest.Add(stolen);
+					if (stolen.View != null) {
+						((stolen.View as CardView)).FixZoneView(card.Army.IsPlayer);
 					}
-					if (card_.View != null) {
-						Events.Instance.Raise(new CardZoneChangedEvent(card_,
+					if (stolen.View != null) {
+						Events.Instance.Raise(new CardZoneChangedEvent(stolen,
 								CardZoneChangedEvent.Zone.Hand, 
 								card.Army.IsPlayer));
 					}
@@ -365,11 +365,11 @@ public static class Abilities
 					if (enemy.Party[k] != null) {
 						if (ours.Party[k] != null) {
 							Card save = ours.Party[k];
-							Card card_ = enemy.Party[k];
+							Card theirs = enemy.Party[k];
 							ours.Party.Remove(save);
-							enemy.Party.Remove(card_);
+							enemy.Party.Remove(theirs);
 							enemy.Party.Insert (k, save);
-							ours.Party.Insert (k, card_);
+							ours.Party.Insert (k, theirs);
 						} else {
 							Card save = enemy.Party[k];
 							enemy.Party.Remove(save);
