@@ -50,7 +50,7 @@ public class GameSession : ISerializable
 
     public int CoinsSpend;
 
-    public string Version = "1.4.3";
+    public string Version = GameConst.VERSION;
 
     public int BattlesCount;
 
@@ -311,7 +311,7 @@ public class GameSession : ISerializable
 
     public void Serialize(BinaryWriter writer)
     {
-        writer.Write("1.4.3");
+        writer.Write(GameConst.VERSION);
 
         // POINT OF IMPLEMENTING V1.3 STATE
         // !!! DON'T delete this !!!
@@ -466,9 +466,9 @@ public class GameSession : ISerializable
         CompletedQuestsCount = reader.ReadInt32();
         CoinsFromQuestions = reader.ReadInt32();
         CoinsFromQuests = reader.ReadInt32();
-        questionCount = reader.ReadInt32();
-        HitMissiles = new List<Missile>(questionCount);
-        for (int i = 0; i < questionCount; i++) {
+        int missileCount = reader.ReadInt32();
+        HitMissiles = new List<Missile>(missileCount);
+        for (int i = 0; i < missileCount; i++) {
             HitMissiles.Add(new Missile(reader));
         }
 
