@@ -786,8 +786,7 @@ public static class Abilities
 			}
 			if (enemy.Party.Cards[i] != null) {
 				for (int j = 0; j < enemy.Party.Cards[i].Abilities.Count; j++) {
-					Ability ab = enemy.Party.Cards[i].Abilities[j];
-					switch (ab) {
+					switch (enemy.Party.Cards[i].Abilities[j]) {
 					case Ability.AttackDebuffAura1:
 						attackDifference--;
 						break;
