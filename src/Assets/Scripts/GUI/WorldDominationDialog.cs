@@ -30,12 +30,12 @@ public class WorldDominationDialog : BaseAnimationDialog
 
 	public static WorldDominationDialog Show (DialogHandler onClose = null)
 	{
-		WorldDominationDialog obj = new GameObject ("ShareWorldDomination").AddComponent<WorldDominationDialog> ();
-		obj.Load ();
+		WorldDominationDialog dialog = new GameObject ("ShareWorldDomination").AddComponent<WorldDominationDialog> ();
+		dialog.Load ();
 		if (onClose != null) {
-			obj.OnCloseHandler += onClose;
+			dialog.OnCloseHandler += onClose;
 		}
-		return obj;
+		return dialog;
 	}
 
 	public override void Load()
@@ -133,11 +133,11 @@ public class WorldDominationDialog : BaseAnimationDialog
 
 	public override void AnimateIn ()
 	{
-		_back.RunAction (new ActionSequence (new ActionEaseExponentialOut(new ActionScaleTo (1, 0.7f, Axes.All)), new ActionCallFunc(delegate(IActionTarget fu) { 
+		_back.RunAction (new ActionSequence (new ActionEaseExponentialOut(new ActionScaleTo (1, 0.7f, Axes.All)), new ActionCallFunc(delegate(IActionTarget target) { 
 			_confetti = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Particles/Confetti")); 
 			_confetti.transform.position = _art.transform.position + new Vector3(0, _art.Size.y * 0.5f - 100, 3); 
 			RuntimeTools.SetLayer(_confetti, 8, true); 
-		}), new ActionDelay(0.5f), new ActionCallFunc(delegate(IActionTarget fu) { _confetti.transform.Translate(0,0,-25); }) ));
+		}), new ActionDelay(0.5f), new ActionCallFunc(delegate(IActionTarget target) { _confetti.transform.Translate(0,0,-25); }) ));
 
 		base.AnimateIn ();
 	}

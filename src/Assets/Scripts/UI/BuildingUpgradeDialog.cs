@@ -18,7 +18,7 @@ public class BuildingUpgradeDialog : BaseAnimationDialog
 	{
 		this._building = building;
 		base.gameObject.layer = 8;
-		float num = Help.ScreenSize.x * 0.899999976f;
+		float width = Help.ScreenSize.x * 0.899999976f;
 		this._back = new GameObject("Back").AddComponent<KSlicedSprite>();
 		this._back.transform.parent = base.transform;
 		this._back.gameObject.layer = 8;
@@ -50,7 +50,7 @@ public class BuildingUpgradeDialog : BaseAnimationDialog
 		this._levelBack.SortingOrder = 1;
 		this._levelBack.Load("Atlases/Gameplay/Gameplay", "DialogHint");
 		this._levelBack.SetBorder(0.5f, 0.5f, 0.5f, 0.5f);
-		this._levelBack.Size = new Vector2(num - this._icon.Size.x - 32f - 80f, this._icon.Size.y * 0.5f + 1f);
+		this._levelBack.Size = new Vector2(width - this._icon.Size.x - 32f - 80f, this._icon.Size.y * 0.5f + 1f);
 		this._level = new GameObject("Level").AddComponent<SimpleCounter>();
 		this._level.transform.parent = this._levelBack.transform;
 		this._level.Layer = 8;
@@ -63,17 +63,17 @@ public class BuildingUpgradeDialog : BaseAnimationDialog
 		this._infoBack.SortingOrder = 1;
 		this._infoBack.Load("Atlases/Gameplay/Gameplay", "DialogHint");
 		this._infoBack.SetBorder(0.5f, 0.5f, 0.5f, 0.5f);
-		this._infoBack.Size = new Vector2(num - this._icon.Size.x - 32f - 80f, this._icon.Size.y * 0.5f + 1f);
+		this._infoBack.Size = new Vector2(width - this._icon.Size.x - 32f - 80f, this._icon.Size.y * 0.5f + 1f);
 		this._info = new GameObject("Info").AddComponent<BuildingInfo>();
 		this._info.transform.parent = this._infoBack.transform;
 		this._info.Layer = 8;
 		this._info.SortingOrder = 1;
 		this._info.transform.localPosition = new Vector3(15f - this._infoBack.Size.x * 0.5f, 0f, -0.100000001f);
-		int shift;
-		string text;
-		this._info.Load(this._building.GetInfo(out shift, out text), shift);
+		int value;
+		string profitText;
+		this._info.Load(this._building.GetInfo(out value, out profitText), value);
 		this._hint = new GameObject("Hint").AddComponent<KText>();
-		this._hint.MaxWidth = num * 0.850000024f;
+		this._hint.MaxWidth = width * 0.850000024f;
 		this._hint.FontPath = "Fonts/MyriadPro";
 		this._hint.FontSize = 30;
 		this._hint.Color = Palette.SoftGray;
@@ -87,7 +87,7 @@ public class BuildingUpgradeDialog : BaseAnimationDialog
 			this._profit.FontPath = "Fonts/MyriadPro";
 			this._profit.FontSize = 30;
 			this._profit.Color = Palette.MoneyGreen;
-			this._profit.Text = text;
+			this._profit.Text = profitText;
 			this._profit.Load();
 			this._panel.AddChild(this._profit, -1);
 			this._upgradeForMoney = new GameObject("UpgradeForMoney").AddComponent<DialogButton>();
@@ -111,8 +111,8 @@ public class BuildingUpgradeDialog : BaseAnimationDialog
 		}
 		this._panel.AddChild(this._upgradeForStars, -1);
 		this._panel.Sort();
-		this._back.Size = new Vector2(num, this._panel.Size.y + 40f);
-		this._icon.transform.Translate((this._icon.Size.x - num) * 0.5f + 16f + 40f, 0f, 0f);
+		this._back.Size = new Vector2(width, this._panel.Size.y + 40f);
+		this._icon.transform.Translate((this._icon.Size.x - width) * 0.5f + 16f + 40f, 0f, 0f);
 		this._levelBack.transform.position = this._icon.transform.position + new Vector3((this._levelBack.Size.x + this._icon.Size.x) * 0.5f, this._levelBack.Size.y * 0.5f - 1f, -0.100000001f);
 		this._infoBack.transform.position = this._icon.transform.position + new Vector3((this._infoBack.Size.x + this._icon.Size.x) * 0.5f, this._infoBack.Size.y * -0.5f, -0.100000001f);
 		this._upgradeForStars.transform.Translate(0f, 20f, 0f);
@@ -128,7 +128,7 @@ public class BuildingUpgradeDialog : BaseAnimationDialog
 		this._closeButton.NormalSpritePath = "CloseButton";
 		this._closeButton.NormalColor = Palette.Gray;
 		this._closeButton.Load();
-		this._closeButton.transform.localPosition = new Vector3(num * 0.5f - 25f - this._closeButton.Size.x, this._panel.Size.y * 0.5f - 10f - this._closeButton.Size.y, -0.100000001f);
+		this._closeButton.transform.localPosition = new Vector3(width * 0.5f - 25f - this._closeButton.Size.x, this._panel.Size.y * 0.5f - 10f - this._closeButton.Size.y, -0.100000001f);
 		this._closeButton.OnPressed += delegate(object sender, EventArgs e)
 		{
 			this.OnCloseHandler(this.DefaultCloseAnswer);
@@ -154,28 +154,28 @@ public class BuildingUpgradeDialog : BaseAnimationDialog
 	}
 	private void UpdateView(Action callback)
 	{
-		string business;
-		int num;
-		BuildingParam buildingParam = this._building.GetInfo(out num, out business);
-		float num2 = 0f;
-		Animations.HorizontalFlip(this._upgradeForMoney, num2 += 0.1f, delegate
+		string profitText;
+		int value;
+		BuildingParam buildingParam = this._building.GetInfo(out value, out profitText);
+		float delay = 0f;
+		Animations.HorizontalFlip(this._upgradeForMoney, delay += 0.1f, delegate
 		{
 			this._upgradeForMoney.UpdateCost(this._building.UpgradeMoneyCost);
 		}, null);
-		Animations.HorizontalFlip(this._upgradeForStars, num2 += 0.1f, delegate
+		Animations.HorizontalFlip(this._upgradeForStars, delay += 0.1f, delegate
 		{
 			this._upgradeForStars.UpdateCost(this._building.UpgradeStarsCost);
 			this._upgradeForStars.Size = new Vector2(this._upgradeForMoney.Size.x, DialogButton.SIZE.y);
 		}, null);
-		Animations.HorizontalFlip(this._profit, num2 += 0.1f, delegate
+		Animations.HorizontalFlip(this._profit, delay += 0.1f, delegate
 		{
-			this._profit.Text = business;
+			this._profit.Text = profitText;
 		}, null);
-		Animations.HorizontalFlip(this._infoBack, num2 += 0.1f, delegate
+		Animations.HorizontalFlip(this._infoBack, delay += 0.1f, delegate
 		{
-			this._info.UpdateView(buildingParam, num);
+			this._info.UpdateView(buildingParam, value);
 		}, null);
-		Animations.HorizontalFlip(this._levelBack, num2 += 0.1f, delegate
+		Animations.HorizontalFlip(this._levelBack, delay += 0.1f, delegate
 		{
 			this._level.UpdateCounter(this._building.Level);
 		}, callback);
