@@ -97,10 +97,10 @@ public class WorldMap : KGUI, IGameState
 
         for (int i = 0; i < _controller.Regions.Length; ++i)
         {
-            int ixds = i;
+            int index = i;
 			
-            MapRegion region = _controller.Regions[ixds];
-            Region dataRegion = dataRegions[ixds];
+            MapRegion region = _controller.Regions[index];
+            Region dataRegion = dataRegions[index];
 
             _controller.PrepareRegion(region, dataRegion);
 
@@ -379,9 +379,9 @@ public class WorldMap : KGUI, IGameState
 		
         Close(delegate()
         {
-            GameObject requestPanel = new GameObject("Army");
+            GameObject armyObject = new GameObject("Army");
 
-            ArmyHall army = requestPanel.AddComponent<ArmyHall>();
+            ArmyHall army = armyObject.AddComponent<ArmyHall>();
             army.transform.parent = Gameplay.Instance.transform;
             army.transform.position = Help.ScreenCenter;
 

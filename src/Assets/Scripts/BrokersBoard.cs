@@ -39,19 +39,19 @@ public class BrokersBoard : KGUI, IGameState, IBackCatcher
 
     public static Level GetLevel(int level)
     {
-        Level deta;
+        Level data;
         if (level < Levels.Length)
         {
-            deta = Levels[level];
+            data = Levels[level];
         }
         else
         {
-            deta = Levels[Levels.Length - 1];
-            deta.Income += 50 * (level - Levels.Length + 1);
-            deta.Capacity += 200000 * (level - Levels.Length + 1);
-            deta.Upgrade += 5000000 * (level - Levels.Length + 1);
+            data = Levels[Levels.Length - 1];
+            data.Income += 50 * (level - Levels.Length + 1);
+            data.Capacity += 200000 * (level - Levels.Length + 1);
+            data.Upgrade += 5000000 * (level - Levels.Length + 1);
         }
-        return deta;
+        return data;
     }
 
     #region GUI fields
@@ -280,11 +280,11 @@ public class BrokersBoard : KGUI, IGameState, IBackCatcher
 
     private void AddPack()
     {
-        var num = _moneyPile.Count;
-        var pack = new GameObject("pack" + num).AddComponent<KSprite>();
+        var index = _moneyPile.Count;
+        var pack = new GameObject("pack" + index).AddComponent<KSprite>();
         pack.transform.parent = _pileBack.transform;
         pack.transform.localPosition = new Vector3(Help.Random.Next(-2, 2),
-            8 * num - 2, -0.01f * (num + 1));
+            8 * index - 2, -0.01f * (index + 1));
         pack.transform.localRotation = Quaternion.Euler(0, 0, Help.Random.Next(-2, 2));
         pack.Load("Atlases/Gameplay/Gameplay", "BrokerBarMoney");
         _moneyPile.Add(pack);
@@ -369,15 +369,15 @@ public class BrokersBoard : KGUI, IGameState, IBackCatcher
             });
         SoundManager.Instance.PlaySfx("Audio/SFX/ui_buy");
 
-        var n = true;
+        var showPuff = true;
         while (_moneyPile.Count > 1)
         {
-            if (n)
+            if (showPuff)
             {
                 MoneyPuff.Show(MoneyPuff.Types.Money, 3, _moneyPile[1].transform.position, 
                     Gameplay.Instance.MoneyPositon, _moneyPile.Count * 0.01f);
             }
-            n = !n;
+            showPuff = !showPuff;
             Destroy(_moneyPile[1].gameObject);
             _moneyPile.RemoveAt(1);
         }

@@ -120,17 +120,17 @@ public class MapAsBackground : KGUI
 			// pick up 2 random regions
 			int idxFrom = Help.Random.Next(count);
 			int idxTo = -1;
-			List<int> lst = new List<int>();
+			List<int> targets = new List<int>();
 			for (int i = 0; i < count; i++)
 			{
 				if (Mathf.Abs(Map.Regions[idxFrom].PinObject.transform.position.x - Map.Regions[i].PinObject.transform.position.x) > 300)
 				{
-					lst.Add(i);
+					targets.Add(i);
 				}
 			}
-			if (lst.Count > 0)
+			if (targets.Count > 0)
 			{
-				idxTo = lst[Help.Random.Next(lst.Count)];
+				idxTo = targets[Help.Random.Next(targets.Count)];
 				MapMissile m = Map.CreateMissile(Map.Regions[idxFrom], Map.Regions[idxTo]);
 				m.TurnsVisible = false;
 				m.Factor = 0;

@@ -351,12 +351,12 @@ public class MapRegionInfo : Dialog
     public override void AnimateIn()
     {
         Vector3 startPosition = MapRegion.PinObject.transform.position;
-        float offset = MapRegion.transform.parent.localScale.y;
+        float mapScale = MapRegion.transform.parent.localScale.y;
         MapRegion.PinObject.gameObject.SetActive(false);
 
         startPosition.z = _pin.transform.position.z;
         _pin.transform.position = startPosition;
-        _pin.transform.localScale = new Vector3(offset,offset,offset);
+        _pin.transform.localScale = new Vector3(mapScale,mapScale,mapScale);
         _pin.RunAction(new Alpha.ActionEaseExponentialInOut(
             new Alpha.ActionUnion(
                 new Alpha.ActionScaleTo(1, 0.5f, Alpha.Axes.All),

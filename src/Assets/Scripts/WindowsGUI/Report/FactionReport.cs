@@ -262,7 +262,7 @@ public class FactionReport : KSlicedSprite
         _wBack.RunAction(new Alpha.ActionOpacityTo(0, 0.5f));
         _wText.RunAction(new Alpha.ActionSequence(
             new Alpha.ActionOpacityTo(0, 0.5f),
-            new Alpha.ActionCallFunc((obj) => { Destroy(back.gameObject); Destroy(text.gameObject); })
+            new Alpha.ActionCallFunc((target) => { Destroy(back.gameObject); Destroy(text.gameObject); })
         ));
     }
 
@@ -296,7 +296,7 @@ public class FactionReport : KSlicedSprite
                 ActionPanelTarget.RunAction(
                     new Alpha.ActionSequence(
                         new Alpha.ActionDelay(delay),
-                        new Alpha.ActionCallFunc((fu) => SoundManager.Instance.PlaySfx("Audio/SFX/reputation_grow_gold", false)),
+                        new Alpha.ActionCallFunc((target) => SoundManager.Instance.PlaySfx("Audio/SFX/reputation_grow_gold", false)),
                         new Alpha.ActionEaseExponentialIn(
                            new Alpha.ActionPositionBy(0, _xSize.y * 0.5f, 0, 0.2f)
                         )
@@ -313,12 +313,12 @@ public class FactionReport : KSlicedSprite
                     Color c = i == GameConst.OVERFLOW_WARNING_ZONE ? Palette.Orange : 
                               (i > GameConst.OVERFLOW_WARNING_ZONE ? Palette.Red : Palette.LightGreen);
 
-                    var toremove = CreateCross(i - 10,
+                    var cross = CreateCross(i - 10,
                                                c,
                                                0.2f * (i - oldValue), true, true);
-                    if (toremove == null) continue;
+                    if (cross == null) continue;
 
-                    Animations.DropDown(toremove, 0.2f * (i - oldValue) + delay,
+                    Animations.DropDown(cross, 0.2f * (i - oldValue) + delay,
                         () =>
                         {
                             IncreseCounter();
@@ -329,7 +329,7 @@ public class FactionReport : KSlicedSprite
                     );
 
                     if (newValue > maxSize && i < newValue - 1)
-                        toremove.RunAction(new Alpha.ActionPositionBy(new Vector3(-(_xSize.x + offset) * (newValue - i - 1), 0f, 0), 0.3f));
+                        cross.RunAction(new Alpha.ActionPositionBy(new Vector3(-(_xSize.x + offset) * (newValue - i - 1), 0f, 0), 0.3f));
 
                     if (Alpha.Player.RealPlayer.GreenCrossesTutorialEnabled)
                     {
@@ -509,21 +509,21 @@ public class FactionReport : KSlicedSprite
     /// <summary>
     /// Создание крестика
     /// </summary>
-    protected virtual KGUI CreateCross(int num, Color color, float destructionDelay = 0f, bool isGold = false, bool live = false, bool fake = false)
+    protected virtual KGUI CreateCross(int index, Color color, float destructionDelay = 0f, bool isGold = false, bool live = false, bool fake = false)
     {
-        int idx = num + (isGold ? 10 : 0);
+        int itemIndex = index + (isGold ? 10 : 0);
 
-        KSprite toreturn = new GameObject("X").AddComponent<KSprite>();
-        toreturn.transform.parent = _xPanel.transform;
-        toreturn.Color = color;
-        toreturn.Load("Atlases/Gameplay/Gameplay", "X");
+        KSprite cross = new GameObject("X").AddComponent<KSprite>();
+        cross.transform.parent = _xPanel.transform;
+        cross.Color = color;
+        cross.Load("Atlases/Gameplay/Gameplay", "X");
 
         if (!fake)
         {
-            if (Items.Count > idx)
+            if (Items.Count > itemIndex)
             {
-                var toDestroy = Items[idx];
-                Items[idx] = toreturn;
+                var toDestroy = Items[itemIndex];
+                Items[itemIndex] = cross;
 
                 Animations.ApplyColorFast(toDestroy, new Color(Palette.Gray.r, Palette.Gray.g, Palette.Gray.b, 0),
                     destructionDelay,
@@ -531,10 +531,10 @@ public class FactionReport : KSlicedSprite
                 );
             }
             else
-                Items.Add(toreturn);
+                Items.Add(cross);
         }
 
-        if (num == 0 && !isGold)
+        if (index == 0 && !isGold)
             _xSize = Help.ReportCrossSize;
 
         if (isGold)
@@ -545,20 +545,20 @@ public class FactionReport : KSlicedSprite
                 {
                     float maxLenght = (_xSize.x + _offset) * 9f;
                     float offset = maxLenght / (_faction.Reputation - 10 - 1) - _xSize.x;
-                    toreturn.transform.localPosition = new Vector3(num * (_xSize.x + offset), -_xSize.y - _offset, 0);
+                    cross.transform.localPosition = new Vector3(index * (_xSize.x + offset), -_xSize.y - _offset, 0);
                 }
                 else
                 {
-                    toreturn.transform.localPosition = new Vector3(9f * (_xSize.x + _offset), -_xSize.y - _offset, 0);
+                    cross.transform.localPosition = new Vector3(9f * (_xSize.x + _offset), -_xSize.y - _offset, 0);
                 }
             }
             else
-                toreturn.transform.localPosition = new Vector3(num * (_xSize.x + _offset), -_xSize.y - _offset, 0);
+                cross.transform.localPosition = new Vector3(index * (_xSize.x + _offset), -_xSize.y - _offset, 0);
         }
         else
-            toreturn.transform.localPosition = new Vector3(num * (_xSize.x + _offset), 0, 0);
+            cross.transform.localPosition = new Vector3(index * (_xSize.x + _offset), 0, 0);
 
-        return toreturn;
+        return cross;
     }
 
     public void SetInput(bool value)

@@ -141,12 +141,12 @@ public class ReportControl : KGUI, IGameState, IBackCatcher
 
     public void LoadState(GameSession session)
     {
-        int[] cs = new int[6];
+        int[] changes = new int[6];
 
         for (int i = 0; i < 6; i++)
-            cs[i] = (int)session.StateValues["ReputationChanges" + i.ToString()].Value;
+            changes[i] = (int)session.StateValues["ReputationChanges" + i.ToString()].Value;
 
-        Load(true, cs);
+        Load(true, changes);
     }
 
     public Action OnBackButtonPressed
