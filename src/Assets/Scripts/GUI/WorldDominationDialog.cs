@@ -40,13 +40,13 @@ public class WorldDominationDialog : BaseAnimationDialog
 
 	public override void Load()
 	{
-		gameObject.layer = 8;
+		gameObject.layer = Dialog.LAYER;
 
 		float w = Help.ScreenSize.x * 0.9f;
 
 		_back = new GameObject ("Back").AddComponent<KSlicedSprite> ();
 		_back.transform.parent = transform;
-		_back.gameObject.layer = 8;
+		_back.gameObject.layer = Dialog.LAYER;
 		_back.Color = Palette.Rate;
 		_back.Load ("Atlases/Dialogs/Dialogs", "RedBack");
 		_back.SetBorder (0.5f, 0.5f, 0.5f, 0.5f);
@@ -54,7 +54,7 @@ public class WorldDominationDialog : BaseAnimationDialog
 		_panel = new GameObject ("Panel").AddComponent<StackPanel> ();
 		_panel.transform.parent = _back.transform;
 		_panel.transform.localPosition = new Vector3 (0, 0, -0.1f);
-		_panel.Layer = 8;
+		_panel.Layer = Dialog.LAYER;
 		_panel.Margin = TOP_BOTTON_MARGIN;
 		_panel.Offset = 40;
 		_panel.ZOffset = -0.02f;
@@ -117,7 +117,7 @@ public class WorldDominationDialog : BaseAnimationDialog
 
 		_close = new GameObject ("CloseButton").AddComponent<KSpriteButton> ();
 		_close.transform.parent = _back.transform;
-		_close.gameObject.layer = 8;
+		_close.gameObject.layer = Dialog.LAYER;
 		_close.CollectionPath = "Atlases/Gameplay/Gameplay";
 		_close.NormalSpritePath = "CloseButton";
 		_close.Load ();
@@ -136,7 +136,7 @@ public class WorldDominationDialog : BaseAnimationDialog
 		_back.RunAction (new ActionSequence (new ActionEaseExponentialOut(new ActionScaleTo (1, 0.7f, Axes.All)), new ActionCallFunc(delegate(IActionTarget target) { 
 			_confetti = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Particles/Confetti")); 
 			_confetti.transform.position = _art.transform.position + new Vector3(0, _art.Size.y * 0.5f - 100, 3); 
-			RuntimeTools.SetLayer(_confetti, 8, true); 
+			RuntimeTools.SetLayer(_confetti, Dialog.LAYER, true); 
 		}), new ActionDelay(0.5f), new ActionCallFunc(delegate(IActionTarget target) { _confetti.transform.Translate(0,0,-25); }) ));
 
 		base.AnimateIn ();

@@ -97,7 +97,7 @@ public class MapRegionInfo : Dialog
 
         _title = new GameObject("Title").AddComponent<KText>();
         _title.transform.parent = parent;
-        _title.Layer = 8;
+        _title.Layer = Dialog.LAYER;
         _title.transform.localPosition = new Vector3(halfSize.x - padding, halfSize.y - 40, -4);
         _title.FontPath = "Fonts/Rodchenko";
         _title.HorizontalAlignment = TextLabel.HorizontalAlignment.Right;
@@ -238,7 +238,7 @@ public class MapRegionInfo : Dialog
             _lArrow.Color = Palette.WhiteTransparent;
         }
 
-        Alpha.RuntimeTools.SetLayer(gameObject, 8, true);
+        Alpha.RuntimeTools.SetLayer(gameObject, Dialog.LAYER, true);
 
         transform.localPosition = Help.ScreenCenter;
         _pinEndPosition = _pin.transform.position;
@@ -335,7 +335,7 @@ public class MapRegionInfo : Dialog
         _reportTable.transform.localScale = scale;
         _reportTable.Create(Region, false, factionRep);
         _reportTable.ActiveUpdates = -1;
-        Alpha.RuntimeTools.SetLayer(_reportTable.gameObject, 8, true);
+        Alpha.RuntimeTools.SetLayer(_reportTable.gameObject, Dialog.LAYER, true);
     }
 
     public override void FastAnimateIn()

@@ -26,18 +26,18 @@ public class BrokersBoardDialog : BaseAnimationDialog
 	}
 	private void Load(BrokersBoard.Level current, BrokersBoard.Level next)
 	{
-		base.gameObject.layer = 8;
+		base.gameObject.layer = Dialog.LAYER;
 		this._back = new GameObject("Back").AddComponent<KSlicedSprite>();
 		this._back.transform.parent = base.transform;
 		this._back.transform.localPosition = new Vector3(0f, 0f, 0f);
-		this._back.gameObject.layer = 8;
+		this._back.gameObject.layer = Dialog.LAYER;
 		this._back.Load("Atlases/Gameplay/Gameplay", "DialogBack");
 		this._back.SetBorder(0.5f, 0.5f, 0.5f, 0.5f);
 		this._back.Size = new Vector2(560f, 560f);
 		this._title = new GameObject("Title").AddComponent<KText>();
 		this._title.transform.parent = this._back.transform;
 		this._title.transform.position = new Vector3(0f, 172f, -1f);
-		this._title.Layer = 8;
+		this._title.Layer = Dialog.LAYER;
 		this._title.FontPath = "Fonts/Rodchenko";
 		this._title.FontSize = 26;
 		this._title.Color = Palette.AlmostBlack;
@@ -54,13 +54,13 @@ public class BrokersBoardDialog : BaseAnimationDialog
 		this._innerBack = new GameObject("InnerBack").AddComponent<KSlicedSprite>();
 		this._innerBack.transform.parent = this._back.transform;
 		this._innerBack.transform.localPosition = new Vector3(0f, 18f, -0.00999999978f);
-		this._innerBack.gameObject.layer = 8;
+		this._innerBack.gameObject.layer = Dialog.LAYER;
 		this._innerBack.Load("Atlases/Gameplay/Gameplay", "BrokerUpgradeBack");
 		this._innerBack.SetBorder(0.5f, 0.5f, 0.5f, 0.5f);
 		this._innerBack.Size = new Vector2(475f, 140f);
 		this._circle = new GameObject("LevelBack").AddComponent<KSprite>();
 		this._circle.transform.parent = this._innerBack.transform;
-		this._circle.Layer = 8;
+		this._circle.Layer = Dialog.LAYER;
 		this._circle.transform.localPosition = new Vector3(0f, 70f, -0.00999999978f);
 		this._circle.transform.localScale = new Vector3(0.7f, 0.7f, 0.7f);
 		this._circle.Color = Palette.Red;
@@ -68,7 +68,7 @@ public class BrokersBoardDialog : BaseAnimationDialog
 		this._currentLvl = new GameObject("Text").AddComponent<KText>();
 		this._currentLvl.transform.parent = this._circle.transform;
 		this._currentLvl.transform.localPosition = new Vector3(0f, -3f, -1f);
-		this._currentLvl.Layer = 8;
+		this._currentLvl.Layer = Dialog.LAYER;
 		this._currentLvl.FontPath = "Fonts/Rodchenko";
 		this._currentLvl.FontSize = 30;
 		this._currentLvl.Color = Color.white;
@@ -76,7 +76,7 @@ public class BrokersBoardDialog : BaseAnimationDialog
 		this._currentLvl.Load();
 		this._stats = new GameObject("Stats").AddComponent<KText>();
 		this._stats.transform.parent = this._innerBack.transform;
-		this._stats.Layer = 8;
+		this._stats.Layer = Dialog.LAYER;
 		this._stats.transform.localPosition = new Vector3(-217f, -10f, -2f);
 		this._stats.FontPath = "Fonts/MyriadPro";
 		this._stats.FontSize = 27;
@@ -86,7 +86,7 @@ public class BrokersBoardDialog : BaseAnimationDialog
 		this._stats.Load();
 		this._nextStats = new GameObject("NewStats").AddComponent<KText>();
 		this._nextStats.transform.parent = this._innerBack.transform;
-		this._nextStats.Layer = 8;
+		this._nextStats.Layer = Dialog.LAYER;
 		this._nextStats.transform.localPosition = new Vector3(90f, -10f, -2f);
 		this._nextStats.FontPath = "Fonts/MyriadPro";
 		this._nextStats.FontSize = 27;
@@ -108,7 +108,7 @@ public class BrokersBoardDialog : BaseAnimationDialog
 		capacityIcon.Load("Atlases/Gameplay/Gameplay", "BrokerUpgradeParameter");
 		this._upgradeButton = new GameObject("Yes").AddComponent<DialogButton>();
 		this._upgradeButton.transform.parent = this._back.transform;
-		this._upgradeButton.Layer = 8;
+		this._upgradeButton.Layer = Dialog.LAYER;
 		this._upgradeButton.transform.localPosition = new Vector3(0f, -142f, -0.00999999978f);
 		this._upgradeButton.OnPressed += delegate(object sender, EventArgs e)
 		{
@@ -118,7 +118,7 @@ public class BrokersBoardDialog : BaseAnimationDialog
 		this._closeButton = new GameObject("CloseButton").AddComponent<KSpriteButton>();
 		this._closeButton.transform.parent = this._back.transform;
 		this._closeButton.transform.localPosition = new Vector3(226f, 222f, -0.00999999978f);
-		this._closeButton.gameObject.layer = 8;
+		this._closeButton.gameObject.layer = Dialog.LAYER;
 		this._closeButton.CollectionPath = "Atlases/Gameplay/Gameplay";
 		this._closeButton.NormalSpritePath = "CloseButton";
 		this._closeButton.NormalColor = Palette.Gray;

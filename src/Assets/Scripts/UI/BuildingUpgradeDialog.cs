@@ -17,18 +17,18 @@ public class BuildingUpgradeDialog : BaseAnimationDialog
 	private void Load(Building building, bool upgrade)
 	{
 		this._building = building;
-		base.gameObject.layer = 8;
+		base.gameObject.layer = Dialog.LAYER;
 		float width = Help.ScreenSize.x * 0.899999976f;
 		this._back = new GameObject("Back").AddComponent<KSlicedSprite>();
 		this._back.transform.parent = base.transform;
-		this._back.gameObject.layer = 8;
+		this._back.gameObject.layer = Dialog.LAYER;
 		this._back.SortingOrder = 1;
 		this._back.Load("Atlases/Gameplay/Gameplay", "DialogBack");
 		this._back.SetBorder(0.5f, 0.5f, 0.5f, 0.5f);
 		this._panel = new GameObject("Panel").AddComponent<StackPanel>();
 		this._panel.transform.parent = this._back.transform;
 		this._panel.transform.localPosition = new Vector3(0f, -10f, -0.100000001f);
-		this._panel.Layer = 8;
+		this._panel.Layer = Dialog.LAYER;
 		this._panel.SortingOrder = 1;
 		this._panel.Margin = 30;
 		this._panel.Offset = 50;
@@ -46,27 +46,27 @@ public class BuildingUpgradeDialog : BaseAnimationDialog
 		this._panel.AddChild(this._icon, -1);
 		this._levelBack = new GameObject("LevelBack").AddComponent<KSlicedSprite>();
 		this._levelBack.transform.parent = this._back.transform;
-		this._levelBack.Layer = 8;
+		this._levelBack.Layer = Dialog.LAYER;
 		this._levelBack.SortingOrder = 1;
 		this._levelBack.Load("Atlases/Gameplay/Gameplay", "DialogHint");
 		this._levelBack.SetBorder(0.5f, 0.5f, 0.5f, 0.5f);
 		this._levelBack.Size = new Vector2(width - this._icon.Size.x - 32f - 80f, this._icon.Size.y * 0.5f + 1f);
 		this._level = new GameObject("Level").AddComponent<SimpleCounter>();
 		this._level.transform.parent = this._levelBack.transform;
-		this._level.Layer = 8;
+		this._level.Layer = Dialog.LAYER;
 		this._level.SortingOrder = 1;
 		this._level.transform.localPosition = new Vector3(15f - this._levelBack.Size.x * 0.5f, 0f, -0.100000001f);
 		this._level.Load(this._building.Level, LangLibrary.GetText("Building.Level"), false);
 		this._infoBack = new GameObject("InfoBack").AddComponent<KSlicedSprite>();
 		this._infoBack.transform.parent = this._back.transform;
-		this._infoBack.Layer = 8;
+		this._infoBack.Layer = Dialog.LAYER;
 		this._infoBack.SortingOrder = 1;
 		this._infoBack.Load("Atlases/Gameplay/Gameplay", "DialogHint");
 		this._infoBack.SetBorder(0.5f, 0.5f, 0.5f, 0.5f);
 		this._infoBack.Size = new Vector2(width - this._icon.Size.x - 32f - 80f, this._icon.Size.y * 0.5f + 1f);
 		this._info = new GameObject("Info").AddComponent<BuildingInfo>();
 		this._info.transform.parent = this._infoBack.transform;
-		this._info.Layer = 8;
+		this._info.Layer = Dialog.LAYER;
 		this._info.SortingOrder = 1;
 		this._info.transform.localPosition = new Vector3(15f - this._infoBack.Size.x * 0.5f, 0f, -0.100000001f);
 		int value;
@@ -122,7 +122,7 @@ public class BuildingUpgradeDialog : BaseAnimationDialog
 		}
 		this._closeButton = new GameObject("CloseButton").AddComponent<KSpriteButton>();
 		this._closeButton.transform.parent = this._back.transform;
-		this._closeButton.gameObject.layer = 8;
+		this._closeButton.gameObject.layer = Dialog.LAYER;
 		this._closeButton.SortingOrder = 1;
 		this._closeButton.CollectionPath = "Atlases/Gameplay/Gameplay";
 		this._closeButton.NormalSpritePath = "CloseButton";

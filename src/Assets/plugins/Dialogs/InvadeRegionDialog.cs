@@ -25,7 +25,7 @@ public class InvadeRegionDialog : PopupDialog
     ArmyHeroView viewer = new GameObject("Rival").AddComponent<ArmyHeroView>();
     viewer.transform.parent = dialog.Back.transform;
     viewer.transform.localPosition = new Vector3(0, 260, -1.5f);
-    viewer.Layer = 8;
+    viewer.Layer = Dialog.LAYER;
     viewer.SortingOrder = 1;
     viewer.Load(hero, region);
     viewer.HpText.transform.Translate(0,0,-4);
