@@ -48,12 +48,12 @@ public class BrokersBoardDialog : BaseAnimationDialog
 		titleIcon.Layer = this._title.Layer;
 		titleIcon.Load("Atlases/Gameplay/Gameplay", "BrokerUpgrade");
 		Vector3 titleIconPosition = this._title.transform.localPosition + new Vector3(this._title.Size.x * -0.5f - 10f, 6f, 0f);
-		titleIconPosition.z = -0.100000001f;
+		titleIconPosition.z = -0.1f;
 		titleIcon.transform.localPosition = titleIconPosition;
 		this._title.transform.Translate(titleIcon.Size.x * 0.5f + 10f, 0f, 0f);
 		this._innerBack = new GameObject("InnerBack").AddComponent<KSlicedSprite>();
 		this._innerBack.transform.parent = this._back.transform;
-		this._innerBack.transform.localPosition = new Vector3(0f, 18f, -0.00999999978f);
+		this._innerBack.transform.localPosition = new Vector3(0f, 18f, -0.01f);
 		this._innerBack.gameObject.layer = Dialog.LAYER;
 		this._innerBack.Load("Atlases/Gameplay/Gameplay", "BrokerUpgradeBack");
 		this._innerBack.SetBorder(0.5f, 0.5f, 0.5f, 0.5f);
@@ -61,7 +61,7 @@ public class BrokersBoardDialog : BaseAnimationDialog
 		this._circle = new GameObject("LevelBack").AddComponent<KSprite>();
 		this._circle.transform.parent = this._innerBack.transform;
 		this._circle.Layer = Dialog.LAYER;
-		this._circle.transform.localPosition = new Vector3(0f, 70f, -0.00999999978f);
+		this._circle.transform.localPosition = new Vector3(0f, 70f, -0.01f);
 		this._circle.transform.localScale = new Vector3(0.7f, 0.7f, 0.7f);
 		this._circle.Color = Palette.Red;
 		this._circle.Load("Atlases/Gameplay/Gameplay", "Round");
@@ -97,7 +97,7 @@ public class BrokersBoardDialog : BaseAnimationDialog
 		KSprite incomeIcon = new GameObject("IncomeIcon").AddComponent<KSprite>();
 		incomeIcon.transform.parent = this._nextStats.transform.parent;
 		Vector3 incomeIconPosition = this._nextStats.transform.localPosition + new Vector3(-15f, 15f, 0f);
-		incomeIconPosition.z = -0.100000001f;
+		incomeIconPosition.z = -0.1f;
 		incomeIcon.transform.localPosition = incomeIconPosition;
 		incomeIcon.Layer = this._nextStats.Layer;
 		incomeIcon.Load("Atlases/Gameplay/Gameplay", "BrokerUpgradeParameter");
@@ -109,7 +109,7 @@ public class BrokersBoardDialog : BaseAnimationDialog
 		this._upgradeButton = new GameObject("Yes").AddComponent<DialogButton>();
 		this._upgradeButton.transform.parent = this._back.transform;
 		this._upgradeButton.Layer = Dialog.LAYER;
-		this._upgradeButton.transform.localPosition = new Vector3(0f, -142f, -0.00999999978f);
+		this._upgradeButton.transform.localPosition = new Vector3(0f, -142f, -0.01f);
 		this._upgradeButton.OnPressed += delegate(object sender, EventArgs e)
 		{
 			this.OnCloseHandler(DialogResult.Positive);
@@ -117,7 +117,7 @@ public class BrokersBoardDialog : BaseAnimationDialog
 		this._upgradeButton.Load(string.Empty, DialogButton.Resource.Money, current.Upgrade, null);
 		this._closeButton = new GameObject("CloseButton").AddComponent<KSpriteButton>();
 		this._closeButton.transform.parent = this._back.transform;
-		this._closeButton.transform.localPosition = new Vector3(226f, 222f, -0.00999999978f);
+		this._closeButton.transform.localPosition = new Vector3(226f, 222f, -0.01f);
 		this._closeButton.gameObject.layer = Dialog.LAYER;
 		this._closeButton.CollectionPath = "Atlases/Gameplay/Gameplay";
 		this._closeButton.NormalSpritePath = "CloseButton";

@@ -18,7 +18,7 @@ public class BuildingUpgradeDialog : BaseAnimationDialog
 	{
 		this._building = building;
 		base.gameObject.layer = Dialog.LAYER;
-		float width = Help.ScreenSize.x * 0.899999976f;
+		float width = Help.ScreenSize.x * 0.9f;
 		this._back = new GameObject("Back").AddComponent<KSlicedSprite>();
 		this._back.transform.parent = base.transform;
 		this._back.gameObject.layer = Dialog.LAYER;
@@ -27,12 +27,12 @@ public class BuildingUpgradeDialog : BaseAnimationDialog
 		this._back.SetBorder(0.5f, 0.5f, 0.5f, 0.5f);
 		this._panel = new GameObject("Panel").AddComponent<StackPanel>();
 		this._panel.transform.parent = this._back.transform;
-		this._panel.transform.localPosition = new Vector3(0f, -10f, -0.100000001f);
+		this._panel.transform.localPosition = new Vector3(0f, -10f, -0.1f);
 		this._panel.Layer = Dialog.LAYER;
 		this._panel.SortingOrder = 1;
 		this._panel.Margin = 30;
 		this._panel.Offset = 50;
-		this._panel.ZOffset = -0.019999999f;
+		this._panel.ZOffset = -0.02f;
 		this._panel.Load();
 		this._title = new GameObject("Title").AddComponent<KText>();
 		this._title.FontPath = "Fonts/Rodchenko";
@@ -55,7 +55,7 @@ public class BuildingUpgradeDialog : BaseAnimationDialog
 		this._level.transform.parent = this._levelBack.transform;
 		this._level.Layer = Dialog.LAYER;
 		this._level.SortingOrder = 1;
-		this._level.transform.localPosition = new Vector3(15f - this._levelBack.Size.x * 0.5f, 0f, -0.100000001f);
+		this._level.transform.localPosition = new Vector3(15f - this._levelBack.Size.x * 0.5f, 0f, -0.1f);
 		this._level.Load(this._building.Level, LangLibrary.GetText("Building.Level"), false);
 		this._infoBack = new GameObject("InfoBack").AddComponent<KSlicedSprite>();
 		this._infoBack.transform.parent = this._back.transform;
@@ -68,12 +68,12 @@ public class BuildingUpgradeDialog : BaseAnimationDialog
 		this._info.transform.parent = this._infoBack.transform;
 		this._info.Layer = Dialog.LAYER;
 		this._info.SortingOrder = 1;
-		this._info.transform.localPosition = new Vector3(15f - this._infoBack.Size.x * 0.5f, 0f, -0.100000001f);
+		this._info.transform.localPosition = new Vector3(15f - this._infoBack.Size.x * 0.5f, 0f, -0.1f);
 		int value;
 		string profitText;
 		this._info.Load(this._building.GetInfo(out value, out profitText), value);
 		this._hint = new GameObject("Hint").AddComponent<KText>();
-		this._hint.MaxWidth = width * 0.850000024f;
+		this._hint.MaxWidth = width * 0.85f;
 		this._hint.FontPath = "Fonts/MyriadPro";
 		this._hint.FontSize = 30;
 		this._hint.Color = Palette.SoftGray;
@@ -83,7 +83,7 @@ public class BuildingUpgradeDialog : BaseAnimationDialog
 		if (upgrade)
 		{
 			this._profit = new GameObject("Profit").AddComponent<KText>();
-			this._profit.MaxWidth = Help.ScreenSize.x * 0.800000012f;
+			this._profit.MaxWidth = Help.ScreenSize.x * 0.8f;
 			this._profit.FontPath = "Fonts/MyriadPro";
 			this._profit.FontSize = 30;
 			this._profit.Color = Palette.MoneyGreen;
@@ -113,8 +113,8 @@ public class BuildingUpgradeDialog : BaseAnimationDialog
 		this._panel.Sort();
 		this._back.Size = new Vector2(width, this._panel.Size.y + 40f);
 		this._icon.transform.Translate((this._icon.Size.x - width) * 0.5f + 16f + 40f, 0f, 0f);
-		this._levelBack.transform.position = this._icon.transform.position + new Vector3((this._levelBack.Size.x + this._icon.Size.x) * 0.5f, this._levelBack.Size.y * 0.5f - 1f, -0.100000001f);
-		this._infoBack.transform.position = this._icon.transform.position + new Vector3((this._infoBack.Size.x + this._icon.Size.x) * 0.5f, this._infoBack.Size.y * -0.5f, -0.100000001f);
+		this._levelBack.transform.position = this._icon.transform.position + new Vector3((this._levelBack.Size.x + this._icon.Size.x) * 0.5f, this._levelBack.Size.y * 0.5f - 1f, -0.1f);
+		this._infoBack.transform.position = this._icon.transform.position + new Vector3((this._infoBack.Size.x + this._icon.Size.x) * 0.5f, this._infoBack.Size.y * -0.5f, -0.1f);
 		this._upgradeForStars.transform.Translate(0f, 20f, 0f);
 		if (!upgrade)
 		{
@@ -128,7 +128,7 @@ public class BuildingUpgradeDialog : BaseAnimationDialog
 		this._closeButton.NormalSpritePath = "CloseButton";
 		this._closeButton.NormalColor = Palette.Gray;
 		this._closeButton.Load();
-		this._closeButton.transform.localPosition = new Vector3(width * 0.5f - 25f - this._closeButton.Size.x, this._panel.Size.y * 0.5f - 10f - this._closeButton.Size.y, -0.100000001f);
+		this._closeButton.transform.localPosition = new Vector3(width * 0.5f - 25f - this._closeButton.Size.x, this._panel.Size.y * 0.5f - 10f - this._closeButton.Size.y, -0.1f);
 		this._closeButton.OnPressed += delegate(object sender, EventArgs e)
 		{
 			this.OnCloseHandler(this.DefaultCloseAnswer);
