@@ -3,10 +3,6 @@ using UnityEngine;
 
 public class BrokersBoardDialog : BaseAnimationDialog
 {
-	public BrokersBoardDialog() : base()
-	{
-		return;
-	}
 	public override Vector2 Size
 	{
 		get

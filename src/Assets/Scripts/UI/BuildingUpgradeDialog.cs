@@ -3,10 +3,6 @@ using UnityEngine;
 
 public class BuildingUpgradeDialog : BaseAnimationDialog
 {
-	public BuildingUpgradeDialog() : base()
-	{
-		return;
-	}
 	public static BuildingUpgradeDialog Show(Building building, bool upgrade, DialogHandler onClose)
 	{
 		BuildingUpgradeDialog buildingUpgradeDialog = new GameObject(building.KeyName).AddComponent<BuildingUpgradeDialog>();
