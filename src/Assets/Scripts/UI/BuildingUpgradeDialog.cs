@@ -98,7 +98,7 @@ public class BuildingUpgradeDialog : BaseAnimationDialog
 		else
 		{
 			this._upgradeForStars = new GameObject("Ok").AddComponent<DialogButton>();
-			this._upgradeForStars.Load(LangLibrary.GetText("ok"), DialogButton.Resource.None, -1, new Color?(Palette.MoneyGreen));
+			this._upgradeForStars.Load(LangLibrary.GetText("ok"), DialogButton.Resource.None, -1, Palette.MoneyGreen);
 			this._upgradeForStars.DisabledColor = Palette.MoneyGreen;
 			this._upgradeForStars.OnPressed += delegate(object sender, EventArgs e)
 			{
