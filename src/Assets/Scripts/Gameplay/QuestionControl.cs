@@ -106,7 +106,7 @@ public class QuestionControl : KText, IGameState
         }
         else
         {
-            _question.Negative.Cost = 300000;
+            _question.Negative.Cost = GameConst.FACTIONS_BRIBE_COST;
         }
 
         // Text
@@ -467,7 +467,7 @@ public class QuestionControl : KText, IGameState
             {
                 for (int i = 0; i < 6; i++)
                 {
-                    answer.Reputation[i] = _region.Factions[i] == _faction ? 4 - _faction.Reputation : 0;
+                    answer.Reputation[i] = _region.Factions[i] == _faction ? GameConst.REPUTATION_SAFE_ZONE - _faction.Reputation : 0;
                 }
             }
         }
@@ -626,7 +626,7 @@ public class ReputationIcon : KSprite
 		_mesh = new GameObject("Back").AddComponent<KSlicedSprite>();
         _mesh.transform.parent = transform;
 	    _mesh.transform.localPosition = new Vector3(0, 0, 0.1f);
-		_mesh.Color = faction.Reputation + reputation > 10 ? Palette.LightGreen : (faction.Reputation + reputation <= 3 ? Palette.Red : Palette.Teal);
+		_mesh.Color = faction.Reputation + reputation > GameConst.REPUTATION_MAX_LEVEL ? Palette.LightGreen : (faction.Reputation + reputation <= GameConst.REPUTATION_WARNING_LEVEL ? Palette.Red : Palette.Teal);
 		if (isShade) _mesh.Color = new Color(_mesh.Color.r + 0.05f, _mesh.Color.g + 0.05f, _mesh.Color.b + 0.05f, _mesh.Color.a);
 		_mesh.Load("Atlases/Gameplay/Gameplay", "Rect"); 
 		_mesh.Size = new Vector2(SIZE, SIZE);

@@ -136,7 +136,7 @@ public class BuildingUpgradeDialog : BaseAnimationDialog
 		this._building.Level++;
 		SoundManager.Instance.PlaySfx("Audio/SFX/sound_construction", true);
 		AnalyticsHelper.Instance.LogBuildingUpgradeEvent(this._building);
-		if (this._building.Level >= 10)
+		if (this._building.Level >= Building.MAX_LEVEL)
 		{
 			this.InvokeClosing(DialogResult.Positive);
 		}

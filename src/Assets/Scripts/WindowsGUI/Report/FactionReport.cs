@@ -98,17 +98,17 @@ public class FactionReport : KSlicedSprite
         _xPanel = new GameObject("XPanel");
         _xPanel.transform.parent = transform;
 
-        if (faction.Reputation - changes > 10)
+        if (faction.Reputation - changes > GameConst.REPUTATION_MAX_LEVEL)
         {
-            for (int i = 0; i < 10; i++)
+            for (int i = 0; i < GameConst.REPUTATION_MAX_LEVEL; i++)
                 CreateCross(i, Color.black);
 
-            for (int i = 10; i < faction.Reputation - changes; i++)
+            for (int i = GameConst.REPUTATION_MAX_LEVEL; i < faction.Reputation - changes; i++)
             {
                 Color c = i == GameConst.OVERFLOW_WARNING_ZONE ? Palette.Orange : 
                           (i > GameConst.OVERFLOW_WARNING_ZONE ? Palette.Red : Palette.MoneyGreen);
 
-                CreateCross(i - 10, c, isGold: true);
+                CreateCross(i - GameConst.REPUTATION_MAX_LEVEL, c, isGold: true);
             }
 
             _xPanel.transform.localPosition = new Vector3(-4.5f * (_xSize.x + _offset), _xSize.y * 0.5f, -0.1f);
@@ -117,7 +117,7 @@ public class FactionReport : KSlicedSprite
         {
             Color c = Color.black;
 
-            if (faction.Reputation - changes <= 3)
+            if (faction.Reputation - changes <= GameConst.REPUTATION_WARNING_LEVEL)
             {
                 c = Palette.Red;
 
@@ -289,9 +289,9 @@ public class FactionReport : KSlicedSprite
         if (delta > 0)
         {
             float oLenght = (_xSize.x + _offset) * 9f;
-            float offset = (newValue < 10) ? _offset : (oLenght / (newValue - 10 - 1) - _xSize.x);
+            float offset = (newValue < GameConst.REPUTATION_MAX_LEVEL) ? _offset : (oLenght / (newValue - GameConst.REPUTATION_MAX_LEVEL - 1) - _xSize.x);
 
-            if (newValue > 10 && Items.Count <= 10)
+            if (newValue > GameConst.REPUTATION_MAX_LEVEL && Items.Count <= GameConst.REPUTATION_MAX_LEVEL)
             {
                 ActionPanelTarget.RunAction(
                     new Alpha.ActionSequence(
@@ -308,12 +308,12 @@ public class FactionReport : KSlicedSprite
             {
                 bool last = i == newValue - 1;
 
-                if (i >= 10)
+                if (i >= GameConst.REPUTATION_MAX_LEVEL)
                 {
                     Color c = i == GameConst.OVERFLOW_WARNING_ZONE ? Palette.Orange : 
                               (i > GameConst.OVERFLOW_WARNING_ZONE ? Palette.Red : Palette.LightGreen);
 
-                    var cross = CreateCross(i - 10,
+                    var cross = CreateCross(i - GameConst.REPUTATION_MAX_LEVEL,
                                                c,
                                                0.2f * (i - oldValue), true, true);
                     if (cross == null) continue;
@@ -339,7 +339,7 @@ public class FactionReport : KSlicedSprite
                 }
                 else
                 {
-                    Animations.DropDown(CreateCross(i, Items.Count > i ? (i < 3 ? Palette.Red : Color.black) : Palette.Teal, 0.2f * (i - oldValue)),
+                    Animations.DropDown(CreateCross(i, Items.Count > i ? (i < GameConst.REPUTATION_WARNING_LEVEL ? Palette.Red : Color.black) : Palette.Teal, 0.2f * (i - oldValue)),
                         0.2f * (i - oldValue) + delay,
                         () =>
                         {
@@ -352,9 +352,9 @@ public class FactionReport : KSlicedSprite
                 }
             }
 
-            if (oldValue <= 3 && newValue > 3)
+            if (oldValue <= GameConst.REPUTATION_WARNING_LEVEL && newValue > GameConst.REPUTATION_WARNING_LEVEL)
             {
-                for (int i = 0; i < 3; i++)
+                for (int i = 0; i < GameConst.REPUTATION_WARNING_LEVEL; i++)
                 {
                     if (Help.IsTheSame(Items[i].Color, Palette.Red))
                         Animations.ApplyOnlyColor(Items[i], Color.black, delay);
@@ -387,7 +387,7 @@ public class FactionReport : KSlicedSprite
 
                             if (last)
                             {
-                                if (oldValue > 10 && Items.Count <= 10)
+                                if (oldValue > GameConst.REPUTATION_MAX_LEVEL && Items.Count <= GameConst.REPUTATION_MAX_LEVEL)
                                 {
                                     ActionPanelTarget.RunAction(
                                         new Alpha.ActionSequence(
@@ -413,7 +413,7 @@ public class FactionReport : KSlicedSprite
 
                             if (last)
                             {
-                                if (oldValue > 10 && Items.Count <= 10)
+                                if (oldValue > GameConst.REPUTATION_MAX_LEVEL && Items.Count <= GameConst.REPUTATION_MAX_LEVEL)
                                 {
                                     ActionPanelTarget.RunAction(
                                         new Alpha.ActionSequence(
@@ -435,7 +435,7 @@ public class FactionReport : KSlicedSprite
                 k++;
             }
 
-            if (oldValue > 3 && newValue <= 3)
+            if (oldValue > GameConst.REPUTATION_WARNING_LEVEL && newValue <= GameConst.REPUTATION_WARNING_LEVEL)
             {
                 for (int j = newValue - 1; j >= 0; j--)
                 {
@@ -511,7 +511,7 @@ public class FactionReport : KSlicedSprite
     /// </summary>
     protected virtual KGUI CreateCross(int index, Color color, float destructionDelay = 0f, bool isGold = false, bool live = false, bool fake = false)
     {
-        int itemIndex = index + (isGold ? 10 : 0);
+        int itemIndex = index + (isGold ? GameConst.REPUTATION_MAX_LEVEL : 0);
 
         KSprite cross = new GameObject("X").AddComponent<KSprite>();
         cross.transform.parent = _xPanel.transform;
@@ -544,7 +544,7 @@ public class FactionReport : KSlicedSprite
                 if (!live)
                 {
                     float maxLenght = (_xSize.x + _offset) * 9f;
-                    float offset = maxLenght / (_faction.Reputation - 10 - 1) - _xSize.x;
+                    float offset = maxLenght / (_faction.Reputation - GameConst.REPUTATION_MAX_LEVEL - 1) - _xSize.x;
                     cross.transform.localPosition = new Vector3(index * (_xSize.x + offset), -_xSize.y - _offset, 0);
                 }
                 else
