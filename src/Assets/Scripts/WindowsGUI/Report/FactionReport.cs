@@ -98,17 +98,17 @@ public class FactionReport : KSlicedSprite
         _xPanel = new GameObject("XPanel");
         _xPanel.transform.parent = transform;
 
-        if (faction.Reputation - changes > 10)
+        if (faction.Reputation - changes > GameConst.REPUTATION_MAX_LEVEL)
         {
-            for (int i = 0; i < 10; i++)
+            for (int i = 0; i < GameConst.REPUTATION_MAX_LEVEL; i++)
                 CreateCross(i, Color.black);
 
-            for (int i = 10; i < faction.Reputation - changes; i++)
+            for (int i = GameConst.REPUTATION_MAX_LEVEL; i < faction.Reputation - changes; i++)
             {
                 Color c = i == GameConst.OVERFLOW_WARNING_ZONE ? Palette.Orange : 
                           (i > GameConst.OVERFLOW_WARNING_ZONE ? Palette.Red : Palette.MoneyGreen);
 
-                CreateCross(i - 10, c, isGold: true);
+                CreateCross(i - GameConst.REPUTATION_MAX_LEVEL, c, isGold: true);
             }
 
             _xPanel.transform.localPosition = new Vector3(-4.5f * (_xSize.x + _offset), _xSize.y * 0.5f, -0.1f);
@@ -117,7 +117,7 @@ public class FactionReport : KSlicedSprite
         {
             Color c = Color.black;
 
-            if (faction.Reputation - changes <= 3)
+            if (faction.Reputation - changes <= GameConst.REPUTATION_WARNING_LEVEL)
             {
                 c = Palette.Red;
 
@@ -262,7 +262,7 @@ public class FactionReport : KSlicedSprite
         _wBack.RunAction(new Alpha.ActionOpacityTo(0, 0.5f));
         _wText.RunAction(new Alpha.ActionSequence(
             new Alpha.ActionOpacityTo(0, 0.5f),
-            new Alpha.ActionCallFunc((obj) => { Destroy(back.gameObject); Destroy(text.gameObject); })
+            new Alpha.ActionCallFunc((target) => { Destroy(back.gameObject); Destroy(text.gameObject); })
         ));
     }
 
@@ -289,14 +289,14 @@ public class FactionReport : KSlicedSprite
         if (delta > 0)
         {
             float oLenght = (_xSize.x + _offset) * 9f;
-            float offset = (newValue < 10) ? _offset : (oLenght / (newValue - 10 - 1) - _xSize.x);
+            float offset = (newValue < GameConst.REPUTATION_MAX_LEVEL) ? _offset : (oLenght / (newValue - GameConst.REPUTATION_MAX_LEVEL - 1) - _xSize.x);
 
-            if (newValue > 10 && Items.Count <= 10)
+            if (newValue > GameConst.REPUTATION_MAX_LEVEL && Items.Count <= GameConst.REPUTATION_MAX_LEVEL)
             {
                 ActionPanelTarget.RunAction(
                     new Alpha.ActionSequence(
                         new Alpha.ActionDelay(delay),
-                        new Alpha.ActionCallFunc((fu) => SoundManager.Instance.PlaySfx("Audio/SFX/reputation_grow_gold", false)),
+                        new Alpha.ActionCallFunc((target) => SoundManager.Instance.PlaySfx("Audio/SFX/reputation_grow_gold", false)),
                         new Alpha.ActionEaseExponentialIn(
                            new Alpha.ActionPositionBy(0, _xSize.y * 0.5f, 0, 0.2f)
                         )
@@ -308,17 +308,17 @@ public class FactionReport : KSlicedSprite
             {
                 bool last = i == newValue - 1;
 
-                if (i >= 10)
+                if (i >= GameConst.REPUTATION_MAX_LEVEL)
                 {
                     Color c = i == GameConst.OVERFLOW_WARNING_ZONE ? Palette.Orange : 
                               (i > GameConst.OVERFLOW_WARNING_ZONE ? Palette.Red : Palette.LightGreen);
 
-                    var toremove = CreateCross(i - 10,
+                    var cross = CreateCross(i - GameConst.REPUTATION_MAX_LEVEL,
                                                c,
                                                0.2f * (i - oldValue), true, true);
-                    if (toremove == null) continue;
+                    if (cross == null) continue;
 
-                    Animations.DropDown(toremove, 0.2f * (i - oldValue) + delay,
+                    Animations.DropDown(cross, 0.2f * (i - oldValue) + delay,
                         () =>
                         {
                             IncreseCounter();
@@ -329,7 +329,7 @@ public class FactionReport : KSlicedSprite
                     );
 
                     if (newValue > maxSize && i < newValue - 1)
-                        toremove.RunAction(new Alpha.ActionPositionBy(new Vector3(-(_xSize.x + offset) * (newValue - i - 1), 0f, 0), 0.3f));
+                        cross.RunAction(new Alpha.ActionPositionBy(new Vector3(-(_xSize.x + offset) * (newValue - i - 1), 0f, 0), 0.3f));
 
                     if (Alpha.Player.RealPlayer.GreenCrossesTutorialEnabled)
                     {
@@ -339,7 +339,7 @@ public class FactionReport : KSlicedSprite
                 }
                 else
                 {
-                    Animations.DropDown(CreateCross(i, Items.Count > i ? (i < 3 ? Palette.Red : Color.black) : Palette.Teal, 0.2f * (i - oldValue)),
+                    Animations.DropDown(CreateCross(i, Items.Count > i ? (i < GameConst.REPUTATION_WARNING_LEVEL ? Palette.Red : Color.black) : Palette.Teal, 0.2f * (i - oldValue)),
                         0.2f * (i - oldValue) + delay,
                         () =>
                         {
@@ -352,9 +352,9 @@ public class FactionReport : KSlicedSprite
                 }
             }
 
-            if (oldValue <= 3 && newValue > 3)
+            if (oldValue <= GameConst.REPUTATION_WARNING_LEVEL && newValue > GameConst.REPUTATION_WARNING_LEVEL)
             {
-                for (int i = 0; i < 3; i++)
+                for (int i = 0; i < GameConst.REPUTATION_WARNING_LEVEL; i++)
                 {
                     if (Help.IsTheSame(Items[i].Color, Palette.Red))
                         Animations.ApplyOnlyColor(Items[i], Color.black, delay);
@@ -387,7 +387,7 @@ public class FactionReport : KSlicedSprite
 
                             if (last)
                             {
-                                if (oldValue > 10 && Items.Count <= 10)
+                                if (oldValue > GameConst.REPUTATION_MAX_LEVEL && Items.Count <= GameConst.REPUTATION_MAX_LEVEL)
                                 {
                                     ActionPanelTarget.RunAction(
                                         new Alpha.ActionSequence(
@@ -413,7 +413,7 @@ public class FactionReport : KSlicedSprite
 
                             if (last)
                             {
-                                if (oldValue > 10 && Items.Count <= 10)
+                                if (oldValue > GameConst.REPUTATION_MAX_LEVEL && Items.Count <= GameConst.REPUTATION_MAX_LEVEL)
                                 {
                                     ActionPanelTarget.RunAction(
                                         new Alpha.ActionSequence(
@@ -435,7 +435,7 @@ public class FactionReport : KSlicedSprite
                 k++;
             }
 
-            if (oldValue > 3 && newValue <= 3)
+            if (oldValue > GameConst.REPUTATION_WARNING_LEVEL && newValue <= GameConst.REPUTATION_WARNING_LEVEL)
             {
                 for (int j = newValue - 1; j >= 0; j--)
                 {
@@ -509,21 +509,21 @@ public class FactionReport : KSlicedSprite
     /// <summary>
     /// Создание крестика
     /// </summary>
-    protected virtual KGUI CreateCross(int num, Color color, float destructionDelay = 0f, bool isGold = false, bool live = false, bool fake = false)
+    protected virtual KGUI CreateCross(int index, Color color, float destructionDelay = 0f, bool isGold = false, bool live = false, bool fake = false)
     {
-        int idx = num + (isGold ? 10 : 0);
+        int itemIndex = index + (isGold ? GameConst.REPUTATION_MAX_LEVEL : 0);
 
-        KSprite toreturn = new GameObject("X").AddComponent<KSprite>();
-        toreturn.transform.parent = _xPanel.transform;
-        toreturn.Color = color;
-        toreturn.Load("Atlases/Gameplay/Gameplay", "X");
+        KSprite cross = new GameObject("X").AddComponent<KSprite>();
+        cross.transform.parent = _xPanel.transform;
+        cross.Color = color;
+        cross.Load("Atlases/Gameplay/Gameplay", "X");
 
         if (!fake)
         {
-            if (Items.Count > idx)
+            if (Items.Count > itemIndex)
             {
-                var toDestroy = Items[idx];
-                Items[idx] = toreturn;
+                var toDestroy = Items[itemIndex];
+                Items[itemIndex] = cross;
 
                 Animations.ApplyColorFast(toDestroy, new Color(Palette.Gray.r, Palette.Gray.g, Palette.Gray.b, 0),
                     destructionDelay,
@@ -531,10 +531,10 @@ public class FactionReport : KSlicedSprite
                 );
             }
             else
-                Items.Add(toreturn);
+                Items.Add(cross);
         }
 
-        if (num == 0 && !isGold)
+        if (index == 0 && !isGold)
             _xSize = Help.ReportCrossSize;
 
         if (isGold)
@@ -544,21 +544,21 @@ public class FactionReport : KSlicedSprite
                 if (!live)
                 {
                     float maxLenght = (_xSize.x + _offset) * 9f;
-                    float offset = maxLenght / (_faction.Reputation - 10 - 1) - _xSize.x;
-                    toreturn.transform.localPosition = new Vector3(num * (_xSize.x + offset), -_xSize.y - _offset, 0);
+                    float offset = maxLenght / (_faction.Reputation - GameConst.REPUTATION_MAX_LEVEL - 1) - _xSize.x;
+                    cross.transform.localPosition = new Vector3(index * (_xSize.x + offset), -_xSize.y - _offset, 0);
                 }
                 else
                 {
-                    toreturn.transform.localPosition = new Vector3(9f * (_xSize.x + _offset), -_xSize.y - _offset, 0);
+                    cross.transform.localPosition = new Vector3(9f * (_xSize.x + _offset), -_xSize.y - _offset, 0);
                 }
             }
             else
-                toreturn.transform.localPosition = new Vector3(num * (_xSize.x + _offset), -_xSize.y - _offset, 0);
+                cross.transform.localPosition = new Vector3(index * (_xSize.x + _offset), -_xSize.y - _offset, 0);
         }
         else
-            toreturn.transform.localPosition = new Vector3(num * (_xSize.x + _offset), 0, 0);
+            cross.transform.localPosition = new Vector3(index * (_xSize.x + _offset), 0, 0);
 
-        return toreturn;
+        return cross;
     }
 
     public void SetInput(bool value)
