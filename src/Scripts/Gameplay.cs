@@ -435,35 +435,35 @@ public class Gameplay : UnityObject, IBackCatcher
 		Alpha.Player.RealPlayer.TotalTurns++;
 		GameSession.Current.ArmyRest--;
 		this._turns.IncreaseEffect();
-		Region[] array = (from r in GameSession.Current.World.Regions
+		Region[] ownedRegions = (from r in GameSession.Current.World.Regions
 		where r.State == Region.States.Owned
 		select r).ToArray<Region>();
-		if (array.Length == GameSession.Current.World.Regions.Length)
+		if (ownedRegions.Length == GameSession.Current.World.Regions.Length)
 		{
 			AchievementProgress.IncreaseBy("Invader", 1);
 		}
-		int num = 0;
-		for (int i = 0; i < array.Length; i++)
+		int regionsWithMayor = 0;
+		for (int i = 0; i < ownedRegions.Length; i++)
 		{
-			Region region = array[i];
+			Region region = ownedRegions[i];
 			if (region.Id != lastAudienceRegion)
 			{
 				region.ResetReputationChanges();
 			}
 			if (region.Id != lastAudienceRegion && region.MayorLeft <= 0)
 			{
-				Faction[] array2 = (from f in region.Factions
+				Faction[] factionsWithReputation = (from f in region.Factions
 				where f.Reputation > 0
 				select f).ToArray<Faction>();
-				if (array2.Length > 0)
+				if (factionsWithReputation.Length > 0)
 				{
-					if (array2.Length == 1)
+					if (factionsWithReputation.Length == 1)
 					{
-						array2[0].Reputation--;
+						factionsWithReputation[0].Reputation--;
 					}
 					else
 					{
-						array2[Help.Random.Next(array2.Length)].Reputation--;
+						factionsWithReputation[Help.Random.Next(factionsWithReputation.Length)].Reputation--;
 					}
 				}
 			}
@@ -473,8 +473,8 @@ public class Gameplay : UnityObject, IBackCatcher
 			}
 			if (region.ActiveTrouble == null)
 			{
-				int num2 = (GameSession.Current.Scenario == null) ? 15 : 0;
-				if (GameSession.Current.Turns >= num2 && region.SafeZoneUntil < GameSession.Current.Turns && Help.Random.NextDouble() < 0.029999999329447746)
+				int troublesStartTurn = (GameSession.Current.Scenario == null) ? 15 : 0;
+				if (GameSession.Current.Turns >= troublesStartTurn && region.SafeZoneUntil < GameSession.Current.Turns && Help.Random.NextDouble() < 0.029999999329447746)
 				{
 					region.ActiveTrouble = new RegionTrouble((RegionTrouble.Types)((byte)Help.Random.Next(2)));
 					switch (region.ActiveTrouble.Type)
@@ -513,7 +513,7 @@ public class Gameplay : UnityObject, IBackCatcher
 					}
 					else
 					{
-						List<int> list = new List<int>
+						List<int> factionIds = new List<int>
 						{
 							0,
 							1,
@@ -522,16 +522,16 @@ public class Gameplay : UnityObject, IBackCatcher
 							4,
 							5
 						};
-						int[] array3 = new int[3];
-						for (int k = 0; k < array3.Length; k++)
+						int[] hitFactions = new int[3];
+						for (int k = 0; k < hitFactions.Length; k++)
 						{
-							int index = Help.Random.Next(0, list.Count);
-							array3[k] = list[index];
-							list.RemoveAt(index);
+							int index = Help.Random.Next(0, factionIds.Count);
+							hitFactions[k] = factionIds[index];
+							factionIds.RemoveAt(index);
 						}
-						for (int l = 0; l < array3.Length; l++)
+						for (int l = 0; l < hitFactions.Length; l++)
 						{
-							region.Factions[array3[l]].Reputation--;
+							region.Factions[hitFactions[l]].Reputation--;
 						}
 					}
 					break;
@@ -547,9 +547,9 @@ public class Gameplay : UnityObject, IBackCatcher
 			region.Jail.Update(region);
 			region.AgitpropTower.Agitate(region);
 			this.UpdateFactionsEvents(region);
-			int num3 = region.OilDerrick.Mine();
-			Alpha.Player.RealPlayer.MoneyFromOil += num3;
-			bool flag = true;
+			int income = region.OilDerrick.Mine();
+			Alpha.Player.RealPlayer.MoneyFromOil += income;
+			bool allAboveMax = true;
 			for (int m = 0; m < 6; m++)
 			{
 				if (region.Factions[m].ActiveTrouble == null)
@@ -558,90 +558,90 @@ public class Gameplay : UnityObject, IBackCatcher
 				}
 				if (region.Factions[m].Reputation > 10)
 				{
-					num3 += (region.Factions[m].Reputation - 10) * 20000;
+					income += (region.Factions[m].Reputation - 10) * 20000;
 					Alpha.Player.RealPlayer.FactionIncome++;
 				}
 				else
 				{
-					flag = false;
+					allAboveMax = false;
 				}
 				if (region.Factions[m].Reputation == 19)
 				{
 					AchievementProgress.IncreaseBy("Adored", 1);
 				}
 			}
-			if (flag)
+			if (allAboveMax)
 			{
 				AchievementProgress.IncreaseBy("Favorite", 1);
 			}
 			if (region.AdditionalOutcome < 0)
 			{
-				num3 -= region.AdditionalOutcome;
+				income -= region.AdditionalOutcome;
 			}
-			if (num3 > 0)
+			if (income > 0)
 			{
-				num3 = region.Bank.Income(num3);
-				Alpha.Player.RealPlayer.TotalMoneyIncome += num3;
+				income = region.Bank.Income(income);
+				Alpha.Player.RealPlayer.TotalMoneyIncome += income;
 			}
-			int num4 = 100000;
+			int upkeep = 100000;
 			for (int n = 0; n < 6; n++)
 			{
 				if (region.Factions[n].ActiveTrouble != null && region.Factions[n].ActiveTrouble.Type == FactionTrouble.Types.War)
 				{
-					num4 += 100000;
+					upkeep += 100000;
 				}
 				if (region.Factions[n].Jailed > 0)
 				{
-					num4 += 20000;
+					upkeep += 20000;
 				}
 			}
 			if (region.AdditionalOutcome > 0)
 			{
-				num4 += region.AdditionalOutcome;
+				upkeep += region.AdditionalOutcome;
 			}
 			region.AdditionalOutcome = 0;
-			GameSession.Current.MoneySpend += num4;
-			num3 -= num4;
-			region.LastIncome = num3;
-			GameSession.Current.Money += num3;
+			GameSession.Current.MoneySpend += upkeep;
+			income -= upkeep;
+			region.LastIncome = income;
+			GameSession.Current.Money += income;
 			if (region.MayorLeft > 0)
 			{
-				num++;
+				regionsWithMayor++;
 			}
 		}
-		if (num >= 5)
+		if (regionsWithMayor >= 5)
 		{
 			AchievementProgress.IncreaseBy("Leader", 1);
 		}
-		for (int num5 = 0; num5 < GameSession.Current.World.Regions.Length; num5++)
+		for (int i = 0; i < GameSession.Current.World.Regions.Length; i++)
 		{
-			Region region2 = GameSession.Current.World.Regions[num5];
-			if (region2.Missile != null && region2.Missile.HitTurn <= GameSession.Current.Turns)
+			Region region = GameSession.Current.World.Regions[i];
+			if (region.Missile != null && region.Missile.HitTurn <= GameSession.Current.Turns)
 			{
-				GameSession.Current.HitMissiles.Add(region2.Missile);
-				region2.Missile = null;
-				region2.WarSafeZone = 5;
+				GameSession.Current.HitMissiles.Add(region.Missile);
+				region.Missile = null;
+				region.WarSafeZone = 5;
 			}
 		}
-		for (int num6 = 0; num6 < GameSession.Current.World.Regions.Length; num6++)
+		for (int i = 0; i < GameSession.Current.World.Regions.Length; i++)
 		{
-			Region region3 = GameSession.Current.World.Regions[num6];
-			if (region3.State != Region.States.Available)
+			Region region = GameSession.Current.World.Regions[i];
+			if (region.State != Region.States.Available)
 			{
 				continue;
 			}
-			if (region3.WarSafeZone > 0)
+			if (region.WarSafeZone > 0)
 			{
-				region3.WarSafeZone--;
+				region.WarSafeZone--;
 			}
-			else if (region3.Missile == null && GameSession.Current.Turns >= 15 && Help.Random.NextDouble() <= 0.05000000074505806)
+			else if (region.Missile == null && GameSession.Current.Turns >= 15 && Help.Random.NextDouble() <= 0.05000000074505806)
 			{
 				int targetId = 0;
-				if (array.Length > 0)
+				if (ownedRegions.Length > 0)
 				{
-					targetId = array[Help.Random.Next(array.Length)].Id;
+					targetId = ownedRegions[Help.Random.Next(ownedRegions.Length)].Id;
 				}
-				region3.Missile = new Missile(region3.Id, targetId);
+				region.Missile = new Missile(region.Id, targetId);
 			}
 		}
 		this.CheckTurnConditions();
