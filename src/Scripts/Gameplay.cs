@@ -195,7 +195,7 @@ public class Gameplay : UnityObject, IBackCatcher
 						{
 							return;
 						}
-						Alpha.Player.RealPlayer.Consul += 10;
+						Alpha.Player.RealPlayer.Consul += GameConst.CONSULS_IN_PACK;
 					}));
 				}
 				return;
@@ -473,8 +473,8 @@ public class Gameplay : UnityObject, IBackCatcher
 			}
 			if (region.ActiveTrouble == null)
 			{
-				int troublesStartTurn = (GameSession.Current.Scenario == null) ? 15 : 0;
-				if (GameSession.Current.Turns >= troublesStartTurn && region.SafeZoneUntil < GameSession.Current.Turns && Help.Random.NextDouble() < 0.029999999329447746)
+				int troublesStartTurn = (GameSession.Current.Scenario == null) ? GameConst.EVENTS_START_WITH : 0;
+				if (GameSession.Current.Turns >= troublesStartTurn && region.SafeZoneUntil < GameSession.Current.Turns && Help.Random.NextDouble() < GameConst.EVENTS_CHANCE)
 				{
 					region.ActiveTrouble = new RegionTrouble((RegionTrouble.Types)((byte)Help.Random.Next(2)));
 					switch (region.ActiveTrouble.Type)
@@ -485,9 +485,9 @@ public class Gameplay : UnityObject, IBackCatcher
 					case RegionTrouble.Types.Cataclysm:
 						for (int j = 0; j < region.Factions.Length; j++)
 						{
-							if (region.Factions[j].Reputation > 10)
+							if (region.Factions[j].Reputation > GameConst.REPUTATION_MAX_LEVEL)
 							{
-								region.Factions[j].Reputation = 10;
+								region.Factions[j].Reputation = GameConst.REPUTATION_MAX_LEVEL;
 							}
 						}
 						region.AddEvent(RegionEvent.Types.Cataclysm, -1);
@@ -507,7 +507,7 @@ public class Gameplay : UnityObject, IBackCatcher
 				switch (activeTrouble.Type)
 				{
 				case RegionTrouble.Types.Plague:
-					if (activeTrouble.StartedTurn + 5 <= GameSession.Current.Turns)
+					if (activeTrouble.StartedTurn + GameConst.PLAGUE_LENGTH <= GameSession.Current.Turns)
 					{
 						region.ActiveTrouble = null;
 					}
@@ -536,7 +536,7 @@ public class Gameplay : UnityObject, IBackCatcher
 					}
 					break;
 				case RegionTrouble.Types.Cataclysm:
-					if (activeTrouble.StartedTurn + 5 <= GameSession.Current.Turns)
+					if (activeTrouble.StartedTurn + GameConst.CATACLYSM_LENGTH <= GameSession.Current.Turns)
 					{
 						region.ActiveTrouble = null;
 						AchievementProgress.IncreaseBy("Armageddon", 1);
@@ -556,9 +556,9 @@ public class Gameplay : UnityObject, IBackCatcher
 				{
 					region.Factions[m].PopularPassion++;
 				}
-				if (region.Factions[m].Reputation > 10)
+				if (region.Factions[m].Reputation > GameConst.REPUTATION_MAX_LEVEL)
 				{
-					income += (region.Factions[m].Reputation - 10) * 20000;
+					income += (region.Factions[m].Reputation - GameConst.REPUTATION_MAX_LEVEL) * GameConst.GOLD_CROSS_MONEY_BONUS;
 					Alpha.Player.RealPlayer.FactionIncome++;
 				}
 				else
@@ -583,16 +583,16 @@ public class Gameplay : UnityObject, IBackCatcher
 				income = region.Bank.Income(income);
 				Alpha.Player.RealPlayer.TotalMoneyIncome += income;
 			}
-			int upkeep = 100000;
+			int upkeep = GameConst.REGION_SPENDINGS;
 			for (int n = 0; n < 6; n++)
 			{
 				if (region.Factions[n].ActiveTrouble != null && region.Factions[n].ActiveTrouble.Type == FactionTrouble.Types.War)
 				{
-					upkeep += 100000;
+					upkeep += GameConst.WAR_SPENDINGS;
 				}
 				if (region.Factions[n].Jailed > 0)
 				{
-					upkeep += 20000;
+					upkeep += GameConst.JAIL_SPENDINGS;
 				}
 			}
 			if (region.AdditionalOutcome > 0)
@@ -620,7 +620,7 @@ public class Gameplay : UnityObject, IBackCatcher
 			{
 				GameSession.Current.HitMissiles.Add(region.Missile);
 				region.Missile = null;
-				region.WarSafeZone = 5;
+				region.WarSafeZone = GameConst.WAR_SAFE_ZONE;
 			}
 		}
 		for (int i = 0; i < GameSession.Current.World.Regions.Length; i++)
@@ -634,7 +634,7 @@ public class Gameplay : UnityObject, IBackCatcher
 			{
 				region.WarSafeZone--;
 			}
-			else if (region.Missile == null && GameSession.Current.Turns >= 15 && Help.Random.NextDouble() <= 0.05000000074505806)
+			else if (region.Missile == null && GameSession.Current.Turns >= GameConst.MISSILE_START_WITH && Help.Random.NextDouble() <= GameConst.MISSILE_CHANCE)
 			{
 				int targetId = 0;
 				if (ownedRegions.Length > 0)
@@ -671,7 +671,7 @@ public class Gameplay : UnityObject, IBackCatcher
 					region.AddEvent(RegionEvent.Types.WarStarted, faction.Id);
 					region.AddEvent(RegionEvent.Types.War, faction.Id);
 				}
-				else if (faction.Reputation <= 3)
+				else if (faction.Reputation <= GameConst.REPUTATION_WARNING_LEVEL)
 				{
 					faction.PopularPassion = 0;
 					faction.Warnings++;
@@ -713,12 +713,12 @@ public class Gameplay : UnityObject, IBackCatcher
 					{
 						if (activeTrouble.Type == FactionTrouble.Types.Plot)
 						{
-							if (faction.Reputation > 3)
+							if (faction.Reputation > GameConst.REPUTATION_WARNING_LEVEL)
 							{
 								faction.ActiveTrouble = null;
 								region.RemoveEvent(RegionEvent.Types.PlotWarning, faction.Id);
 							}
-							else if (GameSession.Current.Turns >= faction.ActiveTrouble.StartedTurn + 3)
+							else if (GameSession.Current.Turns >= faction.ActiveTrouble.StartedTurn + GameConst.PLOT_LENGTH)
 							{
 								faction.StartWar();
 								region.RemoveEvent(RegionEvent.Types.PlotWarning, faction.Id);
@@ -727,13 +727,13 @@ public class Gameplay : UnityObject, IBackCatcher
 							}
 						}
 					}
-					else if (activeTrouble.StartedTurn + 5 <= GameSession.Current.Turns)
+					else if (activeTrouble.StartedTurn + GameConst.ATTEMPT_LENGTH <= GameSession.Current.Turns)
 					{
 						region.RemoveEvent(RegionEvent.Types.AssassinationWarning, faction.Id);
 						faction.ActiveTrouble = null;
 						AchievementProgress.IncreaseBy("Castro", 1);
 					}
-					else if (faction.Reputation <= 3)
+					else if (faction.Reputation <= GameConst.REPUTATION_WARNING_LEVEL)
 					{
 						if (region.Id == GameSession.Current.World.Home.Id)
 						{
@@ -822,10 +822,10 @@ public class Gameplay : UnityObject, IBackCatcher
 		if (GameSession.Current.MapRegionInvaded >= 0)
 		{
 			_turnConditionsInCheck = true;
-			SceneController.Instance.DialogsPool.ShowDialog(RewardDialog.CreateRegionInvadedReward(300000, new DialogHandler((DialogResult result) =>
+			SceneController.Instance.DialogsPool.ShowDialog(RewardDialog.CreateRegionInvadedReward(GameConst.REGION_INVADED_REWARD, new DialogHandler((DialogResult result) =>
 			{
 				GameSession.Current.MapRegionInvaded = -1;
-				GameSession.Current.Money += 300000;
+				GameSession.Current.Money += GameConst.REGION_INVADED_REWARD;
 				_turnConditionsInCheck = false;
 				CheckTurnConditions();
 			})));
@@ -835,10 +835,10 @@ public class Gameplay : UnityObject, IBackCatcher
 		{
 			_turnConditionsInCheck = true;
 			SceneController.Instance.DialogsPool.ShowDialog(WorldDominationDialog.Show(null));
-			SceneController.Instance.DialogsPool.ShowDialog(RewardDialog.CreateWorldInvadedReward(350, new DialogHandler((DialogResult result) =>
+			SceneController.Instance.DialogsPool.ShowDialog(RewardDialog.CreateWorldInvadedReward(GameConst.WORLD_DOMINATION_REWARD, new DialogHandler((DialogResult result) =>
 			{
 				GameSession.Current.WorldInvaded = true;
-				Alpha.Player.RealPlayer.StarCoins += 350;
+				Alpha.Player.RealPlayer.StarCoins += GameConst.WORLD_DOMINATION_REWARD;
 				_turnConditionsInCheck = false;
 				CheckTurnConditions();
 			})));
@@ -933,7 +933,7 @@ public class Gameplay : UnityObject, IBackCatcher
 	{
 		get
 		{
-			return this.LastVungleTurn <= GameSession.Current.Turns - 2 && AdHelper.HasRewardedVideo;
+			return this.LastVungleTurn <= GameSession.Current.Turns - GameConst.VUNGLE_TURNS_DELAY && AdHelper.HasRewardedVideo;
 		}
 	}
 
@@ -962,8 +962,8 @@ public class Gameplay : UnityObject, IBackCatcher
 				if (res)
 				{
 					this.LastVungleTurn = GameSession.Current.Turns;
-					Help.ShowMoneyBonus(100000, this._money.transform, this._optionalButton.transform.position - new Vector3(0f, 55f, 0f), TextLabel.VerticalAlignment.Top, TextLabel.HorizontalAlignment.Center);
-					GameSession.Current.Money += 100000;
+					Help.ShowMoneyBonus(GameConst.VUNGLE_BONUS, this._money.transform, this._optionalButton.transform.position - new Vector3(0f, 55f, 0f), TextLabel.VerticalAlignment.Top, TextLabel.HorizontalAlignment.Center);
+					GameSession.Current.Money += GameConst.VUNGLE_BONUS;
 					this.HideVungleButton();
 				}
 			});
