@@ -116,7 +116,7 @@ public class Gameplay : UnityObject, IBackCatcher
 		this._fade.transform.Translate(new Vector3(0f, 0f, -0.01f));
 		this.TopPanel = new GameObject("TopPanel").AddComponent<KSlicedSprite>();
 		this.TopPanel.transform.parent = base.transform;
-		this.TopPanel.transform.position = new Vector3(Help.TargetScreenZero.x, Help.TargetScreenMax.y - 62f - 63f, -10f);
+		this.TopPanel.transform.position = new Vector3(Help.TargetScreenZero.x, Help.TargetScreenMax.y - GameConst.GUI_TOP - 63f, GameConst.GUI_DEPTH);
 		this.TopPanel.Load("Atlases/Gameplay/Gameplay", "TopPanel");
 		this.TopPanel.Anchor = tk2dBaseSprite.Anchor.LowerLeft;
 		this.TopPanel.Size = GameConst.GUI_TOP_PANEL_SIZE;
@@ -124,11 +124,11 @@ public class Gameplay : UnityObject, IBackCatcher
 		this.TopPanel.ActionsLocalMode = true;
 		this._money = new GameObject("Money").AddComponent<Counter>();
 		this._money.transform.parent = this.TopPanel.transform;
-		this._money.transform.position = new Vector3(Help.TargetScreenZero.x + Help.TargetScreenSize.x * 0.13f, Help.TargetScreenMax.y - 62f, -11f);
+		this._money.transform.position = new Vector3(Help.TargetScreenZero.x + Help.TargetScreenSize.x * 0.13f, Help.TargetScreenMax.y - GameConst.GUI_TOP, -11f);
 		this._money.Load<MoneyUpdater>(Palette.AlmostBlack, "MoneyIcon");
 		this._coins = new GameObject("Coins").AddComponent<Counter>();
 		this._coins.transform.parent = this.TopPanel.transform;
-		this._coins.transform.position = new Vector3(Help.ScreenCenter.x + 40f, Help.TargetScreenMax.y - 62f, -11f);
+		this._coins.transform.position = new Vector3(Help.ScreenCenter.x + 40f, Help.TargetScreenMax.y - GameConst.GUI_TOP, -11f);
 		this._coins.Load<CoinsUpdater>(Palette.Gold, "CoinsIcon");
 		BoxCollider2D boxCollider2D = this._coins.gameObject.AddComponent<BoxCollider2D>();
 		boxCollider2D.offset = new Vector2(-145f, 5f);
@@ -142,7 +142,7 @@ public class Gameplay : UnityObject, IBackCatcher
 		};
 		this._turns = new GameObject("Turns").AddComponent<TurnsCounter>();
 		this._turns.transform.parent = this.TopPanel.transform;
-		this._turns.transform.position = new Vector3(Help.TargetScreenZero.x + Help.TargetScreenSize.x * 0.865f, Help.TargetScreenMax.y - 62f, -11f);
+		this._turns.transform.position = new Vector3(Help.TargetScreenZero.x + Help.TargetScreenSize.x * 0.865f, Help.TargetScreenMax.y - GameConst.GUI_TOP, -11f);
 		this._turns.Load();
 		this._menuButton = new GameObject("MenuButton").AddComponent<KSpriteButton>();
 		this._menuButton.transform.parent = base.transform;
@@ -158,7 +158,7 @@ public class Gameplay : UnityObject, IBackCatcher
 		this._menuButton.Load();
 		this._menuButton.Label.transform.Translate(-38f, 0f, -5f);
 		this._menuButton.Label.transform.Rotate(0f, 0f, 90f);
-		this._menuButton.transform.position = new Vector3(Help.TargetScreenZero.x + this._menuButton.Size.x * 0.5f - 20f, 130f, -10f);
+		this._menuButton.transform.position = new Vector3(Help.TargetScreenZero.x + this._menuButton.Size.x * 0.5f - 20f, GameConst.GUI_BOTTOM, GameConst.GUI_DEPTH);
 		this._menuButton.SetInternalScale(-1f, 1f, 1f);
 		this._menuButton.OnPressed += delegate (object sender, EventArgs e)
 		{
@@ -166,7 +166,7 @@ public class Gameplay : UnityObject, IBackCatcher
 		};
 		this.Consul = new GameObject("ConsulButton").AddComponent<CounterButton>();
 		this.Consul.transform.parent = base.transform;
-		this.Consul.transform.position = new Vector3(Help.TargetScreenZero.x + Help.TargetScreenSize.x * 0.75f, 130f, -10f);
+		this.Consul.transform.position = new Vector3(Help.TargetScreenZero.x + Help.TargetScreenSize.x * 0.75f, GameConst.GUI_BOTTOM, GameConst.GUI_DEPTH);
 		this.Consul.Load<ConsulUpdater>("ConsulButton");
 		this.Consul.OnPressed += delegate(object sender, EventArgs e)
 		{
@@ -215,7 +215,7 @@ public class Gameplay : UnityObject, IBackCatcher
 		avatar.Load(-1, -1, -1, -1);
 		this.AvatarButton = new GameObject("AvatarButton").AddComponent<CounterButton>();
 		this.AvatarButton.transform.parent = base.transform;
-		this.AvatarButton.transform.position = new Vector3(Help.TargetScreenZero.x + Help.TargetScreenSize.x * 0.25f, 130f, -10f);
+		this.AvatarButton.transform.position = new Vector3(Help.TargetScreenZero.x + Help.TargetScreenSize.x * 0.25f, GameConst.GUI_BOTTOM, GameConst.GUI_DEPTH);
 		this.AvatarButton.Load("AvatarButton");
 		this.AvatarButton.DisableCounter();
 		this.AvatarButton.OnPressed += delegate(object sender, EventArgs e)
@@ -231,7 +231,7 @@ public class Gameplay : UnityObject, IBackCatcher
 		avatar.transform.localScale = new Vector3(0.55f, 0.55f, 0.55f);
 		this.CentralButton = new GameObject("CentralButton").AddComponent<CentralButton>();
 		this.CentralButton.transform.parent = base.transform;
-		this.CentralButton.transform.position = new Vector3(Help.ScreenCenter.x, 130f, -10f);
+		this.CentralButton.transform.position = new Vector3(Help.ScreenCenter.x, GameConst.GUI_BOTTOM, GameConst.GUI_DEPTH);
 		this.CentralButton.Load(global::CentralButton.Types.Army);
 		this.CentralButton.transform.localScale = new Vector3(0f, 1f, 1f);
 		this.CentralButton.Show();
@@ -989,7 +989,7 @@ public class Gameplay : UnityObject, IBackCatcher
 		{
 			return;
 		}
-		this.TopPanel.RunAction(new ActionEaseBackIn(new ActionPositionTo(-Help.TargetScreenCenter.x, Help.ScreenCenter.y - 62f + 75f, -10f, 0.4f), 1.70158f));
+		this.TopPanel.RunAction(new ActionEaseBackIn(new ActionPositionTo(-Help.TargetScreenCenter.x, Help.ScreenCenter.y - GameConst.GUI_TOP + 75f, GameConst.GUI_DEPTH, 0.4f), 1.70158f));
 		this._topPanelHided = true;
 	}
 
@@ -999,7 +999,7 @@ public class Gameplay : UnityObject, IBackCatcher
 		{
 			return;
 		}
-		this.TopPanel.RunAction(new ActionEaseBounceOut(new ActionPositionTo(-Help.TargetScreenCenter.x, Help.ScreenCenter.y - 62f - 63f, -10f, 0.7f)));
+		this.TopPanel.RunAction(new ActionEaseBounceOut(new ActionPositionTo(-Help.TargetScreenCenter.x, Help.ScreenCenter.y - GameConst.GUI_TOP - 63f, GameConst.GUI_DEPTH, 0.7f)));
 		this._topPanelHided = false;
 	}
 
