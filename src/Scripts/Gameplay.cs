@@ -148,10 +148,8 @@ public class Gameplay : UnityObject, IBackCatcher
 		this._menuButton.transform.parent = base.transform;
 		this._menuButton.CollectionPath = "Atlases/Gameplay/Gameplay";
 		this._menuButton.NormalSpritePath = "QuestButton";
-		KSpriteButton menuButton = this._menuButton;
-		Color disabledColor = Palette.Gray;
-		this._menuButton.NormalColor = disabledColor;
-		menuButton.DisabledColor = disabledColor;
+		this._menuButton.NormalColor = Palette.Gray;
+		this._menuButton.DisabledColor = Palette.Gray;
 		this._menuButton.FontPath = "Fonts/MyriadPro";
 		this._menuButton.FontSize = 115;
 		this._menuButton.Text = "...";
