@@ -87,7 +87,7 @@ public class UnlockCardControl : DialogPage
 		_coinsButton.Layer = 8;
 		_coinsButton.transform.parent = _back.transform;
 		_coinsButton.transform.localPosition = new Vector3(0, -170, -0.2f);
-		_coinsButton.Load (LangLibrary.GetText ("UnlockCardDialog.Unlock"), DialogButton.Resource.Stars, 100);
+		_coinsButton.Load (LangLibrary.GetText ("UnlockCardDialog.Unlock"), DialogButton.Resource.Stars, GameConst.CARD_UNLOCK_STARS_COST);
 		_coinsButton.OnPressed += (sender, e) => {
 			if (ClosePressed != null)
 			{

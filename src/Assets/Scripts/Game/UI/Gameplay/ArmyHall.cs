@@ -649,7 +649,7 @@ public class ArmyHall : KGUI, IGameState, IBackCatcher
 							});	
 							LoadExitControl();
 							_isBattle = true;
-							GameSession.Current.ArmyRest = 6;
+							GameSession.Current.ArmyRest = GameConst.ARMY_REST_TIME;
 						});
 					});
 
@@ -1316,7 +1316,7 @@ public class ArmyHall : KGUI, IGameState, IBackCatcher
 			_aim.Arrow.transform.localPosition = new Vector3(_aim.Arrow.transform.localPosition.x, _aim.Arrow.transform.localPosition.y, -0.1f);
 		}
 		_aim.Arrow.transform.position = Camera.main.ScreenToWorldPoint(screenPos);
-		_aim.Arrow.transform.rotation = Quaternion.Euler(0, 0, 57.29578f * MathEx.AngleForLine(_aim.Arrow.transform.position, card.transform.position) + 90);
+		_aim.Arrow.transform.rotation = Quaternion.Euler(0, 0, Mathf.Rad2Deg * MathEx.AngleForLine(_aim.Arrow.transform.position, card.transform.position) + 90);
 		_aim.UpdateCurve();
 	}
 	

@@ -51,7 +51,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
 
 	int CalculateStarsCost
 	{
-		get { return 100 * (_card.Level - _card.Collected); }
+		get { return GameConst.CARD_UPGRADE_STARS_COST * (_card.Level - _card.Collected); }
 	}
 
 	int CalculateMoneyCost
