@@ -35,7 +35,7 @@ public class CardsSplashController : MonoBehaviour, IGameState
 
     KSlicedSprite _back;
 	List<CardView> _cards;
-	List<CardStatus> _isOpened;
+	List<CardStatus> _statuses;
 
     DialogHandler _beforeClose;
     bool _questControlVisible;
@@ -50,9 +50,9 @@ public class CardsSplashController : MonoBehaviour, IGameState
     {
         get
         {
-            for (int i = 0; i < _isOpened.Count; i++)
+            for (int i = 0; i < _statuses.Count; i++)
             {
-                if (_isOpened[i] == CardStatus.Closed) { return false; }
+                if (_statuses[i] == CardStatus.Closed) { return false; }
             }
 
             return true;
@@ -115,7 +115,7 @@ public class CardsSplashController : MonoBehaviour, IGameState
 	public void Load(CardView cardView, Faction faction)
 	{
 		_cards = new List<CardView>(1);
-		_isOpened = new List<CardStatus>(1) { CardStatus.Closed };
+		_statuses = new List<CardStatus>(1) { CardStatus.Closed };
 
 		// Load card
 		var card = CreateRandomCard(faction);
@@ -139,7 +139,7 @@ public class CardsSplashController : MonoBehaviour, IGameState
 	public void Load(Card.Type reward)
 	{
 		_cards = new List<CardView>(6);
-		_isOpened = new List<CardStatus>(6);
+		_statuses = new List<CardStatus>(6);
 
 		// Load cards
 		for (var i = 0; i < 5; i++)
@@ -148,13 +148,13 @@ public class CardsSplashController : MonoBehaviour, IGameState
 			if (card != null)
 			{
 				_cards.Add(card);
-				_isOpened.Add(CardStatus.Closed);
+				_statuses.Add(CardStatus.Closed);
 			}
 		}
 
 		// Show promo card
 		_cards.Add(CreateCardView(CardsLibrary.Cards[(int)reward]));
-		_isOpened.Add(CardStatus.Closed);
+		_statuses.Add(CardStatus.Closed);
 
 		Load();
 	}
@@ -162,7 +162,7 @@ public class CardsSplashController : MonoBehaviour, IGameState
 	public void Load(int cardsCount)
 	{
 		_cards = new List<CardView>(cardsCount);
-		_isOpened = new List<CardStatus>(cardsCount);
+		_statuses = new List<CardStatus>(cardsCount);
 		// Load cards
 		for (var i = 0; i < cardsCount; i++)
 		{
@@ -170,7 +170,7 @@ public class CardsSplashController : MonoBehaviour, IGameState
 			if (card != null)
 			{
 				_cards.Add(card);
-				_isOpened.Add(CardStatus.Closed);
+				_statuses.Add(CardStatus.Closed);
 			}
 		}
 
@@ -226,7 +226,7 @@ public class CardsSplashController : MonoBehaviour, IGameState
         float delay = 0;
         for (var i = 0; i < _cards.Count; i++)
         {
-            if (_isOpened[i] != CardStatus.Closed) { continue; }
+            if (_statuses[i] != CardStatus.Closed) { continue; }
 
             delay += 0.7f;
 
@@ -263,7 +263,7 @@ public class CardsSplashController : MonoBehaviour, IGameState
 
                 Destroy(_cards[idx].gameObject);
                 _cards[idx] = cardView;
-                _isOpened[idx] = status;
+                _statuses[idx] = status;
 
                 Animations.VerticalFlipIn(cardView);
                 
@@ -314,7 +314,7 @@ public class CardsSplashController : MonoBehaviour, IGameState
 
         if (!animate)
         {
-            if (_isOpened[0] == CardStatus.Closed)
+            if (_statuses[0] == CardStatus.Closed)
             {
                 card.transform.localPosition = new Vector3(0, -Help.TargetScreenSize.y * 0.6f, -0.1f);
                 card.Layer = LayerMask.NameToLayer("Default");
@@ -453,7 +453,7 @@ public class CardsSplashController : MonoBehaviour, IGameState
         dlg.OpenSfx = Resources.Load<AudioClip>(status == CardStatus.NewCard ? "Audio/SFX/card_unlock_new" : "Audio/SFX/card_unlock");
         dlg.OnOpened += () =>
         {
-            _isOpened[idx] = status;
+            _statuses[idx] = status;
             dlg.AddCardCopy();
         };
         dlg.OnBeforeClose += res =>
@@ -492,7 +492,7 @@ public class CardsSplashController : MonoBehaviour, IGameState
         for (var i = 0; i < _cards.Count; i++)
         {
             session.AddValue(string.Format("CSpl_Card{0}", i), (int)_cards[i].Card.Data.Type);
-            session.AddValue(string.Format("CSpl_CardOpened{0}", i), (int)_isOpened[i]);
+            session.AddValue(string.Format("CSpl_CardOpened{0}", i), (int)_statuses[i]);
         }
     }
 
@@ -500,16 +500,16 @@ public class CardsSplashController : MonoBehaviour, IGameState
     {
         var count = (int)session.StateValues["CSpl_CardsCount"].Value;
         _cards = new List<CardView>(count);
-        _isOpened = new List<CardStatus>(count);
+        _statuses = new List<CardStatus>(count);
 
         for (var i = 0; i < count; i++)
         {
             var type = (Card.Type)session.StateValues[string.Format("CSpl_Card{0}", i)].Value;
-            var isOpened = (CardStatus)session.StateValues[string.Format("CSpl_CardOpened{0}", i)].Value;
+            var status = (CardStatus)session.StateValues[string.Format("CSpl_CardOpened{0}", i)].Value;
 
-            var card = (isOpened == CardStatus.Closed) ? CreateCardView(CardsLibrary.Cards[(int)type]) : CreateOpenedView(new Card(CardsLibrary.Cards[(int)type]), isOpened);
+            var card = (status == CardStatus.Closed) ? CreateCardView(CardsLibrary.Cards[(int)type]) : CreateOpenedView(new Card(CardsLibrary.Cards[(int)type]), status);
             _cards.Add(card);
-            _isOpened.Add(isOpened);
+            _statuses.Add(status);
         }
 
         Load();
