@@ -65,8 +65,7 @@ public class CardsSplashController : MonoBehaviour, IGameState
 
     public static CardsSplashController Create()
     {
-        var obj = new GameObject("CardsSplashController").AddComponent<CardsSplashController>();
-        return obj;
+        return new GameObject("CardsSplashController").AddComponent<CardsSplashController>();
     }
 
 	bool GetRandomCardData(int factionId, out CardData data)

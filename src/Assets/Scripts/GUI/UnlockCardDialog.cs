@@ -15,10 +15,10 @@ public class UnlockCardDialog : CardFlippableDialog
 
 	public static UnlockCardDialog Create (Faction faction, CardView cardView = null, CarrouselMenu menu = null)
 	{
-		var obj = new GameObject ("UnlockCardDialog").AddComponent<UnlockCardDialog> ();
-		obj.OpenSfx = Resources.Load<AudioClip> ("Audio/SFX/card_dialog_open");
-		obj.Load (faction, cardView, menu);
-		return obj;
+		var dialog = new GameObject ("UnlockCardDialog").AddComponent<UnlockCardDialog> ();
+		dialog.OpenSfx = Resources.Load<AudioClip> ("Audio/SFX/card_dialog_open");
+		dialog.Load (faction, cardView, menu);
+		return dialog;
 	}
 
 	private DialogPage CreateUnlockCard ()
