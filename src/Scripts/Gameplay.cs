@@ -474,7 +474,7 @@ public class Gameplay : UnityObject, IBackCatcher
 				int troublesStartTurn = (GameSession.Current.Scenario == null) ? GameConst.EVENTS_START_WITH : 0;
 				if (GameSession.Current.Turns >= troublesStartTurn && region.SafeZoneUntil < GameSession.Current.Turns && Help.Random.NextDouble() < GameConst.EVENTS_CHANCE)
 				{
-					region.ActiveTrouble = new RegionTrouble((RegionTrouble.Types)((byte)Help.Random.Next(2)));
+					region.ActiveTrouble = new RegionTrouble((RegionTrouble.Types)Help.Random.Next(2));
 					switch (region.ActiveTrouble.Type)
 					{
 					case RegionTrouble.Types.Plague:
