@@ -116,7 +116,7 @@ public class Gameplay : UnityObject, IBackCatcher
 		this._fade.transform.Translate(new Vector3(0f, 0f, -0.01f));
 		this.TopPanel = new GameObject("TopPanel").AddComponent<KSlicedSprite>();
 		this.TopPanel.transform.parent = base.transform;
-		this.TopPanel.transform.position = new Vector3(Help.TargetScreenZero.x, Help.TargetScreenMax.y - 62f - 63f, -10f);
+		this.TopPanel.transform.position = new Vector3(Help.TargetScreenZero.x, Help.TargetScreenMax.y - GameConst.GUI_TOP - 63f, GameConst.GUI_DEPTH);
 		this.TopPanel.Load("Atlases/Gameplay/Gameplay", "TopPanel");
 		this.TopPanel.Anchor = tk2dBaseSprite.Anchor.LowerLeft;
 		this.TopPanel.Size = GameConst.GUI_TOP_PANEL_SIZE;
@@ -124,11 +124,11 @@ public class Gameplay : UnityObject, IBackCatcher
 		this.TopPanel.ActionsLocalMode = true;
 		this._money = new GameObject("Money").AddComponent<Counter>();
 		this._money.transform.parent = this.TopPanel.transform;
-		this._money.transform.position = new Vector3(Help.TargetScreenZero.x + Help.TargetScreenSize.x * 0.13f, Help.TargetScreenMax.y - 62f, -11f);
+		this._money.transform.position = new Vector3(Help.TargetScreenZero.x + Help.TargetScreenSize.x * 0.13f, Help.TargetScreenMax.y - GameConst.GUI_TOP, -11f);
 		this._money.Load<MoneyUpdater>(Palette.AlmostBlack, "MoneyIcon");
 		this._coins = new GameObject("Coins").AddComponent<Counter>();
 		this._coins.transform.parent = this.TopPanel.transform;
-		this._coins.transform.position = new Vector3(Help.ScreenCenter.x + 40f, Help.TargetScreenMax.y - 62f, -11f);
+		this._coins.transform.position = new Vector3(Help.ScreenCenter.x + 40f, Help.TargetScreenMax.y - GameConst.GUI_TOP, -11f);
 		this._coins.Load<CoinsUpdater>(Palette.Gold, "CoinsIcon");
 		BoxCollider2D boxCollider2D = this._coins.gameObject.AddComponent<BoxCollider2D>();
 		boxCollider2D.offset = new Vector2(-145f, 5f);
@@ -142,23 +142,21 @@ public class Gameplay : UnityObject, IBackCatcher
 		};
 		this._turns = new GameObject("Turns").AddComponent<TurnsCounter>();
 		this._turns.transform.parent = this.TopPanel.transform;
-		this._turns.transform.position = new Vector3(Help.TargetScreenZero.x + Help.TargetScreenSize.x * 0.865f, Help.TargetScreenMax.y - 62f, -11f);
+		this._turns.transform.position = new Vector3(Help.TargetScreenZero.x + Help.TargetScreenSize.x * 0.865f, Help.TargetScreenMax.y - GameConst.GUI_TOP, -11f);
 		this._turns.Load();
 		this._menuButton = new GameObject("MenuButton").AddComponent<KSpriteButton>();
 		this._menuButton.transform.parent = base.transform;
 		this._menuButton.CollectionPath = "Atlases/Gameplay/Gameplay";
 		this._menuButton.NormalSpritePath = "QuestButton";
-		KSpriteButton menuButton = this._menuButton;
-		Color disabledColor = Palette.Gray;
-		this._menuButton.NormalColor = disabledColor;
-		menuButton.DisabledColor = disabledColor;
+		this._menuButton.NormalColor = Palette.Gray;
+		this._menuButton.DisabledColor = Palette.Gray;
 		this._menuButton.FontPath = "Fonts/MyriadPro";
 		this._menuButton.FontSize = 115;
 		this._menuButton.Text = "...";
 		this._menuButton.Load();
 		this._menuButton.Label.transform.Translate(-38f, 0f, -5f);
 		this._menuButton.Label.transform.Rotate(0f, 0f, 90f);
-		this._menuButton.transform.position = new Vector3(Help.TargetScreenZero.x + this._menuButton.Size.x * 0.5f - 20f, 130f, -10f);
+		this._menuButton.transform.position = new Vector3(Help.TargetScreenZero.x + this._menuButton.Size.x * 0.5f - 20f, GameConst.GUI_BOTTOM, GameConst.GUI_DEPTH);
 		this._menuButton.SetInternalScale(-1f, 1f, 1f);
 		this._menuButton.OnPressed += delegate (object sender, EventArgs e)
 		{
@@ -166,7 +164,7 @@ public class Gameplay : UnityObject, IBackCatcher
 		};
 		this.Consul = new GameObject("ConsulButton").AddComponent<CounterButton>();
 		this.Consul.transform.parent = base.transform;
-		this.Consul.transform.position = new Vector3(Help.TargetScreenZero.x + Help.TargetScreenSize.x * 0.75f, 130f, -10f);
+		this.Consul.transform.position = new Vector3(Help.TargetScreenZero.x + Help.TargetScreenSize.x * 0.75f, GameConst.GUI_BOTTOM, GameConst.GUI_DEPTH);
 		this.Consul.Load<ConsulUpdater>("ConsulButton");
 		this.Consul.OnPressed += delegate(object sender, EventArgs e)
 		{
@@ -195,7 +193,7 @@ public class Gameplay : UnityObject, IBackCatcher
 						{
 							return;
 						}
-						Alpha.Player.RealPlayer.Consul += 10;
+						Alpha.Player.RealPlayer.Consul += GameConst.CONSULS_IN_PACK;
 					}));
 				}
 				return;
@@ -215,7 +213,7 @@ public class Gameplay : UnityObject, IBackCatcher
 		avatar.Load(-1, -1, -1, -1);
 		this.AvatarButton = new GameObject("AvatarButton").AddComponent<CounterButton>();
 		this.AvatarButton.transform.parent = base.transform;
-		this.AvatarButton.transform.position = new Vector3(Help.TargetScreenZero.x + Help.TargetScreenSize.x * 0.25f, 130f, -10f);
+		this.AvatarButton.transform.position = new Vector3(Help.TargetScreenZero.x + Help.TargetScreenSize.x * 0.25f, GameConst.GUI_BOTTOM, GameConst.GUI_DEPTH);
 		this.AvatarButton.Load("AvatarButton");
 		this.AvatarButton.DisableCounter();
 		this.AvatarButton.OnPressed += delegate(object sender, EventArgs e)
@@ -231,7 +229,7 @@ public class Gameplay : UnityObject, IBackCatcher
 		avatar.transform.localScale = new Vector3(0.55f, 0.55f, 0.55f);
 		this.CentralButton = new GameObject("CentralButton").AddComponent<CentralButton>();
 		this.CentralButton.transform.parent = base.transform;
-		this.CentralButton.transform.position = new Vector3(Help.ScreenCenter.x, 130f, -10f);
+		this.CentralButton.transform.position = new Vector3(Help.ScreenCenter.x, GameConst.GUI_BOTTOM, GameConst.GUI_DEPTH);
 		this.CentralButton.Load(global::CentralButton.Types.Army);
 		this.CentralButton.transform.localScale = new Vector3(0f, 1f, 1f);
 		this.CentralButton.Show();
@@ -435,35 +433,35 @@ public class Gameplay : UnityObject, IBackCatcher
 		Alpha.Player.RealPlayer.TotalTurns++;
 		GameSession.Current.ArmyRest--;
 		this._turns.IncreaseEffect();
-		Region[] array = (from r in GameSession.Current.World.Regions
+		Region[] ownedRegions = (from r in GameSession.Current.World.Regions
 		where r.State == Region.States.Owned
 		select r).ToArray<Region>();
-		if (array.Length == GameSession.Current.World.Regions.Length)
+		if (ownedRegions.Length == GameSession.Current.World.Regions.Length)
 		{
 			AchievementProgress.IncreaseBy("Invader", 1);
 		}
-		int num = 0;
-		for (int i = 0; i < array.Length; i++)
+		int regionsWithMayor = 0;
+		for (int i = 0; i < ownedRegions.Length; i++)
 		{
-			Region region = array[i];
+			Region region = ownedRegions[i];
 			if (region.Id != lastAudienceRegion)
 			{
 				region.ResetReputationChanges();
 			}
 			if (region.Id != lastAudienceRegion && region.MayorLeft <= 0)
 			{
-				Faction[] array2 = (from f in region.Factions
+				Faction[] factionsWithReputation = (from f in region.Factions
 				where f.Reputation > 0
 				select f).ToArray<Faction>();
-				if (array2.Length > 0)
+				if (factionsWithReputation.Length > 0)
 				{
-					if (array2.Length == 1)
+					if (factionsWithReputation.Length == 1)
 					{
-						array2[0].Reputation--;
+						factionsWithReputation[0].Reputation--;
 					}
 					else
 					{
-						array2[Help.Random.Next(array2.Length)].Reputation--;
+						factionsWithReputation[Help.Random.Next(factionsWithReputation.Length)].Reputation--;
 					}
 				}
 			}
@@ -473,10 +471,10 @@ public class Gameplay : UnityObject, IBackCatcher
 			}
 			if (region.ActiveTrouble == null)
 			{
-				int num2 = (GameSession.Current.Scenario == null) ? 15 : 0;
-				if (GameSession.Current.Turns >= num2 && region.SafeZoneUntil < GameSession.Current.Turns && Help.Random.NextDouble() < 0.029999999329447746)
+				int troublesStartTurn = (GameSession.Current.Scenario == null) ? GameConst.EVENTS_START_WITH : 0;
+				if (GameSession.Current.Turns >= troublesStartTurn && region.SafeZoneUntil < GameSession.Current.Turns && Help.Random.NextDouble() < GameConst.EVENTS_CHANCE)
 				{
-					region.ActiveTrouble = new RegionTrouble((RegionTrouble.Types)((byte)Help.Random.Next(2)));
+					region.ActiveTrouble = new RegionTrouble((RegionTrouble.Types)Help.Random.Next(2));
 					switch (region.ActiveTrouble.Type)
 					{
 					case RegionTrouble.Types.Plague:
@@ -485,9 +483,9 @@ public class Gameplay : UnityObject, IBackCatcher
 					case RegionTrouble.Types.Cataclysm:
 						for (int j = 0; j < region.Factions.Length; j++)
 						{
-							if (region.Factions[j].Reputation > 10)
+							if (region.Factions[j].Reputation > GameConst.REPUTATION_MAX_LEVEL)
 							{
-								region.Factions[j].Reputation = 10;
+								region.Factions[j].Reputation = GameConst.REPUTATION_MAX_LEVEL;
 							}
 						}
 						region.AddEvent(RegionEvent.Types.Cataclysm, -1);
@@ -507,13 +505,13 @@ public class Gameplay : UnityObject, IBackCatcher
 				switch (activeTrouble.Type)
 				{
 				case RegionTrouble.Types.Plague:
-					if (activeTrouble.StartedTurn + 5 <= GameSession.Current.Turns)
+					if (activeTrouble.StartedTurn + GameConst.PLAGUE_LENGTH <= GameSession.Current.Turns)
 					{
 						region.ActiveTrouble = null;
 					}
 					else
 					{
-						List<int> list = new List<int>
+						List<int> factionIds = new List<int>
 						{
 							0,
 							1,
@@ -522,21 +520,21 @@ public class Gameplay : UnityObject, IBackCatcher
 							4,
 							5
 						};
-						int[] array3 = new int[3];
-						for (int k = 0; k < array3.Length; k++)
+						int[] hitFactions = new int[3];
+						for (int k = 0; k < hitFactions.Length; k++)
 						{
-							int index = Help.Random.Next(0, list.Count);
-							array3[k] = list[index];
-							list.RemoveAt(index);
+							int index = Help.Random.Next(0, factionIds.Count);
+							hitFactions[k] = factionIds[index];
+							factionIds.RemoveAt(index);
 						}
-						for (int l = 0; l < array3.Length; l++)
+						for (int l = 0; l < hitFactions.Length; l++)
 						{
-							region.Factions[array3[l]].Reputation--;
+							region.Factions[hitFactions[l]].Reputation--;
 						}
 					}
 					break;
 				case RegionTrouble.Types.Cataclysm:
-					if (activeTrouble.StartedTurn + 5 <= GameSession.Current.Turns)
+					if (activeTrouble.StartedTurn + GameConst.CATACLYSM_LENGTH <= GameSession.Current.Turns)
 					{
 						region.ActiveTrouble = null;
 						AchievementProgress.IncreaseBy("Armageddon", 1);
@@ -547,101 +545,101 @@ public class Gameplay : UnityObject, IBackCatcher
 			region.Jail.Update(region);
 			region.AgitpropTower.Agitate(region);
 			this.UpdateFactionsEvents(region);
-			int num3 = region.OilDerrick.Mine();
-			Alpha.Player.RealPlayer.MoneyFromOil += num3;
-			bool flag = true;
+			int income = region.OilDerrick.Mine();
+			Alpha.Player.RealPlayer.MoneyFromOil += income;
+			bool allAboveMax = true;
 			for (int m = 0; m < 6; m++)
 			{
 				if (region.Factions[m].ActiveTrouble == null)
 				{
 					region.Factions[m].PopularPassion++;
 				}
-				if (region.Factions[m].Reputation > 10)
+				if (region.Factions[m].Reputation > GameConst.REPUTATION_MAX_LEVEL)
 				{
-					num3 += (region.Factions[m].Reputation - 10) * 20000;
+					income += (region.Factions[m].Reputation - GameConst.REPUTATION_MAX_LEVEL) * GameConst.GOLD_CROSS_MONEY_BONUS;
 					Alpha.Player.RealPlayer.FactionIncome++;
 				}
 				else
 				{
-					flag = false;
+					allAboveMax = false;
 				}
 				if (region.Factions[m].Reputation == 19)
 				{
 					AchievementProgress.IncreaseBy("Adored", 1);
 				}
 			}
-			if (flag)
+			if (allAboveMax)
 			{
 				AchievementProgress.IncreaseBy("Favorite", 1);
 			}
 			if (region.AdditionalOutcome < 0)
 			{
-				num3 -= region.AdditionalOutcome;
+				income -= region.AdditionalOutcome;
 			}
-			if (num3 > 0)
+			if (income > 0)
 			{
-				num3 = region.Bank.Income(num3);
-				Alpha.Player.RealPlayer.TotalMoneyIncome += num3;
+				income = region.Bank.Income(income);
+				Alpha.Player.RealPlayer.TotalMoneyIncome += income;
 			}
-			int num4 = 100000;
+			int upkeep = GameConst.REGION_SPENDINGS;
 			for (int n = 0; n < 6; n++)
 			{
 				if (region.Factions[n].ActiveTrouble != null && region.Factions[n].ActiveTrouble.Type == FactionTrouble.Types.War)
 				{
-					num4 += 100000;
+					upkeep += GameConst.WAR_SPENDINGS;
 				}
 				if (region.Factions[n].Jailed > 0)
 				{
-					num4 += 20000;
+					upkeep += GameConst.JAIL_SPENDINGS;
 				}
 			}
 			if (region.AdditionalOutcome > 0)
 			{
-				num4 += region.AdditionalOutcome;
+				upkeep += region.AdditionalOutcome;
 			}
 			region.AdditionalOutcome = 0;
-			GameSession.Current.MoneySpend += num4;
-			num3 -= num4;
-			region.LastIncome = num3;
-			GameSession.Current.Money += num3;
+			GameSession.Current.MoneySpend += upkeep;
+			income -= upkeep;
+			region.LastIncome = income;
+			GameSession.Current.Money += income;
 			if (region.MayorLeft > 0)
 			{
-				num++;
+				regionsWithMayor++;
 			}
 		}
-		if (num >= 5)
+		if (regionsWithMayor >= 5)
 		{
 			AchievementProgress.IncreaseBy("Leader", 1);
 		}
-		for (int num5 = 0; num5 < GameSession.Current.World.Regions.Length; num5++)
+		for (int i = 0; i < GameSession.Current.World.Regions.Length; i++)
 		{
-			Region region2 = GameSession.Current.World.Regions[num5];
-			if (region2.Missile != null && region2.Missile.HitTurn <= GameSession.Current.Turns)
+			Region region = GameSession.Current.World.Regions[i];
+			if (region.Missile != null && region.Missile.HitTurn <= GameSession.Current.Turns)
 			{
-				GameSession.Current.HitMissiles.Add(region2.Missile);
-				region2.Missile = null;
-				region2.WarSafeZone = 5;
+				GameSession.Current.HitMissiles.Add(region.Missile);
+				region.Missile = null;
+				region.WarSafeZone = GameConst.WAR_SAFE_ZONE;
 			}
 		}
-		for (int num6 = 0; num6 < GameSession.Current.World.Regions.Length; num6++)
+		for (int i = 0; i < GameSession.Current.World.Regions.Length; i++)
 		{
-			Region region3 = GameSession.Current.World.Regions[num6];
-			if (region3.State != Region.States.Available)
+			Region region = GameSession.Current.World.Regions[i];
+			if (region.State != Region.States.Available)
 			{
 				continue;
 			}
-			if (region3.WarSafeZone > 0)
+			if (region.WarSafeZone > 0)
 			{
-				region3.WarSafeZone--;
+				region.WarSafeZone--;
 			}
-			else if (region3.Missile == null && GameSession.Current.Turns >= 15 && Help.Random.NextDouble() <= 0.05000000074505806)
+			else if (region.Missile == null && GameSession.Current.Turns >= GameConst.MISSILE_START_WITH && Help.Random.NextDouble() <= GameConst.MISSILE_CHANCE)
 			{
 				int targetId = 0;
-				if (array.Length > 0)
+				if (ownedRegions.Length > 0)
 				{
-					targetId = array[Help.Random.Next(array.Length)].Id;
+					targetId = ownedRegions[Help.Random.Next(ownedRegions.Length)].Id;
 				}
-				region3.Missile = new Missile(region3.Id, targetId);
+				region.Missile = new Missile(region.Id, targetId);
 			}
 		}
 		this.CheckTurnConditions();
@@ -671,7 +669,7 @@ public class Gameplay : UnityObject, IBackCatcher
 					region.AddEvent(RegionEvent.Types.WarStarted, faction.Id);
 					region.AddEvent(RegionEvent.Types.War, faction.Id);
 				}
-				else if (faction.Reputation <= 3)
+				else if (faction.Reputation <= GameConst.REPUTATION_WARNING_LEVEL)
 				{
 					faction.PopularPassion = 0;
 					faction.Warnings++;
@@ -713,12 +711,12 @@ public class Gameplay : UnityObject, IBackCatcher
 					{
 						if (activeTrouble.Type == FactionTrouble.Types.Plot)
 						{
-							if (faction.Reputation > 3)
+							if (faction.Reputation > GameConst.REPUTATION_WARNING_LEVEL)
 							{
 								faction.ActiveTrouble = null;
 								region.RemoveEvent(RegionEvent.Types.PlotWarning, faction.Id);
 							}
-							else if (GameSession.Current.Turns >= faction.ActiveTrouble.StartedTurn + 3)
+							else if (GameSession.Current.Turns >= faction.ActiveTrouble.StartedTurn + GameConst.PLOT_LENGTH)
 							{
 								faction.StartWar();
 								region.RemoveEvent(RegionEvent.Types.PlotWarning, faction.Id);
@@ -727,13 +725,13 @@ public class Gameplay : UnityObject, IBackCatcher
 							}
 						}
 					}
-					else if (activeTrouble.StartedTurn + 5 <= GameSession.Current.Turns)
+					else if (activeTrouble.StartedTurn + GameConst.ATTEMPT_LENGTH <= GameSession.Current.Turns)
 					{
 						region.RemoveEvent(RegionEvent.Types.AssassinationWarning, faction.Id);
 						faction.ActiveTrouble = null;
 						AchievementProgress.IncreaseBy("Castro", 1);
 					}
-					else if (faction.Reputation <= 3)
+					else if (faction.Reputation <= GameConst.REPUTATION_WARNING_LEVEL)
 					{
 						if (region.Id == GameSession.Current.World.Home.Id)
 						{
@@ -822,10 +820,10 @@ public class Gameplay : UnityObject, IBackCatcher
 		if (GameSession.Current.MapRegionInvaded >= 0)
 		{
 			_turnConditionsInCheck = true;
-			SceneController.Instance.DialogsPool.ShowDialog(RewardDialog.CreateRegionInvadedReward(300000, new DialogHandler((DialogResult result) =>
+			SceneController.Instance.DialogsPool.ShowDialog(RewardDialog.CreateRegionInvadedReward(GameConst.REGION_INVADED_REWARD, new DialogHandler((DialogResult result) =>
 			{
 				GameSession.Current.MapRegionInvaded = -1;
-				GameSession.Current.Money += 300000;
+				GameSession.Current.Money += GameConst.REGION_INVADED_REWARD;
 				_turnConditionsInCheck = false;
 				CheckTurnConditions();
 			})));
@@ -835,10 +833,10 @@ public class Gameplay : UnityObject, IBackCatcher
 		{
 			_turnConditionsInCheck = true;
 			SceneController.Instance.DialogsPool.ShowDialog(WorldDominationDialog.Show(null));
-			SceneController.Instance.DialogsPool.ShowDialog(RewardDialog.CreateWorldInvadedReward(350, new DialogHandler((DialogResult result) =>
+			SceneController.Instance.DialogsPool.ShowDialog(RewardDialog.CreateWorldInvadedReward(GameConst.WORLD_DOMINATION_REWARD, new DialogHandler((DialogResult result) =>
 			{
 				GameSession.Current.WorldInvaded = true;
-				Alpha.Player.RealPlayer.StarCoins += 350;
+				Alpha.Player.RealPlayer.StarCoins += GameConst.WORLD_DOMINATION_REWARD;
 				_turnConditionsInCheck = false;
 				CheckTurnConditions();
 			})));
@@ -933,7 +931,7 @@ public class Gameplay : UnityObject, IBackCatcher
 	{
 		get
 		{
-			return this.LastVungleTurn <= GameSession.Current.Turns - 2 && AdHelper.HasRewardedVideo;
+			return this.LastVungleTurn <= GameSession.Current.Turns - GameConst.VUNGLE_TURNS_DELAY && AdHelper.HasRewardedVideo;
 		}
 	}
 
@@ -962,8 +960,8 @@ public class Gameplay : UnityObject, IBackCatcher
 				if (res)
 				{
 					this.LastVungleTurn = GameSession.Current.Turns;
-					Help.ShowMoneyBonus(100000, this._money.transform, this._optionalButton.transform.position - new Vector3(0f, 55f, 0f), TextLabel.VerticalAlignment.Top, TextLabel.HorizontalAlignment.Center);
-					GameSession.Current.Money += 100000;
+					Help.ShowMoneyBonus(GameConst.VUNGLE_BONUS, this._money.transform, this._optionalButton.transform.position - new Vector3(0f, 55f, 0f), TextLabel.VerticalAlignment.Top, TextLabel.HorizontalAlignment.Center);
+					GameSession.Current.Money += GameConst.VUNGLE_BONUS;
 					this.HideVungleButton();
 				}
 			});
@@ -989,7 +987,7 @@ public class Gameplay : UnityObject, IBackCatcher
 		{
 			return;
 		}
-		this.TopPanel.RunAction(new ActionEaseBackIn(new ActionPositionTo(-Help.TargetScreenCenter.x, Help.ScreenCenter.y - 62f + 75f, -10f, 0.4f), 1.70158f));
+		this.TopPanel.RunAction(new ActionEaseBackIn(new ActionPositionTo(-Help.TargetScreenCenter.x, Help.ScreenCenter.y - GameConst.GUI_TOP + 75f, GameConst.GUI_DEPTH, 0.4f), 1.70158f));
 		this._topPanelHided = true;
 	}
 
@@ -999,7 +997,7 @@ public class Gameplay : UnityObject, IBackCatcher
 		{
 			return;
 		}
-		this.TopPanel.RunAction(new ActionEaseBounceOut(new ActionPositionTo(-Help.TargetScreenCenter.x, Help.ScreenCenter.y - 62f - 63f, -10f, 0.7f)));
+		this.TopPanel.RunAction(new ActionEaseBounceOut(new ActionPositionTo(-Help.TargetScreenCenter.x, Help.ScreenCenter.y - GameConst.GUI_TOP - 63f, GameConst.GUI_DEPTH, 0.7f)));
 		this._topPanelHided = false;
 	}
 
