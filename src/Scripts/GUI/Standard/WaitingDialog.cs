@@ -9,12 +9,12 @@ public class WaitingDialog : BaseAnimationDialog
 
 	public static WaitingDialog Create (DialogHandler onClose = null)
 	{
-		WaitingDialog obj = new GameObject ("WaitingDialog").AddComponent<WaitingDialog> ();
-		obj.Load ();
+		WaitingDialog dialog = new GameObject ("WaitingDialog").AddComponent<WaitingDialog> ();
+		dialog.Load ();
 		if (onClose != null) {
-			obj.OnCloseHandler += onClose;
+			dialog.OnCloseHandler += onClose;
 		}
-		return obj;
+		return dialog;
 	}
 
 	#region implemented abstract members of KGUI
@@ -25,7 +25,7 @@ public class WaitingDialog : BaseAnimationDialog
 		Size = new Vector2 (Help.ScreenSize.x * 0.95f, 500f);
 
 		_back = new GameObject ("Back").AddComponent<KSlicedSprite> ();
-		_back.Layer = 8;
+		_back.Layer = Dialog.LAYER;
 		_back.transform.parent = this.transform;
 		_back.transform.localPosition = Vector3.zero;
 		_back.Load ("Atlases/Gameplay/Gameplay", "DialogBack");
@@ -34,7 +34,7 @@ public class WaitingDialog : BaseAnimationDialog
 		_back.Size = Size;
 
 		_text = new GameObject ("Test").AddComponent<KText> ();
-		_text.gameObject.layer = 8;
+		_text.gameObject.layer = Dialog.LAYER;
 		_text.FontPath = "Fonts/MyriadPro";
 		_text.FontSize = 30;
 		_text.MaxWidth = Size.x * 0.9f;
@@ -48,7 +48,7 @@ public class WaitingDialog : BaseAnimationDialog
 		_indicator.transform.parent = this.transform;
 		_indicator.transform.localPosition = new Vector3 (0, -60, -0.1f);
 		_indicator.transform.localScale = new Vector3 (1, 1, 1);
-		_indicator.LayerId = 8;
+		_indicator.LayerId = Dialog.LAYER;
 		_indicator.Color = Color.white;
 
 		_button = new GameObject ("ResetHintsButton").AddComponent<KSlicedButton> ();
@@ -62,7 +62,7 @@ public class WaitingDialog : BaseAnimationDialog
 		_button.NormalColor = Palette.LightGreen;
 		_button.TextColor = Palette.AlmostBlack;
 		_button.Load ();
-		_button.Layer = 8;
+		_button.Layer = Dialog.LAYER;
 		_button.Size = new Vector2 (250, 80);
 
 		_button.gameObject.SetActive (false);
