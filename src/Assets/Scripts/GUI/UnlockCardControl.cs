@@ -24,7 +24,7 @@ public class UnlockCardControl : DialogPage
 		base.Load ();
 
 		_back = new GameObject ("Background").AddComponent<KSlicedSprite> ();
-		_back.Layer = 8;
+		_back.Layer = Dialog.LAYER;
 		_back.Load ("Atlases/Dialogs/Dialogs", "RedBack");
 		_back.transform.parent = transform;
 		_back.transform.localPosition = Vector3.zero;
@@ -32,7 +32,7 @@ public class UnlockCardControl : DialogPage
 
 		_close = new GameObject ("CloseButton").AddComponent<KSpriteButton> ();
 		_close.transform.parent = _back.transform;
-		_close.Layer = 8;
+		_close.Layer = Dialog.LAYER;
 		_close.NormalColor = Color.black;
 		_close.PressedColor = Color.white;
 		_close.CollectionPath = "Atlases/Gameplay/Gameplay";
@@ -46,7 +46,7 @@ public class UnlockCardControl : DialogPage
 		});
 
 		_rays = RadialRaysMesh.Create ();
-		_rays.gameObject.layer = 8;
+		_rays.gameObject.layer = Dialog.LAYER;
 		_rays.transform.parent = _back.transform;
 		_rays.transform.localPosition = new Vector3(0, 90, -0.1f);
 		_rays.RayLenght = _size.x * 0.5f;
@@ -56,13 +56,13 @@ public class UnlockCardControl : DialogPage
 		_rays.RunAction (new ActionRepeatForever (new ActionRotateBy (new Vector3 (0, 0, -90), 2.5f)));
 
 		_card = new GameObject ("card").AddComponent<CardView> ();
-		_card.Layer = 8;
+		_card.Layer = Dialog.LAYER;
 		_card.Load (faction, true);
 		_card.transform.parent = _back.transform;
 		_card.transform.localPosition = Help.Translate(_rays.transform.localPosition, 0, 0, -0.1f);	
 
 		KText text = new GameObject ("captionText").AddComponent<KText> ();
-		text.gameObject.layer = 8;
+		text.gameObject.layer = Dialog.LAYER;
 		text.transform.parent = _back.transform;
 		text.transform.localPosition = new Vector3(0, -60, -0.2f);
 		text.FontPath = "Fonts/Rodchenko";
@@ -71,7 +71,7 @@ public class UnlockCardControl : DialogPage
 		text.Text = LangLibrary.GetText ("UnlockCardDialog.Text");
 
 		_moneyButton = new GameObject ("UnlockForMoney").AddComponent<DialogButton> ();
-		_moneyButton.Layer = 8;
+		_moneyButton.Layer = Dialog.LAYER;
 		_moneyButton.transform.parent = _back.transform;
 		_moneyButton.transform.localPosition = new Vector3(0, -260, -0.2f);
 		_moneyButton.Load (string.Empty, DialogButton.Resource.Money, GameConst.CARD_UNLOCK_MONEY_COST);
@@ -84,7 +84,7 @@ public class UnlockCardControl : DialogPage
 		};
 
 		_coinsButton = new GameObject ("UnlockForStars").AddComponent<DialogButton> ();
-		_coinsButton.Layer = 8;
+		_coinsButton.Layer = Dialog.LAYER;
 		_coinsButton.transform.parent = _back.transform;
 		_coinsButton.transform.localPosition = new Vector3(0, -170, -0.2f);
 		_coinsButton.Load (LangLibrary.GetText ("UnlockCardDialog.Unlock"), DialogButton.Resource.Stars, GameConst.CARD_UNLOCK_STARS_COST);
@@ -106,7 +106,7 @@ public class UnlockCardControl : DialogPage
 	{
 		_back.transform.localPosition = new Vector3 (0, 90);
 		_moreCards = new GameObject ("moreCards").AddComponent<KSlicedButtonEx> ();
-		_moreCards.Layer = 8;
+		_moreCards.Layer = Dialog.LAYER;
 		_moreCards.transform.parent = this.transform;
 		_moreCards.transform.localPosition = new Vector3 (0, -_back.Size.y * 0.5f - 10, -0.05f);
 		_moreCards.CollectionPath = "Atlases/Dialogs/Dialogs";

@@ -24,7 +24,7 @@ public class UnlockCardDialog : CardFlippableDialog
 	private DialogPage CreateUnlockCard ()
 	{
 		var page = new GameObject ("UnlockCard").AddComponent<UnlockCardControl> ();
-		page.Layer = 8;
+		page.Layer = Dialog.LAYER;
 		page.transform.parent = transform;
 		page.transform.localPosition = Vector3.zero;
 		page.Load (Faction);

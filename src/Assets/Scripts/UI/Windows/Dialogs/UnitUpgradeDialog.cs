@@ -78,7 +78,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
 		// load back
 		{
 			_back = new GameObject("Back").AddComponent<KSlicedSprite>();
-			_back.gameObject.layer = 8;
+			_back.gameObject.layer = Dialog.LAYER;
 			_back.transform.parent = transform;
 
 			_back.Load("Atlases/Gameplay/Gameplay", "DialogBack");
@@ -88,7 +88,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
 		// load art
 		{
 			_art = new GameObject("Art").AddComponent<KSprite>();
-			_art.gameObject.layer = 8;
+			_art.gameObject.layer = Dialog.LAYER;
 			_art.transform.parent = _back.transform;
 			_art.Load("Atlases/CardsBig/CardsBig", _card.Type.ToString());
 		}
@@ -96,14 +96,14 @@ public class UnitUpgradeDialog : CardFlippableDialog
 		// load cost
 		{
 			_costBack = new GameObject("Cost").AddComponent<KSlicedSprite>();
-			_costBack.gameObject.layer = 8;
+			_costBack.gameObject.layer = Dialog.LAYER;
 			_costBack.transform.parent = _back.transform;
 			_costBack.Color = Palette.MoneyGreen;
 			_costBack.Load("Atlases/Cards/Cards", "Rect");
 			_costBack.Size = PARAMS_SIZE;
 
 			_cost = new GameObject("Text").AddComponent<KText>();
-			_cost.gameObject.layer = 8;
+			_cost.gameObject.layer = Dialog.LAYER;
 			_cost.transform.parent = _costBack.transform;
 			_cost.transform.localPosition = new Vector3(0, -3, -4);
 			_cost.FontPath = "Fonts/Rodchenko";
@@ -116,7 +116,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
 		// load content back
 		{
 			_contentBack = new GameObject("ContentBack").AddComponent<KSlicedSprite>();
-			_contentBack.gameObject.layer = 8;
+			_contentBack.gameObject.layer = Dialog.LAYER;
 			_contentBack.transform.parent = _back.transform;
 			_contentBack.Load("Atlases/Gameplay/Gameplay", "DialogHint");
 			_contentBack.SetBorder(0.5f, 0.5f, 0.5f, 0.5f);
@@ -125,7 +125,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
 		// load content
 		{
 			_content = new GameObject("Content").AddComponent<StackPanel>();
-			_content.gameObject.layer = 8;
+			_content.gameObject.layer = Dialog.LAYER;
 			_content.transform.parent = _contentBack.transform;
 			_content.transform.localPosition = new Vector3(0, DialogButton.SIZE.y * -0.5f, -2);
 			_content.Offset = 35;
@@ -196,7 +196,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
 						var abilityIcon = new GameObject(ability.ToString()).AddComponent<KSprite>();
 						abilityIcon.transform.parent = _abilities[i].transform;
 						abilityIcon.transform.localPosition = new Vector3(-Help.ScreenCenter.x + 72, 0, 1);
-						abilityIcon.Layer = 8;
+						abilityIcon.Layer = Dialog.LAYER;
 						abilityIcon.Load("Atlases/Cards/Cards", ability + "Big");
 					}						
 				}
@@ -206,7 +206,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
 		// load atk back
 		{
 			_atkBack = new GameObject("ATK").AddComponent<KSlicedSprite>();
-			_atkBack.gameObject.layer = 8;
+			_atkBack.gameObject.layer = Dialog.LAYER;
 			_atkBack.transform.parent = _back.transform;
 			_atkBack.Color = Palette.PlagueGreen;
 			_atkBack.Load("Atlases/Cards/Cards", "Rect");
@@ -216,7 +216,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
 		// loading atk
 		{
 			_atk = new GameObject("Text").AddComponent<KText>();
-			_atk.gameObject.layer = 8;
+			_atk.gameObject.layer = Dialog.LAYER;
 			_atk.transform.parent = _atkBack.transform;
 			_atk.transform.localPosition = new Vector3(0, -3, -4);
 			_atk.FontPath = "Fonts/Rodchenko";
@@ -229,7 +229,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
 		// loading atk icon
 		{
 			_atkIcon = new GameObject("Icon").AddComponent<KSprite>();
-			_atkIcon.gameObject.layer = 8;
+			_atkIcon.gameObject.layer = Dialog.LAYER;
 			_atkIcon.transform.parent = _atkBack.transform;
 			_atkIcon.transform.localPosition = new Vector3(0, 0, -0.1f);
 			_atkIcon.Load("Atlases/Cards/Cards", "CardBigATK");
@@ -241,7 +241,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
 		// load hp back
 		{
 			_hpBack = new GameObject("HP").AddComponent<KSlicedSprite>();
-			_hpBack.gameObject.layer = 8;
+			_hpBack.gameObject.layer = Dialog.LAYER;
 			_hpBack.transform.parent = _back.transform;
 			_hpBack.Color = Palette.Red;
 			_hpBack.Load("Atlases/Cards/Cards", "Rect");
@@ -251,7 +251,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
 		// loading hp
 		{
 			_hp = new GameObject("Text").AddComponent<KText>();
-			_hp.gameObject.layer = 8;
+			_hp.gameObject.layer = Dialog.LAYER;
 			_hp.transform.parent = _hpBack.transform;
 			_hp.transform.localPosition = new Vector3(0, -3, -4);
 			_hp.FontPath = "Fonts/Rodchenko";
@@ -264,7 +264,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
 		// loading hp icon
 		{
 			_hpIcon = new GameObject("Icon").AddComponent<KSprite>();
-			_hpIcon.gameObject.layer = 8;
+			_hpIcon.gameObject.layer = Dialog.LAYER;
 			_hpIcon.transform.parent = _hpBack.transform;
 			_hpIcon.transform.localPosition = new Vector3(0, 0, -0.1f);
 			_hpIcon.Load("Atlases/Cards/Cards", "CardBigHP");
@@ -276,7 +276,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
 		// load rank back
 		{
 			_rankBack = new GameObject("Rank").AddComponent<KSprite>();
-			_rankBack.gameObject.layer = 8;
+			_rankBack.gameObject.layer = Dialog.LAYER;
 			_rankBack.transform.parent = _back.transform;
 			_rankBack.Load("Atlases/Cards/Cards", "RankBack");
 		}
@@ -284,7 +284,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
 		// load rank
 		{
 			_rank = new GameObject("Rank").AddComponent<KSprite>();
-			_rank.gameObject.layer = 8;
+			_rank.gameObject.layer = Dialog.LAYER;
 			_rank.transform.parent = _rankBack.transform;
 			_rank.Load("Atlases/Cards/Cards", "BigLevel" + level);
 			_rank.transform.localPosition = new Vector3(0, 0, -0.1f);
@@ -304,7 +304,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
 			_content.AddChild(_progress);
 
 			_nextRank = new GameObject("NextRank").AddComponent<KSprite>();
-			_nextRank.gameObject.layer = 8;
+			_nextRank.gameObject.layer = Dialog.LAYER;
 			_nextRank.transform.parent = _progress.transform;
 			_nextRank.Load("Atlases/Cards/Cards", "BigLevel" + (level + 1));
 			_nextRank.transform.localPosition = new Vector3((_progress.Size.x + _nextRank.Size.x) * 0.5f - 18, 0, -0.15f);
@@ -337,7 +337,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
 					var token = new GameObject("icon" + i).AddComponent<KSprite>();
 					token.transform.parent = _progress.transform;
 					token.transform.localPosition = new Vector3(_progress.Size.x * -0.5f - 10 - 15 * i, 0, -0.1f*(i+2));
-					token.Layer = 8;
+					token.Layer = Dialog.LAYER;
 					token.Load("Atlases/Gameplay/Gameplay", "CardIcon");
 					_tokens.Add(token);
 				}
@@ -373,7 +373,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
 			for (var i = 0; i < 8; i++)
 			{
 				_rays[i] = new GameObject(i.ToString()).AddComponent<KSprite>();
-				_rays[i].gameObject.layer = 8;
+				_rays[i].gameObject.layer = Dialog.LAYER;
 				_rays[i].transform.parent = _raysRoot.transform;
 				_rays[i].transform.Rotate(0, 0, PARAMS_TEXT * i);
 				switch ((CardFaction)_card.Faction)
@@ -425,7 +425,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
 		{
 			_closeButton = new GameObject("CloseButton").AddComponent<KSpriteButton>();
 			_closeButton.transform.parent = _back.transform;
-			_closeButton.gameObject.layer = 8;
+			_closeButton.gameObject.layer = Dialog.LAYER;
 			_closeButton.CollectionPath = "Atlases/Gameplay/Gameplay";
 			_closeButton.NormalSpritePath = "CloseButton";
 			_closeButton.NormalColor = Palette.Gray;
@@ -505,7 +505,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
 			_card.Unlock();
 
 			var back = new GameObject("NewCard").AddComponent<KSlicedSprite>();
-			back.Layer = 8;
+			back.Layer = Dialog.LAYER;
 			back.transform.parent = transform;
 			back.transform.localPosition = new Vector3(0, _back.Size.y * 0.5f + 20, -2);
 			back.Color = Palette.Red;
@@ -513,7 +513,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
 			back.SetBorder(0.5f, 0.5f, 0.5f, 0.5f);
 
 			KText text = new GameObject("Text").AddComponent<KText>();
-			text.Layer = 8;
+			text.Layer = Dialog.LAYER;
 			text.transform.parent = back.transform;
 			text.transform.localPosition = new Vector3(0, -3, -0.1f);
 			text.FontPath = "Fonts/Rodchenko";
@@ -533,7 +533,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
 				{
 					_confetti = (GameObject) Instantiate(Resources.Load("Particles/Confetti"));
 					_confetti.transform.position = back.transform.position + new Vector3(0, -100, 3);
-					RuntimeTools.SetLayer(_confetti, 8);
+					RuntimeTools.SetLayer(_confetti, Dialog.LAYER);
 				}),
 				new ActionDelay(0.5f),
 				new ActionCallFunc(delegate { _confetti.transform.Translate(0, 0, -25); }))
@@ -545,7 +545,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
 			token.transform.parent = _progress.transform;
 			token.transform.localPosition = new Vector3(_progress.Size.x * -0.5f - 10 - 15 * _card.Collected, 0, -0.3f - 0.1f * _card.Collected);
 			token.transform.localScale = new Vector3(1.3f, 1.3f, 1.3f);
-			token.Layer = 8;
+			token.Layer = Dialog.LAYER;
 			token.Color = Palette.WhiteTransparent;
 			token.Load("Atlases/Gameplay/Gameplay", "CardIcon");
 			_tokens.Add(token);
@@ -756,7 +756,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
 
 				LoadOkButton();
 
-				_upgradeForMoney.Layer = 8;
+				_upgradeForMoney.Layer = Dialog.LAYER;
 				_upgradeForMoney.transform.parent = _content.transform;
 				_upgradeForMoney.transform.localPosition = position;
 
@@ -769,7 +769,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
 			{
 				LoadMaxLvlLabel();
 
-				_maxLevel.gameObject.layer = 8;
+				_maxLevel.gameObject.layer = Dialog.LAYER;
 				_maxLevel.transform.parent = _content.transform;
 				_maxLevel.transform.localPosition = _upgradeForStars.transform.localPosition;
 
@@ -782,7 +782,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
 		{
 			LoadMaxLvlLabel();
 
-			_maxLevel.gameObject.layer = 8;
+			_maxLevel.gameObject.layer = Dialog.LAYER;
 			_maxLevel.transform.parent = _content.transform;
 			_maxLevel.transform.localPosition = _progress.transform.localPosition;
 			
